@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class qb_Object : MonoBehaviour
+{
+
+}

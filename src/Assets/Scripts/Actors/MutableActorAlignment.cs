@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public struct MutableActorAlignment : IActorAlignment
+{
+    public bool? IsOnFriendlyTeam {
+        get;
+        set;
+    }
+}

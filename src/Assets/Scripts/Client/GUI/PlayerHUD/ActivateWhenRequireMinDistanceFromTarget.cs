@@ -1,0 +1,26 @@
+using DALRARA.SwitchBlade;
+using UnityEngine;
+
+public class ActivateWhenRequireMinDistanceFromTarget : SwitchBladeInitializableBehaviour {
+	[SwitchBladeInject] IMinDistanceFromTargetInfo TargetInfo;
+	[SwitchBladeInject] IShotTarget Target;
+
+	[SerializeField] public GameObject ActivateAndScale;
+	protected override void Initialized () {
+		this.InjectFields ();
+	}
+
+	void LateUpdate () {
+		if(ActivateAndScale != null) {
+			var distance = TargetInfo.MinDistanceFromTarget(Target);
+			if(distance == null) {
+				ActivateAndScale.SetActive (false);
+				return;
+			} else {
+				ActivateAndScale.SetActive (true);
+				float magic = distance.Value * 2.0f;
+				ActivateAndScale.transform.localScale = new Vector3 (magic, ActivateAndScale.transform.localScale.y, magic);
+			}
+		}
+	}
+}

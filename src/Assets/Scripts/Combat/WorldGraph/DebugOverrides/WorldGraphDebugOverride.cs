@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class WorldGraphDebugOverride : MonoBehaviour
+{
+    public IDStory Story;
+    public IDWorldGraphNode SpawnPoint;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "Slug Three/UI/PurchaseNodeDataList")]
+public class PurchaseNodeDataList : ScriptableObject
+{
+	public PurchaseNodeData[] PurchaseNodeDatas;
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+using DALRARA.SwitchBlade;
+
+public class LootUIItem : MonoBehaviour {
+
+    public class Factory : ISwitchBladeObjectFactory<LootInfo, LootUIItem>
+    {
+        public LootUIItem Create(LootInfo lootInfo)
+        {
+            var lootUIScene = (GameObject)GameObject.Instantiate(lootInfo.LootUIPrefab, lootInfo.Parent.position, lootInfo.Parent.rotation);
+            LootUIItem lootUIItem = lootUIScene.AddComponent<LootUIItem>();
+            lootUIItem.transform.SetParent(lootInfo.Parent, false);
+            return lootUIItem;
+        }
+    }
+
+    public struct LootInfo
+    {
+        public Transform Parent;
+        public GameObject LootUIPrefab;
+
+        public LootInfo(Transform parent, GameObject uiPrefab)
+        {
+            Parent = parent;
+            LootUIPrefab = uiPrefab;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using DALRARA.SwitchBlade;
+
+public class BeginResetProfileProcedure : SwitchBladeInitializableBehaviour
+{
+	protected override void Initialized()
+	{
+		this.InjectFields();
+	}
+
+	public void ResetProfile()
+	{
+		Initialize();
+		PersistentDataManager.Instance.Reset();
+	}
+}

@@ -1,0 +1,14 @@
+using DALRARA.SwitchBlade.Util.SceneInfo;
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "Slug Three/Game Screen")]
+public class SlugThreeGameScreen : ScriptableObject
+{
+    [SerializeField]
+    private SceneInfo Info;
+
+
+    public ISceneInfo ScreenInfo {
+        get { return Info; }
+    } 
+}

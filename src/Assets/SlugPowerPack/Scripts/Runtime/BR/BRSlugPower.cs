@@ -1,0 +1,573 @@
+using System.Collections.Generic;
+using System.Linq;
+using DALRARA.SwitchBlade;
+using DALRARA.SwitchBlade.Util;
+using UnityEngine;
+
+public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerator, IEffectiveRadiusSource, ISplashDamageRadiusSource, ISplashDamageThicknessSource, IPointerFlightPathCalculator, IPointerFiringSolutionVisGenerator, ISpecifiedFiringSolutionCalculator, ISpecifiedFiringSolutionVisGenerator, ISpecifiedSlugPowerGenerator
+{
+	public enum FiringArcStuff
+	{
+		ShortRangeHighArc,
+		LongRange,
+		SuckerPunch
+	}
+
+	public enum TargetType
+	{
+		TerrainOnly,
+		CharactersOnly,
+		FriendlyCharactersOnly,
+		EnemyCharactersOnly
+	}
+
+	public enum TargetingMode
+	{
+		DragAndDrop,
+		Directional
+	}
+
+	private class PointerFiringSolution : IPointerFiringSolution
+	{
+		public IFiringSolution Solution { get; set; }
+
+		public PointerWorldTransform? WorldTransform { get; set; }
+	}
+
+	private class FiringSolution : IFiringSolution
+	{
+		public BRSlugPower Parent;
+
+		public ISwitchBladeObjectFactory<CustomizableKinematicShotInfo, KinematicSpawnableShot> ShotFactory;
+
+		public CustomizableKinematicShotInfo CachedInfo;
+
+		public void Execute(FireInstructions instructions)
+		{
+			KinematicSpawnableShot shot = ShotFactory.Create(CachedInfo.ChangeInstructions(instructions));
+			for (int count = Parent.AllShotPostProcessors.Count, i = 0; i < count; i++)
+			{
+				Parent.AllShotPostProcessors[i].PostProcess(shot);
+			}
+			if (instructions.ShotResultDelegate != null)
+			{
+				float knockback = 0f;
+				foreach (IBasicRecipeKnockbackGenerator generator in Parent.AllShotResultGenerators)
+				{
+					knockback += generator.CalculateKnockback();
+				}
+				Vector3 knockbackVector = CachedInfo.Velocity * -1f;
+				knockbackVector.y = 0f;
+				knockbackVector.Normalize();
+				knockbackVector *= knockback;
+				instructions.ShotResultDelegate.ApplyShotResult(new ShotResult(new AimResult(CachedInfo.Velocity), knockbackVector));
+			}
+		}
+	}
+
+	private struct ShotComputationResult
+	{
+		public BasicRecipeMappedShot? BestMappedShot;
+
+		public BasicRecipePath? BestPath;
+
+		public List<Vector3> BestApproximation;
+
+		public bool IsValidSolution;
+	}
+
+	[SwitchBladeInject]
+	private SimplePrefabFactory Factory;
+
+	[SwitchBladeInject]
+	private ISwitchBladeObjectFactory<CustomizableKinematicShotInfo, KinematicSpawnableShot> ShotFactory;
+
+	[SwitchBladeInject]
+	private ISwitchBladeObjectFactory<Transform, VisGeneratorInfo, RadialShotVisualizer> RadialVisualizerFactory;
+
+	[SerializeField]
+	[Header("Shot Calculation Components")]
+	private List<GameObject> ShotMapperPrefabs = new List<GameObject>();
+
+	[SerializeField]
+	private List<GameObject> PathGeneratorPrefabs = new List<GameObject>();
+
+	[SerializeField]
+	private List<GameObject> PowerComponentPrefabs = new List<GameObject>();
+
+	[SerializeField]
+	[Header("Spawn Onto Shots")]
+	private List<GameObject> SpawnWithShotPrefabs = new List<GameObject>();
+
+	private List<KeyValuePair<IBasicRecipeShotMapper, IList<IBasicRecipePathGenerator>>> AllGuidanceSystems = new List<KeyValuePair<IBasicRecipeShotMapper, IList<IBasicRecipePathGenerator>>>();
+
+	private List<IEffectiveRadiusSource> AllRadiusSources = new List<IEffectiveRadiusSource>();
+
+	private List<ISplashDamageRadiusSource> AllSplashDamageSources = new List<ISplashDamageRadiusSource>();
+
+	private List<IBasicRecipeShotPostProcessor> AllShotPostProcessors = new List<IBasicRecipeShotPostProcessor>();
+
+	private List<IBasicRecipeVisPostProcessor> AllVisPostProcessors = new List<IBasicRecipeVisPostProcessor>();
+
+	private List<IBasicRecipeTargetCondition> AllConditions = new List<IBasicRecipeTargetCondition>();
+
+	private List<IBasicRecipeKnockbackGenerator> AllShotResultGenerators = new List<IBasicRecipeKnockbackGenerator>();
+
+	private List<ISplashDamageThicknessSource> AllThicknessSources = new List<ISplashDamageThicknessSource>();
+
+	private List<Vector3> CachedBestApproximatedPath = new List<Vector3>();
+
+	public static readonly float ShotRadius = 0.1f;
+
+	public static readonly float ShotRadiusFuzzScale = 2f;
+
+	ISpecifiedFiringSolutionVisGenerator ISpecifiedSlugPowerGenerator.VisGenerator
+	{
+		get
+		{
+			return this;
+		}
+	}
+
+	ISpecifiedFiringSolutionCalculator ISpecifiedSlugPowerGenerator.Calculator
+	{
+		get
+		{
+			return this;
+		}
+	}
+
+	IVisualizedSpecifiedFiringSolutionCalculator ISpecifiedFiringSolutionVisGenerator.SpawnVisualizer(VisGeneratorInfo info)
+	{
+		IVisualizedSpecifiedFiringSolutionCalculator result = this.InjectResolveType<IVisualizedSpecifiedFiringSolutionCalculator>();
+		GameObject gameObject = ((Component)result).gameObject;
+		using (List<IBasicRecipeVisPostProcessor>.Enumerator enumerator = AllVisPostProcessors.GetEnumerator())
+		{
+			while (enumerator.MoveNext())
+			{
+				enumerator.Current.PostProcess(gameObject);
+			}
+		}
+		return result;
+	}
+
+	public float? EffectiveRadius
+	{
+		get
+		{
+			float? result = null;
+			using (IEnumerator<IEffectiveRadiusSource> enumerator = AllRadiusSources.GetEnumerator())
+			{
+				while (enumerator.MoveNext())
+				{
+					IEffectiveRadiusSource current = enumerator.Current;
+					if (current.EffectiveRadius.HasValue)
+					{
+						if (!result.HasValue)
+						{
+							float? effectiveRadius = current.EffectiveRadius;
+							result = effectiveRadius.Value;
+						}
+						else if (result.Value < current.EffectiveRadius.Value)
+						{
+							result = current.EffectiveRadius.Value;
+						}
+					}
+				}
+			}
+			return result;
+		}
+	}
+
+	public float? EffectiveSplashRadius
+	{
+		get
+		{
+			float? result = null;
+			using (IEnumerator<ISplashDamageRadiusSource> enumerator = AllSplashDamageSources.GetEnumerator())
+			{
+				while (enumerator.MoveNext())
+				{
+					ISplashDamageRadiusSource current = enumerator.Current;
+					if (current.EffectiveSplashRadius.HasValue)
+					{
+						if (!result.HasValue)
+						{
+							float? effectiveSplashRadius = current.EffectiveSplashRadius;
+							result = effectiveSplashRadius.Value;
+						}
+						else if (result.Value < current.EffectiveSplashRadius.Value)
+						{
+							result = current.EffectiveSplashRadius.Value;
+						}
+					}
+				}
+			}
+			return result;
+		}
+	}
+
+	public float? EffectiveSplashThickness
+	{
+		get
+		{
+			float? result = null;
+			using (IEnumerator<ISplashDamageThicknessSource> enumerator = AllThicknessSources.GetEnumerator())
+			{
+				while (enumerator.MoveNext())
+				{
+					ISplashDamageThicknessSource current = enumerator.Current;
+					if (current.EffectiveSplashThickness.HasValue)
+					{
+						if (!result.HasValue)
+						{
+							float? effectiveSplashThickness = current.EffectiveSplashThickness;
+							result = effectiveSplashThickness.Value;
+						}
+						else if (result.Value < current.EffectiveSplashThickness.Value)
+						{
+							result = current.EffectiveSplashThickness.Value;
+						}
+					}
+				}
+			}
+			return result;
+		}
+	}
+
+	protected override void Initialized()
+	{
+		this.InjectFields();
+		List<Transform> list = new List<Transform>();
+		List<IBasicRecipeShotMapper> list2 = new List<IBasicRecipeShotMapper>();
+		List<IBasicRecipePathGenerator> pathGenerators = new List<IBasicRecipePathGenerator>();
+		using (List<GameObject>.Enumerator enumerator = ShotMapperPrefabs.GetEnumerator())
+		{
+			while (enumerator.MoveNext())
+			{
+				GameObject current = enumerator.Current;
+				GameObject obj = Factory.InstantiateGameObject(current, base.transform.position, base.transform.rotation);
+				obj.transform.SetParent(base.transform);
+				list2.AddRange(obj.transform.InjectResolveType<List<IBasicRecipeShotMapper>>());
+				list.Add(obj.transform);
+			}
+		}
+		using (List<GameObject>.Enumerator enumerator = PathGeneratorPrefabs.GetEnumerator())
+		{
+			while (enumerator.MoveNext())
+			{
+				GameObject current2 = enumerator.Current;
+				GameObject obj2 = Factory.InstantiateGameObject(current2, base.transform.position, base.transform.rotation);
+				obj2.transform.SetParent(base.transform);
+				pathGenerators.AddRange(obj2.transform.InjectResolveType<List<IBasicRecipePathGenerator>>());
+				list.Add(obj2.transform);
+			}
+		}
+		using (List<GameObject>.Enumerator enumerator = PowerComponentPrefabs.GetEnumerator())
+		{
+			while (enumerator.MoveNext())
+			{
+				GameObject current3 = enumerator.Current;
+				GameObject obj3 = Factory.InstantiateGameObject(current3, base.transform.position, base.transform.rotation);
+				obj3.transform.SetParent(base.transform);
+				list.Add(obj3.transform);
+			}
+		}
+		if (list2.Count == 0)
+		{
+			Debug.LogWarning(string.Format("BRSlugPower '{0}' does not contain any IBasicRecipeShotMappers!", base.name));
+		}
+		if (pathGenerators.Count == 0)
+		{
+			Debug.LogWarning(string.Format("BRSlugPower '{0}' does not contain any IBasicRecipePathGenerators!", base.name));
+		}
+		AllGuidanceSystems = list2.Select((IBasicRecipeShotMapper o) => new KeyValuePair<IBasicRecipeShotMapper, IList<IBasicRecipePathGenerator>>(o, pathGenerators)).ToList();
+		using (List<GameObject>.Enumerator enumerator = SpawnWithShotPrefabs.GetEnumerator())
+		{
+			while (enumerator.MoveNext())
+			{
+				GameObject current4 = enumerator.Current;
+				BRAttachPrefabPostProcessor bRAttachPrefabPostProcessor = base.gameObject.AddComponent<BRAttachPrefabPostProcessor>();
+				bRAttachPrefabPostProcessor.Prefab = current4;
+				AllShotPostProcessors.Add(bRAttachPrefabPostProcessor);
+			}
+		}
+		BRAttachPrefabPostProcessor bRAttachPrefabPostProcessor2 = base.gameObject.AddComponent<BRAttachPrefabPostProcessor>();
+		bRAttachPrefabPostProcessor2.Prefab = Resources.Load<GameObject>("ProgrammerPrefabs/BaseKinematicSpawnableShot");
+		AllShotPostProcessors.Add(bRAttachPrefabPostProcessor2);
+		using (List<Transform>.Enumerator enumerator2 = list.GetEnumerator())
+		{
+			while (enumerator2.MoveNext())
+			{
+				Transform current5 = enumerator2.Current;
+				AllRadiusSources.AddRange(from o in current5.InjectResolveType<List<IEffectiveRadiusSource>>()
+					where o != this
+					select o);
+				AllSplashDamageSources.AddRange(from o in current5.InjectResolveType<List<ISplashDamageRadiusSource>>()
+					where o != this
+					select o);
+				AllThicknessSources.AddRange(from o in current5.InjectResolveType<List<ISplashDamageThicknessSource>>()
+					where o != this
+					select o);
+				AllConditions.AddRange(current5.InjectResolveType<List<IBasicRecipeTargetCondition>>());
+				AllShotPostProcessors.AddRange(current5.InjectResolveType<List<IBasicRecipeShotPostProcessor>>());
+				AllShotResultGenerators.AddRange(current5.InjectResolveType<List<IBasicRecipeKnockbackGenerator>>());
+				AllVisPostProcessors.AddRange(current5.InjectResolveType<List<IBasicRecipeVisPostProcessor>>());
+			}
+		}
+		base.gameObject.InitializeChildren();
+	}
+
+	public IPointerFiringSolutionVisGenerator VisGenerator
+	{
+		get
+		{
+			return this;
+		}
+	}
+
+	[SwitchBladeInject]
+	public ISwitchBladeObjectFactory<IShotTarget, IPathfindingHeuristicCalculator> HeuristicCalculator { get; private set; }
+
+	public IVisualizedPointerFiringSolutionCalculator SpawnVisualizer(VisGeneratorInfo info)
+	{
+		RadialShotVisualizer result = RadialVisualizerFactory.Create(base.transform, info);
+		GameObject gameObject = result.gameObject;
+		using (List<IBasicRecipeVisPostProcessor>.Enumerator enumerator = AllVisPostProcessors.GetEnumerator())
+		{
+			while (enumerator.MoveNext())
+			{
+				enumerator.Current.PostProcess(gameObject);
+			}
+		}
+		return result;
+	}
+
+	public IFiringSolution Calculate(IShotTarget t, IShooter s)
+	{
+		ShotComputationResult result = ComputeSolution(s, t);
+		return TryConstructFiringSolution(s, result);
+	}
+
+	public IPointerFiringSolution Calculate(PointerFiringSolutionRequest request, out CalculatedFlightPath? flightPath)
+	{
+		if (request.ScreenPosition.HasValue)
+		{
+			ShotComputationResult result = ComputeSolution(request.Shooter, null, request);
+			if (result.BestMappedShot.HasValue)
+			{
+				BasicRecipeMappedShot value = result.BestMappedShot.Value;
+				if (value.MappedLocation.HasValue)
+				{
+					BasicRecipeMappedShotLocation value2 = value.MappedLocation.Value;
+					PointerFiringSolution pointerFiringSolution = new PointerFiringSolution
+					{
+						WorldTransform = value2.CrosshairLocation
+					};
+					PointerFiringSolution result2 = pointerFiringSolution;
+					if (value2.MappedTarget.HasValue && result.BestPath.HasValue)
+					{
+						flightPath = new CalculatedFlightPath
+						{
+							Path = CachedBestApproximatedPath.ToArray(),
+							Radius = ShotRadius
+						};
+						result2.Solution = TryConstructFiringSolution(request.Shooter, result);
+					}
+					else
+					{
+						flightPath = null;
+					}
+					return result2;
+				}
+			}
+		}
+		flightPath = null;
+		return null;
+	}
+
+	private ShotComputationResult ComputeSolution(IShooter shooter, IShotTarget target = null, PointerFiringSolutionRequest? request = null)
+	{
+		bool flag = false;
+		BasicRecipeMappedShot? bestMappedShot = null;
+		float bestPointingValue = float.NaN;
+		BasicRecipePath? bestPath = null;
+		for (int num = AllGuidanceSystems.Count - 1; num >= 0; num--)
+		{
+			KeyValuePair<IBasicRecipeShotMapper, IList<IBasicRecipePathGenerator>> keyValuePair = AllGuidanceSystems[num];
+			if (flag)
+			{
+				break;
+			}
+			IBasicRecipeShotMapper key = keyValuePair.Key;
+			BasicRecipeMappedShot basicRecipeMappedShot = (target != null) ? key.TryMapShotTarget(target, shooter) : key.TryMapRaycast(request.Value);
+			if (!bestMappedShot.HasValue)
+			{
+				bestMappedShot = basicRecipeMappedShot;
+				bestPointingValue = float.NaN;
+				bestPath = null;
+				CachedBestApproximatedPath.Clear();
+			}
+			if (basicRecipeMappedShot.MappedLocation.HasValue)
+			{
+				BasicRecipeMappedShotLocation value = basicRecipeMappedShot.MappedLocation.Value;
+				BasicRecipeMappedShot value2 = bestMappedShot.Value;
+				if (!value2.MappedLocation.HasValue)
+				{
+					bestMappedShot = basicRecipeMappedShot;
+					bestPointingValue = float.NaN;
+					bestPath = null;
+					CachedBestApproximatedPath.Clear();
+				}
+				if (value.MappedTarget.HasValue)
+				{
+					BasicRecipeMappedShotLocation value3 = basicRecipeMappedShot.MappedLocation.Value;
+					BasicRecipeMappedShotTarget value4 = value3.MappedTarget.Value;
+					BasicRecipeMappedShot value5 = bestMappedShot.Value;
+					BasicRecipeMappedShotLocation value6 = value5.MappedLocation.Value;
+					if (!value6.MappedTarget.HasValue)
+					{
+						bestMappedShot = basicRecipeMappedShot;
+						bestPointingValue = float.NaN;
+						bestPath = null;
+						CachedBestApproximatedPath.Clear();
+					}
+					bool flag2 = true;
+					using (IEnumerator<IBasicRecipeTargetCondition> enumerator = AllConditions.GetEnumerator())
+					{
+						while (enumerator.MoveNext())
+						{
+							IBasicRecipeTargetCondition current2 = enumerator.Current;
+							if (!current2.TargetIsValid(basicRecipeMappedShot.ToConfirmedTarget(shooter)))
+							{
+								flag2 = false;
+								break;
+							}
+						}
+					}
+					if (flag2)
+					{
+						float num2 = 0f;
+						foreach (IBasicRecipePathGenerator pathGenerator in keyValuePair.Value)
+						{
+							if (flag)
+							{
+								break;
+							}
+							List<Vector3> list = SwitchBladeListPool<Vector3>.Claim();
+							float radius = ShotRadius * ShotRadiusFuzzScale;
+							BasicRecipePath path;
+							if (pathGenerator.TryGetPath(shooter, radius, value4.TargetPoint, value4.NormalTowardsTargetPoint, list, out path))
+							{
+								num2 = ApproximatePath(list, radius, value4.FlightDelegate, value4.FlightDelegateMask);
+								if (float.IsNaN(bestPointingValue) || num2 > bestPointingValue)
+								{
+									bestMappedShot = basicRecipeMappedShot;
+									bestPointingValue = num2;
+									bestPath = path;
+									CachedBestApproximatedPath.Clear();
+									CachedBestApproximatedPath.AddRange(list);
+									if (num2 > path.MinimumUnobstructedPathPercent)
+									{
+										flag = true;
+									}
+								}
+							}
+							SwitchBladeListPool<Vector3>.Release(list);
+						}
+					}
+				}
+			}
+		}
+		return new ShotComputationResult
+		{
+			BestMappedShot = bestMappedShot,
+			BestPath = bestPath,
+			BestApproximation = CachedBestApproximatedPath,
+			IsValidSolution = flag
+		};
+	}
+
+	private FiringSolution TryConstructFiringSolution(IShooter shooter, ShotComputationResult result)
+	{
+		if (result.IsValidSolution)
+		{
+			BasicRecipePath value = result.BestPath.Value;
+			Vector3? adjustVelocity = null;
+			if (CachedBestApproximatedPath.Count == 0 || (CachedBestApproximatedPath[CachedBestApproximatedPath.Count - 1] - value.Origin).magnitude <= shooter.HorizontalOffsetRadius + ShotRadius * ShotRadiusFuzzScale)
+			{
+				adjustVelocity = value.InitialVelocity;
+			}
+			BasicRecipeMappedShot value2 = result.BestMappedShot.Value;
+			BasicRecipeMappedShotLocation value3 = value2.MappedLocation.Value;
+			BasicRecipeMappedShotTarget value4 = value3.MappedTarget.Value;
+			bool ignorePlayers = value4.ShotShouldIgnorePlayers;
+			CustomizableKinematicShotInfo info = new CustomizableKinematicShotInfo(value.Origin, ShotRadius, value.InitialVelocity, adjustVelocity, value.UseGravity, ignorePlayers, value.MaxShotDuration, default(FireInstructions));
+			return new FiringSolution
+			{
+				CachedInfo = info,
+				ShotFactory = ShotFactory,
+				Parent = this
+			};
+		}
+		return null;
+	}
+
+	private float ApproximatePath(List<Vector3> points, float radius, BasicRecipeMappedShotTarget.ShouldBlockShot flightDelegate, int mask)
+	{
+		if (points.Count == 0)
+		{
+			return 1f;
+		}
+		float num = 0f;
+		for (int num2 = points.Count - 2; num2 >= 0; num2--)
+		{
+			num += (points[num2] - points[num2 + 1]).sqrMagnitude;
+		}
+		if (Physics.CheckSphere(points[0], radius, mask))
+		{
+			Collider[] array = Physics.OverlapSphere(points[0], radius, mask);
+			foreach (Collider arg in array)
+			{
+				if (flightDelegate(arg))
+				{
+					if (points.Count > 1)
+					{
+						points.RemoveRange(1, points.Count - 1);
+					}
+					return 0f;
+				}
+			}
+		}
+		bool flag = false;
+		float num3 = 0f;
+		for (int num4 = 1; !flag && num4 < points.Count; num4++)
+		{
+			Vector3 vector = points[num4];
+			Vector3 vector2 = points[num4 - 1];
+			Ray ray = new Ray(vector2, (vector - vector2).normalized);
+			if (Physics.SphereCast(ray, radius, (points[num4] - points[num4 - 1]).magnitude, mask))
+			{
+				RaycastHit[] array2 = Physics.SphereCastAll(ray, radius, (points[num4] - points[num4 - 1]).magnitude, mask);
+				foreach (RaycastHit raycastHit in array2)
+				{
+					if (flightDelegate(raycastHit.collider))
+					{
+						vector = ray.GetPoint(raycastHit.distance);
+						points[num4] = vector;
+						if (num4 < points.Count - 1)
+						{
+							points.RemoveRange(num4 + 1, points.Count - 1 - num4);
+						}
+						flag = true;
+						break;
+					}
+				}
+			}
+			Debug.DrawLine(vector, vector2, Color.red, 0.1f, false);
+			num3 += (vector - vector2).sqrMagnitude;
+			vector2 = vector;
+		}
+		return num3 / num;
+	}
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class OffsetTowardsCameraOnce : MonoBehaviour
+{
+    public float OffsetDistance;
+
+    private Vector3 InitialLocalPosition;
+
+    // Use this for initialization
+    void Start()
+    {
+        InitialLocalPosition = transform.localPosition;
+        OffsetObject();
+    }
+
+    private void OffsetObject()
+    {
+        var camera = Camera.main;
+
+        if (camera != null)
+        {
+            var localSpaceCameraPos = transform.parent.worldToLocalMatrix.MultiplyPoint(Camera.main.transform.position);
+            if (!camera.orthographic)
+            {
+
+                transform.localPosition = InitialLocalPosition + (localSpaceCameraPos - InitialLocalPosition).normalized * OffsetDistance;
+            }
+            else
+            {
+                transform.localPosition = InitialLocalPosition + (camera.transform.forward * -1f).normalized * OffsetDistance;
+            }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityEngine.Serialization;
+using UnityEngine.Video;
+
+using Random = UnityEngine.Random;
+
+public class BRKnockbackGenerator : MonoBehaviour, IBasicRecipeKnockbackGenerator
+{
+    public float KnockbackImpulse = 2f;
+
+    public float CalculateKnockback()
+    {
+        return KnockbackImpulse;
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ShotOriginComponent : MonoBehaviour, IShotOriginProvider
+{
+    public IShotTarget Origin;
+    IShotTarget IShotOriginProvider.Origin => Origin;
+}

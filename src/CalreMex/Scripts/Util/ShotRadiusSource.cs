@@ -1,0 +1,4 @@
+public class ShotRadiusSource : IShotRadiusSource
+{
+    public float Radius { get; set; }
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class LootChance
+{
+    public LootType type;
+    public float chance;
+}

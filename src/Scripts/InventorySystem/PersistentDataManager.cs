@@ -1,0 +1,83 @@
+using System.Collections.Generic;
+
+public class PersistentDataManager
+{
+    public const string FileName = "Data.txt";
+
+    public const string SaveTagOneOffMessager = "?tag=OneOffMessager";
+    public const string SaveTagSpawnPointManager = "?tag=SpawnPointManager";
+    public const string SaveTagActiveQuests = "?tag=ActiveQuests";
+    public const string SaveTagCompleteQuests = "?tag=CompleteQuests";
+    public const string SaveTagQuestData = "?tag=QuestData";
+    public const string SaveTagQuestGroupState = "?tag=QuestGroupState";
+    public const string SaveTagCurrentPlayerLocale = "?tag=CurrentPlayerLocale";
+    public const string SaveTagStoryGraphState = "?tag=StoryState";
+    public const string SaveTagNumStoryCompletions = "?tag=NumStoryCompletions";
+    public const string SaveTagActorManager = "?tag=ActorManager";
+    public const string SaveTagEquippedSlugs = "?tag=EquippedSlugs";
+    public const string SaveTagOwnedSlugs = "?tag=OwnedSlugs";
+    public const string SaveTagCoins = "?tag=Coins";
+
+    private static PersistentDataManager instance;
+    private List<IPersistent> Peristents;
+    private List<IPersistent> PassivePeristents;
+
+    private PersistentDataManager()
+    {
+        Peristents = new List<IPersistent>();
+        PassivePeristents = new List<IPersistent>();
+    }
+
+    public static PersistentDataManager Instance
+    {
+        get
+        {
+            if (instance == null)
+            {
+                instance = new PersistentDataManager();
+            }
+
+            return instance;
+        }
+    }
+
+    public void Add(IPersistent persistent, bool isPassive = false)
+    {
+        Peristents.Add(persistent);
+
+        if (isPassive)
+        {
+            PassivePeristents.Add(persistent);
+        }
+    }
+
+    public void Remove(IPersistent peristent)
+    {
+        Peristents.Remove(peristent);
+        PassivePeristents.Remove(peristent);
+    }
+
+    public void Reset()
+    {
+        ES2.Delete(PersistentDataManager.FileName);
+    }
+
+    public void SaveAll(List<IPersistent> excludes = null)
+    {
+        foreach (IPersistent persistent in Peristents)
+        {
+            if (excludes == null || !excludes.Contains(persistent))
+            {
+                persistent.PersistentSave();
+            }
+        }
+    }
+
+    public void SavePassives()
+    {
+        foreach (IPersistent persistent in PassivePeristents)
+        {
+            persistent.PersistentSave();
+        }
+    }
+}

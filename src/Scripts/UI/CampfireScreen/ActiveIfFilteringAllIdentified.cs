@@ -1,0 +1,28 @@
+using UnityEngine;
+using DALRARA.SwitchBlade;
+
+public class ActiveIfFilteringAllIdentified : SwitchBladeInitializableBehaviour
+{
+    [SwitchBladeInject]
+    private SelectionToggleManager SelectionToggleManager;
+
+    [SerializeField]
+    private GameObject ActiveGameObject;
+
+    protected override void Initialized()
+    {
+        this.InjectFields();
+    }
+
+    void Update()
+    {
+        if (SelectionToggleManager.SelectionFilter == SelectionToggleManager.Filter.AllIdentified)
+        {
+            ActiveGameObject.SetActive(true);
+        }
+        else
+        {
+            ActiveGameObject.SetActive(false);
+        }
+    }
+}

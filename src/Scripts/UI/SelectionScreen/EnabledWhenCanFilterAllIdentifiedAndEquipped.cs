@@ -1,0 +1,30 @@
+using DALRARA.SwitchBlade;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class EnabledWhenCanFilterAllIdentifiedAndEquipped : SwitchBladeInitializableBehaviour
+{
+    [SerializeField]
+    private Button Button;
+
+    [SwitchBladeInject]
+    private SelectionToggleManager SelectionToggleManager;
+
+    protected override void Initialized()
+    {
+        this.InjectFields();
+    }
+
+    void Update()
+    {
+        if (Button)
+        {
+            var newValue = SelectionToggleManager.CurrentFilter != SelectionToggleManager.Filter.AllIdentified;
+            if (Button.interactable != newValue)
+            {
+                Button.interactable = newValue;
+            }
+        }
+    }
+
+}

@@ -1,0 +1,32 @@
+using DALRARA.SwitchBlade;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class EnabledWhenCanFilterNewSlugs : SwitchBladeInitializableBehaviour
+{
+    [SerializeField]
+    private Button Button;
+
+    [SwitchBladeInject]
+    private SelectionToggleManager SelectionToggleManager;
+
+    protected override void Initialized()
+    {
+        this.InjectFields();
+    }
+
+    void Update()
+    {
+        if (Button)
+        {
+            var newValue = (
+                (SelectionToggleManager.CurrentFilter != SelectionToggleManager.Filter.NotIdentified) && 
+                (SelectionToggleManager.AnyUnidentifiedSlugExists));
+            if (Button.interactable != newValue)
+            {
+                Button.interactable = newValue;
+            }
+        }
+    }
+
+}

@@ -1,0 +1,8 @@
+public class SlugThreeDebugService
+{
+    public bool IsAirWalkEnabled;
+
+    public SlugThreeDebugService()
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using DALRARA.SwitchBlade;
+using UnityEngine;
+
+public class DestroyGameObjectOnAction : MonoBehaviour, IActionResponder
+{
+	public GameObject Object;
+	
+	public void DispatchEvent(ISwitchBladeWrapper provider = null)
+	{
+		this.Object.GameplayDestroy();
+	}
+}

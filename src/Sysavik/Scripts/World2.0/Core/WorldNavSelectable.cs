@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class WorldNavSelectable : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}
