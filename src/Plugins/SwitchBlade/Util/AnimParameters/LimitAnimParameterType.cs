@@ -1,0 +1,9 @@
+namespace DALRARA.SwitchBlade.Util.AnimParameters
+{
+	public enum LimitAnimParameterType
+	{
+		Float,
+		Bool,
+		Trigger
+	}
+}

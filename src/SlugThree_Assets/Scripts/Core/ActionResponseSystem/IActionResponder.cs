@@ -1,0 +1,7 @@
+namespace DALRARA.SwitchBlade
+{
+	public interface IActionResponder
+	{
+		void DispatchEvent(ISwitchBladeWrapper provider = null);
+	}
+}

@@ -1,0 +1,7 @@
+namespace DALRARA.SwitchBlade {
+    public interface IReinitializableBehaviour : IInitializableBehaviour {
+        bool IsInitialized { get; }
+
+        void Reinitialize();
+    }
+}

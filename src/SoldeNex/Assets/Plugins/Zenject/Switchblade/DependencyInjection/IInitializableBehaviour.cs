@@ -1,0 +1,5 @@
+namespace DALRARA.SwitchBlade {
+    public interface IInitializableBehaviour {
+        void Initialize();
+    }
+}

@@ -1,0 +1,7 @@
+namespace DALRARA.SwitchBlade.Util.Lenses
+{
+	public interface ILensFactory<T>
+	{
+		T CreateLens();
+	}
+}

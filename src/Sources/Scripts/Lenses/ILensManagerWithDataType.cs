@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace DALRARA.SwitchBlade.Util.Lenses
+{
+	public interface ILensManagerWithDataType<F>
+	{
+		IList<ILens<F>> Lenses { get; }
+	}
+}

@@ -1,0 +1,6 @@
+namespace DALRARA.SwitchBlade.Util.Lenses
+{
+	public interface IMutableDestructibleLens<T> : IMutableLens<T>, IDestructibleLens<T>
+	{
+	}
+}

@@ -1,0 +1,21 @@
+// Stand-in for the Unity engine: Debug, writing to the console; drawing is a no-op.
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        public static bool isDebugBuild => true;
+
+        public static void Log(object message) => Console.WriteLine(message);
+        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
+        public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
+        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
+        public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
+        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
+        public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
+
+        public static void DrawLine(Vector3 start, Vector3 end, Color? color = null, float duration = 0f, bool depthTest = true) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color? color = null, float duration = 0f, bool depthTest = true) { }
+    }
+}
