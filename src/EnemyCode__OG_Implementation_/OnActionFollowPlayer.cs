@@ -43,11 +43,11 @@ public class OnActionFollowPlayer : MonoBehaviour, IActionResponder {
             ThisWillFollow.gameObject.SetActive(true);
             TargetBearing = GetAverageBearing().normalized;
             //Figure out which offset to use based on the player's move type.
-            if (Player.CurrentMoveType != null && Player.CurrentMoveType != WorldPlayerCharacter.MoveType.Walking) {
+            if (Player.CurrentMoveType != null && Player.CurrentMoveType != WorldPlayerCharacter.MoveType.Walk) {
                 TotalOffset = TargetBearing * RunOffset;
                 Timer = 0; //Restart timer.
             }
-            else if (Player.CurrentMoveType != null && Player.CurrentMoveType == WorldPlayerCharacter.MoveType.Walking) {
+            else if (Player.CurrentMoveType != null && Player.CurrentMoveType == WorldPlayerCharacter.MoveType.Walk) {
                 //If the Player character is walking, then we move by the walk offset.
                 TotalOffset = TargetBearing * WalkOffset;
                 Timer = 0; //Restart timer.

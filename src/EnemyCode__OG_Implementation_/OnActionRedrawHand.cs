@@ -7,7 +7,7 @@ public class OnActionRedrawHand : MonoBehaviour,IActionResponder {
     public void DispatchEvent(ISwitchBladeWrapper provider = null) {
         if (provider != null) {
             var ctxSource = provider.Resolve<ICurrentTeamStateSource>(optional:true);
-            if (ctxSource.CurrentState != null) {
+            if (ctxSource != null && ctxSource.CurrentState != null) {
                 ctxSource.CurrentState.Deck.RedrawHand();
             }
         }

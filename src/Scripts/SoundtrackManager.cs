@@ -10,7 +10,7 @@ public class SoundtrackManager : SwitchBladeSingletonBehaviour<SoundtrackManager
 	{
 		public int Priority;
 		public ISoundtrackAudioClipSelector Playlist;
-		public SoundtrackTransitionInfo TransitionInfo;
+		public SlugThreeSoundtrackTransitionInfo TransitionInfo;
 		public SoundtrackClipInfo? CurrentClipInfo;
 	}
 
@@ -43,7 +43,7 @@ public class SoundtrackManager : SwitchBladeSingletonBehaviour<SoundtrackManager
 			}
 		}
 
-		SoundtrackTransitionInfo currentTransitionInfo = new SoundtrackTransitionInfo();
+		SlugThreeSoundtrackTransitionInfo currentTransitionInfo = new SlugThreeSoundtrackTransitionInfo();
 
 		if (currentLens != null)
 		{
@@ -141,7 +141,7 @@ public class SoundtrackManager : SwitchBladeSingletonBehaviour<SoundtrackManager
 		return lens;
 	}
 
-	public ILens RequestSilenceOverride(int priority, SoundtrackTransitionInfo transitionInfo)
+	public ILens RequestSilenceOverride(int priority, SlugThreeSoundtrackTransitionInfo transitionInfo)
 	{
 		Initialize();
 		SoundtrackLens lens = Lenses.CreateLens();

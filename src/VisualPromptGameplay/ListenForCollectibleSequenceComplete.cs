@@ -15,7 +15,7 @@ public class ListenForCollectibleSequenceComplete : MonoBehaviour {
 
     void DoResponse(CombatActor c) {
         foreach(var res in Responses) {
-            res.DispatchEvent(new SwitchBladeComponentWrapper(c));
+            res.DispatchEvent(new ZenjectSwitchBladeComponentWrapper(c));
         }
     }
 }

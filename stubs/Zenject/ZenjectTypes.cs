@@ -74,6 +74,10 @@ namespace Zenject
         }
     }
 
+    public class GameObjectInstantiator
+    {
+    }
+
     public class ZenjectResolveException : Exception
     {
         public ZenjectResolveException(string message)

@@ -49,9 +49,13 @@ namespace UnityEngine
     {
         static string persistent;
 
+        public static event LogCallback logMessageReceived;
+        internal static void RaiseLog(object message, LogType type, string stackTrace = "") => logMessageReceived?.Invoke(message?.ToString(), stackTrace, type);
+
         public static bool isPlaying { get; internal set; }
         public static bool isEditor => false;
         public static bool isWebPlayer => false;
+        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static string absoluteURL => "";
         public static string version => "1.0";
         public static int targetFrameRate { get; set; } = -1;

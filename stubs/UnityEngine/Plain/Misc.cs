@@ -37,7 +37,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum SystemLanguage { French = 14 }
+	public enum SystemLanguage { English = 10, French = 14 }
 
 	public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
 

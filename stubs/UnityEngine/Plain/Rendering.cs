@@ -181,4 +181,4 @@ namespace UnityEngine
 	}
 }
 
-namespace UnityEngine.Rendering { }
+namespace UnityEngine.Rendering { internal static class Imported { } }

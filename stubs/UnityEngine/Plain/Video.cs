@@ -1,2 +1,2 @@
 // Stand-in for the Unity engine: UnityEngine.Video, imported by the game but not used.
-namespace UnityEngine.Video { }
+namespace UnityEngine.Video { internal static class Imported { } }

@@ -14,6 +14,8 @@ public interface ITeamInfoSource
 {
     ManaConfig ManaConfig { get; }
     ISlugPowerSet FriendlyPowers { get; }
+    FriendlyTeam FriendlySlingers { get; }
+    EnemyTeam EnemySlingers { get; }
 }
 
 

@@ -1,8 +1,9 @@
 using UnityEngine;
 using DALRARA.SwitchBlade;
 
-public class ShotTarget : MonoBehaviour, IPropertySource<IShotTarget>
+public class ShotTarget : MonoBehaviour, IPropertySource<IShotTarget>, IShotTarget
 {
+    public Collider TargetCollider { get { return GetComponent<Collider>(); } }
     public IShotTarget Property { get; set; }
 
     public bool TryGetProperty(out IShotTarget result)

@@ -34,7 +34,7 @@ public class WGStoryManager : IWGReadableStoryProvider
             }
         }
 
-        if (ES2.Exists("Data.txt?tag=NumStoryCompletions"))
+        if (ES2.Exists("Data.txt?tag=StoryState"))
         {
             var stories = ES2.LoadDictionary<string, string>("Data.txt?tag=StoryState");
             if (stories != null)

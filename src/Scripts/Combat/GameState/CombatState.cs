@@ -520,7 +520,7 @@ public class MutableSlugPowerDeck :  ISlugPowerDeck {
     }
 
     public void RedrawHand() {
-        Deck = Deck.Union(Hand).Shuffle().ToList();
+        Deck = Deck.Concat(Hand).Shuffle().ToList();
         Hand.Clear();
         Refresh();
     }

@@ -21,7 +21,7 @@ public class ListenForKinematicShotHittingHumanPlayer : SwitchBladeInitializable
 		Explode.OnShotHitTarget.AddListener(DoResponse);
 	}
 	
-	void OnDisabled ()
+	void OnDisable ()
 	{
 		Explode.OnShotHitTarget.RemoveListener(DoResponse);
 	}
@@ -31,7 +31,7 @@ public class ListenForKinematicShotHittingHumanPlayer : SwitchBladeInitializable
         FriendlyCharacter f = c.InjectResolveType<FriendlyCharacter>(true, null);
 		if (f != null)
 		{
-			var data = new SwitchBladeComponentWrapper(f);
+			var data = new ZenjectSwitchBladeComponentWrapper(f);
 			foreach(var r in Responders)
 			{
 				r.DispatchEvent(data);

@@ -21,14 +21,14 @@ public class ListenForKinematicShotHittingTarget : SwitchBladeInitializableBehav
 		Explode.OnShotHitTarget.AddListener(DoResponse);
 	}
 	
-	void OnDisabled ()
+	void OnDisable ()
 	{
 		Explode.OnShotHitTarget.RemoveListener(DoResponse);
 	}
 	
 	void DoResponse (Collider t)
 	{
-		var data = new SwitchBladeComponentWrapper(t);
+		var data = new ZenjectSwitchBladeComponentWrapper(t);
 		foreach(var r in Responders)
 		{
 			r.DispatchEvent(data);

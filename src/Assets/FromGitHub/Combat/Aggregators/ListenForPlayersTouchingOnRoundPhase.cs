@@ -40,7 +40,7 @@ public class ListenForPlayersTouchingOnRoundPhase : SwitchBladeInitializableBeha
 			{
 				foreach(var c in ContactCache)
 				{
-					var data = new SwitchBladeComponentWrapper(c);
+					var data = new ZenjectSwitchBladeComponentWrapper(c);
 					r.DispatchEvent(data);
 				}
 			}

@@ -33,7 +33,7 @@ public class ListenForRoundSequencePhase : SwitchBladeInitializableBehaviour, IS
 	{
 		if (MatchingRoundOnly && info.IsFriendlyRound == ActivatedOnFriendlyRound)
 		{
-			var data = new SwitchBladeComponentWrapper(this);
+			var data = new ZenjectSwitchBladeComponentWrapper(this);
 			foreach (IActionResponder r in Responders)
 			{
 				r.DispatchEvent(data);
@@ -41,7 +41,7 @@ public class ListenForRoundSequencePhase : SwitchBladeInitializableBehaviour, IS
 		}
 		else if (!MatchingRoundOnly)
 		{
-			var data = new SwitchBladeComponentWrapper(this);
+			var data = new ZenjectSwitchBladeComponentWrapper(this);
 			foreach (IActionResponder r in Responders)
 			{
 				r.DispatchEvent(data);

@@ -52,7 +52,7 @@ public class ListenForRoundsElapsed : SwitchBladeInitializableBehaviour, ISequen
 		if (RemainingRoundCounters <= 0 && FinishedOrDead.IsPending())
 		{
 			FinishedOrDead.Resolve();
-			var data = new SwitchBladeComponentWrapper(this);
+			var data = new ZenjectSwitchBladeComponentWrapper(this);
 			foreach (IActionResponder r in Responders)
 			{
 				r.DispatchEvent(data);

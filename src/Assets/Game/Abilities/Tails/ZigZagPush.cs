@@ -63,8 +63,8 @@ public class ZigZagPush : SwitchBladeInitializableBehaviour, IActionResponder
         Collider[] cols = Physics.OverlapSphere(this.transform.position, EffectRadius, this.Mask);
 
         // Get origin of shot.
-        Collider origin = this.InjectResolveType<IShotOriginProvider>(inheritAttrib: true).Origin.TargetCollider;
-        Collider target = c.Resolve<Collider>(inheritAttrib: false);
+        Collider origin = this.InjectResolveType<IShotOriginProvider>().Origin.TargetCollider;
+        Collider target = c.Resolve<Collider>();
 
         Collider foundTarget = cols.Where(col => { return col != origin && col != target; }).OrderBy((col) => { return Vector3.Distance(col.transform.position, target.transform.position); }).FirstOrDefault();
 

@@ -46,7 +46,7 @@ public class HPModule
         if (RemainingHits <= 0)
         {
             RemainingHits = 0;
-            if (Deferred.State == PromiseState.Pending)
+            if (Deferred.State == Deferred.Statuses.Pending)
             {
                 Deferred.Resolve();
             }

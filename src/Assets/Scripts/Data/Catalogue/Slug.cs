@@ -28,7 +28,7 @@ public class Slug : ScriptableObject
 
         public GameObject Create(Slug m, Transform t)
         {
-            return GetService(m).Claim(()=>CreateModel(m), getParent: t, position: t.position);
+            return GetService(m).Claim(()=>CreateModel(m), newParent: t, newPosition: t.position);
         }
 
         public void PrewarmSlug(Slug s)

@@ -44,6 +44,7 @@ public class NavMeshSample : IAstarPooledObject
 			aList = new List<int>();
 			AdjacentCellCache.Add(a, aList);
 			aList.Add(b);
+			bList.Add(a);
 			return true;
 		}
 		if(!aList.Contains(b))

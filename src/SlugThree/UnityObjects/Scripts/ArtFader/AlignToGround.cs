@@ -36,6 +36,7 @@ public partial class AlignToGround : SwitchBladeInitializableBehaviour, IArtFade
     {
         if (ArtFader != null)
         {
+            if (FaderLens != null) FaderLens.Finish();
             FaderLens = ArtFader.RequestLens(this);
         }
     }

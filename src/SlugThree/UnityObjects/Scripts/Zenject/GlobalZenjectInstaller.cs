@@ -18,7 +18,7 @@ public class GlobalZenjectInstaller : Installer
 
         // Localization
         Container.Install<DALRARA.SwitchBlade.LocalizationTools.ZenjectLocalizationToolsInstaller>();
-        Container.Rebind<DALRARA.SwitchBlade.LocalizationTools.ISystemLanguageMapper>().ToSingle<DALRARA.SwitchBlade.LocalizationTools.SlugterraLanguageMapper>();
+        Container.Rebind<DALRARA.SwitchBlade.LocalizationTools.ISystemLanguageMapper>().ToSingle<DALRARA.SwitchBlade.LocalizationTools.LanguageMapper>();
 
         // Audio Tools
         Container.Bind<SimplePrefabFactory>().ToSingle<SimplePrefabFactory>();

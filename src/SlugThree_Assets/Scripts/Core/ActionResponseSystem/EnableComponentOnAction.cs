@@ -13,7 +13,7 @@ public class EnableComponentOnAction : MonoBehaviour, IActionResponder
 		if (Component != null)
 		{
 			Component.enabled = !ReversePolarity;
-			if (RevertOnExit)
+			if (RevertOnExit && provider != null)
 			{
 				provider.Resolve<DALRARA.SwitchBlade.Util.Promise.IPromise>().Always(() =>
 				{
@@ -24,7 +24,7 @@ public class EnableComponentOnAction : MonoBehaviour, IActionResponder
 		if (Object != null)
 		{
 			Object.SetActive(!ReversePolarity);
-			if (RevertOnExit)
+			if (RevertOnExit && provider != null)
 			{
 				provider.Resolve<DALRARA.SwitchBlade.Util.Promise.IPromise>().Always(() =>
 				{

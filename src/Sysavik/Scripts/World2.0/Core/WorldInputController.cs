@@ -20,7 +20,7 @@ public class WorldInputController : MonoBehaviour,
             IsDoubleClick = isDoubleClick;
         }
     }
-    public enum ClickResultType { PointerDown, PointerClick };
+    public enum ClickResultType { PointerDown, PointerClick, DragRelease };
 
     float? LastClickTime;
 

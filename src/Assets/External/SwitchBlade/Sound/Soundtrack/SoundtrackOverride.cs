@@ -33,7 +33,7 @@ public class SoundtrackOverride : SwitchBladeInitializableBehaviour {
             SoundtrackLens = Manager.RequestSoundtrackOverride(Priority, Soundtrack ? Soundtrack.name : null);
         }
         else {
-            SoundtrackLens = Manager.RequestSilenceOverride(Priority, new SoundtrackTransitionInfo() { FadeInCurrentDuration = SilenceTransitionInfo.FadeInCurrentDuration, FadeOutPreviousDuration = SilenceTransitionInfo.FadeOutPreviousDuration });
+            SoundtrackLens = Manager.RequestSilenceOverride(Priority, new SlugThreeSoundtrackTransitionInfo() { FadeInCurrentDuration = SilenceTransitionInfo.FadeInCurrentDuration, FadeOutPreviousDuration = SilenceTransitionInfo.FadeOutPreviousDuration });
         }
     }
 

@@ -41,7 +41,7 @@ public class SoundtrackRoot : SwitchBladeInitializableBehaviour, ISoundtrackAudi
             if (ToPlay.Count == 0) {
                 if (RandomWithoutRepetition.Count > 1) {
                     var interjectionPoint = Random.Range(1, RandomWithoutRepetition.Count - 1);
-                    var comingInAfter = RandomWithoutRepetition.Shuffle().Where(o => o != result.Key);
+                    var comingInAfter = RandomWithoutRepetition.Shuffle().Where(o => o != result.Key).ToList();
                     foreach (var clip in comingInAfter.Take(interjectionPoint)) {
                         ToPlay.Enqueue(new KeyValuePair<AudioClip, SlugThreeSoundtrackTransitionInfo>(clip, ToPlaylistTransition));
                     }
@@ -62,7 +62,7 @@ public class SoundtrackRoot : SwitchBladeInitializableBehaviour, ISoundtrackAudi
                 Group = Group
             };
 
-            return new SoundtrackInfo(clipInfo, new SoundtrackTransitionInfo() {
+            return new SoundtrackInfo(clipInfo, new SlugThreeSoundtrackTransitionInfo() {
                 FadeInCurrentDuration = result.Value.FadeInCurrentDuration,
                 FadeOutPreviousDuration = result.Value.FadeOutPreviousDuration
             });

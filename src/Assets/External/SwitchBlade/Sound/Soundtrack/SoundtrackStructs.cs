@@ -3,9 +3,9 @@ using UnityEngine.Audio;
 
 public class SoundtrackInfo {
     public readonly SoundtrackClipInfo ClipInfo;
-    public readonly SoundtrackTransitionInfo TransitionInfo;
+    public readonly SlugThreeSoundtrackTransitionInfo TransitionInfo;
 
-    public SoundtrackInfo(SoundtrackClipInfo clip, SoundtrackTransitionInfo transitionInfo) {
+    public SoundtrackInfo(SoundtrackClipInfo clip, SlugThreeSoundtrackTransitionInfo transitionInfo) {
         ClipInfo = clip;
         TransitionInfo = transitionInfo;
     }

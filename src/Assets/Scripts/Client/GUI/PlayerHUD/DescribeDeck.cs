@@ -1,4 +1,5 @@
 using DALRARA.SwitchBlade;
+using DALRARA.SwitchBlade.Util;
 using Zenject;
 
 public class DescribeDeck : SwitchBladeInitializableBehaviour, IPropertySource<IDescriptionSource> {

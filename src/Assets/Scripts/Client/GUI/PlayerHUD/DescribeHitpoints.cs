@@ -1,4 +1,5 @@
 using DALRARA.SwitchBlade;
+using DALRARA.SwitchBlade.Util;
 using Zenject;
 
 public class DescribeHitpoints : SwitchBladeInitializableBehaviour, INumericalDescriptionSource, IPropertySource<IDescriptionSource> {

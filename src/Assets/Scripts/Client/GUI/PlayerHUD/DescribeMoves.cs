@@ -1,4 +1,5 @@
 using DALRARA.SwitchBlade;
+using DALRARA.SwitchBlade.Util;
 using UnityEngine.UI;
 using Zenject;
 

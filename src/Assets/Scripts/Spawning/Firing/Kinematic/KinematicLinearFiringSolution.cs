@@ -99,7 +99,7 @@ public class KinematicLinearFiringSolution : SwitchBladeInitializableBehaviour, 
                 }
             };
 
-            if (raycastHit.collider.InjectResolveType<TargetableTerrain>(resolveIncludingParent: true) != null &&
+            if (raycastHit.collider.InjectResolveType<TargetableTerrain>(optional: true) != null &&
                 Vector3.Dot(raycastHit.normal, Vector3.up) > 0.9f)
             {
                 pointerSolution.Solution = ComputeBaseSolution(request.Shooter, raycastHit.point, normalTowardsSurface: raycastHit.normal, path: path);

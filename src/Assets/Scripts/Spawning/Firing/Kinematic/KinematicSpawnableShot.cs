@@ -101,8 +101,8 @@ public class KinematicSpawnableShot : MonoBehaviour, IPropertySource<IShotKnockb
         {
             var result = PrefabFactory.Instantiate(
                 prefab: param.Prefab,
-                position: param.Position,
-                rotation: Quaternion.LookRotation(param.Velocity.normalized, Vector3.up)
+                worldPosition: param.Position,
+                worldRotation: Quaternion.LookRotation(param.Velocity.normalized, Vector3.up)
             );
             result.Body.velocity = param.Velocity;
             result.PointBlankVelocity = param.PointBlankVelocity;

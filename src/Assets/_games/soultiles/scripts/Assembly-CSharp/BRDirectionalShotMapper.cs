@@ -19,11 +19,11 @@ public class BRDirectionalShotMapper : MonoBehaviour, IBasicRecipeShotMapper
             var intersectionOffset = ray.direction.normalized * difference / dot;
             var intersection = ray.origin + intersectionOffset;
             
-            var target = new BasicRecipeMappedShotTarget(intersection, null, allowPlaneProjection: true,
-                shouldShotBeBlocked: BRTargetableTerrainShotMapper.ShouldBlockTerrain, shouldShotBeBlockedMask: BRTargetableTerrainShotMapper.ShouldBlockTerrainMask);
+            var target = new BasicRecipeMappedShotTarget(intersection, null, shotShouldIgnorePlayers: true,
+                flightDelegate: BRTargetableTerrainShotMapper.ShouldBlockTerrain, flightDelegateMask: BRTargetableTerrainShotMapper.ShouldBlockTerrainMask);
 
-            var location = new BasicRecipeMappedShotLocation(targetOrNull: target);
-            return new BasicRecipeMappedShot(locationOrNull: location);
+            var location = new BasicRecipeMappedShotLocation(null, mappedShot: target);
+            return new BasicRecipeMappedShot(mappedLocation: location);
         }
 
         return default(BasicRecipeMappedShot);
@@ -34,13 +34,13 @@ public class BRDirectionalShotMapper : MonoBehaviour, IBasicRecipeShotMapper
         var targetPosition = t.TargetCollider.transform.position;
         targetPosition.y = shooter.ShotOrigin.y;
 
-        var target = new BasicRecipeMappedShotTarget(targetPosition, null, allowPlaneProjection: true,
-            shouldShotBeBlocked: BRTargetableTerrainShotMapper.ShouldBlockTerrain, shouldShotBeBlockedMask: BRTargetableTerrainShotMapper.ShouldBlockTerrainMask);
+        var target = new BasicRecipeMappedShotTarget(targetPosition, null, shotShouldIgnorePlayers: true,
+            flightDelegate: BRTargetableTerrainShotMapper.ShouldBlockTerrain, flightDelegateMask: BRTargetableTerrainShotMapper.ShouldBlockTerrainMask);
 
-        var location = new BasicRecipeMappedShotLocation(targetOrNull: target);
+        var location = new BasicRecipeMappedShotLocation(null, mappedShot: target);
 
         var result = new BasicRecipeMappedShot(
-            locationOrNull: location
+            mappedLocation: location
         );
 
         return result;

@@ -44,6 +44,43 @@ public class BRLobPathGenerator : SwitchBladeInitializableBehaviour, IEffectiveR
         }
     }
 
+    public bool TryGetPath(IShooter shooter, float radius, Vector3 targetPoint, Vector3? normalTowardsTargetPoint, List<Vector3> path, out BasicRecipePath result)
+    {
+        Initialize();
+        result = default(BasicRecipePath);
+        if (normalTowardsTargetPoint != null)
+        {
+            targetPoint += radius * normalTowardsTargetPoint.Value;
+        }
+
+        var delta = targetPoint - shooter.ShotOrigin;
+        delta.y = 0;
+        if (MaxRadius > 0 && delta.magnitude > MaxRadius)
+        {
+            return false;
+        }
+
+        var direction = delta.normalized;
+        var origin = shooter.ShotOrigin + direction * (radius + shooter.HorizontalOffsetRadius);
+        var local = targetPoint - origin;
+        var height = local.y;
+        local.y = 0;
+        var distance = local.magnitude;
+
+        var sine = Mathf.Sin(Mathf.Deg2Rad * InclineDegrees);
+        var cosine = Mathf.Cos(Mathf.Deg2Rad * InclineDegrees);
+        var speed = Mathf.Sqrt(distance * distance * Physics.gravity.y / (2 * height * cosine * cosine - 2 * distance * sine * cosine));
+        if (!(speed > 0))
+        {
+            return false;
+        }
+
+        var velocity = new Vector3(cosine * speed * direction.x, sine * speed, cosine * speed * direction.z);
+        ApproximatePath(path, origin, velocity, distance / (cosine * speed), Physics.gravity, Time.fixedDeltaTime);
+        result = new BasicRecipePath(origin, velocity, true, Constants.DefaultMaxShotDuration, 0.99f);
+        return true;
+    }
+
     public static void ApproximatePath(
         List<Vector3> result,
         Vector3 StartPosition,

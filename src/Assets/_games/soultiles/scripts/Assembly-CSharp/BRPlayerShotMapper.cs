@@ -4,6 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Serialization;
 using UnityEngine.Video;
+using DALRARA.SwitchBlade;
 
 using Random = UnityEngine.Random;
 
@@ -31,7 +32,7 @@ public class BRPlayerShotMapper : MonoBehaviour, IBasicRecipeShotMapper
             if (ShouldObstructShot(hit.collider))
             {
                 var location = new BasicRecipeMappedShotLocation(new PointerWorldTransform(hit.point, Vector3.up), null);
-                return new BasicRecipeMappedShot(locationOrNull: location);
+                return new BasicRecipeMappedShot(mappedLocation: location);
             }
         }
 
@@ -42,7 +43,7 @@ public class BRPlayerShotMapper : MonoBehaviour, IBasicRecipeShotMapper
     {
         var b = shotTarget.TargetCollider.bounds;
         var target = new BasicRecipeMappedShotTarget(shotTarget.TargetCollider.transform.position, null, false, 
-            shouldShotBeBlocked: 
+            flightDelegate: 
             col => {
                 if (AvoidUntargetedPlayers && (1 << col.gameObject.layer & PlayerMask) != 0)
                 {
@@ -58,7 +59,7 @@ public class BRPlayerShotMapper : MonoBehaviour, IBasicRecipeShotMapper
         p.y = b.min.y;
 
         return new BasicRecipeMappedShot(
-            locationOrNull: new BasicRecipeMappedShotLocation(new PointerWorldTransform(p, Vector3.up), target));
+            mappedLocation: new BasicRecipeMappedShotLocation(new PointerWorldTransform(p, Vector3.up), target));
     }
 
     private bool ShouldObstructShot(Collider col)

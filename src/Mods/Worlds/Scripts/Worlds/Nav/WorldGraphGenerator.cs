@@ -162,7 +162,7 @@ public class WorldGraphGenerator : IWaypointInfoService
 
 					// if the distance is satisfactory, create the peripheral node
 					var node = Graph.AddNode(new PathNode(AstarPath.active), pos);
-					transformMap.Add(ctrlTransform, connectionCenter);
+					transformMap.Add(ctrlTransform, node);
 
 					// reuse the Int3 we allocated for the cost magnitude
 					magnitude = node.position - connectionCenter.position;

@@ -1,0 +1,4 @@
+public interface ISoundtrackAudioClipSelector {
+    SoundtrackInfo NextClip();
+    void Finish();
+}

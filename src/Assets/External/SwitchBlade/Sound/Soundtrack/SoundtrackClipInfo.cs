@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.Audio;
+
+public struct SoundtrackClipInfo {
+    public AudioClip Clip;
+    public AudioMixerGroup Group;
+}

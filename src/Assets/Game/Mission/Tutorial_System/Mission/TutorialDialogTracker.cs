@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class TutorialDialogTracker : MonoBehaviour {
+
+	public void Activate () {
+		gameObject.SetActive(true);
+	}
+}

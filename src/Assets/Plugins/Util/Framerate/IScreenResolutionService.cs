@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace DALRARA.SwitchBlade.Util
+{
+	public interface IScreenResolutionService
+	{
+		Resolution TargetScreenResolution { get; }
+	}
+}

@@ -1,0 +1,4 @@
+public interface IWGSceneProvider
+{
+    string SceneId { get; }
+}

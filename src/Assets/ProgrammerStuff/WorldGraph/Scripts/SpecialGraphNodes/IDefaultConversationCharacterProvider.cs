@@ -1,0 +1,4 @@
+public interface IDefaultConversationCharacterProvider
+{
+    WorldSpineCharacterInfo DefaultConversationCharacterInfo { get; }
+}

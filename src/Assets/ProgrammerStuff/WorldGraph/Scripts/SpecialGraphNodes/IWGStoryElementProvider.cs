@@ -1,0 +1,4 @@
+public interface IWGStoryElementProvider
+{
+    string StoryElementId { get; }
+}

@@ -1,0 +1,4 @@
+public interface IWGStoryProvider
+{
+    string StoryId { get; }
+}

@@ -1,0 +1,4 @@
+public interface IWaypointProvider
+{
+    string WaypointId { get; }
+}

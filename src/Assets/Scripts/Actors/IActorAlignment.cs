@@ -1,0 +1,4 @@
+public interface IActorAlignment
+{
+    bool? IsOnFriendlyTeam { get; }
+}

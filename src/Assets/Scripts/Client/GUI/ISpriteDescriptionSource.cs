@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace DALRARA.SwitchBlade
+{
+	public interface ISpriteDescriptionSource
+	{
+		Sprite SpriteDescription { get; }
+	}
+}

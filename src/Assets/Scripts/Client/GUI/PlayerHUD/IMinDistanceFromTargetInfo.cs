@@ -1,0 +1,3 @@
+public interface IMinDistanceFromTargetInfo {
+	float? MinDistanceFromTarget(IShotTarget target);
+}

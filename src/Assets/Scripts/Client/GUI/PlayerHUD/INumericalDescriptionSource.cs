@@ -1,0 +1,7 @@
+namespace DALRARA.SwitchBlade
+{
+	public interface INumericalDescriptionSource
+	{
+		float NumericalDescription { get; }
+	}
+}

@@ -1,0 +1,3 @@
+public interface ITargetablePlayers {
+	bool IsValidTarget(IShotTarget target);
+}

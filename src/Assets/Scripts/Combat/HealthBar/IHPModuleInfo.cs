@@ -1,0 +1,4 @@
+public interface IHPModuleInfo
+{
+    decimal InitialHitpoints { get; }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IPhysicalHPModule
+{
+    void DoDamage(decimal hits, Vector3 impulse);
+}

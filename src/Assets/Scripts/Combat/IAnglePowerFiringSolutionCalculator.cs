@@ -1,0 +1,4 @@
+public interface IAnglePowerFiringSolutionCalculator
+{
+    AnglePowerFiringSolution CalculateSolution(AnglePowerFiringSolutionRequest info);
+}

@@ -1,0 +1,4 @@
+public interface IShotGuidance
+{
+    void ShootAt(SpawnableShotConfig info);
+}

@@ -1,0 +1,4 @@
+public interface IShotRadiusSource
+{
+    float Radius { get; }
+}

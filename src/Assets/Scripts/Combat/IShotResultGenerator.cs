@@ -1,0 +1,4 @@
+public interface IShotResultGenerator
+{
+    ShotResult GetShootResult(SpawnableShotConfig info);
+}

@@ -1,0 +1,4 @@
+public interface ISplashDamageRadiusSource
+{
+    float? EffectiveSplashRadius { get; }
+}

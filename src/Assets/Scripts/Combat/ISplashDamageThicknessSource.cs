@@ -1,0 +1,4 @@
+public interface ISplashDamageThicknessSource
+{
+    float? EffectiveSplashThickness { get; }
+}

@@ -1,0 +1,4 @@
+public interface IDestroying
+{
+    bool Destroying { get; }
+}

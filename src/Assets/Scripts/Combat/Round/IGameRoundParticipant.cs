@@ -1,0 +1,4 @@
+public interface IGameRoundParticipant
+{
+    void BeginRound(RoundLens handle, RoundInfo info);
+}

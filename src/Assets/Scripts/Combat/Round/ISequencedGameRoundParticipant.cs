@@ -1,0 +1,4 @@
+public interface ISequencedGameRoundParticipant
+{
+    void BeginRoundSequence(RoundLens lens, RoundInfo info);
+}

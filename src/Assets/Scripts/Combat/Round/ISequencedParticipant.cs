@@ -1,0 +1,4 @@
+public interface ISequencedParticipant
+{
+    void BeginParticipating();
+}

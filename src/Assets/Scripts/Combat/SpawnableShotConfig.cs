@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public struct SpawnableShotConfig
+{
+    public Vector3 Direction;
+    public float Power;
+}

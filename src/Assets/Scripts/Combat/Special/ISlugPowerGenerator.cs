@@ -1,0 +1,4 @@
+public interface ISlugPowerGenerator
+{
+    IPointerFiringSolutionVisGenerator VisGenerator { get; }
+}

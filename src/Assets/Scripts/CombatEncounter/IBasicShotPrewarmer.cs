@@ -1,0 +1,4 @@
+public interface IBasicShotPrewarmer
+{
+    void PrewarmBasicShot(BasicShotInfo info);
+}

@@ -1,0 +1,4 @@
+public interface CurvyRefreshTarget
+{
+    bool Refresh(bool forceRefresh);
+}

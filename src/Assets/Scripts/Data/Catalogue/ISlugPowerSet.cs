@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public interface ISlugPowerSet
+{
+    ICollection<SlugPower> SlugPowers { get; }
+}

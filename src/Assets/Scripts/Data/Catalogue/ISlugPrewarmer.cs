@@ -1,0 +1,4 @@
+public interface ISlugPrewarmer
+{
+    void PrewarmSlug(Slug s);
+}

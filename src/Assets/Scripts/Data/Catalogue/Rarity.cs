@@ -1,0 +1,6 @@
+public enum Rarity
+{
+    Common,
+    Uncommon,
+    Rare
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IPlayerTurnUINodeController {
+    bool SnapOnStart { get; }
+    Vector3 TargetPosition { get; }
+    bool GameObjectBelongsToQueue(GameObject o);
+}

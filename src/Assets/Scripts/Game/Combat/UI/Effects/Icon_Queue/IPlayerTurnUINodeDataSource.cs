@@ -1,0 +1,6 @@
+public interface IPlayerTurnUINodeDataSource {
+    bool CanDrag { get; }
+    bool DraggingOverridesPosition { get; }
+    bool IsExpanded { get; }
+    bool IsAvailable { get; }
+}

@@ -1,0 +1,4 @@
+public interface IShooterSource
+{
+    IShooter Shooter { get; }
+}

@@ -1,0 +1,5 @@
+public interface IFlightPathSource
+{
+    CalculatedFlightPath? Path { get; }
+    bool PathIsValid { get; }
+}

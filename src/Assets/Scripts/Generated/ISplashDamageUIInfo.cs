@@ -1,0 +1,3 @@
+public interface ISplashDamageUIInfo {
+    TargetUIInfo? SplashDamageUIInfo { get; }
+}

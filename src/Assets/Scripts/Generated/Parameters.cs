@@ -1,0 +1,2 @@
+namespace DALRARA.SwitchBlade.Parameters {
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public struct TargetUIInfo {
+    public Vector3 Origin;
+    public float Radius;
+}

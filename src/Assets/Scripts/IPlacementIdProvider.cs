@@ -1,0 +1,4 @@
+public interface IPlacementIdProvider
+{
+	string PlacementId { get; }
+}

@@ -1,0 +1,7 @@
+namespace DALRARA.SwitchBlade.IAP
+{
+	public interface IPurchaseValueMapper
+	{
+		int GetValueForSKU(string sku);
+	}
+}

@@ -1,0 +1,4 @@
+public interface IShotResultDelegate
+{
+    void ApplyShotResult(ShotResult result);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IShotTarget
+{
+    Collider TargetCollider { get; }
+}

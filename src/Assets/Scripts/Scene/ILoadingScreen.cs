@@ -1,0 +1,11 @@
+using DALRARA.SwitchBlade.Util.Lenses;
+
+namespace DALRARA.SwitchBlade
+{
+	public interface ILoadingScreen
+	{
+		bool IsDisplayingLoadScreen { get; }
+
+		ILens CreateLens();
+	}
+}

@@ -1,0 +1,4 @@
+public interface ISceneHistoryAppender
+{
+	void TryAppendHistory();
+}

@@ -1,0 +1,4 @@
+public interface ISceneTransitionProcedure
+{
+	void Proceed();
+}

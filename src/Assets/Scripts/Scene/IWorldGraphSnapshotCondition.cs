@@ -1,0 +1,4 @@
+public interface IWorldGraphSnapshotCondition
+{
+	void TryTakeStorySnapshot();
+}

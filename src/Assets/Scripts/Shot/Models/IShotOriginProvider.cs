@@ -1,0 +1,4 @@
+public interface IShotOriginProvider
+{
+    IShotTarget Origin { get; }
+}

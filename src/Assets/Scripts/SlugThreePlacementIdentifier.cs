@@ -1,0 +1,4 @@
+public enum SlugThreePlacementIdentifier
+{
+	reward_video_btn_worldmap
+}

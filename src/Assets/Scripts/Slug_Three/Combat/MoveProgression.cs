@@ -1,0 +1,4 @@
+public enum MoveProgression {
+    PingPong,
+    Constant
+}

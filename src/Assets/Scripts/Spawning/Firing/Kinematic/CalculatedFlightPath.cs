@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public struct CalculatedFlightPath
+{
+    public Vector3[] Path;
+    public float Radius;
+}

@@ -1,0 +1,4 @@
+public interface IEffectiveRadiusSource
+{
+    float? EffectiveRadius { get; }
+}

@@ -1,0 +1,4 @@
+public interface IFiringSolution
+{
+    void Execute(FireInstructions instructions);
+}

@@ -1,0 +1,5 @@
+public interface IPointerFiringSolution
+{
+    IFiringSolution Solution { get; }
+    PointerWorldTransform? WorldTransform { get; }
+}

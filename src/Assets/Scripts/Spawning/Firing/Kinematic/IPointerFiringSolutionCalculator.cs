@@ -1,0 +1,4 @@
+public interface IPointerFiringSolutionCalculator
+{
+    IPointerFiringSolution Calculate(PointerFiringSolutionRequest request);
+}

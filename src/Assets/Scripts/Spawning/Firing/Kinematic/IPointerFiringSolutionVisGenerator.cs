@@ -1,0 +1,4 @@
+public interface IPointerFiringSolutionVisGenerator
+{
+    IVisualizedPointerFiringSolutionCalculator SpawnVisualizer(VisGeneratorInfo info);
+}

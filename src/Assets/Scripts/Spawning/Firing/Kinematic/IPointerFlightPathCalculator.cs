@@ -1,0 +1,4 @@
+public interface IPointerFlightPathCalculator
+{
+    IPointerFiringSolution Calculate(PointerFiringSolutionRequest request, out CalculatedFlightPath? flightPath);
+}

@@ -1,0 +1,6 @@
+using DALRARA.SwitchBlade;
+
+public interface IShotKnockbackOverride
+{
+    ShotKnockbackOverrideInfo CalculateInstructions(ISwitchBladeWrapper target);
+}

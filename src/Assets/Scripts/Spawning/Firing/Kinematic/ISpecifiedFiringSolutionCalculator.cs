@@ -1,0 +1,4 @@
+public interface ISpecifiedFiringSolutionCalculator
+{
+    IFiringSolution Calculate(IShotTarget target, IShooter shooter);
+}

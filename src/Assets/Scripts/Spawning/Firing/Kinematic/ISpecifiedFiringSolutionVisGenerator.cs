@@ -1,0 +1,4 @@
+public interface ISpecifiedFiringSolutionVisGenerator
+{
+    IVisualizedSpecifiedFiringSolutionCalculator SpawnVisualizer(VisGeneratorInfo info);
+}

@@ -1,0 +1,6 @@
+public interface IVisualizedPointerFiringSolutionCalculator
+{
+    IPointerFiringSolution CurrentVisualization { get; }
+    void UpdateVisualization(PointerFiringSolutionRequest request);
+    void Finish();
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public struct PointerFiringSolutionRequest
+{
+    public Vector3? ScreenPosition;
+    public IShooter Shooter;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public struct ShotKnockbackOverrideInfo
+{
+    public Vector3 ShotDirection;
+}

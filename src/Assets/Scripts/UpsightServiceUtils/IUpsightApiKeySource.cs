@@ -1,0 +1,6 @@
+namespace DALRARA.SwitchBlade.UpsightServiceUtils
+{
+	public interface IUpsightApiKeySource
+	{
+	}
+}

@@ -1,0 +1,4 @@
+public interface IShotHitTargetDispatcher
+{
+    ShotContactEvent OnShotHitTarget { get; }
+}

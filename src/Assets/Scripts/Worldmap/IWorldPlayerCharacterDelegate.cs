@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public interface IWorldPlayerCharacterDelegate
+{
+	Vector3? RespawnPosition { get; }
+
+	bool AllowHumanMovement { get; }
+
+	void TryUpdateRespawnPosition(Vector3 position);
+}

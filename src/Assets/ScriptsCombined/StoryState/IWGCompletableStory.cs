@@ -1,0 +1,6 @@
+using System;
+
+public interface IWGCompletableStory : IDisposable
+{
+    void CompleteStory();
+}

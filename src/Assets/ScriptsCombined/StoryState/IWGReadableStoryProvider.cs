@@ -1,0 +1,4 @@
+public interface IWGReadableStoryProvider
+{
+    IWGReadableStory Observer { get; }
+}

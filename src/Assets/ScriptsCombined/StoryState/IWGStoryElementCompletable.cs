@@ -1,0 +1,6 @@
+using System;
+
+public interface IWGStoryElementCompletable : IDisposable
+{
+    void CompleteStoryElement();
+}

@@ -1,0 +1,6 @@
+public enum WGStoryState
+{
+    NotStarted,
+    InProgress,
+    Completed
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class IDStoryElement : ScriptableObject
+{
+    public string ID { get { return name; } }
+}

@@ -1,0 +1,4 @@
+public interface IWGStoryPopulator
+{
+    void PopulateWorldGraph(StoryElementWrapper elementWrapper);
+}

@@ -1,0 +1,4 @@
+public interface IBasicRecipeKnockbackGenerator
+{
+	float CalculateKnockback();
+}

@@ -1,0 +1,4 @@
+public interface IBasicRecipeShotPostProcessor
+{
+	void PostProcess(KinematicSpawnableShot shot);
+}

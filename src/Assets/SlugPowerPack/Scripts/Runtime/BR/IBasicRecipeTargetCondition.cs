@@ -1,0 +1,4 @@
+public interface IBasicRecipeTargetCondition
+{
+	bool TargetIsValid(BasicRecipeConfirmedTarget target);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IBasicRecipeVisPostProcessor
+{
+	void PostProcess(GameObject visualizer);
+}

@@ -1,0 +1,153 @@
+using System;
+using System.Linq;
+using DALRARA.SwitchBlade;
+using DALRARA.SwitchBlade.Util.Promise;
+using UnityEngine;
+
+// The physical body of a combatant. It moves through its KinematicsModule, slides to a halt under its
+// friction, holds its hitpoints, takes the knockback of the shots it fires and of the damage it receives,
+// and dashes. Its death begins when its hitpoints run out and is finished once the body has come to rest.
+public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate, IPhysicsActor,
+    IPropertySource<HPModule>, IPropertySource<IPhysicalHPModule>, IPropertySource<IKnockbackTarget>
+{
+    public float Friction = 1f;
+
+    private KinematicsModule Kinematics;
+    private Rigidbody Body;
+    private Collider Shape;
+    private HPModule HP;
+    private PhysicalHPModule PhysicalHP;
+    private Deferred DeathBegun = new Deferred();
+    private Deferred<PlayerDeathOutcome> DeathFinished = new Deferred<PlayerDeathOutcome>();
+
+    public event Action<ShotResult> OnFire;
+    public event Action<DamageResult> OnDamaged;
+    public event Action<DashConfiguration> OnDash;
+
+    public KinematicsModule KinematicsModule
+    {
+        get { Initialize(); return Kinematics; }
+    }
+
+    public IPhysicalHPModuleInfo PhysicalHPModuleInfo { get; private set; }
+
+    public string DebugNameOverride { get; set; }
+
+    public Vector3 CurrentVelocity
+    {
+        get { return KinematicsModule.RawVelocity; }
+    }
+
+    public IPromise BegunDeathPromise
+    {
+        get { return DeathBegun; }
+    }
+
+    public IPromise<PlayerDeathOutcome> FinishedDeathPromise
+    {
+        get { return DeathFinished; }
+    }
+
+    protected override void Initialized()
+    {
+        Kinematics = GetComponent<KinematicsModule>();
+        if (Kinematics == null)
+        {
+            Kinematics = gameObject.AddComponent<KinematicsModule>();
+        }
+        Kinematics.Initialize();
+        Body = GetComponent<Rigidbody>();
+        Shape = GetComponent<Collider>();
+
+        PhysicalHPModuleInfo = this.InjectResolveType<IPhysicalHPModuleInfo>(true);
+        HP = new HPModule(PhysicalHPModuleInfo as IHPModuleInfo);
+        PhysicalHP = new PhysicalHPModule(HP);
+        PhysicalHP.OnDamaged += PhysicalHP_OnDamaged;
+        HP.Promise.Done(() => DeathBegun.Resolve());
+    }
+
+    private void PhysicalHP_OnDamaged(decimal hits, Vector3 impulse)
+    {
+        Kinematics.ApplyAdjustedImpulse(impulse);
+        if (OnDamaged != null)
+        {
+            OnDamaged(new DamageResult(impulse));
+        }
+    }
+
+    public void ApplyShotResult(ShotResult result)
+    {
+        KinematicsModule.ApplyAdjustedImpulse(result.KnockbackImpulse);
+        if (OnFire != null)
+        {
+            OnFire(result);
+        }
+    }
+
+    public void Dash(Vector3 impulse)
+    {
+        KinematicsModule.ApplyAdjustedImpulse(impulse);
+        if (OnDash != null)
+        {
+            OnDash(new DashConfiguration(new AimResult(impulse)));
+        }
+    }
+
+    // How far an impulse slides the body along the ground before its friction stops it.
+    public float ComputeProjectedDistance(Vector3 impulse)
+    {
+        Initialize();
+        var velocity = impulse / Body.mass;
+        velocity.y = 0f;
+        return velocity.sqrMagnitude / (2f * Friction * -Physics.gravity.y);
+    }
+
+    public Vector3 CalculateNearestGroundPosition(Vector3 position)
+    {
+        Initialize();
+        float lift = transform.position.y - Shape.bounds.min.y;
+        var ground = Physics.RaycastAll(new Ray(position + Vector3.up * lift, Vector3.down), float.MaxValue, 1)
+            .Where(hit => hit.collider != Shape)
+            .OrderBy(hit => hit.distance);
+        return ground.Any() ? ground.First().point + Vector3.up * lift : position;
+    }
+
+    public void JumpToGround(Vector3 position)
+    {
+        KinematicsModule.TeleportTo(CalculateNearestGroundPosition(position));
+    }
+
+    private bool IsGrounded
+    {
+        get
+        {
+            RaycastHit hit;
+            return Physics.Raycast(new Ray(Shape.bounds.center, Vector3.down), out hit, Shape.bounds.extents.y + Shape.contactOffset, 1);
+        }
+    }
+
+    void FixedUpdate()
+    {
+        if (!IsInitialized)
+        {
+            return;
+        }
+
+        if (Kinematics.IsPhysicallyActive && IsGrounded)
+        {
+            var sliding = Body.velocity;
+            sliding.y = 0f;
+            var slowdown = Friction * -Physics.gravity.y * Time.fixedDeltaTime;
+            Kinematics.ApplyRawVelocityChange(-Vector3.ClampMagnitude(sliding, slowdown));
+        }
+
+        if (!DeathBegun.IsPending() && DeathFinished.IsPending() && !Kinematics.IsPhysicallyActive)
+        {
+            DeathFinished.Resolve(default(PlayerDeathOutcome));
+        }
+    }
+
+    public bool TryGetProperty(out HPModule result) { Initialize(); result = HP; return true; }
+    public bool TryGetProperty(out IPhysicalHPModule result) { Initialize(); result = PhysicalHP; return true; }
+    public bool TryGetProperty(out IKnockbackTarget result) { result = KinematicsModule; return true; }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace DALRARA.SwitchBlade
+{
+    public class DescriptionDictionary : IDescriptionDictionary
+    {
+        public Dictionary<string, string> DescDictionary { get; set; }
+    }
+}

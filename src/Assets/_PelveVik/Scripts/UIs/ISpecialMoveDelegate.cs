@@ -1,0 +1,4 @@
+public interface ISpecialMoveDelegate
+{
+    IPendingPointerDragSelection TryHighlightSpecialMove(SlugPower power);
+}

@@ -1,0 +1,4 @@
+public interface ISpecialMoveHUDInfo
+{
+    bool CanHighlightSpecialMove(SlugPower power);
+}

@@ -1,0 +1,5 @@
+namespace DALRARA.SwitchBlade.CameraTools {
+    public interface ICameraTargetInfoSource {
+        CameraTargetInfo TargetInfo { get; }
+    }
+}

@@ -1,0 +1,5 @@
+public enum LootType
+{
+    Slug,
+    Consumable
+}

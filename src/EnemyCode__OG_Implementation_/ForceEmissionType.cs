@@ -1,0 +1,5 @@
+public enum ForceEmissionType
+{
+	Force,
+	Acceleration
+}

@@ -1,0 +1,6 @@
+public enum ForceEmitMode
+{
+	AbsoluteDirection,
+	RelativeToDirection,
+	RelativeToOrigin
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public interface IPhysicsActor {
+	void JumpToGround(Vector3 position);
+}

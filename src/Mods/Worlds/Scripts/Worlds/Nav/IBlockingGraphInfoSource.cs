@@ -1,0 +1,6 @@
+public interface IBlockingGraphInfoSource
+{
+	string FloodfillOriginWaypointId { get; }
+
+	bool IsBlockingNode(string waypointId);
+}

@@ -1,0 +1,4 @@
+public interface IScrollingPlate
+{
+	FloatRectOffset ExtraScrollingMargins { get; }
+}

@@ -1,0 +1,6 @@
+namespace DALRARA.SwitchBlade.Mobile
+{
+    public interface IAmazonApiKeySource
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace DALRARA.SwitchBlade.Mobile
+{
+    public interface IGooglePlayApiKeySource
+    {
+        string GoogleApiKey { get; }
+    }
+}

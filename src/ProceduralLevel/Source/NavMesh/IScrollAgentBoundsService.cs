@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IScrollAgentBoundsService
+{
+    Bounds LevelBounds { get; }
+}

@@ -1,0 +1,3 @@
+public interface ICharacterInfo : IResourceInfo, IPhysicalHPModuleInfo {
+    BasicShotInfo BasicShot { get; }
+}

@@ -1,0 +1,3 @@
+public interface ICurrentTeamStateSource {
+    TeamState CurrentState { get; }
+}

@@ -1,0 +1,4 @@
+public interface IResourceInfo {
+    int MaxMoves { get; }
+    int MaxBasicShots { get; }
+}

@@ -1,0 +1,3 @@
+public interface ISlugPowerPrewarmer {
+    void PrewarmSlugPower(SlugPower power);
+}

@@ -1,0 +1,4 @@
+public interface IQuickLineSampler
+{
+	QuickLineSample InterpolateInWorldSpace(float tf);
+}

@@ -1,0 +1,4 @@
+public interface IPersistent
+{
+    void PersistentSave();
+}

@@ -1,0 +1,4 @@
+public interface IDestructionTarget
+{
+    bool TryDestroy();
+}

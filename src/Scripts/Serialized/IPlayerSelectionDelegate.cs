@@ -1,0 +1,4 @@
+public interface IPlayerSelectionDelegate
+{
+    void SelectPlayer();
+}

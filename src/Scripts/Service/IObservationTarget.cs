@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IObservationTarget
+{
+    Vector3? Target { get; }
+}

@@ -1,0 +1,5 @@
+public interface IAlignedShotTargetProvider
+{
+    IShotTarget Target { get; }
+    IActorAlignment Alignment { get; }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IDialogFactory
+{
+	GameObject Create(Transform param);
+}

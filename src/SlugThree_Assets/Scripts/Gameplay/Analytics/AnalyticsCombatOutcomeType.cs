@@ -1,0 +1,6 @@
+public enum AnalyticsCombatOutcomeType
+{
+	encounter_victory,
+	encounter_defeat,
+	encounter_forfeit
+}

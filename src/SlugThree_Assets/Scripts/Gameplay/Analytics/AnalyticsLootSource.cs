@@ -1,0 +1,5 @@
+public enum AnalyticsLootSource
+{
+	store_purchase,
+	loot_reward
+}

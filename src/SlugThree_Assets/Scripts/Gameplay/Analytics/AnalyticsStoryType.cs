@@ -1,0 +1,5 @@
+public enum AnalyticsStoryType
+{
+	main_story,
+	side_story
+}

@@ -1,0 +1,9 @@
+namespace DALRARA.SwitchBlade.UpsightServiceUtils
+{
+	using System.Collections.Generic;
+
+	public interface IUpsightAnalyticsService
+	{
+		void ReportCustomEvent(string eventname, Dictionary<string, object> properties);
+	}
+}

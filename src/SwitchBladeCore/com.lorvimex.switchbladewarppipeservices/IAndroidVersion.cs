@@ -1,0 +1,9 @@
+namespace DALRARA.SwitchBlade.MarketplaceVersioning
+{
+	public interface IAndroidVersion
+	{
+		long AndroidVersionCode { get; }
+
+		string AndroidBundleVersion { get; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace DALRARA.SwitchBlade.MarketplaceVersioning
+{
+	public interface IAppStoreVersion
+	{
+		string AppStoreBundleVersion { get; }
+
+		string AppStoreShortBundleVersion { get; }
+	}
+}

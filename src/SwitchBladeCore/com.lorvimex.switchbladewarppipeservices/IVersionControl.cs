@@ -1,0 +1,9 @@
+namespace DALRARA.SwitchBlade.VersionControl
+{
+	public interface IVersionControl
+	{
+		int GetCurrentChangesetNumber();
+
+		string GetCurrentChangesetString();
+	}
+}

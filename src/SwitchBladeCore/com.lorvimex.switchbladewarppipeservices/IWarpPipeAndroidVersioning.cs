@@ -1,0 +1,7 @@
+namespace DALRARA.SwitchBlade.WarpPipe
+{
+	public interface IWarpPipeAndroidVersioning
+	{
+		int VersionCodeOffset { get; }
+	}
+}

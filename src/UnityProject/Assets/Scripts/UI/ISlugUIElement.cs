@@ -1,0 +1,4 @@
+public interface ISlugUIElement
+{
+    SlugObject SlugInstance { get; }
+}

@@ -1,0 +1,5 @@
+namespace DALRARA.SwitchBlade.LocalizationTools {
+    public interface ILanguageService {
+        string LanguageCode { get; }
+    }
+}

@@ -1,0 +1,5 @@
+namespace DALRARA.SwitchBlade.LocalizationTools {
+    public interface ILocalizationAssetLocationMapper {
+        string AssetLocationForLanguage(string languageCode);
+    }
+}

@@ -1,0 +1,9 @@
+namespace DALRARA.SwitchBlade.LocalizationTools {
+    public enum LocalizedTextCategory {
+        character_names,
+        dialogue,
+        menu,
+        slug,
+        ui
+    }
+}

@@ -1,0 +1,5 @@
+namespace DALRARA.SwitchBlade.IAP {
+	public interface IOPenIABPurchaseProcessor {
+		void PurchaseProduct(OpenIABTransaction transaction);
+	}
+}

@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+
+namespace DALRARA.SwitchBlade.IAP {
+	public interface IPurchaseMap {
+		IEnumerable<string> AllAvailablePurchaseSkus { get; }
+	}
+}

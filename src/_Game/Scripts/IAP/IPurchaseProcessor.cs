@@ -1,0 +1,5 @@
+namespace DALRARA.SwitchBlade.IAP {
+	public interface IPurchaseProcessor {
+		void PurchaseProduct(string sku);
+	}
+}

@@ -1,0 +1,4 @@
+public interface IWGStatelessStoryPopulator
+{
+    void PopulateWorldGraph();
+}

@@ -1,0 +1,5 @@
+public enum LootAppearance
+{
+    Bland,
+    Fancy
+}
