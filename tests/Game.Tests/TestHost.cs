@@ -1,0 +1,33 @@
+using System.Reflection;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    // Plays the host's part between tests: a fresh engine loop and a fresh DI root, as a new start of the game.
+    public static class TestHost
+    {
+        const BindingFlags Static = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
+
+        public static void Start(string sceneName = "Boot")
+        {
+            EngineLoop.Reset();
+            typeof(DALRARA.SwitchBlade.SwitchBladeBehaviourExtensions).GetField("serviceInstance", Static).SetValue(null, null);
+            typeof(GameInitializer).GetField("HasInitialized", Static).SetValue(null, false);
+            typeof(PersistentDataManager).GetField("instance", Static).SetValue(null, null);
+            EngineLoop.Begin(sceneName);
+        }
+
+        // The game's first scene: GameInitializer builds the DI root and the global services.
+        public static void Boot()
+        {
+            Start();
+            new GameObject("GameInitializer").AddComponent<GameInitializer>();
+            EngineLoop.RunFrame();
+        }
+
+        public static T Resolve<T>(bool optional = false, string identifier = null)
+        {
+            return DALRARA.SwitchBlade.SwitchBladeStatic.InjectResolveType<T>(optional, identifier);
+        }
+    }
+}
