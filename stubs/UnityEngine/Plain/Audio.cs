@@ -4,7 +4,12 @@ using UnityEngine.Audio;
 
 namespace UnityEngine
 {
-	public class AudioClip : Object { }
+	public class AudioClip : Object
+	{
+		public float length { get; private set; }
+
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) => new AudioClip { name = name, length = (float)lengthSamples / frequency };
+	}
 
 	public class AudioSource : Behaviour
 	{
@@ -14,9 +19,13 @@ namespace UnityEngine
 		public bool playOnAwake = true;
 		public float dopplerLevel = 1f;
 		public AudioMixerGroup outputAudioMixerGroup;
-		public bool isPlaying { get; private set; }
+		float startTime;
+		bool playing;
 
-		public void Play() { isPlaying = true; }
+		// Plays until its clip's length has elapsed (a blank clip lasts the frame it starts in), unless looping or disabled.
+		public bool isPlaying => playing && clip != null && isActiveAndEnabled && (loop || Time.time - startTime <= clip.length);
+
+		public void Play() { playing = true; startTime = Time.time; }
 		public void PlayOneShot(AudioClip clip) { }
 	}
 }
