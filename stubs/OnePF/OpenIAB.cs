@@ -1,4 +1,5 @@
-// Stand-in for the OpenIAB (OnePF) billing plugin: no store answers, so billing is unsupported and no purchase succeeds, unless a test sets OpenIAB.Pays.
+// Stand-in for the OpenIAB (OnePF) billing plugin: no store answers, so billing is unsupported and no purchase succeeds, unless a test sets OpenIAB.Pays
+// (the store then also lists the SKUs a test gave a price in OpenIAB.Prices).
 // As from the native plugin, answers come as events on the next frame (OpenIABEventManager.Update).
 using System;
 using System.Collections.Generic;
@@ -9,6 +10,7 @@ namespace OnePF
     public static class OpenIAB
     {
         public static bool Pays;
+        public static readonly Dictionary<string, string> Prices = new Dictionary<string, string>();
 
         public static OpenIABEventManager EventManager { get; internal set; }
 
@@ -26,7 +28,10 @@ namespace OnePF
 
         public static void queryInventory(string[] skus)
         {
-            answers.Enqueue(() => OpenIABEventManager.queryInventorySucceededEvent?.Invoke(new Inventory()));
+            var inventory = new Inventory();
+            foreach (var sku in skus)
+                if (Pays && Prices.TryGetValue(sku, out var price)) inventory.skuMap[sku] = new SkuDetails { Sku = sku, Price = price };
+            answers.Enqueue(() => OpenIABEventManager.queryInventorySucceededEvent?.Invoke(inventory));
         }
 
         public static void purchaseProduct(string sku, string developerPayload = "")
@@ -60,6 +65,8 @@ namespace OnePF
         public static Action<string> consumePurchaseFailedEvent;
 
         void Awake() { OpenIAB.EventManager = this; }
+
+        void OnDestroy() { OpenIAB.answers.Clear(); }
 
         void Update()
         {
@@ -107,7 +114,7 @@ namespace OnePF
 
     public class Inventory
     {
-        readonly Dictionary<string, SkuDetails> skuMap = new Dictionary<string, SkuDetails>();
+        internal readonly Dictionary<string, SkuDetails> skuMap = new Dictionary<string, SkuDetails>();
         readonly Dictionary<string, Purchase> purchaseMap = new Dictionary<string, Purchase>();
 
         public List<SkuDetails> GetAllAvailableSkus() { return new List<SkuDetails>(skuMap.Values); }

@@ -34,7 +34,12 @@ namespace Zenject
             Bind<IInstantiator>().ToInstance(this);
         }
 
-        public Transform DefaultParent { get; set; }
+        Transform _defaultParent;
+        public Transform DefaultParent
+        {
+            get { return _defaultParent != null ? _defaultParent : Resolve<Transform>(new InjectContext(this, typeof(Transform), "InstantiateDefaultParent", true)); }
+            set { _defaultParent = value; }
+        }
 
         public SingletonProviderCreator SingletonProviderCreator { get; private set; }
 

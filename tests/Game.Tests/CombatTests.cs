@@ -1,3 +1,7 @@
+using DALRARA.SwitchBlade.Util.Lenses;
+using DALRARA.SwitchBlade;
+using DALRARA.SwitchBlade.Util.Promise;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -7,20 +11,513 @@ namespace Game.Tests
     [Collection("Engine")]
     public class CombatTests
     {
-        static CombatEncounter StartFight(CombatEncounterInfo info = null)
+        // The combat scene as loading it would give: spawn points, then the CombatEncounter root, with the pending encounter set.
+        static CombatEncounter StartFight(bool debugOverride = false, System.Action<GameObject> arena = null)
         {
             TestHost.Boot();
-            TestHost.Resolve<PendingCombatEncounter>().SetPendingEncounter(info);
-            var encounter = new GameObject("CombatEncounter").AddComponent<CombatEncounter>();
+            var asset = Resources.Load<SlugThreeCombatEncounter>("Data/CombatEncounter/FirstSkirmish");
+            TestHost.Resolve<PendingCombatEncounter>().SetPendingEncounter(asset.GenerateRandomizedCombatEncounter());
+            var root = new GameObject("CombatEncounter");
+            for (int i = 0; i < 4; i++)
+            {
+                var point = new GameObject("Spawn" + i).AddComponent<PlayerSpawnPoint>();
+                point.transform.SetParent(root.transform);
+                point.IsFriendlySpawnPoint = i < 2;
+                point.transform.position = new Vector3(i * 3f, 0f, 0f);
+            }
+            arena?.Invoke(root);
+            if (debugOverride) root.AddComponent<CombatEncounterDebugOverride>().DeckReplenishOverride = false;
+            var encounter = root.AddComponent<CombatEncounter>();
             EngineLoop.RunFrames(3);
             return encounter;
         }
 
+        static T Get<T>(CombatEncounter encounter)
+        {
+            return encounter.InjectResolveType<T>();
+        }
+
+        static void NoExceptions()
+        {
+            Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n----\n", EngineLoop.Exceptions.Select(e => e.ToString())));
+        }
+
         [Fact]
-        public void StartingAFightBeginsCombat()
+        public void StartingAFightSpawnsBothTeamsAndBeginsTheFirstFriendlyRound()
         {
             var encounter = StartFight();
-            Assert.Empty(EngineLoop.Exceptions);
+            NoExceptions();
+            var state = Get<CombatState>(encounter);
+            Assert.True(state.RoundInfo.IsFriendlyRound);
+            Assert.Equal(1, state.RoundInfo.RoundNumber);
+            var friendlies = new List<FriendlyCharacter>();
+            state.ListFriendlyCharacters(friendlies);
+            Assert.Equal(2, friendlies.Count);
+            Assert.Contains(friendlies, f => f.ToString().Contains("Eli"));
+            Assert.Single(Object.FindObjectsOfType<AICharacter>());
+            Assert.Equal(3, state.FriendlyState.Deck.CardsInHand.Count);
+            Assert.NotNull(Get<CombatSelectionController>(encounter).SelectedPlayer);
+            Assert.Same(encounter, Get<ITeamInfoSource>(encounter));
+            Assert.IsType<CombatResolution>(Get<IPendingCombatEncounterCanceller>(encounter));
+            Assert.Contains(Object.FindObjectsOfType<SoundtrackRoot>(), r => r.name == "Battle");
+        }
+    
+        [Fact]
+        public void ADebugOverrideKeepsItsDeckRefillSetting()
+        {
+            var encounter = StartFight(debugOverride: true);
+            NoExceptions();
+            Assert.False(encounter.DrawFromDiscardPile);
+        }
+
+        [Fact]
+        public void EndingTheTurnLetsTheAIShootItsRoundThenBeginsTheNextFriendlyRound()
+        {
+            var sequenced = new List<string>();
+            var encounter = StartFight(arena: root =>
+            {
+                foreach (var phase in new[] { "AI", "Human" })
+                {
+                    var listener = Prop<ListenForRoundSequencePhase>(root, phase);
+                    listener.Phase = Resources.Load<RoundSequencePhase>("Data/RoundSequencePhases/" + phase);
+                    listener.gameObject.AddComponent<OnActionDispatchEvent>().ToDispatch.AddListener(() => sequenced.Add(phase));
+                }
+            });
+            Assert.Equal(new[] { "Human", "AI" }, sequenced);
+            var state = Get<CombatState>(encounter);
+            var resources = state.StateForCharacter(Get<CombatSelectionController>(encounter).SelectedPlayer).Resources;
+            resources.ModifyMoves(-1);
+            Assert.Equal(1, state.FriendlyState.CurrentMana);
+
+            Object.FindObjectOfType<EndTurn>().DoEndTurn();
+            EngineLoop.RunFrame();
+            Assert.False(state.RoundInfo.IsFriendlyRound);
+            for (int i = 0; i < 1000 && !state.RoundInfo.IsFriendlyRound; i++) EngineLoop.RunFrame(0.1f);
+
+            NoExceptions();
+            Assert.True(state.RoundInfo.IsFriendlyRound);
+            Assert.Equal(2, state.RoundInfo.RoundNumber);
+            Assert.Equal(1, resources.RemainingMoves);
+            Assert.Equal(2, state.FriendlyState.CurrentMana);
+            var ai = Object.FindObjectOfType<AICharacter>().ResourceState;
+            Assert.Equal(0, ai.RemainingShots);
+            Assert.Equal(new[] { "Human", "AI", "Human", "AI", "Human", "AI" }, sequenced);
+        }
+
+        static SlugPower Power(string name) => Resources.Load<SlugPower>("Data/Slugs/SlugPower/" + name);
+
+        [Fact]
+        public void TheDeckDrawsDiscardsAndRedrawsEveryCopyOfACard()
+        {
+            var fire = Power("InfurnusFireball");
+            var ice = Power("FrostcrawlerIceShard");
+            var deck = new MutableSlugPowerDeck(2, false);
+            deck.ResetDeck(new SlugPowerSet(new[] { fire, fire, ice }), false);
+            deck.DrawCards(1, SlugPowerDeckLocation.BottomOfDeck);
+            Assert.Equal(new[] { ice }, deck.CardsInHand);
+            deck.RedrawHand();
+            Assert.Equal(3, deck.CardsInHand.Count + deck.CardsInDeck.Count);
+            Assert.Equal(2, deck.CardsInHand.Concat(deck.CardsInDeck).Count(c => c == fire));
+
+            deck.ConsumeCard(0);
+            deck.ConsumeCard(0);
+            deck.Refresh();
+            Assert.Single(deck.CardsInHand);
+            Assert.Equal(3, deck.DeckSize + deck.CardsInHand.Count);
+        }
+
+        [Fact]
+        public void ADeckThatRefillsFromItsDiscardPileReshufflesItIntoTheDeck()
+        {
+            var fire = Power("InfurnusFireball");
+            var deck = new MutableSlugPowerDeck(2, true);
+            deck.ResetDeck(new SlugPowerSet(new[] { fire, fire, fire }));
+            deck.Refresh();
+            deck.ConsumeCard(0);
+            deck.ConsumeCard(0);
+            deck.Refresh();
+            Assert.Equal(2, deck.CardsInHand.Count);
+            Assert.Equal(1, deck.DeckSize);
+        }
+
+        [Fact]
+        public void TeamManaFollowsTheRoundAndStaysWithinTheCeiling()
+        {
+            var config = Resources.Load<ManaConfig>("Constants/FriendlyManaConfig");
+            var team = new TeamState(config, new MutableSlugPowerDeck(3, true));
+            Assert.Equal(1, team.CurrentMana);
+            team.Refresh(new RoundInfo(true, 3));
+            Assert.Equal(3, team.CurrentMana);
+            Assert.False(team.SpendMana(4));
+            Assert.True(team.SpendMana(2));
+            Assert.Equal(1, team.CurrentMana);
+            team.GainMana(10);
+            Assert.Equal(config.ManaCeiling, team.CurrentMana);
+            team.Refresh(new RoundInfo(false, 4));
+            Assert.Equal(5, team.CurrentMana);
+            team.AugmentManaCurve(1);
+            Assert.Equal(5, team.MaxMana);
+            team.AugmentManaCurve(-9);
+            Assert.Equal(1, team.MaxMana);
+
+            var looping = ScriptableObject.CreateInstance<ManaConfig>();
+            ((AnimationCurve)typeof(ManaConfig).GetField("ManaCurve", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(looping)).postWrapMode = WrapMode.Loop;
+            Assert.Equal(looping.ManaForRound(looping.MaxRound), looping.ManaCeiling);
+        }
+
+        [Fact]
+        public void ResourcesStayWithinTheirMaximaAndLensesDisableThem()
+        {
+            ICharacterTracker slinger = new ResourceState(Resources.Load<CombatClass>("Data/Classes/Slinger"));
+            slinger.ModifyMoves(5);
+            Assert.Equal(1, slinger.RemainingMoves);
+            slinger.ConsumeAllMoves();
+            slinger.ModifyShots(-3);
+            Assert.Equal(0, slinger.RemainingMoves + slinger.RemainingShots);
+            slinger.Refresh();
+            Assert.Equal(2, slinger.RemainingMoves + slinger.RemainingShots);
+
+            var state = (ResourceState)slinger;
+            var lens = slinger.RequestDisableShootingLens();
+            Assert.True(state.ShootingIsDisabled);
+            Assert.False(state.MovementIsDisabled);
+            lens.Finish();
+            Assert.False(state.ShootingIsDisabled);
+
+            var unlimited = Resources.Load<EnemyClass>("Data/Classes/Bandit").GetEnemyClassInfo();
+            unlimited.NumMoves = -1;
+            var free = new ResourceState(unlimited);
+            free.ModifyMoves(-1);
+            Assert.Equal(1, free.RemainingMoves);
+        }
+
+        [Fact]
+        public void HitPointsClampAndDeathResolvesAtZero()
+        {
+            var hp = new HPModule(Resources.Load<CombatClass>("Data/Classes/Slinger"));
+            var physical = new PhysicalHPModule(hp);
+            Vector3 knockback = Vector3.zero;
+            physical.OnDamaged += (hits, impulse) => knockback = impulse;
+            physical.DoDamage(1, Vector3.right);
+            Assert.Equal(Vector3.right, knockback);
+            Assert.Equal(1m, hp.RemainingHits);
+            hp.RestoreDamage(5);
+            Assert.Equal(2m, hp.RemainingHits);
+            hp.DoDamage(1);
+            hp.RestoreAllDamage();
+            Assert.Equal(2m, hp.RemainingHits);
+            Assert.True(hp.Promise.IsPending());
+            hp.DoDamage(7);
+            Assert.Equal(0m, hp.RemainingHits);
+            Assert.False(hp.Promise.IsPending());
+            Assert.Equal(1m, new HPModule().MaxHits);
+        }
+
+        [Fact]
+        public void CombatDataAppliesTheTierAndKeepsEliOnARandomTeam()
+        {
+            var encounter = Resources.Load<SlugThreeCombatEncounter>("Data/CombatEncounter/FirstSkirmish");
+            var info = encounter.GenerateRandomizedCombatEncounter();
+            Assert.Equal("Arena", info.CombatScene.RuntimePath);
+            Assert.Throws<System.ArgumentOutOfRangeException>(() => encounter.GenerateCombatEncounter(1, 0));
+
+            var bandit = info.EnemyTeam.AICharacters[0].Class.GetEnemyClassInfo(info.Tier);
+            Assert.Equal(3m, bandit.InitialHitpoints);
+            Assert.Equal(2, ((IResourceInfo)bandit).MaxBasicShots);
+            Assert.NotNull(bandit.BasicShotInfoForRound(new RoundInfo(false, 1)));
+
+            for (int i = 0; i < 10; i++)
+            {
+                var team = info.FriendlyTeam.HumanCharacters;
+                Assert.Equal(2, team.Count);
+                Assert.Contains(team, c => c.name == "Eli");
+            }
+        }
+
+        [Fact]
+        public void AFlingDashesTheSelectedCharacterAndItsKickLandsOnContact()
+        {
+            var encounter = StartFight();
+            var state = Get<CombatState>(encounter);
+            var controller = Get<CombatSelectionController>(encounter);
+            var player = controller.SelectedPlayer;
+            var camera = Camera.main;
+            camera.transform.position = player.transform.position + Vector3.up * 10f;
+            camera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+            var drag = player.GetComponentInChildren<DragHandler>();
+            var shotInFlight = state.RequestInterstitialLensForCurrentRound();
+
+            drag.OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { position = camera.WorldToScreenPoint(player.transform.position + new Vector3(0.5f, 0f, 0f)) });
+            Assert.Null(drag.CurrentDrag);
+            drag.OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { position = camera.WorldToScreenPoint(player.transform.position + new Vector3(5f, 0f, 0f)) });
+            Assert.Equal(2f, Vector3.Distance(drag.CurrentDrag.Value.DragPoint, drag.transform.position), 3);
+            drag.OnEndDrag(null);
+
+            Assert.Equal(0, state.StateForCharacter(player).Resources.RemainingMoves);
+            Assert.True(player.GetComponent<Rigidbody>().velocity.x < -1f);
+            Assert.False(controller.CanEndPlayerTurn);
+            Assert.Null(Object.FindObjectOfType<SpawnableKick>());
+
+            var enemy = Object.FindObjectOfType<AICharacter>();
+            player.SendMessage("OnCollisionEnter", new Collision { collider = enemy.GetComponent<Collider>() });
+            var kick = Object.FindObjectOfType<SpawnableKick>();
+            Assert.NotNull(kick);
+            Assert.True(float.IsFinite((float)typeof(SpawnableKick).GetField("Impulse", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(kick)));
+            shotInFlight.Finish();
+            Assert.False(state.AnyInterstitialLensesExist);
+
+            player.Dash(Vector3.left, 1f);
+            Assert.False(state.AnyInterstitialLensesExist);
+            Assert.Equal(2, Object.FindObjectsOfType<SpawnableKick>().Length);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void TouchingAnotherCharacterSelectsItAndTouchingAnEnemyFiresItsBasicShot()
+        {
+            var encounter = StartFight();
+            var state = Get<CombatState>(encounter);
+            var controller = Get<CombatSelectionController>(encounter);
+            var other = Object.FindObjectsOfType<FriendlyCharacter>().Single(f => f != controller.SelectedPlayer);
+            other.GetComponentInChildren<DragHandler>().OnInitializePotentialDrag(null);
+            Assert.Same(other, controller.SelectedPlayer);
+
+            Object.FindObjectOfType<AICharacter>().InjectResolveType<IShotTargetSelectionDelegate>().SelectTarget();
+            Assert.Equal(0, state.StateForCharacter(other).Resources.RemainingShots);
+            Assert.True(state.AnyInterstitialLensesExist);
+            Assert.False(controller.CanEndPlayerTurn);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void DamageKnocksACharacterBackAndItsDeathBeginsAtZeroHitPoints()
+        {
+            var encounter = StartFight();
+            var enemy = Object.FindObjectOfType<AICharacter>();
+            var rig = enemy.GetComponent<PhysicsRig>();
+            var hp = enemy.InjectResolveType<IPhysicalHPModule>();
+            DamageResult? damaged = null;
+            rig.OnDamaged += d => damaged = d;
+            hp.DoDamage(1, new Vector3(0f, 0f, 4f));
+            Assert.NotNull(damaged);
+            Assert.True(rig.CurrentVelocity.z > 0f);
+            Assert.True(rig.BegunDeathPromise.IsPending());
+            hp.DoDamage(2, Vector3.zero);
+            Assert.False(rig.BegunDeathPromise.IsPending());
+            var alignment = enemy.InjectResolveType<IActorAlignment>();
+            Assert.False(alignment.IsOnFriendlyTeam);
+            Assert.Equal(2, enemy.InjectResolveType<ICharacterTracker>().MaxShots);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void DefeatingTheLastEnemyWinsAndTheVictoryScreenConsumesTheEncounter()
+        {
+            var encounter = StartFight();
+            Object.FindObjectOfType<AICharacter>().gameObject.GameplayDestroy();
+            EngineLoop.RunFrames(2);
+            var resolution = Object.FindObjectOfType<CombatResolution>();
+            Assert.True(resolution.VictoryScreen.activeSelf);
+            Assert.False(resolution.DefeatScreen.activeSelf);
+            resolution.FinishVictoryScreen();
+            Assert.Null(TestHost.Resolve<PendingCombatEncounter>().PeekPendingEncounter());
+            NoExceptions();
+        }
+
+        [Fact]
+        public void LosingEveryFriendlyCharacterIsADefeat()
+        {
+            var encounter = StartFight();
+            foreach (var f in Object.FindObjectsOfType<FriendlyCharacter>()) f.gameObject.GameplayDestroy();
+            EngineLoop.RunFrames(2);
+            var resolution = Object.FindObjectOfType<CombatResolution>();
+            Assert.True(resolution.DefeatScreen.activeSelf);
+            Get<IPendingCombatEncounterCanceller>(encounter).TryCancelCombatEncounter();
+            Assert.Null(TestHost.Resolve<PendingCombatEncounter>().PeekPendingEncounter());
+            NoExceptions();
+        }
+
+        [Fact]
+        public void ACharactersRendererAnimatesItsDashAndDeathAndLeavesAtTheEndState()
+        {
+            var encounter = StartFight();
+            Assert.Equal(3, Object.FindObjectsOfType<PlayerRenderer>().Length);
+            var enemy = Object.FindObjectOfType<AICharacter>();
+            var renderer = Object.FindObjectsOfType<PlayerRenderer>().Single(r => r.transform.position == enemy.transform.position);
+            var spine = renderer.SpineContainer.GetComponentInChildren<Animator>();
+
+            enemy.GetComponent<PhysicsRig>().Dash(new Vector3(-5f, 0f, 0f));
+            EngineLoop.RunFrame();
+            Assert.True(spine.GetBool("IsDashing"));
+            Assert.False(spine.GetBool("IsIdle"));
+            Assert.True(renderer.SpineContainer.GetComponentInChildren<SkeletonAnimator>().skeleton.flipX);
+
+            var hp = enemy.InjectResolveType<IPhysicalHPModule>();
+            hp.DoDamage(5, Vector3.zero);
+            Assert.True(spine.GetBool("Die"));
+            renderer.GetComponent<Animator>().Play("Destroyed", 0, 0f);
+            EngineLoop.RunFrames(2);
+            Assert.False(renderer);
+            NoExceptions();
+        }
+
+        static string Describe<T>(Component c) where T : IPropertySource<IDescriptionSource>
+        {
+            return ((IPropertySource<IDescriptionSource>)c.GetComponentInChildren<T>()).TryGetProperty(out var d) ? d.Description : null;
+        }
+
+        static Transform Find(Component c, string path) => path.Split('/').Aggregate(c.transform, (t, n) => t.Cast<Transform>().First(x => x.name == n));
+
+        static bool Active(Component c, string path) => Find(c, path).gameObject.activeSelf;
+
+        [Fact]
+        public void TheHudDescribesTheTeamAndEachCharacter()
+        {
+            var encounter = StartFight();
+            var state = Get<CombatState>(encounter);
+            var controller = Get<CombatSelectionController>(encounter);
+            var hud = Object.FindObjectOfType<CombatResolution>();
+            EngineLoop.RunFrame();
+
+            Assert.Equal(state.FriendlyState.Deck.CardsInDeck.Count.ToString(), Describe<DescribeDeck>(hud));
+            Assert.Equal(" 1/1 ", Describe<DescribeMana>(hud));
+            Assert.True(Active(hud, "ManaDisplay/Mana/Drop0/Full"));
+            Assert.False(Active(hud, "ManaDisplay/Mana/Drop1"));
+            Assert.True(Active(hud, "FriendlyTurn/Banner"));
+            Assert.False(Active(hud, "EndTurn/Hint"));
+
+            var player = controller.SelectedPlayer;
+            var other = Object.FindObjectsOfType<FriendlyCharacter>().Single(f => f != player);
+            Assert.Equal("2", Describe<DescribeHitpoints>(player));
+            Assert.Equal("1", Describe<DescribeMoves>(player));
+            Assert.Equal("1", Describe<DescribeShots>(player));
+            Assert.True(Active(player, "Hud/Expanded"));
+            Assert.False(Active(other, "Hud/Expanded"));
+            Assert.True(Active(player, "Hud/Turn"));
+            Assert.False(Active(player, "Hud/Target"));
+
+            var enemy = Object.FindObjectOfType<AICharacter>();
+            Assert.False(Active(enemy, "Hud/Turn"));
+            Assert.True(Active(enemy, "Hud/Target"));
+            Assert.False(Active(enemy, "Hud/MinDistance"));
+            var tooClose = controller.OverrideMinDistanceFromTarget(t => 100f);
+            EngineLoop.RunFrame();
+            Assert.False(Active(enemy, "Hud/Target"));
+            Assert.True(Active(enemy, "Hud/MinDistance"));
+            Assert.Equal(200f, Find(enemy, "Hud/MinDistance").localScale.x);
+            tooClose.Finish();
+
+            foreach (var f in Object.FindObjectsOfType<FriendlyCharacter>())
+            {
+                var r = state.StateForCharacter(f).Resources;
+                r.ConsumeAllMoves();
+                r.ConsumeAllShots();
+            }
+            state.FriendlyState.SpendMana(1);
+            var busy = state.RequestInterstitialLensForCurrentRound();
+            EngineLoop.RunFrame();
+            busy.Finish();
+            EngineLoop.RunFrames(2);
+            Assert.Equal("0", Describe<DescribeMoves>(player));
+            Assert.Equal(" 0/1 ", Describe<DescribeMana>(hud));
+            Assert.True(Active(hud, "EndTurn/Hint"));
+            NoExceptions();
+        }
+
+        static T Prop<T>(GameObject root, string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(root.transform);
+            return go.AddComponent<T>();
+        }
+
+        [Fact]
+        public void ArenaPropsMoveWithTheRoundsAndCollectiblesShowOneAtATime()
+        {
+            MoveAtRoundBegin platform = null;
+            CollectibleSequence sequence = null;
+            RandomizeActivationAtStart random = null;
+            SpawnPrefab spawner = null;
+            var encounter = StartFight(arena: root =>
+            {
+                platform = Prop<MoveAtRoundBegin>(root, "Platform");
+                platform.moveMode = MoveMode.Translate;
+                platform.moveProg = MoveProgression.Constant;
+                platform.moveAxis = Vector3.right;
+                platform.moveAmount = 2f;
+                sequence = Prop<CollectibleSequence>(root, "Collectibles");
+                for (int i = 0; i < 2; i++) Prop<Collectible>(sequence.gameObject, "Gem" + i).gameObject.AddComponent<SphereCollider>();
+                random = Prop<RandomizeActivationAtStart>(root, "Props");
+                random.Props = Enumerable.Range(0, 30).Select(i => Prop<Wall>(random.gameObject, "Crate" + i).gameObject).ToArray();
+                spawner = Prop<SpawnPrefab>(root, "Spawner");
+                spawner.Prefab = Resources.Load<GameObject>("ProgrammerPrefabs/CombatLightingRig");
+            });
+            var gems = sequence.GetComponentsInChildren<Collectible>(true);
+            Assert.True(gems[0].gameObject.activeSelf);
+            Assert.False(gems[1].gameObject.activeSelf);
+            var collected = sequence.CreateSequenceCollectedPromise();
+            var player = Object.FindObjectOfType<FriendlyCharacter>();
+            gems[0].SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+            Assert.True(gems[1].gameObject.activeSelf);
+            gems[1].SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+            Assert.False(collected.IsPending());
+            Assert.False(gems[1].gameObject.activeSelf);
+
+            EngineLoop.RunFrames(120, 0.02f);
+            Assert.Equal(2f, platform.transform.position.x, 1);
+            Assert.Contains(random.Props, p => p.activeSelf);
+            Assert.Contains(random.Props, p => !p.activeSelf);
+            Assert.Single(spawner.transform.Cast<Transform>());
+            NoExceptions();
+        }
+
+        [Fact]
+        public void ACharactersBodyTakesForcesUnlessLockedAndItsLensesScaleFrictionAndBounce()
+        {
+            var encounter = StartFight();
+            var enemy = Object.FindObjectOfType<AICharacter>();
+            var rig = enemy.GetComponent<PhysicsRig>();
+            var impulse = new Vector3(4f, 0f, 0f);
+            var slide = rig.ComputeProjectedDistance(impulse);
+            var friction = enemy.InjectResolveType<ILensFactory<FrictionLens>>().CreateLens();
+            friction.SetData(2f);
+            Assert.Equal(slide / 2f, rig.ComputeProjectedDistance(impulse), 3);
+            friction.Finish();
+
+            var locked = rig.KinematicsModule.RequestLockForcesLens();
+            rig.Dash(impulse);
+            Assert.Equal(Vector3.zero, rig.CurrentVelocity);
+            locked.Finish();
+            rig.Dash(-impulse);
+            Assert.True(rig.CurrentVelocity.x < 0f);
+
+            var bounce = enemy.InjectResolveType<ILensFactory<BounceLens>>().CreateLens();
+            bounce.SetData(0.5f);
+            var before = rig.CurrentVelocity.x;
+            rig.SendMessage("OnCollisionEnter", new Collision { contacts = new[] { new ContactPoint { normal = Vector3.right } } });
+            Assert.Equal(-before * 0.5f, rig.CurrentVelocity.x, 3);
+
+            rig.JumpToGround(new Vector3(7f, 1f, 2f));
+            Assert.Equal(Vector3.zero, rig.CurrentVelocity);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void TheDebugListOffersEveryEncounterAndStartsTheChosenOne()
+        {
+            TestHost.Boot();
+            var list = new GameObject("DebugList").AddComponent<DebugListCombatEncounters>();
+            list.Prefab = Resources.Load<GenerateCombatEncounter>("ProgrammerPrefabs/Debug/CombatEncounterButton");
+            EngineLoop.RunFrame();
+
+            var entries = list.GetComponentsInChildren<GenerateCombatEncounter>(true);
+            Assert.Equal(Resources.LoadAll<SlugThreeCombatEncounter>("Data/CombatEncounter").Length, entries.Length);
+            Assert.Equal("FirstSkirmish", entries[0].GetComponentInChildren<UnityEngine.UI.Text>(true).text);
+            entries[0].Begin();
+            for (int i = 0; i < 200 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Arena"; i++) EngineLoop.RunFrame(0.1f);
+            Assert.Equal("FirstSkirmish", TestHost.Resolve<PendingCombatEncounter>().PeekPendingEncounter().EncounterId);
+            Assert.Equal("Arena", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            NoExceptions();
         }
     }
 }

@@ -1,7 +1,9 @@
+using Object = UnityEngine.Object;
 using System.Linq;
 using DALRARA.SwitchBlade;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -9,16 +11,352 @@ namespace Game.Tests
     [Collection("Engine")]
     public class ScreenTests
     {
+        static T Child<T>(Component parent) where T : Component => CollectionTests.UI<T>(typeof(T).Name, parent.transform);
+
+        static void RunUntilLoaded(string scene)
+        {
+            for (int i = 0; i < 200 && (SceneManager.GetActiveScene().name != scene || !TestHost.Resolve<AsyncLoadManager>().CanBeginAsyncLoad); i++) EngineLoop.RunFrame(0.05f);
+        }
+
         [Fact]
-        public void SlugSelectButtonAddsBackEntryAndLoadsScene()
+        public void SlugSelectFromCampThenBackReturnsToCamp()
         {
             TestHost.Boot();
-            var proc = new GameObject("Button").AddComponent<BeginSlugSelectProcedure>();
-            proc.LoadSlugSelect();
-            var ls = (LoadingScreen)TestHost.Resolve<ILoadingScreen>();
-            for (int i = 0; i < 60; i++) { EngineLoop.RunFrame(0.05f); System.Console.Error.WriteLine(i + " " + SceneManager.GetActiveScene().name + " " + ls.screen.alpha + " " + ls.IsDisplayingLoadScreen + " " + ls.screen.gameObject.activeSelf); }
+            var manager = TestHost.Resolve<SlugThreeSceneManager>();
+            var loading = (LoadingScreen)TestHost.Resolve<ILoadingScreen>();
+            SceneManager.LoadScene("Camp");
+            var camp = new GameObject("Camp").AddComponent<Camp>();
+            var select = Child<BeginSlugSelectProcedure>(camp);
+            EngineLoop.RunFrame();
+
+            select.LoadSlugSelect();
+            Assert.True(manager.CanGoBack);
+            EngineLoop.RunFrames(5, 0.05f);
+            Assert.Equal("Camp", SceneManager.GetActiveScene().name);
+            Assert.True(loading.screen.gameObject.activeSelf && loading.screen.alpha > 0f);
+            RunUntilLoaded("SlugSelection");
+            Assert.Equal(new[] { "SlugSelection" }, manager.SceneHistory);
+            Assert.False(camp);
+
+            var selection = new GameObject("SlugSelection").AddComponent<SlugSelection>();
+            var back = Child<BeginBackwardsProcedure>(selection);
+            EngineLoop.RunFrames(20, 0.05f);
+            Assert.False(loading.screen.gameObject.activeSelf);
+            back.LoadLastScene();
+            RunUntilLoaded("Camp");
+            Assert.False(manager.CanGoBack);
+            Assert.Equal(2, manager.TotalTransitionsDuringSession);
             Assert.Empty(EngineLoop.Exceptions);
-            Assert.Equal("SlugSelection", SceneManager.GetActiveScene().name);
+        }
+    
+        // The Store scene as loading it would: the selection root (its container gives the info popup) and the store page.
+        static SlugStore Store(int count)
+        {
+            SceneManager.LoadScene("Store");
+            var root = new GameObject("SlugSelection").AddComponent<SlugSelection>();
+            var store = Child<SlugStore>(root);
+            CollectionTests.Set(store, "PageNumberText", Child<Text>(store));
+            CollectionTests.Set(store, "PrevButton", CollectionTests.UI<Button>("Prev", store.transform));
+            CollectionTests.Set(store, "NextButton", CollectionTests.UI<Button>("Next", store.transform));
+            store.ItemRows = new[] { new GameObject("Row0"), new GameObject("Row1") };
+            foreach (var row in store.ItemRows) row.transform.SetParent(store.transform);
+            store.SlugInfos = Enumerable.Range(0, count).Select(i =>
+            {
+                var info = ScriptableObject.CreateInstance<SlugStoreInfo>();
+                info.Slug = Resources.Load<Slug>(i % 2 == 0 ? "Data/Slugs/Slug/Infurnus" : "Data/Slugs/Slug/Frostcrawler");
+                info.Price = i == 0 ? 100 : 1000;
+                info.Rarity = (Rarity)(i % 3);
+                return info;
+            }).ToArray();
+            EngineLoop.RunFrames(2);
+            return store;
+        }
+
+        [Fact]
+        public void StorePagesAndBuysWithCoinsElseOffersCoinStore()
+        {
+            TestHost.Boot();
+            var inventory = TestHost.Resolve<PlayerInventory>();
+            inventory.ModifyCoinBalance(500 - inventory.CoinBalance);
+            var store = Store(10);
+            var items = store.GetComponentsInChildren<SlugStoreItem>();
+            Assert.Equal(8, items.Length);
+            Assert.Equal("100", items[0].TextPrice.text);
+            Assert.Equal("COMMON\nINFURNUS", items[0].TextName.text);
+            store.NextPage();
+            EngineLoop.RunFrame();
+            Assert.Equal(2, store.GetComponentsInChildren<SlugStoreItem>().Length);
+            store.PreviousPage();
+            EngineLoop.RunFrames(2);
+            items = store.GetComponentsInChildren<SlugStoreItem>();
+
+            int owned = inventory.OwnedSlugInstances.Count;
+            items[0].Buy();
+            Assert.Equal(400, inventory.CoinBalance);
+            Assert.Equal(owned + 1, inventory.OwnedSlugInstances.Count);
+            Assert.True(inventory.OwnedSlugInstances.Last().Identified);
+            var display = Object.FindObjectOfType<SlugInfoDisplay>();
+            Assert.NotNull(display);
+
+            items[1].Buy();
+            Assert.Equal(400, inventory.CoinBalance);
+            var popup = Object.FindObjectOfType<ConfirmationPopup>();
+            Assert.True(popup.ButtonCancel.gameObject.activeSelf);
+            var iap = TestHost.Resolve<IAPStore>();
+            Assert.False(iap.gameObject.activeSelf);
+            popup.Accept();
+            Assert.True(iap.gameObject.activeSelf);
+            EngineLoop.RunFrame();
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    
+        [Fact]
+        public void InfoPopupsShowPowersAndHiddenOffersBuy()
+        {
+            TestHost.Boot();
+            var inventory = TestHost.Resolve<PlayerInventory>();
+            var collection = CollectionTests.Camp(inventory, 0, 0);
+            var element = collection.GetComponentsInChildren<SlugSelectionElement>()[0];
+            element.GetComponent<BeginPopInfoProcedure>().ShowInfo();
+            var display = Object.FindObjectOfType<SlugInfoDisplay>();
+            var labels = display.GetComponentsInChildren<SlugPowerInfoIcon>();
+            Assert.Equal(element.SlugInstance.Powers.Count, labels.Length);
+            Assert.Equal(element.SlugInstance.Powers[0].BaseManaCost.ToString(), labels[0].ManaCost.text);
+            EngineLoop.RunFrame();
+            labels[0].DisplayPopup();
+            var power = Object.FindObjectOfType<SlugPowerInfoDisplay>();
+            Assert.Equal(labels[0].ManaCost.text, power.ManaCostText.text);
+            power.Remove();
+            display.OnClick();
+            EngineLoop.RunFrame();
+            Assert.Null(Object.FindObjectOfType<SlugPowerInfoDisplay>());
+            Assert.Null(Object.FindObjectOfType<SlugInfoDisplay>());
+
+            inventory.ModifyCoinBalance(1000 - inventory.CoinBalance);
+            var store = Store(1);
+            var item = store.GetComponentInChildren<SlugStoreItem>();
+            item.ShowInfo();
+            display = Object.FindObjectOfType<SlugInfoDisplay>();
+            var slots = display.GetComponentsInChildren<SlugPowerSlot>(true);
+            Assert.All(slots, s => Assert.False(s.GetComponentInChildren<SlugSkillElement>(true).gameObject.activeSelf));
+            Assert.Equal("100", display.GetComponentsInChildren<Text>().Single(t => t.name == "Price").text);
+            display.Buy();
+            Assert.Equal(900, inventory.CoinBalance);
+            var bought = inventory.OwnedSlugInstances.Last();
+            Assert.Equal(bought.Powers.Count, slots.Count(s => s.GetComponentInChildren<SlugSkillElement>(true).gameObject.activeSelf));
+            slots[0].ShowSkillPopup();
+            Assert.NotNull(Object.FindObjectOfType<SlugPowerInfoDisplay>());
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    
+        [Fact]
+        public void LootReportShowsCoinsThenSlugsThenTriesAdAndDismisses()
+        {
+            TestHost.Boot();
+            var inventory = TestHost.Resolve<PlayerInventory>();
+            var loot = new Loot { coinLoot = 50 };
+            loot.slugLoot.AddRange(inventory.OwnedSlugInstances);
+            var factory = TestHost.Resolve<ISwitchBladeObjectFactory<PopulateLootReport.LootReportInfo, PopulateLootReport>>();
+            var report = factory.Create(new PopulateLootReport.LootReportInfo(loot, true));
+            EngineLoop.RunFrame();
+            Assert.Equal("+ 50", report.CoinText.text);
+            Assert.Equal(2, report.SlugRoot.GetComponentsInChildren<LootUIItem>(true).Length);
+            Assert.True(report.CoinLootDisplayElements[0].activeSelf);
+            Assert.False(report.SlugLootDisplayElements[0].activeSelf);
+            report.Next();
+            EngineLoop.RunFrame();
+            Assert.False(report.CoinLootDisplayElements[0].activeSelf);
+            Assert.True(report.SlugLootDisplayElements[0].activeSelf);
+            Assert.True(report.IsDismissed.IsPending());
+            report.Next();
+            EngineLoop.RunFrames(3);
+            Assert.False(report.SlugLootDisplayElements[0].activeSelf);
+            Assert.True(report.IsDismissed.IsResolved());
+            report.Destroy();
+            EngineLoop.RunFrame();
+            Assert.False(report);
+
+            var empty = factory.Create(new PopulateLootReport.LootReportInfo());
+            Assert.True(empty.IsDismissed.IsResolved());
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    
+        [Fact]
+        public void CampContainerBindsNavigationBarWhoseLocksHideContent()
+        {
+            TestHost.Boot();
+            Assert.Null(TestHost.Resolve<SlugThreeDebugService>(true));
+            TestHost.Resolve<Zenject.DiContainer>().Rebind<DALRARA.SwitchBlade.Util.ReleaseBuildService.IReleaseBuildService>().ToInstance(new SlugThreeBuildConfiguration(false));
+            SceneManager.LoadScene("Camp");
+            var camp = new GameObject("Camp").AddComponent<Camp>();
+            var bar = Child<NavigationBar>(camp);
+            bar.CampfireButton = new GameObject("Campfire");
+            bar.CampfireButton.transform.SetParent(bar.transform);
+            bar.StoreGroup = Child<CanvasGroup>(bar);
+            bar.ArsenalGroup = CollectionTests.UI<CanvasGroup>("Arsenal", bar.transform);
+            var lockContent = Child<LockNavigationBarContent>(camp);
+            lockContent.HideCampfire = lockContent.HideStore = true;
+            EngineLoop.RunFrames(2);
+            Assert.NotNull(GameObject.Find("CampDebugCanvas(Clone)"));
+            Assert.False(bar.CampfireButton.activeSelf);
+            Assert.False(bar.StoreGroup.interactable);
+            Assert.Equal(0f, bar.StoreGroup.alpha);
+            Assert.True(bar.ArsenalGroup.interactable);
+            lockContent.gameObject.SetActive(false);
+            EngineLoop.RunFrame();
+            Assert.True(bar.CampfireButton.activeSelf && bar.StoreGroup.interactable);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void DevToolsAreBoundOnlyInNonReleaseBuilds()
+        {
+            TestHost.Boot();
+            Assert.Null(TestHost.Resolve<DebugLoggingService>(true));
+            var container = new Zenject.DiContainer();
+            container.Bind<DALRARA.SwitchBlade.Util.ReleaseBuildService.IReleaseBuildService>().ToInstance(new SlugThreeBuildConfiguration(false));
+            container.Install<GlobalZenjectInstaller>();
+            Assert.NotNull(container.Resolve<SlugThreeDebugService>());
+            var log = container.Resolve<DebugLoggingService>();
+            log.MaxLines = 2;
+            Debug.Log("one");
+            Debug.LogWarning("two");
+            Debug.Log("three");
+            Assert.Equal("Warning: two\nthree", log.LogText.text);
+        }
+    
+        [Fact]
+        public void CombatProceduresLoadTheEncounterSceneAndForfeitReturnsToCavern()
+        {
+            TestHost.Boot();
+            var manager = TestHost.Resolve<SlugThreeSceneManager>();
+            var pending = TestHost.Resolve<PendingCombatEncounter>();
+            var info = Resources.Load<SlugThreeCombatEncounter>("Data/CombatEncounter/FirstSkirmish").GenerateRandomizedCombatEncounter();
+            string combatScene = info.CombatScene.RuntimePath;
+            SceneManager.LoadScene("Camp");
+            var camp = new GameObject("Camp").AddComponent<Camp>();
+            var fight = Child<BeginCombatProcedure>(camp);
+            EngineLoop.RunFrame();
+            fight.LoadCombat(info);
+            fight.LoadCombat(info);
+            Assert.Same(info, pending.PeekPendingEncounter());
+            RunUntilLoaded(combatScene);
+            Assert.Equal(1, manager.TotalTransitionsDuringSession);
+            Assert.True(manager.CanGoBack);
+
+            var buttons = new GameObject("Buttons");
+            buttons.AddComponent<BeginRestartCombatProcedure>().RestartCombat();
+            RunUntilLoaded(combatScene);
+            Assert.Equal(2, manager.TotalTransitionsDuringSession);
+
+            var forfeit = new GameObject("Forfeit").AddComponent<ForfeitRequest>();
+            CollectionTests.Set(forfeit, "BeginCavernProcedure", forfeit.gameObject.AddComponent<BeginCavernProcedure>());
+            EngineLoop.RunFrame();
+            forfeit.PopupForfeitConfirmation();
+            var popup = Object.FindObjectOfType<ConfirmationPopup>();
+            Assert.Equal("Player_Responds_Yes", popup.ButtonOk.GetComponentInChildren<Text>().text);
+            popup.Accept();
+            var locale = TestHost.Resolve<PlayerInformationService>().Locale;
+            string cavern = TestHost.Resolve<WorldGraphSceneDatabase>().SceneInfoForSceneId(locale.SceneId).RuntimePath;
+            RunUntilLoaded(cavern);
+            Assert.Equal(new[] { combatScene, combatScene, cavern }, manager.SceneHistory);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void LoadManagerRefusesOverlappingLoadsAndSupportsEachMode()
+        {
+            TestHost.Boot();
+            var loads = TestHost.Resolve<AsyncLoadManager>();
+            var kept = new GameObject("Kept");
+            loads.TryLoadSceneAdditive("Overlay");
+            Assert.True(kept);
+            Assert.Equal("Boot", SceneManager.GetActiveScene().name);
+            var op = loads.TryLoadSceneAdditiveAsync("Overlay2");
+            Assert.False(loads.CanBeginAsyncLoad);
+            Assert.Throws<System.Exception>(() => loads.TryLoadSceneAsync("Store"));
+            Assert.Throws<System.Exception>(() => loads.TryLoadScene("Store"));
+            op.AllowLoadCompletion = false;
+            EngineLoop.RunFrames(3);
+            Assert.False(op.IsFinished);
+            op.AllowLoadCompletion = true;
+            EngineLoop.RunFrames(2);
+            Assert.True(op.IsFinished && loads.CanBeginAsyncLoad);
+            loads.TryLoadScene("Store");
+            Assert.Equal("Store", SceneManager.GetActiveScene().name);
+            Assert.False(kept);
+
+            var manager = TestHost.Resolve<SlugThreeSceneManager>();
+            manager.GoBack();
+            Assert.Equal(0, manager.TotalTransitionsDuringSession);
+            new GameObject("Reload").AddComponent<Reload>().NextLevel();
+            Assert.Equal("Boot", SceneManager.GetActiveScene().name);
+            var target = new GameObject("Panel");
+            var toggle = new GameObject("Toggle").AddComponent<ToggleActiveness>();
+            toggle.Object = target;
+            toggle.StartEnabled = false;
+            EngineLoop.RunFrame();
+            Assert.False(target.activeSelf);
+            toggle.ToggleActive();
+            Assert.True(target.activeSelf);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    
+        static T Template<T>(GameObject templates, string name) where T : Component => CollectionTests.UI<T>(name, templates.transform);
+
+        [Fact]
+        public void SpecialMoveHUDQueuesHandCardsWithDescriptionsAndHandlesClickAndDrag()
+        {
+            TestHost.Boot();
+            TestHost.Resolve<PendingCombatEncounter>().SetPendingEncounter(Resources.Load<SlugThreeCombatEncounter>("Data/CombatEncounter/FirstSkirmish").GenerateRandomizedCombatEncounter());
+            var root = new GameObject("CombatEncounter");
+            for (int i = 0; i < 4; i++)
+            {
+                var point = CollectionTests.UI<PlayerSpawnPoint>("Spawn" + i, root.transform);
+                point.IsFriendlySpawnPoint = i < 2;
+                point.transform.position = new Vector3(i * 3f, 0f, 0f);
+            }
+            var encounter = root.AddComponent<CombatEncounter>();
+            var templates = new GameObject("Templates");
+            templates.SetActive(false);
+            var icon = Template<SpecialMoveHUDIcon>(templates, "Icon");
+            CollectionTests.UI<TextDescription>("Label", icon.transform).Text = icon.transform.GetChild(0).gameObject.AddComponent<Text>();
+            var cost = CollectionTests.UI<TextDictionaryDescription>("Cost", icon.transform);
+            cost.DescriptionKey = "cost";
+            cost.Text = cost.gameObject.AddComponent<Text>();
+            var sprite = CollectionTests.UI<SpriteDescription>("Portrait", icon.transform);
+            sprite.Image = sprite.gameObject.AddComponent<Image>();
+            var node = Template<PlayerTurnUINode>(templates, "Node");
+            var look = CollectionTests.UI<PlayerTurnUINodeRenderer>("Look", node.transform);
+            look.Animator = look.gameObject.AddComponent<Animator>();
+
+            var hud = Child<SpecialMoveHUD>(encounter);
+            var queue = Child<IconQueue>(hud);
+            queue.SlotPrefab = Template<PlayerTurnQueueSlot>(templates, "Slot");
+            queue.NodePrefab = node;
+            CollectionTests.Set(hud, "Queue", queue);
+            CollectionTests.Set(hud, "ReloadButton", new GameObject("Reload"));
+            hud.IconPrefab = icon;
+            EngineLoop.RunFrames(4);
+            Assert.Empty(EngineLoop.Exceptions);
+
+            var state = SwitchBladeBehaviourExtensions.InjectResolveType<CombatState>(encounter);
+            var hand = state.FriendlyState.Deck.CardsInHand;
+            Assert.Equal(hand.Count, queue.Nodes.Count);
+            var first = queue.Nodes[0];
+            Assert.Equal(hand[0].BaseManaCost.ToString(), first.GetComponentsInChildren<Text>()[1].text);
+            Assert.Equal(hand[0].Name + " (" + hand[0].BaseManaCost + ")", first.GetComponentsInChildren<Text>()[0].text);
+
+            first.OnClick();
+            Assert.NotNull(Object.FindObjectOfType<SlugPowerInfoDisplay>());
+            var drag = new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(100, 100) };
+            first.OnBeginDrag(drag);
+            EngineLoop.RunFrame();
+            Assert.True(hud.IsUsingSpecial);
+            first.OnEndDrag(drag);
+            EngineLoop.RunFrames(2);
+            Assert.False(hud.IsUsingSpecial);
+            Assert.Empty(EngineLoop.Exceptions);
         }
     }
 }

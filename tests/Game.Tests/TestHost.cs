@@ -14,6 +14,7 @@ namespace Game.Tests
             typeof(DALRARA.SwitchBlade.SwitchBladeBehaviourExtensions).GetField("serviceInstance", Static).SetValue(null, null);
             typeof(GameInitializer).GetField("HasInitialized", Static).SetValue(null, false);
             typeof(PersistentDataManager).GetField("instance", Static).SetValue(null, null);
+            typeof(Upsight).GetField("onRewardUnlocked", Static).SetValue(null, null);
             EngineLoop.Begin(sceneName);
         }
 

@@ -1,8 +1,15 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using DALRARA.SwitchBlade;
+using DALRARA.SwitchBlade.Util.AnimParameters;
 using FluffyUnderware.Curvy;
+using Pathfinding;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
@@ -10,56 +17,673 @@ namespace Game.Tests
     public class WorldMapTests
     {
         const string Start = "StartWaypoint";
+        static readonly Vector3 Offset = WGCombatEncounter.GraphOffset;
+        static WorldGraphScene ThisScene => Resources.Load<WorldGraphScene>("Data/WorldGraphScenes/WorldGraph");
+        static readonly WorldGraphScene Cavern = new WorldGraphScene { name = "Cavern" };
 
-        static IDWorldGraphNode Id(string name)
-        {
-            return name == Start ? Resources.Load<IDWorldGraphNode>("Data/WorldGraphNodes/" + Start) : new IDWorldGraphNode { name = name };
-        }
+        static IDWorldGraphNode Id(string name) =>
+            name == Start ? Resources.Load<IDWorldGraphNode>("Data/WorldGraphNodes/" + Start) : new IDWorldGraphNode { name = name };
 
-        // The map scene's content: one spline through control points (x, 0, 0), a waypoint on each named point, a Curvy manager.
-        static CurvySplineSegment[] Scene(float[] xs, params string[] waypoints)
+        static void SetField(object target, string field, object value) =>
+            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+
+        // Scene content a designer places: splines through control points, waypoints on control points, connections.
+        static CurvySplineSegment[] Spline(params Vector3[] points)
         {
-            new GameObject("Curvy").AddComponent<CurvyGlobalManager>();
             var spline = new GameObject("Path", typeof(CurvySpline), typeof(WorldGraphPathSpline));
-            var points = xs.Select((x, i) =>
+            return points.Select(p =>
             {
-                var cp = new GameObject("CP" + i).AddComponent<CurvySplineSegment>();
+                var cp = new GameObject("CP").AddComponent<CurvySplineSegment>();
                 cp.transform.SetParent(spline.transform);
-                cp.transform.position = new Vector3(x, 0, 0);
+                cp.transform.position = p;
                 return cp;
             }).ToArray();
-            for (int i = 0; i < waypoints.Length; i++)
-            {
-                if (waypoints[i] == "") continue;
-                var w = new GameObject("W" + i).AddComponent<WorldGraphWaypoint>();
-                w.Location = points[i];
-                w.GraphNodeID = waypoints[i] == "-" ? null : Id(waypoints[i]);
-            }
-            return points;
         }
 
-        static WorldGraph OpenMap(float[] xs, params string[] waypoints)
+        static CurvySplineSegment[] Line(params float[] xs) => Spline(xs.Select(x => new Vector3(x, 0, 0)).ToArray());
+
+        static void Waypoint(CurvySplineSegment at, string id)
+        {
+            var w = new GameObject("Waypoint").AddComponent<WorldGraphWaypoint>();
+            w.Location = at;
+            w.GraphNodeID = id == null ? null : Id(id);
+        }
+
+        static void Connect(params CurvySplineSegment[] points)
+        {
+            var c = new GameObject("Connection").AddComponent<CurvyConnection>();
+            c.transform.SetParent(Object.FindObjectOfType<CurvyGlobalManager>().transform);
+            c.ControlPoints.AddRange(points);
+        }
+
+        // The host's part: boot, load the map scene with its content, and create its WorldGraph.
+        static WorldGraph OpenMap(Action content, Action<GameObject> onGraph = null)
         {
             TestHost.Boot();
             SceneManager.LoadScene("WorldGraph");
             EngineLoop.RunFrame();
-            Scene(xs, waypoints);
-            var graph = new GameObject("WorldGraph").AddComponent<WorldGraph>();
+            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            new GameObject("Curvy").AddComponent<CurvyGlobalManager>();
+            content();
+            var go = new GameObject("WorldGraph");
+            onGraph?.Invoke(go);
+            var graph = go.AddComponent<WorldGraph>();
             EngineLoop.RunFrames(3);
             return graph;
         }
 
+        // Start -- Gate -- Far -- an anonymous waypoint, along x.
+        static WorldGraph OpenLine() => OpenMap(() =>
+        {
+            var cps = Line(0, 5, 10, 15);
+            Waypoint(cps[0], Start);
+            Waypoint(cps[1], "Gate");
+            Waypoint(cps[2], "Far");
+            Waypoint(cps[3], null);
+        });
+
+        static T Get<T>(WorldGraph graph) => graph.InjectResolveType<T>();
+        static WGStoryManager Stories => TestHost.Resolve<WGStoryManager>();
+        static WorldPlayerCharacter Player => Object.FindObjectOfType<WorldPlayerCharacter>();
+        static bool Near(Vector3 a, Vector3 b) => Vector3.Distance(a, b) < 0.05f;
+
+        // Job 1
         [Fact]
         public void TheMapBootsOnItsStoryWithThePlayerAtTheSavedWaypoint()
         {
-            var graph = OpenMap(new[] { 0f, 5f, 10f }, Start, "", "Far");
-
+            var graph = OpenLine();
             Assert.Empty(EngineLoop.Exceptions);
             Assert.Equal("WorldGraph", graph.SceneId);
             Assert.Equal("MainStory", graph.StoryId);
-            var player = Object.FindObjectOfType<WorldPlayerCharacter>();
-            Assert.NotNull(player);
-            Assert.Equal(Vector3.zero, player.transform.position);
+            Assert.Equal(Vector3.zero, Player.transform.position);
+            var navBar = GameObject.Find("NavigationBar(Clone)");
+            Assert.NotNull(navBar.GetComponent<NavigationBar>());
+            Assert.NotNull(navBar.GetComponent<SlugThreePlacementIdProvider>());
+            Assert.NotNull(GameObject.Find("LineDrawer(Clone)"));
+            Assert.Equal(int.MinValue, GameObject.Find("DefaultSoundtrack").GetComponent<SoundtrackOverride>().Priority);
+            var state = Get<WorldGraphState>(graph);
+            Assert.All(new[] { Start, "Gate", "Far" }, id => Assert.NotNull(state.GetWaypoint(id)));
+            Assert.True(state.IsWaypointSelected(Start));
+        }
+
+        [Fact]
+        public void ThePendingLocaleWinsOverTheSavedOneAndTheDebugOverrideIsIgnoredInAReleaseBuild()
+        {
+            var graph = OpenMap(() =>
+            {
+                var cps = Line(0, 5);
+                Waypoint(cps[0], Start);
+                Waypoint(cps[1], "Gate");
+                TestHost.Resolve<PendingWorldGraph>().SetPendingLocale(new PlayerLocale("WorldGraph", "SideStory", Start, "Gate"));
+            });
+            Assert.Equal("SideStory", graph.StoryId);
+            Assert.Equal("Gate", graph.InitialPlayerWaypoint);
+            Assert.Equal(new Vector3(5, 0, 0), Player.transform.position);
+            graph = OpenMap(() => Waypoint(Line(0, 5)[1], "Gate"), go =>
+            {
+                var o = go.AddComponent<WorldGraphDebugOverride>();
+                o.Story = new IDStory { name = "SideStory" };
+                o.SpawnPoint = Id("Gate");
+            });
+            Assert.Equal("MainStory", graph.StoryId);
+            Assert.Equal(Start, graph.InitialEntranceWaypoint);
+        }
+
+        [Theory]
+        [InlineData("Elsewhere", "MainStory", Start, "No WorldGraphScene")]
+        [InlineData("WorldGraph", null, Start, "Could not find a Story")]
+        [InlineData("WorldGraph", "MainStory", null, "Could not find an entrance")]
+        public void TheMapRefusesToOpenWithoutItsSceneStoryOrEntrance(string scene, string story, string entrance, string message)
+        {
+            TestHost.Boot();
+            SceneManager.LoadScene(scene);
+            EngineLoop.RunFrame();
+            TestHost.Resolve<PendingWorldGraph>().SetPendingLocale(new PlayerLocale("WorldGraph", story, entrance, null));
+            new GameObject("WorldGraph").AddComponent<WorldGraph>();
+            EngineLoop.RunFrame();
+            Assert.Contains(message, EngineLoop.Exceptions[0].Message);
+        }
+
+        [Fact]
+        public void ASnapshotLockFreezesTheStoryUntilFinishedAndTheLocaleIsSaved()
+        {
+            var graph = OpenLine();
+            var lens = graph.RequestLockStorySnapshot();
+            using (var story = Stories.GetCompletableStory("MainStory")) story.CompleteStory();
+            Assert.Equal(WGStoryState.InProgress, graph.Observer.GetStoryState("MainStory"));
+            graph.TryTakeStorySnapshot();
+            Assert.Equal(WGStoryState.InProgress, TestHost.Resolve<PendingWorldGraph>().PeekPendingSnapshot().GetStoryState("MainStory"));
+            lens.Finish();
+            Assert.Equal(WGStoryState.Completed, graph.Observer.GetStoryState("MainStory"));
+            graph.UpdateWaypoint(Start, "Far");
+            Assert.Equal(new PlayerLocale("WorldGraph", "MainStory", Start, "Far"), new PlayerInformationService(TestHost.Resolve<WorldConstants>()).Locale);
+        }
+
+        [Fact]
+        public void AMapOpenedOnAnOldSnapshotShowsTheCurrentStoryAfterTheUpdateDelay()
+        {
+            var graph = OpenMap(() =>
+            {
+                Waypoint(Line(0, 5)[0], Start);
+                Stories.RecreateStory("MainStory");
+                TestHost.Resolve<PendingWorldGraph>().SetPendingSnapshot(Stories.CreateSnapshot());
+                using (var element = Stories.GetCompletableStoryElement("MainStory", "Chest")) element.CompleteStoryElement();
+            });
+            Assert.False(graph.Observer.GetStoryElementIsComplete("MainStory", "Chest"));
+            EngineLoop.RunFrames(60);
+            Assert.True(graph.Observer.GetStoryElementIsComplete("MainStory", "Chest"));
+            Assert.False(graph.NeedsTransitionToCurrentStoryState());
+        }
+
+        // Job 2
+        [Fact]
+        public void ThePathGraphAnswersForTheWaypointsAndBlocksBeyondALockedOne()
+        {
+            var graph = OpenLine();
+            var generator = Get<WorldGraphGenerator>(graph);
+            var state = Get<WorldGraphState>(graph);
+            int refreshed = 0;
+            generator.OnBlockingInfoRefreshed += () => refreshed++;
+            Assert.True(generator.TryGetPositionForWaypoint("Far", out var far));
+            Assert.Equal(new Vector3(10, 0, 0), far);
+            Assert.False(generator.TryGetPositionForWaypoint("Nowhere", out _));
+            Assert.True(generator.CheckWaypointExists("Gate") && !generator.CheckWaypointExists("Nowhere"));
+            Assert.Equal(new Vector3(15, 0, 0), Assert.Single(generator.AnonymousWaypoints));
+            Assert.True(generator.IsWaypointWalkable("Far"));
+            var lens = state.CreateLockNavigationLens("Gate");
+            EngineLoop.RunFrames(2);
+            Assert.True(generator.IsWaypointWalkable(Start) && generator.IsWaypointWalkable("Gate"));
+            Assert.False(generator.IsWaypointWalkable("Far"));
+            Assert.Equal(1, refreshed);
+            Assert.False(state.TryTravelToWaypoint(far, "Far"));
+            Assert.True(state.TryTravelToWaypoint(new Vector3(5, 0, 0), "Gate"));
+            lens.Finish();
+            EngineLoop.RunFrames(2);
+            Assert.True(generator.IsWaypointWalkable("Far"));
+            Assert.Equal(2, refreshed);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void AConnectionLinksEachSplineThroughItsOwnPeripheralNode()
+        {
+            var graph = OpenMap(() =>
+            {
+                var a = Line(0, 10);
+                var b = Spline(new Vector3(10, 0, 1), new Vector3(10, 0, 10));
+                Connect(a[1], b[0]);
+                Waypoint(a[0], Start);
+            });
+            var nodes = new List<GraphNode>();
+            Get<WorldGraphGenerator>(graph).Graph.GetNodes(n => { nodes.Add(n); return true; });
+            var end = (PointNode)nodes.Single(n => n.position == (Int3)new Vector3(10, 0, 0));
+            Assert.Equal(2, end.connections.Length);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void TheRefreshFailsWhenItsOriginWaypointIsNotInTheScene()
+        {
+            var generator = Get<WorldGraphGenerator>(OpenLine());
+            Exception failure = null;
+            generator.RefreshWithBlockingInfo(new WorldGraphUpdatableData("Nowhere")).Fail(e => failure = e);
+            Assert.Contains("'Nowhere' not found", failure.Message);
+            Assert.True(generator.IsWaypointWalkable("Far"));
+        }
+
+        // Job 3
+        static void Click(WorldGraphNode node) => node.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+
+        [Fact]
+        public void ClickingANodeWalksThePlayerThereAlongThePath()
+        {
+            var graph = OpenLine();
+            var state = Get<WorldGraphState>(graph);
+            var player = Player;
+            var destinations = new List<WorldPlayerCharacter.DestinationEvent>();
+            player.OnUpdateDestination += destinations.Add;
+            int walks = 0;
+            player.GetComponentInChildren<CharacterRenderer>().OnWalk.AddListener(() => walks++);
+            Click(state.GetWaypoint("Far"));
+            EngineLoop.RunFrames(30);
+            Assert.Equal(WorldPlayerCharacter.MoveType.Walk, player.CurrentMoveType);
+            Assert.InRange(player.transform.position.x, 0.1f, 9.9f);
+            EngineLoop.RunFrames(300);
+            Assert.Empty(EngineLoop.Exceptions);
+            Assert.Equal(new Vector3(10, 0, 0), Assert.Single(destinations).Location);
+            Assert.Equal(WorldPlayerCharacter.MoveType.Walk, destinations[0].MoveType);
+            Assert.Equal(1, walks);
+            Assert.Null(player.CurrentMoveType);
+            Assert.True(Near(new Vector3(10, 0, 0), player.transform.position));
+            Assert.True(state.IsWaypointSelected("Far"));
+            Assert.Equal("Far", TestHost.Resolve<PlayerInformationService>().Locale.CurrentWaypointId);
+            Assert.Equal(player.transform.position, Get<IWorldPlayerCharacterDelegate>(graph).RespawnPosition);
+            Assert.True(Near(player.transform.position, Object.FindObjectOfType<MoveReticuleRenderer>().transform.position));
+            var zone = new GameObject("Zone").AddComponent<WorldCharacterContactSensor>();
+            zone.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+            Assert.True(zone.PlayerIsTouching(player));
+        }
+
+        [Fact]
+        public void ADoubleClickCruisesAndExtendsThePathBeyondTheNode()
+        {
+            var state = Get<WorldGraphState>(OpenLine());
+            var player = Player;
+            var cruises = new List<WorldPlayerCharacter.CruiseEvent>();
+            player.OnCruise += cruises.Add;
+            Click(state.GetWaypoint("Gate"));
+            Click(state.GetWaypoint("Gate"));
+            EngineLoop.RunFrames(2);
+            Assert.Equal(WorldPlayerCharacter.MoveType.SlowCruise, player.CurrentMoveType);
+            Assert.Equal(new Vector3(1, 0, 0), cruises.Last().Direction);
+            Assert.Equal(Quaternion.LookRotation(Vector3.right), Object.FindObjectOfType<MoveReticuleRenderer>().RotateWithCruise.rotation);
+            EngineLoop.RunFrames(300);
+            Assert.Empty(EngineLoop.Exceptions);
+            Assert.True(Near(new Vector3(15, 0, 0), player.transform.position));
+        }
+
+        [Fact]
+        public void ACruiseExtendsAlongTheBranchThatContinuesItsDirection()
+        {
+            var graph = OpenMap(() =>
+            {
+                var a = Line(0, 5, 10);
+                var side = Spline(new Vector3(10, 0, 0), new Vector3(10, 0, 1));
+                var ahead = Spline(new Vector3(10, 0, 0), new Vector3(20, 0, 5));
+                Connect(a[2], side[0], ahead[0]);
+                Waypoint(a[0], Start);
+                Waypoint(a[1], "Gate");
+            });
+            Get<IWorldGraphNodeSelectionDelegate>(graph).TryRunToWaypoint(new Vector3(5, 0, 0), "Gate");
+            EngineLoop.RunFrames(400);
+            Assert.Empty(EngineLoop.Exceptions);
+            Assert.True(Near(new Vector3(20, 0, 5), Player.transform.position));
+        }
+
+        [Fact]
+        public void TheInputControllerReportsDoubleClicksAndDrags()
+        {
+            TestHost.Start();
+            var input = new GameObject("Input").AddComponent<WorldInputController>();
+            var clicks = new List<WorldInputController.ClickResult>();
+            input.OnClick.AddListener(clicks.Add);
+            var e = new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(3, 4) };
+            input.OnPointerDown(e);
+            Assert.Equal(new Vector2(3, 4), input.DraggedScreenPosition);
+            input.OnPointerUp(e);
+            input.OnPointerClick(e);
+            EngineLoop.RunFrame();
+            input.OnPointerClick(e);
+            EngineLoop.RunFrame(0.5f);
+            input.OnPointerClick(e);
+            Assert.Null(input.DraggedScreenPosition);
+            Assert.Equal(new[] { false, false, true, false }, clicks.Select(c => c.IsDoubleClick));
+            Assert.Equal(WorldInputController.ClickResultType.PointerDown, clicks[0].ResultType);
+        }
+
+        // Job 4
+        static WorldGraphWaypointInScene At(WorldGraphScene scene, string waypoint) =>
+            new WorldGraphWaypointInScene { Scene = scene, Waypoint = Id(waypoint) };
+
+        static WorldGraphTransitionLocale Locale(WorldGraphScene scene, string waypoint) =>
+            new WorldGraphTransitionLocale { Scene = scene, Origin = Id(waypoint), Waypoint = Id(waypoint) };
+
+        // A story element as a story prefab holds it, populated as WGStory does, under the map's container.
+        static void Populate<T>(WorldGraph graph, Action<T> setup, string element = "Element") where T : Component
+        {
+            var go = new GameObject(element);
+            go.transform.SetParent(graph.transform);
+            var populator = go.AddComponent<T>();
+            setup(populator);
+            go.InitializeChildren();
+            if (populator is IWGStoryPopulator p) p.PopulateWorldGraph(new StoryElementWrapper(Stories, "MainStory", element));
+            else ((IWGStatelessStoryPopulator)populator).PopulateWorldGraph();
+        }
+
+        static T Node<T>(string waypoint) where T : Component, IWaypointProvider =>
+            Assert.Single(Object.FindObjectsOfType<T>().Where(n => n.WaypointId == waypoint));
+
+        [Theory]
+        [InlineData(true, false)]
+        [InlineData(false, true)]
+        public void TheStoryPrefabFillsTheMapAndAStoryNotInProgressStartsAfresh(bool completed, bool lootTaken)
+        {
+            OpenMap(() =>
+            {
+                Waypoint(Line(0, 5)[0], Start);
+                Stories.RecreateStory("MainStory");
+                using (var e = Stories.GetCompletableStoryElement("MainStory", "MainStoryChest")) e.CompleteStoryElement();
+                if (completed) using (var s = Stories.GetCompletableStory("MainStory")) s.CompleteStory();
+            });
+            var loot = Node<GraphLootNode>(Start);
+            Assert.Equal(Offset, loot.transform.position);
+            Assert.Equal("MainStoryChest", loot.StoryElementId);
+            Assert.Equal(lootTaken, Stories.ObservableStory.GetStoryElementIsComplete("MainStory", "MainStoryChest"));
+            Assert.Equal(!lootTaken, loot.IsLootAvailable);
+            Assert.Equal(!lootTaken, loot.GetComponent<LootNodeAvailabilityObserver>().ActiveWhenIncomplete[0].activeSelf);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void EachPopulatorPlacesItsNodeAtItsWaypointInThisSceneOnly()
+        {
+            var graph = OpenLine();
+            Populate<WGTransport>(graph, t => { t.FromLocation = Locale(ThisScene, "Gate"); t.ToLocation = Locale(Cavern, "Hole"); });
+            var transport = Node<GraphTransport>("Gate");
+            Assert.Equal(new PlayerLocale("Cavern", "MainStory", "Hole", "Hole"), transport.Locale);
+            Assert.Equal(new Vector3(5, 0, 0), transport.transform.position);
+            Populate<WGEntryExit>(graph, t =>
+            {
+                t.GlobalWaypoint = Locale(Cavern, "Hole");
+                t.EntranceLocation = Locale(ThisScene, Start);
+                t.ExitLocation = At(ThisScene, "Far");
+            });
+            Assert.False(Node<GraphTransport>(Start).CompleteCurrentStory);
+            Assert.True(Node<GraphTransport>("Far").CompleteCurrentStory);
+            Populate<WGChapterAndPatrol>(graph, t =>
+            {
+                t.ChapterId = new IDStory { name = "Chapter1" };
+                t.StartLocation = Locale(Cavern, "Hole");
+                t.Location = At(ThisScene, "Far");
+            });
+            var chapter = Node<GraphChapterAndPatrol>("Far");
+            Assert.Equal(new PlayerLocale("Cavern", "Chapter1", "Hole", "Hole"), chapter.Chapter);
+            Assert.Null(chapter.Patrol);
+            Populate<WGConversation>(graph, t => t.Location = At(ThisScene, "Gate"));
+            Assert.Equal(new Vector3(5, 0, 0) + Offset, Node<GraphConversation>("Gate").transform.position);
+            Populate<WGLoot>(graph, t => t.Location = At(Cavern, "Gate"));
+            Populate<WGConversation>(graph, t => t.Location = At(ThisScene, "Nowhere"));
+            Assert.Single(Object.FindObjectsOfType<GraphLootNode>());
+            Assert.Single(Object.FindObjectsOfType<GraphConversation>());
+            Populate<WGOverrideSoundtrack>(graph, t => t.InScenes.Add(Cavern));
+            Populate<WGSpawnPrefabInScenes>(graph, t => t.Prefab = new GameObject("Decor"));
+            Populate<WGOverrideSoundtrack>(graph, t => { });
+            Assert.Single(Object.FindObjectsOfType<SoundtrackOverride>().Where(o => o.Priority == -int.MaxValue));
+            Assert.NotNull(GameObject.Find("Decor(Clone)"));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // Job 5
+        static DialogActivator Dialog()
+        {
+            var go = new GameObject("Dialog");
+            var line = go.AddComponent<DialogFactory>();
+            line.Character = Resources.Load<SpineCharacter>("Data/SpineCharacters/Eli");
+            line.LocalizedStringId = "dialog_hello";
+            return go.AddComponent<DialogActivator>();
+        }
+
+        static Animator Animate(GameObject go, string parameter)
+        {
+            var animator = go.AddComponent<Animator>();
+            animator.runtimeAnimatorController = new RuntimeAnimatorController { parameters = new[] { new AnimatorControllerParameter { name = parameter } } };
+            return animator;
+        }
+
+        [Fact]
+        public void ANodeShowsLockedCustomOrBasicArtFromItsWaypointsLenses()
+        {
+            var state = Get<WorldGraphState>(OpenLine());
+            var gate = state.GetWaypoint("Gate");
+            var far = state.GetWaypoint("Far");
+            int changes = 0;
+            far.OnNodeArtChanged += () => changes++;
+            var lockedAnim = Animate(far.gameObject, "IsLocked");
+            far.IsLocked = new AnimParameterSelector { Parent = lockedAnim, Name = "IsLocked" };
+            var start = state.GetWaypoint(Start).gameObject;
+            start.AddComponent<PlayerIsOnNodeObserver>().OnPlayerPresent = new AnimParameterSelector { Parent = Animate(start, "Here"), Name = "Here" };
+            var blocking = gate.gameObject.AddComponent<WaypointBlockingLens>();
+            var paint = gate.gameObject.AddComponent<WaypointMaterialLens>();
+            var materials = new[] { new Material() };
+            SetField(paint, "MaterialsToApply", materials);
+            EngineLoop.RunFrames(3);
+            Assert.True(far.LockedNodeArt.activeSelf && lockedAnim.GetBool("IsLocked"));
+            Assert.True(start.GetComponent<Animator>().GetBool("Here"));
+            Assert.False(far.NodeArt.activeSelf);
+            Assert.Equal(1, changes);
+            Assert.True(gate.CustomNodeArt.activeSelf);
+            Assert.Equal(materials, gate.CustomNodeArt.GetComponent<Renderer>().sharedMaterials);
+            blocking.enabled = false;
+            paint.enabled = false;
+            EngineLoop.RunFrames(3);
+            Assert.True(far.NodeArt.activeSelf && gate.NodeArt.activeSelf);
+            Assert.False(far.LockedNodeArt.activeSelf || gate.CustomNodeArt.activeSelf);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void AnObscuredNodeFadesItsArtAndReportsIt()
+        {
+            var graph = OpenLine();
+            Populate<WGConversation>(graph, t => t.Location = At(ThisScene, "Far"));
+            var node = Node<GraphConversation>("Far");
+            var fader = node.gameObject.AddComponent<GraphNodeVisibilityFader>();
+            var obscured = node.gameObject.AddComponent<GraphNodeObscuredObserver>();
+            Get<WorldGraphState>(graph).CreateLockNavigationLens("Gate");
+            EngineLoop.RunFrames(120);
+            Assert.True(obscured.IsObscured);
+            Assert.True(fader.FadeNumber > 0.99f);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void TalkingAtANodeCompletesItsElementOnceTheDialogIsRead()
+        {
+            var graph = OpenLine();
+            var dialog = Dialog();
+            Populate<WGConversation>(graph, t => { t.Location = At(ThisScene, "Far"); t.DialogPrefab = dialog; }, "Talk");
+            var node = Node<GraphConversation>("Far");
+            var marker = new GameObject("Speech bubble");
+            node.GetComponent<GraphNodeCompletionObserver>().ActiveWhenIncomplete.Add(marker);
+            node.StartConversation();
+            EngineLoop.RunFrames(2);
+            Assert.False(Stories.ObservableStory.GetStoryElementIsComplete("MainStory", "Talk"));
+            TestHost.Resolve<DialogQueue>().ConsumeCurrent();
+            EngineLoop.RunFrames(2);
+            Assert.True(Stories.ObservableStory.GetStoryElementIsComplete("MainStory", "Talk"));
+            Assert.False(marker.activeSelf);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void TakingLootPaysIntoTheInventoryAndShowsTheReportUnderASnapshotLock()
+        {
+            var graph = OpenLine();
+            var inventory = TestHost.Resolve<PlayerInventory>();
+            int coins = inventory.CoinBalance;
+            var node = Node<GraphLootNode>(Start);
+            node.ApplyLootBox();
+            EngineLoop.RunFrame();
+            Assert.Equal(coins + 100, inventory.CoinBalance);
+            Assert.True(Stories.ObservableStory.GetStoryElementIsComplete("MainStory", "MainStoryChest"));
+            Assert.False(graph.Observer.GetStoryElementIsComplete("MainStory", "MainStoryChest"));
+            var report = Object.FindObjectOfType<PopulateLootReport>();
+            Assert.Equal("+ 100", report.CoinText.text);
+            report.Next();
+            EngineLoop.RunFrames(2);
+            Assert.Null(Object.FindObjectOfType<PopulateLootReport>());
+            Assert.True(graph.Observer.GetStoryElementIsComplete("MainStory", "MainStoryChest"));
+            Assert.False(node.IsLootAvailable);
+            Assert.False(node.GetComponent<LootNodeAvailabilityObserver>().ActiveWhenIncomplete[0].activeSelf);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void ATransportCompletesTheStoryAndLoadsTheCavernOfItsLocale()
+        {
+            var graph = OpenLine();
+            Populate<WGEntryExit>(graph, t =>
+            {
+                t.GlobalWaypoint = Locale(ThisScene, "Gate");
+                t.EntranceLocation = Locale(Cavern, Start);
+                t.ExitLocation = At(ThisScene, "Far");
+            });
+            Node<GraphTransport>("Far").ExecuteTravel();
+            EngineLoop.RunFrames(5);
+            Assert.Equal(WGStoryState.Completed, Stories.ObservableStory.GetStoryState("MainStory"));
+            var pending = TestHost.Resolve<PendingWorldGraph>();
+            Assert.True(pending.PeekPendingLocale(out var locale));
+            Assert.Equal(new PlayerLocale("WorldGraph", "MainStory", "Gate", "Gate"), locale);
+            Assert.Equal(WGStoryState.InProgress, pending.PeekPendingSnapshot().GetStoryState("MainStory"));
+            Assert.Equal(1, TestHost.Resolve<SlugThreeSceneManager>().TotalTransitionsDuringSession);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void AFightNodeKeepsItsChosenCombatAndLoadsItAfterItsDialog()
+        {
+            var graph = OpenLine();
+            var encounter = Resources.Load<SlugThreeCombatEncounter>("Data/CombatEncounter/FirstSkirmish");
+            var dialog = Dialog();
+            Populate<WGCombatEncounter>(graph, t => { t.Location = At(ThisScene, "Gate"); t.Encounter = encounter; t.PreCombatDialog = dialog; }, "Fight");
+            var fight = Node<GraphCombatEncounter>("Gate");
+            Assert.Equal(new Vector3(5, 0, 0) + Offset, fight.transform.position);
+            using (var data = Stories.GetReadableStoryElement("MainStory", "Fight"))
+                Assert.True(data.TryReadInt("optionindex", out _) && data.TryReadInt("sceneindex", out _));
+            fight.StartEncounter();
+            EngineLoop.RunFrames(2);
+            Assert.Equal(0, TestHost.Resolve<SlugThreeSceneManager>().TotalTransitionsDuringSession);
+            TestHost.Resolve<DialogQueue>().ConsumeCurrent();
+            EngineLoop.RunFrames(2);
+            Assert.Equal(1, TestHost.Resolve<SlugThreeSceneManager>().TotalTransitionsDuringSession);
+            Assert.Same(fight.Encounter, TestHost.Resolve<PendingCombatEncounter>().PeekPendingEncounter());
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void AChapterNodeLabelsStartResumeOrReplay()
+        {
+            var graph = OpenLine();
+            Populate<WGChapterAndPatrol>(graph, t =>
+            {
+                t.ChapterId = new IDStory { name = "Chapter1" };
+                t.PatrolId = new IDStory { name = "Patrol1" };
+                t.StartLocation = Locale(ThisScene, "Gate");
+                t.Location = At(ThisScene, "Far");
+            });
+            var node = Node<GraphChapterAndPatrol>("Far");
+            var text = TestHost.Resolve<DALRARA.SwitchBlade.LocalizationTools.LocalizationService>();
+            EngineLoop.RunFrame();
+            Assert.Equal(text.GetLocalizedString("button_startChapter", "ui"), node.ChapterDescription.Description);
+            Stories.RecreateStory("Chapter1");
+            EngineLoop.RunFrame();
+            Assert.Equal(text.GetLocalizedString("button_resumeChapter", "ui"), node.ChapterDescription.Description);
+            Assert.False(node.ActiveWhenPatrol[0].activeSelf);
+            using (var s = Stories.GetCompletableStory("Chapter1")) s.CompleteStory();
+            EngineLoop.RunFrame();
+            Assert.Equal(text.GetLocalizedString("button_replayChapter", "ui"), node.ChapterDescription.Description);
+            Assert.True(node.ActiveWhenPatrol[0].activeSelf && node.ActiveWhenChapterComplete[0].activeSelf);
+            node.LoadPatrol();
+            EngineLoop.RunFrames(2);
+            Assert.True(TestHost.Resolve<PendingWorldGraph>().PeekPendingLocale(out var locale));
+            Assert.Equal("Patrol1", locale.StoryId);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void AlignToGroundHoldsOneFaderLensAcrossReenablesAndReleasesItWhenDestroyed()
+        {
+            TestHost.Start();
+            var art = new GameObject("Art", typeof(MeshRenderer));
+            var fader = art.AddComponent<ArtFader>();
+            fader.AddRenderer(art.GetComponent<MeshRenderer>());
+            var shadow = new GameObject("Shadow");
+            shadow.transform.SetParent(art.transform);
+            var align = shadow.AddComponent<AlignToGround>();
+            align.ArtFader = fader;
+            EngineLoop.RunFrame();
+            Assert.Equal(0f, art.GetComponent<MeshRenderer>().material.GetColor("_Color").a);
+            align.enabled = false;
+            align.enabled = true;
+            Object.Destroy(align);
+            EngineLoop.RunFrames(2);
+            Assert.Equal(1f, art.GetComponent<MeshRenderer>().material.GetColor("_Color").a);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // Job 6
+        [Fact]
+        public void ASplineReferenceForwardsQueriesAndRefreshEventsOfItsTarget()
+        {
+            TestHost.Start();
+            var spline = Line(0, 5, 10)[0].Spline;
+            var reference = new GameObject("Reference").AddComponent<CurvySplineReference>();
+            SetField(reference, "Spline", spline);
+            EngineLoop.RunFrame();
+            Assert.Equal(10f, reference.Length, 3);
+            Assert.True(reference.IsInitialized);
+            Assert.Equal(spline.Interpolate(0.3f), reference.Interpolate(0.3f));
+            Assert.Equal(0.5f, reference.GetNearestPointTF(new Vector3(5, 2, 0)), 3);
+            var refreshed = new List<CurvySplineBase>();
+            reference.OnRefresh.AddListener(e => refreshed.Add(e.Spline));
+            reference.enabled = true;
+            EngineLoop.RunFrame();
+            spline.transform.GetChild(2).position = new Vector3(20, 0, 0);
+            reference.Refresh();
+            Assert.Equal(new CurvySplineBase[] { reference }, refreshed);
+            Assert.Equal(20f, reference.Length, 3);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void ACurveSpawnerRecreatesItsPrefabsAlongTheSplineOnRefresh()
+        {
+            TestHost.Start();
+            var spline = Line(0, 10)[0].Spline;
+            var spawner = new GameObject("Fence").AddComponent<SplinalTapCurveSpawner>();
+            spawner.Spline = spline;
+            spawner.Spawn = new List<CurveSpawnerSequence> { new CurveSpawnerSequence { Prefab = new GameObject("Post"), Distance = 2 } };
+            spawner.WorldOffset = new Vector3(0, 1, 0);
+            EngineLoop.RunFrame();
+            spawner.enabled = true;
+            EngineLoop.RunFrame();
+            spline.Refresh();
+            Assert.Equal(5, spawner.transform.childCount);
+            for (int i = 0; i < 5; i++)
+            {
+                Assert.InRange(spawner.transform.GetChild(i).position.x, 2f * i, 2f * i + 0.25f);
+                Assert.Equal(1f, spawner.transform.GetChild(i).position.y, 3);
+            }
+            spline.transform.GetChild(1).position = new Vector3(4, 0, 0);
+            spline.Refresh();
+            Assert.Equal(2, spawner.transform.childCount);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void TheCurvyUtilitiesFlattenOutlineAndWalkASpline()
+        {
+            TestHost.Start();
+            var spline = Spline(new Vector3(0, 0, 1), new Vector3(5, 0, 3), new Vector3(5, 5, -2))[0].Spline;
+            CurvyExtensionUtility.AlignPositionsTo2D(spline);
+            Assert.All(spline.ControlPoints, cp => Assert.Equal(1f, cp.transform.position.z));
+            var outline = CurvyExtensionUtility.Create2DOutline(spline);
+            Assert.Equal(new Vector2(0, 0), outline[0]);
+            Assert.Equal(new Vector2(5, 5), outline[outline.Length - 1]);
+            Assert.False(CurvyExtensionUtility.IsClosed(spline));
+            float tf = 0;
+            int direction = 1;
+            var corner = spline.MoveByAngleAlgorithm(ref tf, ref direction, 45, CurvyClamping.Clamp, 0.001f, false);
+            Assert.InRange(tf, 0.01f, 0.99f);
+            Assert.Equal(spline.Interpolate(tf), corner);
+            spline.MoveByAngleAlgorithm(ref tf, ref direction, 720, CurvyClamping.Clamp, 0.001f, true);
+            Assert.Equal(1f, tf);
+        }
+
+        [Fact]
+        public void ARegeneratorIsRemadeOnlyForANewParent()
+        {
+            TestHost.Start();
+            var owner = new GameObject("Owner");
+            Regenerator<int> regenerator = null;
+            Assert.True(Regenerator<int>.UpdateInfo(owner, ref regenerator, 1));
+            var first = regenerator;
+            Assert.False(Regenerator<int>.UpdateInfo(owner, ref regenerator, 2));
+            Assert.Same(first, regenerator);
+            Assert.True(Regenerator<int>.UpdateInfo(new GameObject("Other"), ref regenerator, 2));
+            Assert.NotSame(first, regenerator);
+            Regenerator<int>.CleanUp(ref regenerator);
+            Assert.True(regenerator == null);
         }
     }
 }

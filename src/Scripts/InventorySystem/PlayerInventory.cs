@@ -34,6 +34,7 @@ public class PlayerInventory : IPersistent
             FirstTimeSetup();
         }
 
+        PersistentDataManager.Instance.Add(this);
         PersistentSave();
     }
 
@@ -238,7 +239,7 @@ public class PlayerInventory : IPersistent
         }
         else
         {
-            return AddRandomSlugToInventory(maxPowerRating, rarity);
+            return AddRandomSlugToInventory(powerRating, rarity);
         }
 
         return slugInstance;

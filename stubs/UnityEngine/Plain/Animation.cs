@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class RuntimeAnimatorController : Object { }
+	public class RuntimeAnimatorController : Object { public AnimatorControllerParameter[] parameters = new AnimatorControllerParameter[0]; }
 
 	public class AnimatorControllerParameter
 	{
@@ -27,7 +27,7 @@ namespace UnityEngine
 
 		public bool isInitialized { get { return runtimeAnimatorController != null; } }
 		public int layerCount { get { return runtimeAnimatorController != null ? 1 : 0; } }
-		public AnimatorControllerParameter[] parameters { get { return new AnimatorControllerParameter[0]; } }
+		public AnimatorControllerParameter[] parameters { get { return runtimeAnimatorController != null ? runtimeAnimatorController.parameters : new AnimatorControllerParameter[0]; } }
 
 		internal static int Hash(string name) { return name == null ? 0 : name.GetHashCode(); }
 

@@ -100,8 +100,6 @@ public class CombatEncounter : SwitchBladeInitializableBehaviour, IDestroying, I
             DeckReplenishOverride = constants.DrawFromDiscardPile;
         }
 
-        DeckReplenishOverride = true;
-
 
 
         var soundtrack = constants.DefaultSoundtrack;

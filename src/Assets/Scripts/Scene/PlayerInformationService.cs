@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class PlayerInformationService
+public class PlayerInformationService : IPersistent
 {
 	public PlayerInformationService(WorldConstants constants)
 	{
@@ -20,6 +20,7 @@ public class PlayerInformationService
 				Locale = new PlayerLocale(sceneId, storyId, entranceWaypoint, currentWaypoint);
 			}
 		}
+		PersistentDataManager.Instance.Add(this, true);
 	}
 
 	public PlayerLocale Locale { get; private set; }

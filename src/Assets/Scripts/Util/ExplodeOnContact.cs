@@ -49,7 +49,7 @@ public class ExplodeOnContact : SwitchBladeBehaviour, IShotHitTargetDispatcher
             }
         }
 
-        var barrier = other.InjectResolveType<IBarrier>();
+        var barrier = other.InjectResolveType<IBarrier>(true);
         if (barrier != null)
         {
            Explode(other, barrier.DestroyOnContact);

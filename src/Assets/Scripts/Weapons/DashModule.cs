@@ -35,10 +35,10 @@ public class DashModule : SwitchBladeInitializableBehaviour
     {
         DeactivatePendingKick();
 
-        KickDeferred = new Deferred();
+        var kick = KickDeferred = new Deferred();
         KickDeferred.DebugObject = "Dash Module Pending Kick";
         var lens = State.QueueInterstitialActionForCurrentRound(new QueuedKick{ TriggerKick = TriggerKick, Deferred = KickDeferred});
-        KickDeferred.Always(lens.Finish);
+        kick.Always(lens.Finish);
     }
 
     public void DeactivatePendingKick()
@@ -93,7 +93,7 @@ public class DashModule : SwitchBladeInitializableBehaviour
     public void TriggerKick()
     {
         var scaleFactor = Constants.ForceScalingByCharacterMass.Evaluate(Rig.PhysicalHPModuleInfo.BaseMassSquared);
-        KickFactory.Create(new SpawnableKick.SpawnableKickConfig(Rig, Constants.KickRadius, Constants.BaseKickImpulse/scaleFactor));
+        KickFactory.Create(new SpawnableKick.SpawnableKickConfig(Rig, Constants.KickRadius, Constants.BaseKickImpulse*scaleFactor));
         DeactivatePendingKick();
     }
 }

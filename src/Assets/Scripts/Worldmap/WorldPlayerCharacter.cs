@@ -662,7 +662,7 @@ public class WorldPlayerCharacter : SwitchBladeInitializableBehaviour
 				// don't run back to the start you're trying to go!
 				if(pPrevious.connections[i].Walkable && pPrevious.connections[i] != pTerminus)
 				{
-					Vector3 candiDir = (Vector3)pPrevious.connections[i].position - (Vector3)pTerminus.position;
+					Vector3 candiDir = (Vector3)pPrevious.connections[i].position - (Vector3)pPrevious.position;
 					float candiIntention =Vector3.Dot(candiDir.normalized, direction);
 					if(candidate == null || candiIntention > candiDirection)
 					{

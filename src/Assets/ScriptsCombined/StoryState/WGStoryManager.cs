@@ -50,6 +50,7 @@ public class WGStoryManager : IWGReadableStoryProvider
                         if (jsonDecoded.TryGetValue("IsComplete", out obj) && obj is bool && (bool)obj)
                         {
                             story.CompleteStory();
+                            mutableStoryInstance.NumStoryCompletions[entry.Key]--; // already counted in the saved NumStoryCompletions
                         }
                         if (jsonDecoded.TryGetValue("CompletedElements", out obj) && obj is IEnumerable<System.Object>)
                         {

@@ -1,14 +1,16 @@
 using System;
 using System.Linq;
 using DALRARA.SwitchBlade;
+using DALRARA.SwitchBlade.Util.Lenses;
 using DALRARA.SwitchBlade.Util.Promise;
 using UnityEngine;
 
 // The physical body of a combatant. It moves through its KinematicsModule, slides to a halt under its
 // friction, holds its hitpoints, takes the knockback of the shots it fires and of the damage it receives,
-// and dashes. Its death begins when its hitpoints run out and is finished once the body has come to rest.
+// and dashes. Friction and bounce lenses multiply its friction and the bounce of its collisions. Its death begins when its hitpoints run out and is finished once the body has come to rest.
 public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate, IPhysicsActor,
-    IPropertySource<HPModule>, IPropertySource<IPhysicalHPModule>, IPropertySource<IKnockbackTarget>
+    IPropertySource<HPModule>, IPropertySource<IPhysicalHPModule>, IPropertySource<IKnockbackTarget>,
+    IPropertySource<ILensFactory<FrictionLens>>, IPropertySource<ILensFactory<BounceLens>>
 {
     public float Friction = 1f;
 
@@ -17,6 +19,8 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
     private Collider Shape;
     private HPModule HP;
     private PhysicalHPModule PhysicalHP;
+    private LensManager<FrictionLens, float> FrictionLenses = new LensManager<FrictionLens, float>(1f);
+    private LensManager<BounceLens, float> BounceLenses = new LensManager<BounceLens, float>(1f);
     private Deferred DeathBegun = new Deferred();
     private Deferred<PlayerDeathOutcome> DeathFinished = new Deferred<PlayerDeathOutcome>();
 
@@ -99,7 +103,7 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
         Initialize();
         var velocity = impulse / Body.mass;
         velocity.y = 0f;
-        return velocity.sqrMagnitude / (2f * Friction * -Physics.gravity.y);
+        return velocity.sqrMagnitude / (2f * Friction * Multiplier(FrictionLenses) * -Physics.gravity.y);
     }
 
     public Vector3 CalculateNearestGroundPosition(Vector3 position)
@@ -137,7 +141,7 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
         {
             var sliding = Body.velocity;
             sliding.y = 0f;
-            var slowdown = Friction * -Physics.gravity.y * Time.fixedDeltaTime;
+            var slowdown = Friction * Multiplier(FrictionLenses) * -Physics.gravity.y * Time.fixedDeltaTime;
             Kinematics.ApplyRawVelocityChange(-Vector3.ClampMagnitude(sliding, slowdown));
         }
 
@@ -147,6 +151,28 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
         }
     }
 
+    // A bounce lens sends the body back off what it hits, its speed into the contact scaled by the lenses' multipliers.
+    void OnCollisionEnter(Collision collision)
+    {
+        if (!IsInitialized || BounceLenses.Lenses.Count == 0 || collision.contacts.Length == 0)
+        {
+            return;
+        }
+        var normal = collision.contacts[0].normal;
+        var into = Vector3.Dot(Body.velocity, normal);
+        if (into < 0f)
+        {
+            Kinematics.ApplyRawVelocityChange(-normal * into * (1f + Multiplier(BounceLenses)));
+        }
+    }
+
+    private static float Multiplier(ILensManagerWithDataType<float> lenses)
+    {
+        return lenses.Lenses.Aggregate(1f, (product, lens) => product * lens.Data);
+    }
+
+    public bool TryGetProperty(out ILensFactory<FrictionLens> result) { result = FrictionLenses; return true; }
+    public bool TryGetProperty(out ILensFactory<BounceLens> result) { result = BounceLenses; return true; }
     public bool TryGetProperty(out HPModule result) { Initialize(); result = HP; return true; }
     public bool TryGetProperty(out IPhysicalHPModule result) { Initialize(); result = PhysicalHP; return true; }
     public bool TryGetProperty(out IKnockbackTarget result) { result = KinematicsModule; return true; }

@@ -14,6 +14,7 @@ public class WorldGraphState : MonoBehaviour, IWorldGraphNodeSelectionDelegate
     [SwitchBladeInject] private ISwitchBladeObjectFactory<string, Vector3, WorldGraphNode> NodeFactory;
     [SwitchBladeInject] private ISwitchBladeObjectFactory<Vector3, WorldPlayerCharacter> PlayerFactory;
     [SwitchBladeInject] private WGStory.Factory StoryFactory;
+    [SwitchBladeInject] private WorldConstants Constants;
 
     Dictionary<string, WorldGraphNode> Nodes = new Dictionary<string, WorldGraphNode>();
     Dictionary<string, LensManager<Lens>> NavigationLocks = new Dictionary<string, LensManager<Lens>>();
@@ -22,6 +23,7 @@ public class WorldGraphState : MonoBehaviour, IWorldGraphNodeSelectionDelegate
     string SelectedWaypoint;
     bool IsRefreshingBlockingInfo;
     bool IsReady;
+    float ReadyTime;
 
     WorldGraphUpdatableData BlockingInfo
     {
@@ -68,6 +70,9 @@ public class WorldGraphState : MonoBehaviour, IWorldGraphNodeSelectionDelegate
             .Fail(e => Debug.LogError(e.Message))
             .Always(() => {
                 IsRefreshingBlockingInfo = false;
+                if (!IsReady) {
+                    ReadyTime = Time.time;
+                }
                 IsReady = true;
             });
     }
@@ -82,8 +87,8 @@ public class WorldGraphState : MonoBehaviour, IWorldGraphNodeSelectionDelegate
         }
         UpdateSelectedWaypoint();
 
-        // The map opened on the story as it was before the last scene; now show it as it is.
-        if (Graph.NeedsTransitionToCurrentStoryState()) {
+        // The map opened on the story as it was before the last scene; after a moment, show it as it is.
+        if (Graph.NeedsTransitionToCurrentStoryState() && Time.time - ReadyTime >= Constants.WorldGraphStoryUpdateDelay) {
             Graph.TransitionToCurrentStoryState();
         }
     }

@@ -2,14 +2,15 @@ using DALRARA.SwitchBlade.Util.Promise;
 
 namespace DALRARA.SwitchBlade.UpsightServiceUtils
 {
-    // Fetches and shows Upsight placement content, starting Upsight first.
+    // Fetches and shows Upsight placement content, starting Upsight first; hands the rewards Upsight unlocks to the rewards processor.
     public class UpsightMarketService : IUpsightMarketService
     {
         private UpsightService Upsight;
 
-        public UpsightMarketService(UpsightService upsight)
+        public UpsightMarketService(UpsightService upsight, IUpsightRewardsProcessor rewards)
         {
             Upsight = upsight;
+            global::Upsight.onRewardUnlocked += rewards.ProcessReward;
         }
 
         public bool HasAvailablePlacementContent(string placement)

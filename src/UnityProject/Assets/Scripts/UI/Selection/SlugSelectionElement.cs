@@ -294,10 +294,8 @@ public class SlugSelectionElement : SwitchBladeInitializableBehaviour, ISlugUIEl
 
         public SlugSelectionElement Create(SlugObject info)
         {
-            var gameObject = PrefabFactory.InstantiateBlankGameObject(info.Slug.name);
-            var result = gameObject.AddComponent<SlugSelectionElement>();
-
-            Resources.Load("ProgrammerPrefabs/Store/SlugSelectionItem");
+            var result = PrefabFactory.Instantiate(Resources.Load<SlugSelectionElement>("ProgrammerPrefabs/Store/SlugSelectionItem"));
+            result.GiveSlugInfo(info);
 
             return result;
         }

@@ -39,7 +39,7 @@ public class SlugSelectionZenjectInstaller : Installer
 
                 var popup = GameObject.Instantiate(Resources.Load<GameObject>("UI/SlugInfoPopup"));
                 popup.InitializeChildren();
-                return popup.GetComponentInChildren<SlugInfoDisplay>();
+                return popup.GetComponentInChildren<SlugInfoDisplay>(true);
             });
     }
 }

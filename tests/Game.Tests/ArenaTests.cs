@@ -1,0 +1,175 @@
+using System.Collections.Generic;
+using DALRARA.SwitchBlade;
+using DALRARA.SwitchBlade.Util.Promise;
+using UnityEngine;
+using Xunit;
+using Zenject;
+
+namespace Game.Tests
+{
+    [Collection("Engine")]
+    public class ArenaTests
+    {
+        static T Zone<T>(Component encounter, Vector3 at, float radius) where T : Component
+        {
+            var zone = ShotTests.Under<SphereCollider>(encounter, typeof(T).Name);
+            zone.isTrigger = true;
+            zone.radius = radius;
+            zone.transform.position = at;
+            return zone.gameObject.AddComponent<T>();
+        }
+
+        static PhysicsRig FloatingRig(Component encounter, Vector3 at)
+        {
+            var rig = ShotTests.Rig(encounter, at);
+            rig.GetComponent<Rigidbody>().useGravity = false;
+            return rig;
+        }
+
+        [Fact]
+        public void ForceEmitterPushesCharactersInsideItsZone()
+        {
+            var encounter = AITests.Skirmish();
+            var characters = Object.FindObjectsOfType<FriendlyCharacter>();
+            var inside = characters[0].GetComponent<PhysicsRig>();
+            var outside = characters[1].GetComponent<PhysicsRig>();
+            var emitter = Zone<ForceEmitter>(encounter, inside.transform.position - new Vector3(0, 0, 2.5f), 5);
+            emitter.effectiveRadius = 5;
+            emitter.emitMode = ForceEmitMode.AbsoluteDirection;
+            emitter.emissionType = ForceEmissionType.Acceleration;
+            outside.transform.position = emitter.transform.position + new Vector3(0, 0, -8);
+            EngineLoop.RunFrame();
+            emitter.SendMessage("OnTriggerEnter", inside.GetComponent<Collider>());
+            emitter.SendMessage("OnTriggerEnter", outside.GetComponent<Collider>());
+            var touching = new List<PhysicsRig>();
+            emitter.GetComponent<PhysicsRigContactSensor>().ListPlayersTouching(touching);
+            Assert.Equal(new[] { inside, outside }, touching);
+            EngineLoop.RunFrame();
+
+            Assert.True(inside.CurrentVelocity.z > 0);
+            Assert.Equal(0f, inside.CurrentVelocity.x);
+            Assert.Equal(0f, outside.CurrentVelocity.z);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void ExplosionKnocksBackWhatEntersThenLingersOut()
+        {
+            var encounter = ShotTests.Fight();
+            var state = encounter.InjectResolveType<CombatState>();
+            var explosion = Zone<Explosion>(encounter, Vector3.zero, 3);
+            explosion.LingerSeconds = 0.2f;
+            var rig = FloatingRig(encounter, new Vector3(2, 0, 0));
+            var hits = new List<Collider>();
+            explosion.OnShotHitTarget.AddListener(hits.Add);
+            EngineLoop.RunFrame();
+            Assert.True(state.AnyInterstitialLensesExist);
+            explosion.SendMessage("OnTriggerEnter", rig.GetComponent<Collider>());
+
+            Assert.Equal(new[] { rig.GetComponent<Collider>() }, hits);
+            Assert.True(rig.CurrentVelocity.x > 0 && rig.CurrentVelocity.y > 0);
+            EngineLoop.RunFrames(20);
+            Assert.True(explosion == null);
+            Assert.False(state.AnyInterstitialLensesExist);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void TimedEffectsRemoveThemselvesAndLeaveTheirAfterEffect()
+        {
+            var encounter = ShotTests.Fight();
+            var smoke = new GameObject("Smoke");
+            var effect = ShotTests.Under<DestroyAfterTimeElapsed>(encounter, "Flame");
+            effect.TimeLength = 0.1f;
+            effect.transform.position = new Vector3(1, 0, 2);
+            effect.gameObject.AddComponent<InstantiateOnDestroy>().Prefab = smoke;
+            EngineLoop.RunFrames(3);
+            Assert.True(effect != null);
+            EngineLoop.RunFrames(5);
+
+            Assert.True(effect == null);
+            Assert.Equal(new Vector3(1, 0, 2), GameObject.Find("Smoke(Clone)").transform.position);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void OnActionRespondersChangeTheContactedCharacter()
+        {
+            var encounter = AITests.Skirmish();
+            var character = Object.FindObjectOfType<FriendlyCharacter>();
+            var contact = new Deferred();
+            var wrapper = new ZenjectSwitchBladeComponentWrapper(character, new TypeValuePair(typeof(IPromise), contact));
+            var tracker = wrapper.Resolve<ICharacterTracker>();
+            var team = character.CurrentState;
+            var responders = new GameObject("Trap");
+
+            tracker.ModifyMoves(-9);
+            responders.AddComponent<OnActionGiveMoves>().DispatchEvent(wrapper);
+            Assert.Equal(1, tracker.RemainingMoves);
+            responders.AddComponent<OnActionDisableShooting>().DispatchEvent(wrapper);
+            responders.AddComponent<OnActionImmobilizeTarget>().DispatchEvent(wrapper);
+            var friction = responders.AddComponent<OnActionModifyFriction>();
+            friction.DispatchEvent(wrapper);
+            var state = encounter.InjectResolveType<CombatState>().StateForCharacter(character).Resources;
+            Assert.True(state.ShootingIsDisabled && state.MovementIsDisabled);
+            Assert.True(character.GetComponent<Rigidbody>().isKinematic);
+
+            contact.Resolve();
+            Assert.False(state.ShootingIsDisabled || state.MovementIsDisabled);
+            Assert.False(character.GetComponent<Rigidbody>().isKinematic);
+
+            var mana = team.CurrentMana;
+            responders.AddComponent<GainTemporaryManaOnAction>().DispatchEvent(wrapper);
+            Assert.True(team.CurrentMana > mana);
+            var hand = team.Deck.CardsInHand.Count;
+            responders.AddComponent<OnActionRedrawHand>().DispatchEvent(wrapper);
+            Assert.Equal(hand, team.Deck.CardsInHand.Count);
+            responders.AddComponent<OnActionRedrawHand>().DispatchEvent(new ZenjectSwitchBladeComponentWrapper(responders.transform));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void SlingZoneRelaunchesAMovingCharacterThenGoes()
+        {
+            var encounter = AITests.Skirmish();
+            var rig = Object.FindObjectOfType<FriendlyCharacter>().GetComponent<PhysicsRig>();
+            var zone = Zone<SlingZone>(encounter, rig.transform.position, 2);
+            var kill = zone.gameObject.AddComponent<KillArea>();
+            EngineLoop.RunFrame();
+            rig.GetComponent<Rigidbody>().velocity = new Vector3(3, 0, 0);
+            zone.SendMessage("OnTriggerEnter", rig.GetComponent<Collider>());
+            Assert.Equal(new[] { rig.gameObject }, kill.Touching);
+            EngineLoop.RunFrame();
+
+            Assert.True(rig.CurrentVelocity.y > 0);
+            Assert.True(zone == null);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void DamageDrainAndRestoreResponders()
+        {
+            var encounter = AITests.Skirmish();
+            var character = Object.FindObjectOfType<FriendlyCharacter>();
+            var wrapper = new ZenjectSwitchBladeComponentWrapper(character);
+            var hp = wrapper.Resolve<HPModule>();
+            var tracker = wrapper.Resolve<ICharacterTracker>();
+            var trap = ShotTests.Under<DamagePlayerOnAction>(encounter, "Trap");
+            trap.Damage = 1;
+            trap.DispatchEvent(wrapper);
+            Assert.Equal(hp.MaxHits - 1, hp.RemainingHits);
+
+            var drain = trap.gameObject.AddComponent<OnActionDrainTarget>();
+            drain.movesToDrain = 1;
+            drain.DispatchEvent(wrapper);
+            Assert.Equal(0, tracker.RemainingMoves);
+
+            var restore = trap.gameObject.AddComponent<OnActionRestorePlayer>();
+            restore.restorationMode = RestorationMode.Everything;
+            restore.DispatchEvent(wrapper);
+            Assert.Equal(hp.MaxHits, hp.RemainingHits);
+            Assert.Equal(tracker.MaxMoves, tracker.RemainingMoves);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    }
+}

@@ -1,0 +1,155 @@
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("Engine")]
+    public class CollectionTests
+    {
+        internal static void Set(object target, string field, object value) =>
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+
+        internal static T UI<T>(string name, Transform parent) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent);
+            return go.AddComponent<T>();
+        }
+
+        // The Camp scene as loading it would: its root, the navigation bar and the collection screen.
+        internal static SelectionToggleManager Camp(PlayerInventory inventory, int extraIdentified, int unidentified)
+        {
+            var slug = Resources.Load<Slug>("Data/Slugs/Slug/Infurnus");
+            for (int i = 0; i < extraIdentified + unidentified; i++)
+                inventory.AddSlugToInventory(new SlugObject(slug, inventory.OwnedSlugInstances[0].Powers, "Novice", 1000, i < extraIdentified, (Rarity)(i % 3)));
+            SceneManager.LoadScene("Camp");
+            var camp = new GameObject("Camp").AddComponent<Camp>();
+            UI<NavigationBar>("NavigationBar", camp.transform);
+            var manager = UI<SelectionToggleManager>("Collection", camp.transform);
+            Set(manager, "PageNumberText", UI<Text>("Page", manager.transform));
+            Set(manager, "SlugEquippedNumberText", UI<Text>("Equipped", manager.transform));
+            Set(manager, "PrevButton", UI<Button>("Prev", manager.transform));
+            Set(manager, "NextButton", UI<Button>("Next", manager.transform));
+            manager.Rows = new[] { new GameObject("Row0"), new GameObject("Row1") };
+            foreach (var row in manager.Rows) row.transform.SetParent(manager.transform);
+            EngineLoop.RunFrames(2);
+            return manager;
+        }
+
+        static string Text(SelectionToggleManager m, string field) => ((Text)typeof(SelectionToggleManager).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(m)).text;
+        static SlugSelectionElement[] Elements(SelectionToggleManager m) => m.GetComponentsInChildren<SlugSelectionElement>();
+
+        [Fact]
+        public void CollectionPagesFiltersAndSorts()
+        {
+            TestHost.Boot();
+            var inventory = TestHost.Resolve<PlayerInventory>();
+            var m = Camp(inventory, 10, 2);
+            Assert.Equal(8, Elements(m).Length);
+            Assert.Equal("1/2", Text(m, "PageNumberText"));
+            Assert.Equal("2/4", Text(m, "SlugEquippedNumberText"));
+            Assert.Equal(4, m.Rows[0].transform.childCount);
+            Assert.Equal(new[] { "Frostcrawler", "Infurnus" }, Elements(m).Select(e => e.Slug.name).Distinct());
+            m.NextPage();
+            m.NextPage();
+            EngineLoop.RunFrame();
+            Assert.Equal("2/2", Text(m, "PageNumberText"));
+            Assert.Equal(4, Elements(m).Length);
+            m.ChangeViewNumber();
+            m.PreviousPage();
+            EngineLoop.RunFrame();
+            Assert.Equal(10, Elements(m).Length);
+            m.ChangeSort();
+            EngineLoop.RunFrame();
+            Assert.Equal(Rarity.Rare, Elements(m)[0].SlugInstance.Rarity);
+
+            m.ShowEquippedOnlyToggle();
+            EngineLoop.RunFrame();
+            Assert.Equal(2, Elements(m).Length);
+            m.UnboxModeToggle();
+            EngineLoop.RunFrame();
+            Assert.Equal(SelectionToggleManager.Filter.NotIdentified, m.SelectionFilter);
+            Assert.True(Elements(m).All(e => !e.SlugInstance.Identified && !e.InfoBadge.activeSelf));
+            m.ChangeUnboxMode(false);
+            m.ReleaseModeToggle();
+            EngineLoop.RunFrame();
+            Assert.True(Elements(m).All(e => e.OverlayRelease.activeSelf));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    
+        [Fact]
+        public void EquipsUpToLoadoutLimitThenPopupShowsEquipped()
+        {
+            TestHost.Boot();
+            var inventory = TestHost.Resolve<PlayerInventory>();
+            var m = Camp(inventory, 3, 0);
+            var free = Elements(m).Where(e => !inventory.IsEquippedSlug(e.SlugInstance)).ToArray();
+            var changes = 0;
+            free[0].OnEquippedChanged.AddListener(v => changes++);
+            free[0].OnToggled(true);
+            free[1].OnToggled(true);
+            Assert.Equal(1, changes);
+            Assert.Equal("4/4", Text(m, "SlugEquippedNumberText"));
+            Assert.Equal("SlugSelectIdle", free[0].SlugImage.GetComponentInChildren<SkeletonAnimation>().AnimationName);
+
+            free[2].OnToggled(true);
+            Assert.False(inventory.IsEquippedSlug(free[2].SlugInstance));
+            Assert.False(free[2].GetComponentInChildren<Toggle>().isOn);
+            var popup = Object.FindObjectOfType<ConfirmationPopup>();
+            Assert.False(popup.ButtonCancel.gameObject.activeSelf);
+            popup.Accept();
+            EngineLoop.RunFrame();
+            Assert.Equal(SelectionToggleManager.Filter.EquippedOnly, m.CurrentFilter);
+            Assert.Equal(4, Elements(m).Length);
+            Assert.Null(Object.FindObjectOfType<ConfirmationPopup>());
+
+            Elements(m)[0].OnToggled(false);
+            Assert.Equal("3/4", Text(m, "SlugEquippedNumberText"));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void IdentifyRevealsAndReleaseNeedsConfirmation()
+        {
+            TestHost.Boot();
+            var inventory = TestHost.Resolve<PlayerInventory>();
+            var m = Camp(inventory, 0, 1);
+            var unbox = UI<BeginSlugUnboxingProcedure>("Unbox", m.transform);
+            unbox.gameObject.AddComponent<Button>();
+            EngineLoop.RunFrame();
+            unbox.ShowBoxedSlugs();
+            EngineLoop.RunFrame();
+            var box = Elements(m).Single();
+            Assert.True(box.OverlayUnidentified.activeSelf);
+            box.OnClick();
+            Assert.True(box.SlugInstance.Identified);
+            Assert.Equal("BoxUnlock", box.SlugImage.GetComponentInChildren<SkeletonAnimation>().AnimationName);
+            EngineLoop.RunFrames(70);
+            Assert.True(box.NewBadge.activeSelf && box.InfoBadge.activeSelf && !box.OverlayUnidentified.activeSelf);
+            Assert.Equal(0, inventory.NumberOfUnidentifiedSlugs());
+            unbox.ShowBoxedSlugs();
+            Assert.False(unbox.GetComponent<Button>().interactable);
+            EngineLoop.RunFrame();
+            var shown = Elements(m).Single(e => e.SlugInstance == box.SlugInstance);
+            Assert.True(shown.NewBadge.activeSelf);
+
+            int owned = inventory.OwnedSlugInstances.Count;
+            shown.Release();
+            Assert.Equal(owned, inventory.OwnedSlugInstances.Count);
+            var popup = Object.FindObjectOfType<ConfirmationPopup>();
+            popup.Close();
+            EngineLoop.RunFrame();
+            Assert.Equal(owned, inventory.OwnedSlugInstances.Count);
+            shown.Release();
+            Object.FindObjectOfType<ConfirmationPopup>().Accept();
+            EngineLoop.RunFrame();
+            Assert.DoesNotContain(box.SlugInstance, inventory.OwnedSlugInstances);
+            Assert.Equal(owned - 1, Elements(m).Length);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    }
+}
