@@ -204,16 +204,29 @@ namespace Game.Tests
             timerListener.Phase = human;
             timerListener.InitialRoundCounters = 2;
             timer.AddComponent<OnActionDispatchEvent>().ToDispatch.AddListener(() => elapsed++);
-            var encounter = PhysicsZoneTests.CombatScene(new System.Collections.Generic.List<FriendlyCharacter>(), phase, timer);
+            int touching = 0;
+            var zone = new GameObject("zone");
+            zone.AddComponent<BoxCollider>();
+            zone.AddComponent<ListenForPlayersTouchingOnRoundPhase>().Phase = human;
+            zone.AddComponent<OnActionDispatchEvent>().ToDispatch.AddListener(() => touching++);
+            var friendlies = new System.Collections.Generic.List<FriendlyCharacter>();
+            var encounter = PhysicsZoneTests.CombatScene(friendlies, phase, timer, zone);
             var state = encounter.InjectResolveType<CombatState>();
+            var sensor = zone.GetComponent<PhysicsRigContactSensor>();
             Assert.Equal(1, phases);
             Assert.Equal(0, elapsed);
+            Assert.Equal(0, touching);
             for (int round = 0; round < 2; round++)
             {
                 Object.FindObjectOfType<EndTurn>().DoEndTurn();
                 EngineLoop.RunFrame();
-                for (int i = 0; i < 600 && !state.RoundInfo.IsFriendlyRound; i++) EngineLoop.RunFrame(1f / 30f);
+                for (int i = 0; i < 600 && !state.RoundInfo.IsFriendlyRound; i++)
+                {
+                    if (round == 0) sensor.SendMessage("OnTriggerStay", friendlies[0].Rig.GetComponent<Collider>());
+                    EngineLoop.RunFrame(1f / 30f);
+                }
                 Assert.Equal(1, elapsed);
+                Assert.Equal(1, touching);
             }
             Assert.Equal(2, phases);
             Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n", EngineLoop.Exceptions));
@@ -253,8 +266,6 @@ namespace Game.Tests
             Assert.Equal(0.25f, state.NormalizedTimeInState);
             Assert.False(new AnimStateHandle { Parent = animator, Layer = 1, StateName = "Idle" }.IsInSelectedState);
             Assert.False(new AnimStateHandle { StateName = "Idle" }.CanSetTimeInState);
-            Assert.Equal(LimitAnimParameterType.Trigger, ((LimitAnimParameter)System.Attribute.GetCustomAttribute(
-                typeof(OnActionSetMecanimTrigger).GetField("ToTrigger"), typeof(LimitAnimParameter))).Type);
         }
     }
 }

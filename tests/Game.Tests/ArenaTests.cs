@@ -125,6 +125,12 @@ namespace Game.Tests
             responders.AddComponent<OnActionRedrawHand>().DispatchEvent(wrapper);
             Assert.Equal(hand, team.Deck.CardsInHand.Count);
             responders.AddComponent<OnActionRedrawHand>().DispatchEvent(new ZenjectSwitchBladeComponentWrapper(responders.transform));
+            var deck = team.Deck.CardsInDeck.Count;
+            responders.AddComponent<OnActionDrawCards>().DispatchEvent(wrapper);
+            Assert.Equal(deck - 1, team.Deck.CardsInDeck.Count);
+            responders.transform.position = new Vector3(5, 0, 5);
+            responders.AddComponent<OnActionSnapToPoint>().DispatchEvent(wrapper);
+            Assert.Equal(new Vector3(5, 0, 5), character.transform.position);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -169,6 +175,50 @@ namespace Game.Tests
             restore.DispatchEvent(wrapper);
             Assert.Equal(hp.MaxHits, hp.RemainingHits);
             Assert.Equal(tracker.MaxMoves, tracker.RemainingMoves);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void ObjectEmitterThrowsTrackedCopiesThatAnActionClears()
+        {
+            var encounter = ShotTests.Fight();
+            var ember = FloatingRig(encounter, new Vector3(0, -50, 0));
+            var emitter = ShotTests.Under<SlugEffectTracker>(encounter, "Volcano").gameObject.AddComponent<ObjectEmitter>();
+            emitter.prefabToEmit = ember.gameObject;
+            emitter.copiesToEmit = 2;
+            emitter.yEmitForce = 3;
+            emitter.invocationPeriod = 0.05f;
+            EngineLoop.RunFrames(12);
+
+            var copies = System.Array.FindAll(Object.FindObjectsOfType<SlugEffectTracker>(), t => t.name.StartsWith("Rig(Clone)"));
+            Assert.Equal(2, copies.Length);
+            Assert.Equal(3f, copies[0].GetComponent<Rigidbody>().velocity.y, 3);
+            Assert.True(emitter == null);
+            new GameObject("Cleanse").AddComponent<OnActionClearSlugEffect>().DispatchEvent(new ZenjectSwitchBladeComponentWrapper(copies[0]));
+            EngineLoop.RunFrame();
+            Assert.True(copies[0] == null);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void ZigZagTailPushesTheHitTargetAwayFromTheShooter()
+        {
+            var encounter = AITests.Skirmish();
+            var enemy = Object.FindObjectOfType<AICharacter>();
+            var shooter = encounter.InjectResolveType<CombatSelectionController>().SelectedPlayer;
+            enemy.gameObject.AddComponent<TrySelectTargetOnClick>();
+            EngineLoop.RunFrame();
+            enemy.GetComponent<TrySelectTargetOnClick>().OnPointerClick(null);
+            var shot = System.Array.Find(Object.FindObjectsOfType<KinematicSpawnableShot>(), s => s.gameObject.activeInHierarchy);
+            var tail = ShotTests.Under<ZigZagPush>(shot, "Tail");
+            tail.Damage = 1;
+            var hp = new ZenjectSwitchBladeComponentWrapper(enemy).Resolve<HPModule>();
+            var hits = hp.RemainingHits;
+
+            tail.DispatchEvent(new ZenjectSwitchBladeComponentWrapper(enemy));
+            Assert.Equal(hits - 1, hp.RemainingHits);
+            var away = enemy.transform.position - shooter.transform.position;
+            Assert.True(Vector3.Dot(enemy.GetComponent<PhysicsRig>().CurrentVelocity, away) > 0);
             Assert.Empty(EngineLoop.Exceptions);
         }
     }

@@ -112,6 +112,41 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ConfigFlagsLetTheLayerAboveAbsorbABaseMoveAndKeepTheCameraMovingWhenTimeIsStopped()
+        {
+            var root = Scene();
+            var handler = root.InjectResolveType<ICameraHandlerSource>().CameraHandler;
+            var camera = Camera.main;
+            var handle = handler.RequestOverride();
+            handle.Target = Target(new Vector3(10, 0, 0), new Vector3(90, 0, 0));
+            var config = Smooth(0f);
+            config.ShiftBeneathHigherLayers = true;
+            handle.Config = config;
+            var goal = CameraHeading.FromTargetInfo(camera, handle.Target.TargetInfo).CameraPosition;
+            EngineLoop.RunFrame(0.05f);
+            Assert.True(Vector3.Distance(camera.transform.position, goal) > 1f);
+            EngineLoop.RunFrames(60, 0.05f);
+            Near(goal, camera.transform.position, 0.05f);
+
+            config.ShiftBeneathHigherLayers = false;
+            handle.Target = Target(new Vector3(-10, 0, 0), new Vector3(90, 0, 0));
+            EngineLoop.RunFrame(0.05f);
+            Near(CameraHeading.FromTargetInfo(camera, handle.Target.TargetInfo).CameraPosition, camera.transform.position, 0.05f);
+
+            Time.timeScale = 0f;
+            handle.Config = Smooth(0.3f);
+            handle.Target = Target(new Vector3(0, 0, 10), new Vector3(90, 0, 0));
+            var before = camera.transform.position;
+            EngineLoop.RunFrames(10, 0.05f);
+            Near(before, camera.transform.position);
+            ((SlugThreeCameraConfig)handle.Config).IgnoreTimeScaling = true;
+            EngineLoop.RunFrames(60, 0.05f);
+            Near(CameraHeading.FromTargetInfo(camera, handle.Target.TargetInfo).CameraPosition, camera.transform.position, 0.05f);
+            Time.timeScale = 1f;
+            NoExceptions();
+        }
+
+        [Fact]
         public void AChaseCameraHoldsAnOverrideWhileEnabledAndJumpsToItsTargetOnStart()
         {
             var root = Scene();
@@ -352,7 +387,7 @@ namespace Game.Tests
             NoExceptions();
 
             var bounds = graph.InjectResolveType<IScrollAgentBoundsService>().LevelBounds;
-            var ws = graph.InjectResolveType<IWaypointInfoService>(); Assert.True(false, bounds + " " + string.Join(",", ws.AvailableWaypoints.Select(w => { Vector3 v; ws.TryGetPositionForWaypoint(w, out v); return w + v; })));
+            Assert.Equal(2f, bounds.center.y, 4);
             Assert.Equal(0f, bounds.size.y);
             Assert.Equal(-4f, bounds.min.x, 3);
             Assert.Equal(11f, bounds.max.x, 3);

@@ -151,5 +151,72 @@ namespace Game.Tests
             Assert.Equal(owned - 1, Elements(m).Length);
             Assert.Empty(EngineLoop.Exceptions);
         }
+    
+        static GameObject Shown<T>(SelectionToggleManager m, string field) where T : Component
+        {
+            var target = new GameObject(typeof(T).Name + "Target");
+            Set(UI<T>(typeof(T).Name, m.transform), field, target);
+            return target;
+        }
+
+        static Button Enabled<T>(SelectionToggleManager m) where T : Component
+        {
+            var button = UI<Button>(typeof(T).Name + "Button", m.transform);
+            Set(UI<T>(typeof(T).Name, m.transform), "Button", button);
+            return button;
+        }
+
+        [Fact]
+        public void FilterIndicatorsButtonsAndEquipListenersFollowTheCollection()
+        {
+            TestHost.Boot();
+            var inventory = TestHost.Resolve<PlayerInventory>();
+            var m = Camp(inventory, 0, 1);
+            var all = Shown<ActiveIfFilteringAllIdentified>(m, "ActiveGameObject");
+            var equipped = Shown<ActiveIfFilteringEquipped>(m, "ActiveGameObject");
+            var boxes = Shown<ActiveIfFilteringNewSlugs>(m, "ActiveGameObject");
+            var anyNew = Shown<ActiveIfNewSlugs>(m, "ShowGameObject");
+            var canNew = Enabled<EnabledWhenCanFilterNewSlugs>(m);
+            var canEquipped = Enabled<EnabledWhenCanFilterEquipped>(m);
+            var canAll = Enabled<EnabledWhenCanFilterAllIdentifiedAndEquipped>(m);
+            var element = Elements(m)[0];
+            var listener = UI<ListenForSlugSelectionElementChangedActiveness>("Listener", element.transform);
+            listener.OnDisabled = false;
+            var reaction = new GameObject("Reaction");
+            reaction.SetActive(false);
+            listener.gameObject.AddComponent<EnableComponentOnAction>().Object = reaction;
+            EngineLoop.RunFrames(2);
+            Assert.True(all.activeSelf && anyNew.activeSelf && !equipped.activeSelf && !boxes.activeSelf);
+            Assert.True(canNew.interactable && canEquipped.interactable && !canAll.interactable);
+
+            element.OnToggled(false);
+            Assert.False(reaction.activeSelf);
+            element.OnToggled(true);
+            Assert.True(reaction.activeSelf);
+
+            m.ShowEquippedOnlyToggle();
+            EngineLoop.RunFrame();
+            Assert.True(equipped.activeSelf && !all.activeSelf);
+            Assert.True(canAll.interactable && !canEquipped.interactable);
+            m.UnboxModeToggle();
+            EngineLoop.RunFrame();
+            Assert.True(boxes.activeSelf && !canNew.interactable);
+            UI<BeginReleaseMode>("Release", m.transform).EnterReleaseSlugsMode();
+            Assert.All(Elements(m), e => Assert.True(e.OverlayRelease.activeSelf));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void ElementFactoryFillsTheLoadedItem()
+        {
+            TestHost.Boot();
+            var inventory = TestHost.Resolve<PlayerInventory>();
+            var factory = new SlugSelectionElement.Factory(TestHost.Resolve<SimplePrefabFactory>(), null);
+            var slug = inventory.OwnedSlugInstances[0];
+            var element = factory.Create(slug);
+            Assert.Same(slug, element.SlugInstance);
+            Assert.Equal(slug.Powers.Count, element.SkillSlots.Count(s => s.gameObject.activeSelf));
+            Assert.True(element.InfoBadge.activeSelf);
+        }
     }
 }

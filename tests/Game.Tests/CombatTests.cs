@@ -60,8 +60,14 @@ namespace Game.Tests
             Assert.Same(encounter, Get<ITeamInfoSource>(encounter));
             Assert.IsType<CombatResolution>(Get<IPendingCombatEncounterCanceller>(encounter));
             Assert.Contains(Object.FindObjectsOfType<SoundtrackRoot>(), r => r.name == "Battle");
+            var resolve = typeof(SwitchBladeBehaviourExtensions).GetMethod("InjectResolveType");
+            foreach (var contract in new[] { typeof(ISlugPowerPrewarmer), typeof(ISpecialMoveHUDInfo), typeof(IPlayerIsAiming), typeof(ISelectedPlayer),
+                typeof(ISpecialMoveDelegate), typeof(IMinDistanceFromTargetInfo), typeof(IBasicShotPrewarmer), typeof(ISlugPrewarmer), typeof(CombatScrollService),
+                typeof(IRoundSequenceController), typeof(List<KillArea>), typeof(ISwitchBladeObjectFactory<DALRARA.SwitchBlade.Util.PoolingService>),
+                typeof(ISwitchBladeObjectFactory<SlugPower, ISlugPowerGenerator>) })
+                Assert.NotNull(resolve.MakeGenericMethod(contract).Invoke(null, new object[] { encounter, false, null }));
         }
-    
+
         [Fact]
         public void ADebugOverrideKeepsItsDeckRefillSetting()
         {
@@ -88,6 +94,7 @@ namespace Game.Tests
             var resources = state.StateForCharacter(Get<CombatSelectionController>(encounter).SelectedPlayer).Resources;
             resources.ModifyMoves(-1);
             Assert.Equal(1, state.FriendlyState.CurrentMana);
+            ((MutableSlugPowerDeck)state.FriendlyState.Deck).ConsumeCard(0);
 
             Object.FindObjectOfType<EndTurn>().DoEndTurn();
             EngineLoop.RunFrame();
@@ -99,15 +106,18 @@ namespace Game.Tests
             Assert.Equal(2, state.RoundInfo.RoundNumber);
             Assert.Equal(1, resources.RemainingMoves);
             Assert.Equal(2, state.FriendlyState.CurrentMana);
+            Assert.Equal(3, state.FriendlyState.Deck.CardsInHand.Count);
             var ai = Object.FindObjectOfType<AICharacter>().ResourceState;
             Assert.Equal(0, ai.RemainingShots);
             Assert.Equal(new[] { "Human", "AI", "Human", "AI", "Human", "AI" }, sequenced);
+            Assert.Throws<System.ArgumentException>(() => Get<IRoundSequenceController>(encounter)
+                .RegisterSequencedGameRoundParticipant(Object.FindObjectOfType<ListenForRoundSequencePhase>(), null, new Deferred()));
         }
 
         static SlugPower Power(string name) => Resources.Load<SlugPower>("Data/Slugs/SlugPower/" + name);
 
         [Fact]
-        public void TheDeckDrawsDiscardsAndRedrawsEveryCopyOfACard()
+        public void TheDeckDrawsDiscardsRedrawsEveryCopyAndRefillsFromTheDiscardPileOnlyWhenAsked()
         {
             var fire = Power("InfurnusFireball");
             var ice = Power("FrostcrawlerIceShard");
@@ -124,20 +134,15 @@ namespace Game.Tests
             deck.Refresh();
             Assert.Single(deck.CardsInHand);
             Assert.Equal(3, deck.DeckSize + deck.CardsInHand.Count);
-        }
 
-        [Fact]
-        public void ADeckThatRefillsFromItsDiscardPileReshufflesItIntoTheDeck()
-        {
-            var fire = Power("InfurnusFireball");
-            var deck = new MutableSlugPowerDeck(2, true);
-            deck.ResetDeck(new SlugPowerSet(new[] { fire, fire, fire }));
-            deck.Refresh();
-            deck.ConsumeCard(0);
-            deck.ConsumeCard(0);
-            deck.Refresh();
-            Assert.Equal(2, deck.CardsInHand.Count);
-            Assert.Equal(1, deck.DeckSize);
+            var refilling = new MutableSlugPowerDeck(2, true);
+            refilling.ResetDeck(new SlugPowerSet(new[] { fire, fire, fire }));
+            refilling.Refresh();
+            refilling.ConsumeCard(0);
+            refilling.ConsumeCard(0);
+            refilling.Refresh();
+            Assert.Equal(2, refilling.CardsInHand.Count);
+            Assert.Equal(1, refilling.DeckSize);
         }
 
         [Fact]
@@ -281,6 +286,7 @@ namespace Game.Tests
             var other = Object.FindObjectsOfType<FriendlyCharacter>().Single(f => f != controller.SelectedPlayer);
             other.GetComponentInChildren<DragHandler>().OnInitializePotentialDrag(null);
             Assert.Same(other, controller.SelectedPlayer);
+            Assert.False(controller.TrySelectCharacter(null));
 
             Object.FindObjectOfType<AICharacter>().InjectResolveType<IShotTargetSelectionDelegate>().SelectTarget();
             Assert.Equal(0, state.StateForCharacter(other).Resources.RemainingShots);
@@ -347,6 +353,7 @@ namespace Game.Tests
             var spine = renderer.SpineContainer.GetComponentInChildren<Animator>();
 
             enemy.GetComponent<PhysicsRig>().Dash(new Vector3(-5f, 0f, 0f));
+            Assert.Contains(Object.FindObjectsOfType<AudioSource>(), a => a.isPlaying && a.clip.name == "MaleDash");
             EngineLoop.RunFrame();
             Assert.True(spine.GetBool("IsDashing"));
             Assert.False(spine.GetBool("IsIdle"));
@@ -355,6 +362,7 @@ namespace Game.Tests
             var hp = enemy.InjectResolveType<IPhysicalHPModule>();
             hp.DoDamage(5, Vector3.zero);
             Assert.True(spine.GetBool("Die"));
+            Assert.Contains(Object.FindObjectsOfType<AudioSource>(), a => a.clip.name == "MaleFatallyWounded");
             renderer.GetComponent<Animator>().Play("Destroyed", 0, 0f);
             EngineLoop.RunFrames(2);
             Assert.False(renderer);
@@ -406,6 +414,14 @@ namespace Game.Tests
             Assert.True(Active(enemy, "Hud/MinDistance"));
             Assert.Equal(200f, Find(enemy, "Hud/MinDistance").localScale.x);
             tooClose.Finish();
+            var shotVisualizer = (Component)Get<ISwitchBladeObjectFactory<BasicShotAndVisGeneratorInfo, IVisualizedSpecifiedFiringSolutionCalculator>>(encounter)
+                .Create(new BasicShotAndVisGeneratorInfo(Resources.Load<BasicShotInfo>("Data/BasicShotInfos/Sling"), new VisGeneratorInfo()));
+            var minDistance = shotVisualizer.gameObject.AddComponent<MinDistanceFromTargetOverride>();
+            minDistance.MinDistance = 50f;
+            EngineLoop.RunFrame();
+            Assert.Equal(50f, controller.MinDistanceFromTarget(enemy));
+            minDistance.enabled = false;
+            Assert.Null(controller.MinDistanceFromTarget(enemy));
 
             foreach (var f in Object.FindObjectsOfType<FriendlyCharacter>())
             {

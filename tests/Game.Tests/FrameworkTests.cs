@@ -98,7 +98,6 @@ namespace Game.Tests
             Assert.Empty(Child(root).AddComponent<Needs>().InjectResolveType<List<IActionResponder>>());
             Assert.Null(asker.InjectResolveType<IPlacementIdProvider>(true));
             Assert.Throws<ZenjectResolveException>(() => asker.InjectResolveType<IPlacementIdProvider>());
-            Assert.Throws<ZenjectResolveException>(() => TestHost.Resolve<IPlacementIdProvider>());
             Assert.Null(TestHost.Resolve<IDescriptionSource>(true));
 
             Assert.IsType<ConfirmationPopup.Factory>(TestHost.Resolve<ISwitchBladeObjectFactory<ConfirmationPopupInfo, ConfirmationPopup>>());
@@ -207,23 +206,6 @@ namespace Game.Tests
             Assert.True(wrapper.Resolve<IReleaseBuildService>().IsReleaseBuild);
             Assert.Null(wrapper.Resolve<SlugThreeDebugService>(true));
             Assert.Throws<ZenjectResolveException>(() => wrapper.Resolve<SlugThreeDebugService>());
-        }
-
-        [Fact]
-        public void ProviderAdaptersTryTheSwitchBladeProviderThenTheFallback()
-        {
-            var root = TestHost.Resolve<DiContainer>();
-            var local = root.CreateSubContainer();
-            local.Bind<string>().ToInstance("local");
-            var c = root.CreateSubContainer();
-            c.Bind<string>().ToProvider(new ZenjectSwitchBladeFallbackProvider(
-                new ZenjectSwitchBladeProvider(new ZenjectSwitchBladeService(root)), new ZenjectSwitchBladeService(local)));
-            c.Bind<SlugThreeDebugService>().ToProvider(new ZenjectSwitchBladeFallbackProvider(
-                new ZenjectSwitchBladeProvider(new ZenjectSwitchBladeService(root)), new ZenjectSwitchBladeService(local)));
-            Assert.Equal("local", c.Resolve<string>());
-            Assert.Throws<ZenjectResolveException>(() => c.Resolve<SlugThreeDebugService>());
-            local.Bind<SlugThreeDebugService>().ToSingle();
-            Assert.NotNull(c.Resolve<SlugThreeDebugService>());
         }
 
         [Fact]

@@ -3,7 +3,9 @@ using System.Linq;
 using DALRARA.SwitchBlade;
 using DALRARA.SwitchBlade.Util;
 using DALRARA.SwitchBlade.Util.Promise;
+using FluffyUnderware.Curvy;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -178,6 +180,38 @@ namespace Game.Tests
             Assert.Same(friendlies[1].Rig, touch.physicObjs.Single());
             EngineLoop.RunFrames(2);
             Assert.False(lamp.activeSelf);
+            Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n", EngineLoop.Exceptions));
+        }
+
+        [Fact]
+        public void WorldPlayerContactsReachTheMapsListeners()
+        {
+            SceneManager.LoadScene("WorldGraph");
+            EngineLoop.RunFrame();
+            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            new GameObject("Curvy").AddComponent<CurvyGlobalManager>();
+            var spline = new GameObject("Path", typeof(CurvySpline), typeof(WorldGraphPathSpline));
+            var waypoint = new GameObject("Waypoint").AddComponent<WorldGraphWaypoint>();
+            for (int i = 0; i < 2; i++)
+            {
+                var cp = new GameObject("CP").AddComponent<CurvySplineSegment>();
+                cp.transform.SetParent(spline.transform);
+                cp.transform.position = new Vector3(5f * i, 0f, 0f);
+                waypoint.Location = waypoint.Location ?? cp;
+            }
+            waypoint.GraphNodeID = Resources.Load<IDWorldGraphNode>("Data/WorldGraphNodes/StartWaypoint");
+            var graph = new GameObject("WorldGraph").AddComponent<WorldGraph>();
+            var door = new GameObject("door");
+            door.transform.SetParent(graph.transform);
+            door.AddComponent<BoxCollider>();
+            door.AddComponent<ListenForCollisionWithWorldPlayer>();
+            int dispatched = 0;
+            door.AddComponent<OnActionDispatchEvent>().ToDispatch.AddListener(() => dispatched++);
+            EngineLoop.RunFrames(3);
+
+            var player = Object.FindObjectOfType<WorldPlayerCharacter>().GetComponent<Collider>();
+            door.GetComponent<WorldCharacterContactSensor>().SendMessage("OnTriggerEnter", player);
+            Assert.Equal(1, dispatched);
             Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n", EngineLoop.Exceptions));
         }
 

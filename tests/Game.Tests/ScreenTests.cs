@@ -302,10 +302,8 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
     
-        static T Template<T>(GameObject templates, string name) where T : Component => CollectionTests.UI<T>(name, templates.transform);
-
-        [Fact]
-        public void SpecialMoveHUDQueuesHandCardsWithDescriptionsAndHandlesClickAndDrag()
+        // The combat scene as loading it would give: spawn points, then the CombatEncounter root, with the pending encounter set.
+        internal static CombatEncounter Fight()
         {
             TestHost.Boot();
             TestHost.Resolve<PendingCombatEncounter>().SetPendingEncounter(Resources.Load<SlugThreeCombatEncounter>("Data/CombatEncounter/FirstSkirmish").GenerateRandomizedCombatEncounter());
@@ -316,7 +314,15 @@ namespace Game.Tests
                 point.IsFriendlySpawnPoint = i < 2;
                 point.transform.position = new Vector3(i * 3f, 0f, 0f);
             }
-            var encounter = root.AddComponent<CombatEncounter>();
+            return root.AddComponent<CombatEncounter>();
+        }
+
+        static T Template<T>(GameObject templates, string name) where T : Component => CollectionTests.UI<T>(name, templates.transform);
+
+        [Fact]
+        public void SpecialMoveHUDQueuesHandCardsWithDescriptionsAndHandlesClickAndDrag()
+        {
+            var encounter = Fight();
             var templates = new GameObject("Templates");
             templates.SetActive(false);
             var icon = Template<SpecialMoveHUDIcon>(templates, "Icon");
@@ -333,6 +339,7 @@ namespace Game.Tests
             var hud = Child<SpecialMoveHUD>(encounter);
             var queue = Child<IconQueue>(hud);
             queue.SlotPrefab = Template<PlayerTurnQueueSlot>(templates, "Slot");
+            queue.SlotPrefab.gameObject.AddComponent<RectTransform>();
             queue.NodePrefab = node;
             CollectionTests.Set(hud, "Queue", queue);
             CollectionTests.Set(hud, "ReloadButton", new GameObject("Reload"));
@@ -349,13 +356,92 @@ namespace Game.Tests
 
             first.OnClick();
             Assert.NotNull(Object.FindObjectOfType<SlugPowerInfoDisplay>());
-            var drag = new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(100, 100) };
-            first.OnBeginDrag(drag);
+            state.CurrentState.SpendMana(state.CurrentState.CurrentMana);
+            var costly = queue.Nodes[0];
+            var drag = new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(100, 100), pointerDrag = costly.gameObject };
+            costly.OnBeginDrag(drag);
             EngineLoop.RunFrame();
-            Assert.True(hud.IsUsingSpecial);
-            first.OnEndDrag(drag);
-            EngineLoop.RunFrames(2);
+            Assert.NotNull(costly.DragInfo);
             Assert.False(hud.IsUsingSpecial);
+            costly.OnEndDrag(drag);
+            queue.GetComponentInChildren<PlayerTurnQueueSlot>().OnDrop(drag);
+            EngineLoop.RunFrame();
+            Assert.Null(costly.DragInfo);
+            Assert.Equal(hand.Count, queue.Nodes.Count);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    
+        [Fact]
+        public void CoinCounterFollowsBalanceAndDisplayHelpersCopyState()
+        {
+            TestHost.Boot();
+            var inventory = TestHost.Resolve<PlayerInventory>();
+            inventory.ModifyCoinBalance(-inventory.CoinBalance);
+            var coins = new GameObject("Coins").AddComponent<DescribeCoins>();
+            var label = Child<TextDescription>(coins);
+            label.Text = label.gameObject.AddComponent<Text>();
+            var coloring = label.gameObject.AddComponent<TextColoring>();
+            coloring.textLabel = label.Text;
+            label.Text.color = Color.white;
+            EngineLoop.RunFrames(2);
+            Assert.Equal("0", label.Text.text);
+            Assert.Equal(Color.red, label.Text.color);
+            inventory.ModifyCoinBalance(250);
+            EngineLoop.RunFrame();
+            Assert.Equal("250", label.Text.text);
+            Assert.Equal(Color.white, label.Text.color);
+
+            var copy = new GameObject("Copy").AddComponent<CopyCanvasGroup>();
+            copy.ToObserve = copy.gameObject.AddComponent<CanvasGroup>();
+            copy.ToUpdate = Child<CanvasGroup>(copy);
+            copy.ToObserve.alpha = 0.25f;
+            copy.ToObserve.interactable = false;
+            var clicks = 0;
+            var click = copy.gameObject.AddComponent<ClickHandler>();
+            click.OnSelected.AddListener(() => clicks++);
+            click.OnPointerClick(null);
+            EngineLoop.RunFrame();
+            Assert.Equal(0.25f, copy.ToUpdate.alpha);
+            Assert.False(copy.ToUpdate.interactable);
+            Assert.Equal(1, clicks);
+
+            var parent = new GameObject("Portrait").transform;
+            var character = TestHost.Resolve<CanvasCharacterFactory>().Create(parent, new WorldSpineCharacterInfo(Resources.Load<SpineCharacter>("Data/SpineCharacters/Eli"), false));
+            Assert.Same(parent, character.transform.parent);
+            Assert.False(character.GetComponent<MeshRenderer>().enabled);
+            Assert.True(character.GetComponent<SkeletonAnimator>().forceRenderMeshes);
+            character.GetComponent<MeshRenderer>().sharedMaterials = new[] { new Material() };
+            EngineLoop.RunFrame();
+            Assert.Equal(1, character.GetComponent<CanvasRenderer>().materialCount);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    
+        [Fact]
+        public void CampfireFromSelectionGoesBackToSelectionAndCavernEntryReturnsToLocale()
+        {
+            TestHost.Boot();
+            var manager = TestHost.Resolve<SlugThreeSceneManager>();
+            SceneManager.LoadScene("SlugSelection");
+            var selection = new GameObject("SlugSelection").AddComponent<SlugSelection>();
+            var campfire = Child<BeginCampfireProcedure>(selection);
+            EngineLoop.RunFrame();
+            campfire.LoadCampfire();
+            RunUntilLoaded("Camp");
+            Assert.True(TestHost.Resolve<PendingCampfire>().TryPeekPendingSceneData(out var pendingCamp) && !pendingCamp.ShowLogoOnStartup);
+            manager.GoBack();
+            RunUntilLoaded("SlugSelection");
+            Assert.False(manager.CanGoBack);
+
+            var cavern = new CavernHistoryAppenderAndTransition(manager, TestHost.Resolve<PlayerInformationService>(), TestHost.Resolve<WorldGraphSceneDatabase>());
+            cavern.TryAppendHistory();
+            new GameObject("Back").AddComponent<BeginBackwardsProcedure>().LoadLastScene();
+            RunUntilLoaded("WorldGraph");
+            Assert.Equal(new[] { "Camp", "SlugSelection", "WorldGraph" }, manager.SceneHistory);
+
+            var inventory = TestHost.Resolve<PlayerInventory>();
+            inventory.ModifyCoinBalance(300);
+            new GameObject("Reset").AddComponent<BeginResetProfileProcedure>().ResetProfile();
+            Assert.False(ES2.Exists(PersistentDataManager.FileName + PersistentDataManager.SaveTagCoins));
             Assert.Empty(EngineLoop.Exceptions);
         }
     }

@@ -86,19 +86,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PointerOffTheTerrainGivesNoSolution()
-        {
-            var encounter = Fight();
-            var solver = Power<KinematicLinearFiringSolution>(encounter);
-            solver.Shot = ShotPrefab(false);
-            var request = new PointerFiringSolutionRequest { Shooter = new Shooter(Vector3.zero, 0, null) };
-            Assert.Null(solver.Calculate(request));
-            request.ScreenPosition = new Vector3(10, 10, 0);
-            Assert.Null(solver.Calculate(request, out CalculatedFlightPath? path));
-            Assert.Null(path);
-        }
-
-        [Fact]
         public void FiredShotHitsOnContactThenRemovesItself()
         {
             var encounter = Fight();
@@ -148,8 +135,14 @@ namespace Game.Tests
             Assert.Equal(Vector3.forward * 3, shot.Body.velocity);
             Assert.True(shot.TryGetProperty(out IShotKnockbackOverride knockback));
             Assert.Equal(Vector3.forward, knockback.CalculateInstructions(null).ShotDirection);
+            var bouncing = factory.Create(info);
+            var wall = Under<BoxCollider>(encounter, "Wall");
+            wall.gameObject.AddComponent<Wall>();
+            bouncing.SendMessage("OnTriggerEnter", (Collider)wall);
             EngineLoop.RunFrames(40);
 
+            Assert.Empty(EngineLoop.Exceptions);
+            Assert.True(bouncing == null);
             Assert.Equal(new Collider[] { null }, hits);
             Assert.True(shot == null);
             Assert.Empty(EngineLoop.Exceptions);

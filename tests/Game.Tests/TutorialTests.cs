@@ -108,5 +108,39 @@ namespace Game.Tests
             Assert.Null(pointer.GetComponent<iTween>());
             Assert.Empty(EngineLoop.Exceptions);
         }
+    
+        [Fact]
+        public void FingerMovesToTargetThenRestartsAndMovesByFromTheHero()
+        {
+            var encounter = ScreenTests.Fight();
+            EngineLoop.RunFrames(3);
+            var state = DALRARA.SwitchBlade.SwitchBladeBehaviourExtensions.InjectResolveType<CombatState>(encounter);
+            var finger = new GameObject("FingerUI").AddComponent<TutorialFingerUI>();
+            finger.fingerUI = new GameObject("Finger");
+            finger.fingerAnim = finger.fingerUI.AddComponent<Animator>();
+            var from = new GameObject("From").transform;
+            var to = new GameObject("To").transform;
+            to.position = new Vector3(10, 0, 0);
+            finger.SetUpAndStartMoveToAction(0.5f, false, from, to, 0.1f, 0.3f, state);
+            Assert.True(finger.fingerAnim.GetBool("DragDown"));
+            EngineLoop.RunFrames(40);
+            Assert.Equal(10f, finger.fingerUI.transform.position.x, 2);
+            Assert.True(finger.fingerAnim.GetBool("DragUp"));
+            EngineLoop.RunFrames(20);
+            Assert.True(finger.fingerUI.activeSelf && finger.fingerAnim.GetBool("DragDown"));
+            Assert.True(finger.fingerUI.transform.position.x < 10f);
+
+            finger.StopAction();
+            Assert.False(finger.fingerUI.activeSelf);
+            var heroes = new List<FriendlyCharacter>();
+            state.ListFriendlyCharacters(heroes);
+            var hero = heroes[0].transform.position;
+            finger.fingerUI.SetActive(false);
+            finger.SetUpStartMoveByAction(null, false, 0.3f, 2f, 0f, 0f, 0.1f, 0.1f, state);
+            EngineLoop.RunFrames(30);
+            Assert.True(finger.fingerUI.activeSelf);
+            Assert.True(finger.fingerUI.transform.position.x > hero.x);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
     }
 }

@@ -16,7 +16,7 @@ namespace UnityEngine
         Vector3 localScaleField = Vector3.one;
 
         public Vector3 localPosition { get => localPositionField; set => localPositionField = value; }
-        public Quaternion localRotation { get => localRotationField; set => localRotationField = value; }
+        public Quaternion localRotation { get => localRotationField; set => localRotationField = value.normalized; }
         public Vector3 localScale { get => localScaleField; set => localScaleField = value; }
 
         public Vector3 position
@@ -28,7 +28,7 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get => parentT == null ? localRotationField : parentT.rotation * localRotationField;
-            set => localRotationField = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value;
+            set => localRotationField = parentT == null ? value.normalized : Quaternion.Inverse(parentT.rotation) * value.normalized;
         }
 
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }

@@ -42,7 +42,7 @@ public class ExplodeOnContact : SwitchBladeBehaviour, IShotHitTargetDispatcher
     {
         if (IgnorePlayers)
         {
-            var combatActor = other.InjectResolveType<CombatActor>();
+            var combatActor = other.InjectResolveType<CombatActor>(true);
             if (combatActor != null)
             {
                 return;

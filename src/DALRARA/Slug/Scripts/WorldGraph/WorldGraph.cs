@@ -143,6 +143,9 @@ public class WorldGraph
             .When(cont => FindObjectOfType<WorldGraphScrollingPlate>() != null);
         container.Bind<ScrollAgent>().ToSingleMethod<ScrollAgent>(cont => FindObjectOfType<ScrollAgent>());
         container.Bind<WorldPlayerCharacter>().ToMethod(o => FindObjectOfType<WorldPlayerCharacter>());
+        container.Bind<Collider>().ToComponentInParent();
+        container.Bind<DALRARA.SwitchBlade.Util.PhysicsZoneHandler3D<WorldPlayerCharacter>>().ToGetter<Collider>(col => col.GetComponent<WorldCharacterContactSensor>() ? col.GetComponent<WorldCharacterContactSensor>() : col.gameObject.AddComponent<WorldCharacterContactSensor>());
+        container.Bind<IValidContactList<WorldPlayerCharacter>>().ToTransient<ValidContactListWrapper<WorldPlayerCharacter>>();
         container.Bind<WorldGraphState>().ToSingleGameObject<WorldGraphState>("WorldGraphState");
         container.Bind<IWorldGraphNodeSelectionDelegate>().ToLookup<WorldGraphState>();
         container.Bind<WorldGraph>().ToInstance(this);

@@ -138,8 +138,8 @@ internal class RadialShotVisualizer : MonoBehaviour, IVisualizedPointerFiringSol
 	{
 		this.Calculator = this.InjectResolveType<IPointerFlightPathCalculator>(false, null);
 		this.RadiusSource = this.InjectResolveType<IEffectiveRadiusSource>(false, null);
-		this.SplashDamageSource = this.InjectResolveType<ISplashDamageRadiusSource>(false, null);
-		this.ThicknessSource = this.InjectResolveType<ISplashDamageThicknessSource>(false, null);
+		this.SplashDamageSource = this.InjectResolveType<ISplashDamageRadiusSource>(true, null);
+		this.ThicknessSource = this.InjectResolveType<ISplashDamageThicknessSource>(true, null);
 	}
 
 	public void UpdateVisualization(PointerFiringSolutionRequest request)
