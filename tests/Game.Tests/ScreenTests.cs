@@ -368,6 +368,18 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             Assert.Null(costly.DragInfo);
             Assert.Equal(hand.Count, queue.Nodes.Count);
+
+            var heroes = new System.Collections.Generic.List<FriendlyCharacter>();
+            state.ListFriendlyCharacters(heroes);
+            var bar = CollectionTests.UI<DescribeHitpoints>("HealthBar", heroes[0].transform);
+            var fill = CollectionTests.UI<FillDescription>("Fill", bar.transform);
+            fill.image = fill.gameObject.AddComponent<Image>();
+            fill.image.type = Image.Type.Filled;
+            EngineLoop.RunFrames(2);
+            var hp = SwitchBladeBehaviourExtensions.InjectResolveType<HPModule>(heroes[0]);
+            hp.DoDamage(hp.MaxHits / 2);
+            EngineLoop.RunFrame();
+            Assert.Equal(0.5f, fill.image.fillAmount, 3);
             Assert.Empty(EngineLoop.Exceptions);
         }
     
@@ -405,6 +417,9 @@ namespace Game.Tests
             Assert.False(copy.ToUpdate.interactable);
             Assert.Equal(1, clicks);
 
+            var set = ScriptableObject.CreateInstance<SpineCharacterAnimatorSet>();
+            set.WorldControllerOverride = new RuntimeAnimatorController();
+            Resources.Load<SkeletonAnimator>("SpineCharacterPrefabs/Eli").gameObject.AddComponent<SpineCharacterCustomizer>().AnimatorSet = set;
             var parent = new GameObject("Portrait").transform;
             var character = TestHost.Resolve<CanvasCharacterFactory>().Create(parent, new WorldSpineCharacterInfo(Resources.Load<SpineCharacter>("Data/SpineCharacters/Eli"), false));
             Assert.Same(parent, character.transform.parent);
@@ -413,6 +428,11 @@ namespace Game.Tests
             character.GetComponent<MeshRenderer>().sharedMaterials = new[] { new Material() };
             EngineLoop.RunFrame();
             Assert.Equal(1, character.GetComponent<CanvasRenderer>().materialCount);
+            Assert.Same(set.WorldControllerOverride, character.GetComponent<Animator>().runtimeAnimatorController);
+            var shader = character.AddComponent<OverrideSpineShaders>();
+            shader.Shader = new Shader();
+            character.SendMessage("OnWillRenderObject");
+            Assert.Same(shader.Shader, character.GetComponent<MeshRenderer>().sharedMaterials[0].shader);
             Assert.Empty(EngineLoop.Exceptions);
         }
     

@@ -122,7 +122,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CustomShotTimesOutWithNoTarget()
+        public void CustomShotsExplodeOnWallsOrTimeOut()
         {
             var encounter = Fight();
             var factory = Power<SlugSource>(encounter).InjectResolveType<ISwitchBladeObjectFactory<CustomizableKinematicShotInfo, KinematicSpawnableShot>>();
@@ -194,6 +194,7 @@ namespace Game.Tests
 
             Assert.Equal(12f, power.EffectiveRadius);
             Assert.Equal(3f, power.EffectiveSplashRadius);
+            Assert.Equal(0.5f, power.EffectiveSplashThickness);
             Assert.Null(power.Calculate(Target(encounter, new Vector3(0, 0, 1.5f)), new Shooter(Vector3.zero, 0.5f, null)));
             Assert.Null(power.Calculate(Target(encounter, new Vector3(0, 0, 13)), new Shooter(Vector3.zero, 0.5f, null)));
             power.Calculate(target, new Shooter(Vector3.zero, 0.5f, null)).Execute(new FireInstructions(null, shooter));
@@ -286,6 +287,11 @@ namespace Game.Tests
             Assert.Null(radial.CurrentVisualization);
             Assert.Null(((ITargetReticuleInfo)radial).TargetReticuleInfo);
             Assert.False(((Component)radial).GetComponentInChildren<TargetReticule>().ActiveWhenTargeting.activeSelf);
+            Assert.False(((Component)radial).GetComponentInChildren<SplashThicknessUI>().ScaleAndPositionWithRadius.activeSelf);
+            var preview = Under<TouchDetect>(encounter, "BounceWall");
+            preview.line = preview.gameObject.AddComponent<LineRenderer>();
+            EngineLoop.RunFrame();
+            Assert.False(preview.line.enabled);
             radial.Finish();
             EngineLoop.RunFrame();
             Assert.True((Component)radial == null);
@@ -306,6 +312,28 @@ namespace Game.Tests
             click.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
             Assert.Equal(shots - 1, resources.RemainingShots);
             Assert.Contains(Object.FindObjectsOfType<KinematicSpawnableShot>(), s => s.gameObject.activeInHierarchy);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void DraggingTheSelectedCharacterShowsTheFlingAndDash()
+        {
+            var encounter = AITests.Skirmish();
+            var character = encounter.InjectResolveType<CombatSelectionController>().SelectedPlayer;
+            var dash = Under<MoveVisualizer>(character, "DashPreview");
+            dash.Line = new GameObject("Line");
+            dash.Circle = new GameObject("Circle");
+            EngineLoop.RunFrame();
+            var pointer = new UnityEngine.EventSystems.PointerEventData(null);
+            pointer.position = Camera.main.WorldToScreenPoint(character.transform.position + new Vector3(1.5f, 0, 0));
+            character.GetComponentInChildren<DragHandler>().OnDrag(pointer);
+            EngineLoop.RunFrame();
+
+            var fling = character.GetComponentInChildren<DragVisualizer>().Line;
+            Assert.True(fling.activeSelf);
+            Assert.Equal(1.5f, fling.transform.localScale.x, 1);
+            Assert.True(dash.Line.activeSelf && dash.Circle.activeSelf);
+            Assert.True(Vector3.Dot(dash.Circle.transform.position - character.transform.position, Vector3.left) > 0);
             Assert.Empty(EngineLoop.Exceptions);
         }
     }
