@@ -1,4 +1,4 @@
-// Stand-in for the Google Mobile Ads (AdMob) SDK: plain; no ad is ever filled, unless a test sets InterstitialAd.Fills (the ad then loads, and closes when shown).
+// Stand-in for the Google Mobile Ads (AdMob) SDK: plain; no ad is ever filled, unless a test sets InterstitialAd.Fills (the ad then loads, and the user closes it when shown, after clicking it if a test sets UserClicks).
 using System;
 
 namespace GoogleMobileAds.Api
@@ -8,8 +8,10 @@ namespace GoogleMobileAds.Api
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<EventArgs> OnAdClosed;
+        public event EventHandler<EventArgs> OnAdLeavingApplication;
 
         public static bool Fills;
+        public static bool UserClicks;
 
         public string AdUnitId { get; }
 
@@ -21,7 +23,11 @@ namespace GoogleMobileAds.Api
             else OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
         }
 
-        public void Show() { OnAdClosed?.Invoke(this, EventArgs.Empty); }
+        public void Show()
+        {
+            if (UserClicks) OnAdLeavingApplication?.Invoke(this, EventArgs.Empty);
+            OnAdClosed?.Invoke(this, EventArgs.Empty);
+        }
 
         public void Destroy() { }
     }

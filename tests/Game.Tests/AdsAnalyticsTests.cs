@@ -35,6 +35,7 @@ namespace Game.Tests
             Upsight.ScopesWithContent.Clear();
             Upsight.RewardsForScope.Clear();
             GoogleMobileAds.Api.InterstitialAd.Fills = false;
+            GoogleMobileAds.Api.InterstitialAd.UserClicks = false;
         }
 
         void Log(string message, string stack, LogType type) { logs.Add(message); }
@@ -64,17 +65,28 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AFilledAdIsReportedToAnalyticsOnceClosed()
+        public void AFilledAdTheUserClicksIsReportedAsOptedInOnceClosed()
         {
             CompleteMainStory();
             GoogleMobileAds.Api.InterstitialAd.Fills = true;
+            GoogleMobileAds.Api.InterstitialAd.UserClicks = true;
             Assert.True(TestHost.Resolve<SlugThreeAdService>().TryShowAd(Victory).IsResolved());
             Assert.Contains(logs, l => l.Contains("ads.interstitial with properties: {\"placement\":\"victory\",\"opted_in\":true,\"story_id\":\"MainStory\""));
             Assert.Contains("t=Event&ec=ads&ea=interstitial&el=victory", global::Analytics.gua.SentHits);
         }
 
         [Fact]
-        public void ThePlacementButtonFadesInOnceUpsightHasContentAndTheAdGuardAllowsAndHidesWhenShown()
+        public void AFilledAdTheUserClosesUnclickedIsReportedAsOptedOut()
+        {
+            CompleteMainStory();
+            GoogleMobileAds.Api.InterstitialAd.Fills = true;
+            Assert.IsType<DALRARA.SwitchBlade.Ads.UserClosedAdException>(TestHost.Resolve<SlugThreeAdService>().TryShowAd(Victory).Error);
+            Assert.Contains(logs, l => l.Contains("ads.interstitial with properties: {\"placement\":\"victory\",\"opted_in\":false"));
+            Assert.Contains("t=Event&ec=ads&ea=interstitial&el=False", global::Analytics.gua.SentHits);
+        }
+
+        [Fact]
+        public void ThePlacementButtonFadesInOnceUpsightHasContentAndTheAdGuardAllowsAndHidesAndMutesMusicWhenShown()
         {
             var navBar = new GameObject("NavigationBar");
             navBar.AddComponent<SlugThreePlacementIdProvider>().SetPlacementId(SlugThreePlacementIdentifier.reward_video_btn_worldmap);
@@ -99,7 +111,14 @@ namespace Game.Tests
             EngineLoop.RunFrames(120);
             Assert.Equal(1f, fade.alpha);
 
+            var mixer = (UnityEngine.Audio.AudioMixer)typeof(AudioMuteHandler).GetField("Mixer", BindingFlags.Instance | BindingFlags.NonPublic)
+                .GetValue(TestHost.Resolve<AudioMuteHandler>());
+            float musicWhileShown = 0f, musicAfter;
+            Upsight.RewardsForScope["reward_video_btn_worldmap"] = new KeyValuePair<string, int>("coins", 0);
+            Upsight.onRewardUnlocked += (reward, amount) => mixer.GetFloat("MusicVolume", out musicWhileShown);
             placement.ShowPlacement();
+            Assert.Equal(-80f, musicWhileShown);
+            Assert.True(mixer.GetFloat("MusicVolume", out musicAfter) && musicAfter == 0f);
             Assert.False(buttonObject.activeSelf);
             Assert.Empty(Upsight.ScopesWithContent);
             Assert.Contains("Showing prefetched placement 'reward_video_btn_worldmap'", logs);
@@ -132,6 +151,18 @@ namespace Game.Tests
             Assert.Equal(AdRejectReason.AdTimerNotExpired, TestHost.Resolve<SlugThreeAdGuard>().GetShowAdDetails(Victory, out _));
             TestHost.Resolve<IUpsightRewardsProcessor>().ProcessReward("gems", 5);
             Assert.Equal(50, inventory.CoinBalance);
+        }
+
+        [Fact]
+        public void ComscoreSendsItsStartupBeaconWithTheProjectsIdsOnceStarted()
+        {
+            var comscore = TestHost.Resolve<DALRARA.SwitchBlade.ComscoreCMF.ComscoreCMFAnalytics>();
+            EngineLoop.RunFrames(2);
+            Assert.Equal("http://b.scorecardresearch.com/p?c1=c2&c2=YOUR_C2_ID&ns_site=cmf-fmc&application_id=com.cyvetro.slugthree" +
+                "&name=startup&c8=Slugterra%3A%20Guardian%20Force", WWW.Requested.Last());
+            Assert.Contains("Error: WWW did not send to the CMF server: no network in the stand-in", logs);
+            Assert.Same(comscore, TestHost.Resolve<DALRARA.SwitchBlade.ComscoreCMF.ComscoreCMFAnalytics>());
+            Assert.Empty(EngineLoop.Exceptions);
         }
 
         [Fact]

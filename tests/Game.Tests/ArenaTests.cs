@@ -221,5 +221,160 @@ namespace Game.Tests
             Assert.True(Vector3.Dot(enemy.GetComponent<PhysicsRig>().CurrentVelocity, away) > 0);
             Assert.Empty(EngineLoop.Exceptions);
         }
+
+        [Fact]
+        public void SoccerBombIsKickedOffTheGroundCountsRoundsThenExplodes()
+        {
+            var encounter = AITests.Skirmish();
+            var rig = Object.FindObjectOfType<FriendlyCharacter>().GetComponent<PhysicsRig>();
+            rig.gameObject.layer = LayerMask.NameToLayer("Player");
+            var body = ShotTests.Under<Rigidbody>(encounter, "Bomb");
+            body.gameObject.AddComponent<SphereCollider>();
+            var bomb = body.gameObject.AddComponent<SoccerBomb>();
+            bomb.shotForce = 4;
+            bomb.upForce = 1;
+            bomb.blastCountDownWithRounds = true;
+            bomb.RemainingRounds = 2;
+            bomb.explosionPrefab = new GameObject("Boom");
+            EngineLoop.RunFrame();
+            bomb.SendMessage("OnTriggerStay", ShotTests.Under<BoxCollider>(encounter, "Ground").gameObject.AddComponent<TargetableTerrain>().GetComponent<Collider>());
+            rig.GetComponent<Rigidbody>().velocity = new Vector3(3, 0, 0);
+            bomb.SendMessage("OnTriggerEnter", rig.GetComponent<Collider>());
+
+            Assert.Equal(new Vector3(4, 1, 0), body.velocity);
+            Assert.Equal(Vector3.zero, rig.GetComponent<Rigidbody>().velocity);
+            Assert.Equal(1, bomb.RemainingRounds);
+            Object.FindObjectOfType<EndTurn>().DoEndTurn();
+            EngineLoop.RunFrames(2);
+            Assert.True(bomb == null);
+            Assert.NotNull(GameObject.Find("Boom(Clone)"));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void TractorShotTowsTheCharacterItTouchesUntilTheBeamRunsOut()
+        {
+            var encounter = AITests.Skirmish();
+            var target = Object.FindObjectOfType<AICharacter>().GetComponent<PhysicsRig>();
+            var shot = ShotTests.Under<Rigidbody>(encounter, "TractorShot");
+            shot.useGravity = false;
+            shot.velocity = new Vector3(0, 0, 5);
+            shot.transform.position = target.transform.position + new Vector3(-2, 0, 0);
+            var tractor = shot.gameObject.AddComponent<TractorManager>();
+            EngineLoop.RunFrame();
+            tractor.SendMessage("OnTriggerEnter", target.GetComponent<Collider>());
+            var beam = shot.GetComponentInChildren<TractorBeam>();
+            EngineLoop.RunFrame();
+
+            Assert.True(target.CurrentVelocity.z > 0);
+            Assert.True(beam.GetComponent<LineRenderer>().enabled);
+            EngineLoop.RunFrames(100);
+            Assert.False(beam.enabled || beam.GetComponent<LineRenderer>().enabled);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void HoverDampsAndFacesItsContactsAndForceTowardsYLifts()
+        {
+            var encounter = AITests.Skirmish();
+            var rig = Object.FindObjectOfType<FriendlyCharacter>().GetComponent<PhysicsRig>();
+            var hover = ShotTests.Under<BoxCollider>(encounter, "Hover").gameObject.AddComponent<Hover>();
+            hover.velocityDampener = 1;
+            var lift = ShotTests.Under<Rigidbody>(encounter, "Lift");
+            lift.useGravity = false;
+            lift.gameObject.AddComponent<ForceTowardsY>().TowardsY = 5;
+            EngineLoop.RunFrame();
+            hover.SendMessage("OnTriggerEnter", rig.GetComponent<Collider>());
+            rig.GetComponent<Rigidbody>().velocity = new Vector3(3, 0, 0);
+            EngineLoop.RunFrame();
+
+            Assert.Equal(2f, rig.GetComponent<Rigidbody>().velocity.x, 3);
+            Assert.True(hover.transform.forward == Vector3.right);
+            Assert.Equal(2 * Time.fixedDeltaTime, lift.velocity.y, 4);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void RespondersPropelSpawnBounceAndStretchTheManaCurve()
+        {
+            var encounter = AITests.Skirmish();
+            var character = Object.FindObjectOfType<FriendlyCharacter>();
+            var rig = character.GetComponent<PhysicsRig>();
+            var contact = new Deferred();
+            var wrapper = new ZenjectSwitchBladeComponentWrapper(character, new TypeValuePair(typeof(IPromise), contact));
+            var minion = ShotTests.Under<Rigidbody>(encounter, "Minion");
+            minion.useGravity = false;
+            minion.transform.position = rig.transform.position + new Vector3(0, 0, -3);
+            minion.gameObject.AddComponent<BoxCollider>();
+            minion.gameObject.AddComponent<TargetDesignator>();
+            var propel = minion.gameObject.AddComponent<PropelToTargetOnAction>();
+            propel.PropulsionForce = 10;
+            var spawn = minion.gameObject.AddComponent<InstantiatePrefabOnAction>();
+            spawn.Prefab = new GameObject("Ward");
+            spawn.PositionAtContactPoint = spawn.SlugCreated = spawn.InstantiateOnlyOnce = true;
+            var bounce = minion.gameObject.AddComponent<OnActionModifyBounce>();
+            bounce.BounceMultiplier = 0.5f;
+            EngineLoop.RunFrame();
+            minion.SendMessage("OnTriggerEnter", rig.GetComponent<Collider>());
+            propel.DispatchEvent(wrapper);
+            spawn.DispatchEvent(wrapper);
+            spawn.DispatchEvent(wrapper);
+            bounce.DispatchEvent(wrapper);
+            EngineLoop.RunFrame();
+
+            Assert.True(minion.velocity.z > 0 && minion.velocity.x == 0);
+            var ward = Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "Ward(Clone)");
+            Assert.Equal(rig.transform.position, ward.position);
+            Assert.NotNull(ward.GetComponent<SlugEffectTracker>());
+            var wall = new Collision { contacts = new[] { new ContactPoint { normal = Vector3.right } } };
+            rig.GetComponent<Rigidbody>().velocity = new Vector3(-4, 0, 0);
+            rig.SendMessage("OnCollisionEnter", wall);
+            Assert.Equal(2f, rig.GetComponent<Rigidbody>().velocity.x, 3);
+            contact.Resolve();
+            rig.GetComponent<Rigidbody>().velocity = new Vector3(-4, 0, 0);
+            rig.SendMessage("OnCollisionEnter", wall);
+            Assert.Equal(-4f, rig.GetComponent<Rigidbody>().velocity.x, 3);
+
+            var team = character.CurrentState;
+            var mana = team.MaxMana;
+            minion.gameObject.AddComponent<AddManaCurveOffsetOnAction>().DispatchEvent(wrapper);
+            Assert.True(team.MaxMana > mana);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void FollowerTrailsTheWorldPlayerItTouchedUntilTheContactEnds()
+        {
+            TestHost.Boot();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("WorldGraph");
+            EngineLoop.RunFrame();
+            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            new GameObject("Curvy").AddComponent<FluffyUnderware.Curvy.CurvyGlobalManager>();
+            var path = new GameObject("Path", typeof(FluffyUnderware.Curvy.CurvySpline), typeof(WorldGraphPathSpline));
+            var point = new GameObject("CP").AddComponent<FluffyUnderware.Curvy.CurvySplineSegment>();
+            point.transform.SetParent(path.transform);
+            var waypoint = new GameObject("Waypoint").AddComponent<WorldGraphWaypoint>();
+            waypoint.Location = point;
+            waypoint.GraphNodeID = Resources.Load<IDWorldGraphNode>("Data/WorldGraphNodes/StartWaypoint");
+            var graph = new GameObject("WorldGraph").AddComponent<WorldGraph>();
+            EngineLoop.RunFrames(3);
+            var player = Object.FindObjectOfType<WorldPlayerCharacter>();
+            var companion = new GameObject("Companion");
+            companion.SetActive(false);
+            var follow = ShotTests.Under<OnActionFollowPlayer>(graph, "Follow");
+            foreach (var (field, value) in new (string, object)[] { ("ThisWillFollow", companion.transform), ("RevertOnExit", true) })
+                typeof(OnActionFollowPlayer).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(follow, value);
+            EngineLoop.RunFrame();
+            var contact = new Deferred();
+            follow.DispatchEvent(new ZenjectSwitchBladeComponentWrapper(player, new TypeValuePair(typeof(IPromise), contact)));
+            player.transform.position += new Vector3(1, 0, 0);
+            EngineLoop.RunFrame();
+
+            Assert.True(companion.activeSelf);
+            Assert.Equal(player.transform.position, companion.transform.position);
+            contact.Resolve();
+            Assert.False(companion.activeSelf);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
     }
 }

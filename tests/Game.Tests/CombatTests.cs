@@ -12,11 +12,12 @@ namespace Game.Tests
     public class CombatTests
     {
         // The combat scene as loading it would give: spawn points, then the CombatEncounter root, with the pending encounter set.
-        static CombatEncounter StartFight(bool debugOverride = false, System.Action<GameObject> arena = null)
+        static CombatEncounter StartFight(bool debugOverride = false, System.Action<GameObject> arena = null, bool noFriendlyTeam = false, System.Action<CombatEncounter> scene = null)
         {
             TestHost.Boot();
-            var asset = Resources.Load<SlugThreeCombatEncounter>("Data/CombatEncounter/FirstSkirmish");
-            TestHost.Resolve<PendingCombatEncounter>().SetPendingEncounter(asset.GenerateRandomizedCombatEncounter());
+            var info = Resources.Load<SlugThreeCombatEncounter>("Data/CombatEncounter/FirstSkirmish").GenerateRandomizedCombatEncounter();
+            if (noFriendlyTeam) info = new CombatEncounterInfo(info.EncounterId, null, info.EnemyTeam, info.CombatScene, tier: info.Tier);
+            TestHost.Resolve<PendingCombatEncounter>().SetPendingEncounter(info);
             var root = new GameObject("CombatEncounter");
             for (int i = 0; i < 4; i++)
             {
@@ -28,6 +29,7 @@ namespace Game.Tests
             arena?.Invoke(root);
             if (debugOverride) root.AddComponent<CombatEncounterDebugOverride>().DeckReplenishOverride = false;
             var encounter = root.AddComponent<CombatEncounter>();
+            scene?.Invoke(encounter);
             EngineLoop.RunFrames(3);
             return encounter;
         }
@@ -69,11 +71,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ADebugOverrideKeepsItsDeckRefillSetting()
+        public void ADebugOverrideKeepsItsDeckRefillSettingAndAnEncounterWithoutTeamOrSoundtrackUsesTheDefaults()
         {
-            var encounter = StartFight(debugOverride: true);
+            var encounter = StartFight(debugOverride: true, noFriendlyTeam: true,
+                scene: e => typeof(CombatEncounter).GetField("DisplayMana", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(e, false));
             NoExceptions();
             Assert.False(encounter.DrawFromDiscardPile);
+            var constants = Resources.Load<CombatConstants>("Constants/CombatConstants");
+            Assert.Same(constants.FriendlySlingers, encounter.FriendlySlingers);
+            Assert.Equal(2, Object.FindObjectsOfType<FriendlyCharacter>().Length);
+            Assert.Same(constants.DefaultSoundtrack, Object.FindObjectsOfType<SoundtrackOverride>().Single(s => s.name == "Soundtrack").Soundtrack);
+            Assert.False(Active(Object.FindObjectOfType<CombatResolution>(), "ManaDisplay"));
         }
 
         [Fact]
@@ -112,6 +120,35 @@ namespace Game.Tests
             Assert.Equal(new[] { "Human", "AI", "Human", "AI", "Human", "AI" }, sequenced);
             Assert.Throws<System.ArgumentException>(() => Get<IRoundSequenceController>(encounter)
                 .RegisterSequencedGameRoundParticipant(Object.FindObjectOfType<ListenForRoundSequencePhase>(), null, new Deferred()));
+        }
+
+        class QueuedAction : ISequencedParticipant
+        {
+            public string Name;
+            public List<string> Begun;
+            public void BeginParticipating() => Begun.Add(Name);
+        }
+
+        [Fact]
+        public void ActionsQueuedWithinATurnBeginOneAtATimeInPhaseOrderAfterTheInterstitialLens()
+        {
+            var state = Get<CombatState>(StartFight());
+            var begun = new List<string>();
+            int Phase(string name) => Resources.Load<RoundSequencePhase>("Data/RoundSequencePhases/" + name).OrderInTurn;
+            var busy = state.RequestInterstitialLensForCurrentRound();
+            var ai = state.QueueInterstitialActionForCurrentRound(new QueuedAction { Name = "AI", Begun = begun }, Phase("AI"));
+            var human = state.QueueInterstitialActionForCurrentRound(new QueuedAction { Name = "Human", Begun = begun }, Phase("Human"));
+            var last = state.QueueInterstitialActionForCurrentRound(new QueuedAction { Name = "Appended", Begun = begun });
+            Assert.Empty(begun);
+            busy.Finish();
+            Assert.Equal(new[] { "Human" }, begun);
+            human.Finish();
+            Assert.Equal(new[] { "Human", "AI" }, begun);
+            ai.Finish();
+            last.Finish();
+            Assert.Equal(new[] { "Human", "AI", "Appended" }, begun);
+            Assert.False(state.RequestPromiseForAllInterstitialLensesFinished().IsPending());
+            NoExceptions();
         }
 
         static SlugPower Power(string name) => Resources.Load<SlugPower>("Data/Slugs/SlugPower/" + name);
@@ -437,6 +474,13 @@ namespace Game.Tests
             Assert.Equal("0", Describe<DescribeMoves>(player));
             Assert.Equal(" 0/1 ", Describe<DescribeMana>(hud));
             Assert.True(Active(hud, "EndTurn/Hint"));
+
+            Object.FindObjectOfType<EndTurn>().DoEndTurn();
+            EngineLoop.RunFrames(2);
+            Assert.False(state.RoundInfo.IsFriendlyRound);
+            Assert.True(Active(enemy, "Hud/Turn"));
+            Assert.False(Active(player, "Hud/Turn"));
+            Assert.False(Active(hud, "FriendlyTurn/Banner"));
             NoExceptions();
         }
 

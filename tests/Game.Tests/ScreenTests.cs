@@ -323,6 +323,17 @@ namespace Game.Tests
         public void SpecialMoveHUDQueuesHandCardsWithDescriptionsAndHandlesClickAndDrag()
         {
             var encounter = Fight();
+            EngineLoop.RunFrame();
+            var state = SwitchBladeBehaviourExtensions.InjectResolveType<CombatState>(encounter);
+            var deck = (MutableSlugPowerDeck)state.FriendlyState.Deck;
+            deck.ReturnHandToDeck();
+            var hand = deck.CardsInHand;
+            foreach (var name in new[] { "Ice Shard", "Fireball" })
+            {
+                var card = deck.CardsInDeck.First(p => p.Name == name);
+                deck.CardsInDeck.Remove(card);
+                hand.Insert(0, card);
+            }
             var templates = new GameObject("Templates");
             templates.SetActive(false);
             var icon = Template<SpecialMoveHUDIcon>(templates, "Icon");
@@ -347,8 +358,6 @@ namespace Game.Tests
             EngineLoop.RunFrames(4);
             Assert.Empty(EngineLoop.Exceptions);
 
-            var state = SwitchBladeBehaviourExtensions.InjectResolveType<CombatState>(encounter);
-            var hand = state.FriendlyState.Deck.CardsInHand;
             Assert.Equal(hand.Count, queue.Nodes.Count);
             var first = queue.Nodes[0];
             Assert.Equal(hand[0].BaseManaCost.ToString(), first.GetComponentsInChildren<Text>()[1].text);
@@ -368,6 +377,24 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             Assert.Null(costly.DragInfo);
             Assert.Equal(hand.Count, queue.Nodes.Count);
+            Assert.False(costly.GetComponentInChildren<PlayerTurnUINodeRenderer>().Animator.GetBool("IsAvailable"));
+
+            var controller = SwitchBladeBehaviourExtensions.InjectResolveType<CombatSelectionController>(encounter);
+            var enemies = new System.Collections.Generic.List<IShotTarget>();
+            state.ListEnemyTargets(enemies);
+            drag.position = Camera.main.WorldToScreenPoint(enemies[0].TargetCollider.transform.position);
+            state.CurrentState.GainMana(2);
+            var mana = state.CurrentState.CurrentMana;
+            queue.Nodes[0].OnBeginDrag(drag);
+            EngineLoop.RunFrames(3);
+            Assert.Empty(EngineLoop.Exceptions);
+            Assert.True(hud.IsUsingSpecial);
+            Assert.False(controller.CanEndPlayerTurn);
+            Assert.True(queue.Nodes[0].GetComponentInChildren<PlayerTurnUINodeRenderer>().Animator.GetBool("IsAvailable"));
+            queue.Nodes[0].OnEndDrag(drag); // Fireball maps the pointer by raycasts, which the plain physics never hits: nothing fires
+            Assert.Equal(mana, state.CurrentState.CurrentMana);
+            Assert.Equal(2, hand.Count);
+            Assert.True(controller.CanEndPlayerTurn);
 
             var heroes = new System.Collections.Generic.List<FriendlyCharacter>();
             state.ListFriendlyCharacters(heroes);
@@ -380,6 +407,16 @@ namespace Game.Tests
             hp.DoDamage(hp.MaxHits / 2);
             EngineLoop.RunFrame();
             Assert.Equal(0.5f, fill.image.fillAmount, 3);
+
+            // Ice Shard maps the pointer onto the ground plane: it fires. The test stops before the next frame, whose queue reload
+            // hits IconQueue's stale nodes (Slots[-1]) under the stand-in's creation-order Update.
+            var shard = hand[1];
+            queue.Nodes[1].OnBeginDrag(drag);
+            EngineLoop.RunFrames(3);
+            queue.Nodes[1].OnEndDrag(drag);
+            Assert.Equal(mana - shard.BaseManaCost, state.CurrentState.CurrentMana);
+            Assert.DoesNotContain(shard, hand);
+            Assert.NotNull(Object.FindObjectOfType<KinematicSpawnableShot>());
             Assert.Empty(EngineLoop.Exceptions);
         }
     

@@ -260,6 +260,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SpawnableShotLaunchesACopyAndReportsItsKnockback()
+        {
+            var encounter = Fight();
+            var state = encounter.InjectResolveType<CombatState>();
+            var prefab = Resources.Load<SpawnableShot>("BasicShotPrefabs/Shots/SpawnableLob");
+            var result = prefab.SpawnCopy(encounter.InjectResolveType<SimplePrefabFactory>(), new Vector3(0, 1, 2), 0.5f, new Shooter(Vector3.zero, 0.5f, null));
+
+            var copy = System.Array.Find(Object.FindObjectsOfType<SpawnableShot>(), s => s.name.EndsWith("(Clone)"));
+            Assert.Equal(new Vector3(0, 0, 0.5f), result.AimResult.AimDirection);
+            Assert.Equal(new Vector3(0, 0, -2), result.KnockbackImpulse);
+            Assert.Equal(0.5f + 0.5f + 0.1f, copy.transform.position.z, 3);
+            Assert.Equal(new Vector3(0, 2, 2.5f), copy.GetComponent<Rigidbody>().velocity);
+            Assert.True(state.AnyInterstitialLensesExist);
+            copy.gameObject.GameplayDestroy();
+            EngineLoop.RunFrame();
+            Assert.False(state.AnyInterstitialLensesExist);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
         public void AimingFeedbackFollowsTheVisualizedSolutions()
         {
             var encounter = Fight();

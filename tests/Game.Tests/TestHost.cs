@@ -15,6 +15,8 @@ namespace Game.Tests
             typeof(GameInitializer).GetField("HasInitialized", Static).SetValue(null, false);
             typeof(PersistentDataManager).GetField("instance", Static).SetValue(null, null);
             typeof(Upsight).GetField("onRewardUnlocked", Static).SetValue(null, null);
+            OnePF.OpenIAB.Pays = false;
+            GoogleMobileAds.Api.InterstitialAd.Fills = false;
             EngineLoop.Begin(sceneName);
         }
 

@@ -3,7 +3,7 @@ using DALRARA.SwitchBlade;
 using DALRARA.SwitchBlade.Util.Promise;
 using UnityEngine;
 
-public class SoccerBomb : MonoBehaviour
+public class SoccerBomb : MonoBehaviour, IGameRoundParticipant
 {
 	public bool randomizeRemainingRounds;
 	public bool blastCountDownWithRounds;
@@ -19,6 +19,8 @@ public class SoccerBomb : MonoBehaviour
 
 	[SwitchBladeInject]
 	private SimplePrefabFactory simplePrefab;
+	[SwitchBladeInject]
+	private CombatState State;
 
 	private Deferred IsDead = new Deferred();
 	public int RemainingRounds = 9;
@@ -35,6 +37,8 @@ public class SoccerBomb : MonoBehaviour
 	void Start()
 	{
 		this.InjectFields();
+		var lens = State.RegisterRoundParticipant(this, IsDead);
+		if (lens != null) lens.Finish();
 		if (!Module.IsInitialized)
 		{
 			Module.Initialize();

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: layers, system language, navigation paths and web requests (no network).
+// Stand-in for the Unity engine: layers, system language, navigation paths and web requests (no network: a request's URL is kept in Requested, nothing is sent).
 using System;
 using System.Collections.Generic;
 
@@ -52,7 +52,9 @@ namespace UnityEngine
 		public string text = "";
 		public string error = "no network in the stand-in";
 
-		public WWW(string url) { }
+		public static readonly List<string> Requested = new List<string>();
+
+		public WWW(string url) { Requested.Add(url); }
 
 		public override bool keepWaiting { get { return false; } }
 

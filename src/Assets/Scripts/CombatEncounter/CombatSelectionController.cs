@@ -197,6 +197,7 @@ public class CombatSelectionController : SwitchBladeInitializableBehaviour, IGam
             Parent = this,
             Power = power,
             Shooter = SelectedPlayer,
+            SpawnFrame = Time.frameCount,
             Visualizer = GeneratorFor(power).VisGenerator.SpawnVisualizer(new VisGeneratorInfo())
         };
         return PendingMove;
@@ -231,10 +232,15 @@ public class CombatSelectionController : SwitchBladeInitializableBehaviour, IGam
         public SlugPower Power;
         public FriendlyCharacter Shooter;
         public IVisualizedPointerFiringSolutionCalculator Visualizer;
+        public int SpawnFrame;
         private bool Finished;
 
+        // The visualizer resolves its calculator in its Start, which runs after the frame that spawned it.
         public Vector2? ScreenPosition {
             set {
+                if (Time.frameCount <= SpawnFrame) {
+                    return;
+                }
                 Visualizer.UpdateVisualization(new PointerFiringSolutionRequest {
                     ScreenPosition = value.HasValue ? (Vector3?)new Vector3(value.Value.x, value.Value.y, 0f) : null,
                     Shooter = Shooter

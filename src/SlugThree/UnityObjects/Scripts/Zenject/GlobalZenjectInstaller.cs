@@ -31,6 +31,11 @@ public class GlobalZenjectInstaller : Installer
         Container.Bind<IAppsFlyerConfigMapper>().ToSingle<AppsFlyerConfigMapper>();
         Container.Install<AppsFlyerZenjectInstaller>();
 
+        // comScore
+        Container.Bind<SwitchBladeInstantiator>().ToSingle();
+        Container.Bind<DALRARA.SwitchBlade.ComscoreCMF.IComscoreCMFMapper>().ToSingle<DALRARA.SwitchBlade.ComscoreCMF.ComscoreCMFMapper>();
+        Container.Install<DALRARA.SwitchBlade.ComscoreCMF.ZenjectComscoreCMFInstaller>();
+
         // Upsight
         Container.Bind<DALRARA.SwitchBlade.UpsightServiceUtils.IUpsightRewardsProcessor>().ToSingle<UpsightRewardsProcessor>();
         Container.Install<DALRARA.SwitchBlade.UpsightServiceUtils.ZenjectUpsightServiceInstaller>();

@@ -4,7 +4,7 @@ using GoogleMobileAds.Api;
 
 namespace DALRARA.SwitchBlade.Ads
 {
-	// Loads the interstitial of a placement's ad unit and shows it; the promise resolves when the ad is closed after being shown.
+	// Loads the interstitial of a placement's ad unit and shows it; the promise resolves when the user closes it after clicking it (opting in), and rejects with UserClosedAdException when closed unclicked.
 	public class AdMobService : IAdMobService
 	{
 		private IAdmobPlacementMapper Mapper;
@@ -30,9 +30,18 @@ namespace DALRARA.SwitchBlade.Ads
 				deferred.Reject(new Exception(args.Message));
 				ad.Destroy();
 			};
+			var clicked = false;
+			ad.OnAdLeavingApplication += (sender, args) => clicked = true;
 			ad.OnAdClosed += (sender, args) =>
 			{
-				deferred.Resolve();
+				if (clicked)
+				{
+					deferred.Resolve();
+				}
+				else
+				{
+					deferred.Reject(new UserClosedAdException());
+				}
 				ad.Destroy();
 			};
 			ad.LoadAd(new AdRequest.Builder().Build());
