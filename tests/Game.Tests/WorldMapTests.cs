@@ -685,5 +685,25 @@ namespace Game.Tests
             Regenerator<int>.CleanUp(ref regenerator);
             Assert.True(regenerator == null);
         }
-    }
+    
+        // A Spine display helper placed on the map: the map's factory dresses the character, set at its spawn point.
+        [Fact]
+        public void AWorldSpineCharacterSpawnsItsDressedCharacterAtItsSpawnPoint()
+        {
+            OpenLine();
+            var graph = Object.FindObjectOfType<WorldGraph>();
+            var host = new GameObject("Rook");
+            host.transform.SetParent(graph.transform);
+            host.transform.position = new Vector3(3f, 0f, 0f);
+            var placed = host.AddComponent<WorldSpineCharacter>();
+            placed.Character = Resources.Load<SpineCharacter>("Data/SpineCharacters/Rook");
+            EngineLoop.RunFrames(2);
+
+            Assert.Empty(EngineLoop.Exceptions);
+            var spawned = host.transform.GetChild(0).gameObject;
+            Assert.NotNull(spawned.GetComponent<FaceCamera>());
+            Assert.Equal(0.5f, spawned.GetComponent<OffsetTowardsCamera>().OffsetDistance);
+            Assert.Equal(0.5f, Vector3.Distance(new Vector3(3f, 0.5f, 0f), spawned.transform.position), 2); // at the spawn point, offset toward the camera
+        }
+}
 }

@@ -11,7 +11,7 @@ public class WorldSpineCharacter : SwitchBladeInitializableBehaviour
     private SpawnPointSelector Selector;
 
 	[SwitchBladeInject]
-	private ISwitchBladeObjectFactory<Transform, SpineCharacter, GameObject> Factory;
+	private ISwitchBladeObjectFactory<Transform, WorldSpineCharacterInfo, GameObject> Factory;
 
 	public class WorldCharacterFactory : ISwitchBladeObjectFactory<Transform, WorldSpineCharacterInfo, GameObject>
 	{
@@ -69,7 +69,7 @@ public class WorldSpineCharacter : SwitchBladeInitializableBehaviour
     protected override void Initialized() {
         this.InjectFields();
 
-		var obj = Factory.Create (transform, Character);
+		var obj = Factory.Create (transform, new WorldSpineCharacterInfo(Character, false));
 
         obj.transform.position = Selector.SpawnPoint;
 

@@ -150,6 +150,7 @@ public class WorldGraph
         container.Bind<IWorldGraphNodeSelectionDelegate>().ToLookup<WorldGraphState>();
         container.Bind<WorldGraph>().ToInstance(this);
         container.BindSwitchBladeObjectFactory<Transform, WorldSpineCharacterInfo, GameObject>().ToSingle<WorldSpineCharacter.WorldCharacterFactory>();
+        container.Bind<SpawnPointSelector>().ToMethod(cont => new SpawnPointSelector(((Component)cont.ObjectInstance).transform, Resources.Load<CombatConstants>("Constants/CombatConstants").ExpectedPlayerRadius));
         container.Bind<WorldGraphNode>().ToComponentInParent();
 
         Container = Factory.Create(container);
