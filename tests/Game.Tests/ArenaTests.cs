@@ -376,5 +376,136 @@ namespace Game.Tests
             Assert.False(companion.activeSelf);
             Assert.Empty(EngineLoop.Exceptions);
         }
+            [Fact]
+        public void AttachedAuraRidesItsHostAimsEffectsAtOthersAndBreaksOnAStranger()
+        {
+            var encounter = AITests.Skirmish();
+            var friends = Object.FindObjectsOfType<FriendlyCharacter>();
+            var host = friends[0].GetComponent<PhysicsRig>();
+            var other = friends[1].GetComponent<PhysicsRig>();
+            var aura = Zone<AttachToCharacter>(encounter, host.transform.position + new Vector3(0, 0, 1), 1);
+            aura.attachAndExpand = true;
+            var designator = aura.gameObject.AddComponent<TargetDesignator>();
+            designator.maxNumberOfTargets = 2;
+            typeof(TargetDesignator).GetField("IgnoreAttachment", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(designator, true);
+            var beams = aura.gameObject.AddComponent<DirectionalEffectInstantiator>();
+            beams.td = designator;
+            beams.effectPrefab = new GameObject("Beam").transform;
+            EngineLoop.RunFrame();
+            aura.SendMessage("OnTriggerEnter", host.GetComponent<Collider>());
+            aura.SendMessage("OnTriggerEnter", other.GetComponent<Collider>());
+            void Step(params PhysicsRig[] touching)
+            {
+                foreach (var rig in touching)
+                    aura.SendMessage("OnTriggerStay", rig.GetComponent<Collider>());
+                EngineLoop.RunFrame();
+            }
+            Step(host, other);
+            Step(host, other);
+
+            Assert.Equal(host.transform, aura.transform.parent);
+            Assert.Equal(host.transform.position, aura.transform.position);
+            Assert.Equal(Vector3.one * 3.5f, aura.transform.localScale);
+            var beam = beams.targetTracker[other.GetComponent<Collider>()];
+            Assert.True(beam.gameObject.activeSelf);
+            Assert.True(Vector3.Distance((other.transform.position - host.transform.position).normalized, beam.forward) < 1e-3f);
+            Assert.False(beams.targetTracker.TryGetValue(host.GetComponent<Collider>(), out var self) && self.gameObject.activeSelf);
+            Step(host);
+            Assert.False(beam.gameObject.activeSelf);
+
+            aura.destroyOnPlayerContact = true;
+            Step();
+            aura.SendMessage("OnTriggerEnter", host.GetComponent<Collider>());
+            Step(host);
+            Assert.True(aura != null);
+            aura.SendMessage("OnTriggerEnter", other.GetComponent<Collider>());
+            EngineLoop.RunFrame();
+            Assert.True(aura == null);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void DraggedSledIsFlungLeavesAnIceTrailAndGoesWhenSpent()
+        {
+            var encounter = ShotTests.Fight();
+            Camera.main.transform.position = new Vector3(0, 10, 0);
+            Camera.main.transform.rotation = Quaternion.Euler(90, 0, 0);
+            var sled = ShotTests.Rig(encounter, Vector3.zero).GetComponent<Rigidbody>();
+            sled.gameObject.AddComponent<LineRenderer>().enabled = false;
+            var drag = sled.gameObject.AddComponent<DragToMove>();
+            drag.maxFling = 3;
+            drag.forceModifier = 1;
+            drag.forceMode = ForceMode.VelocityChange;
+            drag.sleepThreshold = 0.5f;
+            drag.moves = 1;
+            var trail = sled.gameObject.AddComponent<IceTrailGenerator>();
+            trail.IcePrefab = new GameObject("Ice");
+            EngineLoop.RunFrame();
+            var pointer = new UnityEngine.EventSystems.PointerEventData(null);
+            pointer.position = Camera.main.WorldToScreenPoint(new Vector3(-10, 0, 0));
+            drag.OnDrag(pointer);
+            EngineLoop.RunFrame();
+            drag.Fling();
+            drag.Fling();
+
+            Assert.True(sled.GetComponent<LineRenderer>().enabled);
+            Assert.Equal(3f, sled.velocity.x, 2);
+            Assert.Equal(0f, sled.velocity.z, 2);
+            sled.position = new Vector3(6, 0, 0);
+            EngineLoop.RunFrame();
+            var brick = GameObject.Find("Ice(Clone)").transform;
+            Assert.Equal(new Vector3(3, -0.5f, 0), brick.position);
+            Assert.Equal(new Vector3(1, 6, 1), brick.localScale);
+            Assert.True(Vector3.Distance(brick.up, Vector3.right) < 1e-3f);
+            sled.velocity = new Vector3(0.1f, 0, 0);
+            EngineLoop.RunFrames(2);
+            Assert.True(sled == null);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void ParticleEffectGoesOnlyWhenItsParticlesFinish()
+        {
+            ShotTests.Fight();
+            var burst = new GameObject("Burst").AddComponent<DestroyAfterParticleFinishes>();
+            var particles = new GameObject("Sparks").AddComponent<ParticleSystem>();
+            particles.transform.SetParent(burst.transform);
+            particles.Play();
+            var bare = new GameObject("Bare").AddComponent<DestroyAfterParticleFinishes>();
+            EngineLoop.RunFrames(2);
+            Assert.True(burst != null);
+            particles.Stop();
+            EngineLoop.RunFrame();
+
+            Assert.True(burst == null);
+            Assert.True(bare != null);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void PowerPartsAttachTheirPrefabToTheShotAndGuidancePairsMappersWithPaths()
+        {
+            var encounter = ShotTests.Fight();
+            var part = new GameObject("SparkPart").AddComponent<BRAttachPrefabPostProcessor>();
+            part.Prefab = new GameObject("Sparks");
+            var fireball = Resources.Load<GameObject>("SlugPowerPrefabs/InfurnusFireball").GetComponent<BRSlugPower>();
+            ((List<GameObject>)typeof(BRSlugPower).GetField("PowerComponentPrefabs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(fireball)).Add(part.gameObject);
+            var power = (BRSlugPower)encounter.InjectResolveType<ISwitchBladeObjectFactory<SlugPower, ISlugPowerGenerator>>().Create(Resources.Load<SlugPower>("Data/Slugs/SlugPower/InfurnusFireball"));
+            var shooter = ShotTests.Rig(encounter, Vector3.zero);
+            shooter.GetComponent<Rigidbody>().useGravity = false;
+            power.Calculate(ShotTests.Target(encounter, new Vector3(0, 0, 6)), new Shooter(Vector3.zero, 0.5f, null)).Execute(new FireInstructions(null, shooter));
+
+            var shot = GameObject.Find("CustomKinematicSpawableShot").transform;
+            var sparks = System.Array.Find(shot.GetComponentsInChildren<Transform>(), t => t.name == "Sparks(Clone)");
+            Assert.Equal(shot.position, sparks.position);
+
+            var guidance = ShotTests.Under<BRPlayerShotMapper>(encounter, "Guidance").gameObject;
+            var path = guidance.AddComponent<BRStraightRadialPath>();
+            var systems = guidance.AddComponent<BRGuidanceComponent>().GuidanceSystems;
+            var pair = Assert.Single(systems);
+            Assert.Same(guidance.GetComponent<BRPlayerShotMapper>(), pair.Key);
+            Assert.Equal(new IBasicRecipePathGenerator[] { path }, pair.Value);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
     }
 }

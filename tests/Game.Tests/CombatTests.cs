@@ -353,12 +353,22 @@ namespace Game.Tests
             NoExceptions();
         }
 
+        // A shot's damage responder hits the character; its death finishes once its body rests.
+        static void KillByDamage(Component character)
+        {
+            var shot = new GameObject("Shot").AddComponent<DamagePlayerOnAction>();
+            shot.Damage = 10;
+            shot.DispatchEvent(new SwitchBladeComponentWrapper(character));
+        }
+
         [Fact]
         public void DefeatingTheLastEnemyWinsAndTheVictoryScreenConsumesTheEncounter()
         {
             var encounter = StartFight();
-            Object.FindObjectOfType<AICharacter>().gameObject.GameplayDestroy();
+            var enemy = Object.FindObjectOfType<AICharacter>();
+            KillByDamage(enemy);
             EngineLoop.RunFrames(2);
+            Assert.False(enemy);
             var resolution = Object.FindObjectOfType<CombatResolution>();
             Assert.True(resolution.VictoryScreen.activeSelf);
             Assert.False(resolution.DefeatScreen.activeSelf);
@@ -371,8 +381,9 @@ namespace Game.Tests
         public void LosingEveryFriendlyCharacterIsADefeat()
         {
             var encounter = StartFight();
-            foreach (var f in Object.FindObjectsOfType<FriendlyCharacter>()) f.gameObject.GameplayDestroy();
+            foreach (var f in Object.FindObjectsOfType<FriendlyCharacter>()) KillByDamage(f);
             EngineLoop.RunFrames(2);
+            Assert.Empty(Object.FindObjectsOfType<FriendlyCharacter>());
             var resolution = Object.FindObjectOfType<CombatResolution>();
             Assert.True(resolution.DefeatScreen.activeSelf);
             Get<IPendingCombatEncounterCanceller>(encounter).TryCancelCombatEncounter();

@@ -7,7 +7,7 @@ using UnityEngine;
 
 // The physical body of a combatant. It moves through its KinematicsModule, slides to a halt under its
 // friction, holds its hitpoints, takes the knockback of the shots it fires and of the damage it receives,
-// and dashes. Friction and bounce lenses multiply its friction and the bounce of its collisions. Its death begins when its hitpoints run out and is finished once the body has come to rest.
+// and dashes. Friction and bounce lenses multiply its friction and the bounce of its collisions. Its death begins when its hitpoints run out and is finished once the body has come to rest, when the combatant leaves the fight.
 public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate, IPhysicsActor,
     IPropertySource<HPModule>, IPropertySource<IPhysicalHPModule>, IPropertySource<IKnockbackTarget>,
     IPropertySource<ILensFactory<FrictionLens>>, IPropertySource<ILensFactory<BounceLens>>
@@ -148,6 +148,7 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
         if (!DeathBegun.IsPending() && DeathFinished.IsPending() && !Kinematics.IsPhysicallyActive)
         {
             DeathFinished.Resolve(default(PlayerDeathOutcome));
+            gameObject.GameplayDestroy();
         }
     }
 
