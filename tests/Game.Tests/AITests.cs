@@ -16,14 +16,7 @@ namespace Game.Tests
             TestHost.Boot();
             var asset = Resources.Load<SlugThreeCombatEncounter>("Data/CombatEncounter/FirstSkirmish");
             TestHost.Resolve<PendingCombatEncounter>().SetPendingEncounter(asset.GenerateRandomizedCombatEncounter());
-            var root = new GameObject("CombatEncounter");
-            for (int i = 0; i < 4; i++)
-            {
-                var point = new GameObject("Spawn" + i).AddComponent<PlayerSpawnPoint>();
-                point.transform.SetParent(root.transform);
-                point.IsFriendlySpawnPoint = i < 2;
-                point.transform.position = new Vector3(i * 3f, 0f, 0f);
-            }
+            var root = TestHost.CombatSceneRoot();
             var encounter = root.AddComponent<CombatEncounter>();
             EngineLoop.RunFrames(3);
             EngineLoop.Exceptions.Clear();

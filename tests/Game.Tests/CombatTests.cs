@@ -18,14 +18,7 @@ namespace Game.Tests
             var info = Resources.Load<SlugThreeCombatEncounter>("Data/CombatEncounter/FirstSkirmish").GenerateRandomizedCombatEncounter();
             if (noFriendlyTeam) info = new CombatEncounterInfo(info.EncounterId, null, info.EnemyTeam, info.CombatScene, tier: info.Tier);
             TestHost.Resolve<PendingCombatEncounter>().SetPendingEncounter(info);
-            var root = new GameObject("CombatEncounter");
-            for (int i = 0; i < 4; i++)
-            {
-                var point = new GameObject("Spawn" + i).AddComponent<PlayerSpawnPoint>();
-                point.transform.SetParent(root.transform);
-                point.IsFriendlySpawnPoint = i < 2;
-                point.transform.position = new Vector3(i * 3f, 0f, 0f);
-            }
+            var root = TestHost.CombatSceneRoot();
             arena?.Invoke(root);
             if (debugOverride) root.AddComponent<CombatEncounterDebugOverride>().DeckReplenishOverride = false;
             var encounter = root.AddComponent<CombatEncounter>();

@@ -127,14 +127,7 @@ namespace Game.Tests
         // The combat scene's root with its spawn points, as loading the scene gives it; the friendly slingers it spawns.
         internal static CombatEncounter CombatScene(List<FriendlyCharacter> friendlies, params GameObject[] sceneObjects)
         {
-            var root = new GameObject("CombatEncounter");
-            for (int i = 0; i < 4; i++)
-            {
-                var point = new GameObject("Spawn" + i).AddComponent<PlayerSpawnPoint>();
-                point.transform.SetParent(root.transform);
-                point.IsFriendlySpawnPoint = i < 2;
-                point.transform.position = new Vector3(i * 3f, 0f, 0f);
-            }
+            var root = TestHost.CombatSceneRoot();
             foreach (var o in sceneObjects) o.transform.SetParent(root.transform);
             TestHost.Resolve<PendingCombatEncounter>().SetPendingEncounter(Resources.Load<SlugThreeCombatEncounter>("Data/CombatEncounter/FirstSkirmish").GenerateRandomizedCombatEncounter());
             var encounter = root.AddComponent<CombatEncounter>();

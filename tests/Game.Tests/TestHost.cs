@@ -32,5 +32,19 @@ namespace Game.Tests
         {
             return DALRARA.SwitchBlade.SwitchBladeStatic.InjectResolveType<T>(optional, identifier);
         }
+
+        // The combat scene's root as loading the scene gives it: two friendly and two enemy spawn points.
+        public static GameObject CombatSceneRoot()
+        {
+            var root = new GameObject("CombatEncounter");
+            for (int i = 0; i < 4; i++)
+            {
+                var point = new GameObject("Spawn" + i).AddComponent<PlayerSpawnPoint>();
+                point.transform.SetParent(root.transform);
+                point.IsFriendlySpawnPoint = i < 2;
+                point.transform.position = new Vector3(i * 3f, 0f, 0f);
+            }
+            return root;
+        }
     }
 }

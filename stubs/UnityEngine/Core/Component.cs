@@ -71,6 +71,5 @@ namespace UnityEngine
         public bool IsInvoking() => EngineLoop.invokes.Any(i => i.owner == this);
         public bool IsInvoking(string methodName) => EngineLoop.invokes.Any(i => i.owner == this && i.method == methodName);
 
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -5,14 +5,12 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild => true;
 
         public static void Log(object message) { Console.WriteLine(message); Application.RaiseLog(message, LogType.Log); }
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); Application.RaiseLog(message, LogType.Warning); }
         public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); Application.RaiseLog(message, LogType.Error); }
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); Application.RaiseLog(exception.Message, LogType.Exception, exception.StackTrace); }
 
         public static void DrawLine(Vector3 start, Vector3 end, Color? color = null, float duration = 0f, bool depthTest = true) { }

@@ -251,11 +251,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void SendToAll(string message)
-        {
-            foreach (var mb in behaviours.ToArray()) if (!mb.destroyed) Send(mb, message);
-        }
-
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");

@@ -13,7 +13,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] internal readonly List<Delegate> listeners = new List<Delegate>();
 
-        public void RemoveAllListeners() => listeners.Clear();
         protected void Add(Delegate d) => listeners.Add(d);
         protected void Remove(Delegate d) => listeners.Remove(d);
     }

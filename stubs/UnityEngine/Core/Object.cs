@@ -21,7 +21,6 @@ namespace UnityEngine
         Object NameOwner => this is Component c && !ReferenceEquals(c.go, null) ? c.go : this;
         public string name { get => NameOwner.objectName; set => NameOwner.objectName = value; }
 
-        public int GetInstanceID() => instanceId;
         public override int GetHashCode() => instanceId;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
         public override string ToString() => name + " (" + GetType().FullName + ")";

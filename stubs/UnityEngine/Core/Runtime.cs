@@ -83,12 +83,6 @@ namespace UnityEngine
         public static void LoadLevel(int index) => SceneManagement.SceneManager.LoadScene(index);
         public static void CaptureScreenshot(string filename) { }
 
-        public static void Quit()
-        {
-            EngineLoop.SendToAll("OnApplicationQuit");
-            isPlaying = false;
-        }
-
         internal static void Reset()
         {
             isPlaying = false;
@@ -107,8 +101,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static void SetInt(string key, int value) => values[key] = value;
         public static void SetFloat(string key, float value) => values[key] = value;
-        public static void SetString(string key, string value) => values[key] = value;
-        public static void DeleteKey(string key) => values.Remove(key);
         public static void DeleteAll() => values.Clear();
         public static void Save() { }
     }

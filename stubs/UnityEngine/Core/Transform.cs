@@ -116,7 +116,6 @@ namespace UnityEngine
 
         public Vector2 anchorMin { get => anchorMinField; set { var a = anchoredPosition; anchorMinField = value; anchoredPosition = a; } }
         public Vector2 anchorMax { get => anchorMaxField; set { var a = anchoredPosition; anchorMaxField = value; anchoredPosition = a; } }
-        public Vector2 pivot { get => pivotField; set { var a = anchoredPosition; pivotField = value; anchoredPosition = a; } }
 
         Rect ParentRect => parentT is RectTransform p ? p.rect : Rect.zero;
 

@@ -18,8 +18,6 @@ namespace UnityEngine
         public static Color black => new Color(0f, 0f, 0f);
         public static Color yellow => new Color(1f, 0.921568632f, 0.0156862754f);
         public static Color cyan => new Color(0f, 1f, 1f);
-        public static Color magenta => new Color(1f, 0f, 1f);
-        public static Color gray => new Color(0.5f, 0.5f, 0.5f);
         public static Color clear => new Color(0f, 0f, 0f, 0f);
 
         public static Color Lerp(Color a, Color b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
