@@ -408,8 +408,7 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             Assert.Equal(0.5f, fill.image.fillAmount, 3);
 
-            // Ice Shard maps the pointer onto the ground plane: it fires. The test stops before the next frame, whose queue reload
-            // hits IconQueue's stale nodes (Slots[-1]) under the stand-in's creation-order Update.
+            // Ice Shard maps the pointer onto the ground plane: it fires, and the queue reloads without the card.
             var shard = hand[1];
             queue.Nodes[1].OnBeginDrag(drag);
             EngineLoop.RunFrames(3);
@@ -417,6 +416,8 @@ namespace Game.Tests
             Assert.Equal(mana - shard.BaseManaCost, state.CurrentState.CurrentMana);
             Assert.DoesNotContain(shard, hand);
             Assert.NotNull(Object.FindObjectOfType<KinematicSpawnableShot>());
+            EngineLoop.RunFrames(2);
+            Assert.Equal(hand.Count, queue.Nodes.Count);
             Assert.Empty(EngineLoop.Exceptions);
         }
     

@@ -109,6 +109,7 @@ public class IconQueue : SwitchBladeInitializableBehaviour {
         for (var i = IconContainer.transform.childCount - 1; i >= 0; i--) {
             var child = IconContainer.transform.GetChild(i);
             child.gameObject.GameplayDestroy();
+            child.gameObject.SetActive(false);
         }
     }
 
