@@ -49,6 +49,35 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
     
+        [Fact]
+        public void StoreFromTheMapSnapshotsTheStoryAndBackReturnsToTheMap()
+        {
+            TestHost.Boot();
+            var manager = TestHost.Resolve<SlugThreeSceneManager>();
+            var pending = TestHost.Resolve<PendingWorldGraph>();
+            SceneManager.LoadScene("WorldGraph");
+            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            new GameObject("Curvy").AddComponent<FluffyUnderware.Curvy.CurvyGlobalManager>();
+            var spline = new GameObject("Path", typeof(FluffyUnderware.Curvy.CurvySpline), typeof(WorldGraphPathSpline));
+            var waypoint = new GameObject("Waypoint").AddComponent<WorldGraphWaypoint>();
+            waypoint.Location = CollectionTests.UI<FluffyUnderware.Curvy.CurvySplineSegment>("CP", spline.transform);
+            waypoint.GraphNodeID = Resources.Load<IDWorldGraphNode>("Data/WorldGraphNodes/StartWaypoint");
+            var graph = new GameObject("WorldGraph").AddComponent<WorldGraph>();
+            var store = Child<BeginStoreProcedure>(graph);
+            EngineLoop.RunFrames(3);
+            Assert.Null(pending.PeekPendingSnapshot());
+
+            store.LoadStore();
+            Assert.NotNull(pending.PeekPendingSnapshot());
+            RunUntilLoaded("Store");
+            Assert.Equal(new[] { "Store" }, manager.SceneHistory);
+            manager.GoBack();
+            RunUntilLoaded("WorldGraph");
+            Assert.Equal(new[] { "Store", "WorldGraph" }, manager.SceneHistory);
+            Assert.False(manager.CanGoBack);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
         // The Store scene as loading it would: the selection root (its container gives the info popup) and the store page.
         static SlugStore Store(int count)
         {
@@ -260,6 +289,13 @@ namespace Game.Tests
             string cavern = TestHost.Resolve<WorldGraphSceneDatabase>().SceneInfoForSceneId(locale.SceneId).RuntimePath;
             RunUntilLoaded(cavern);
             Assert.Equal(new[] { combatScene, combatScene, cavern }, manager.SceneHistory);
+
+            // Done choosing the party: the pending encounter's scene loads once however often the button is pressed.
+            var finish = new GameObject("Finish").AddComponent<FinishSelectingSlugsProcedure>();
+            finish.LoadCombat();
+            finish.LoadCombat();
+            RunUntilLoaded(combatScene);
+            Assert.Equal(new[] { combatScene, combatScene, cavern, combatScene }, manager.SceneHistory);
             Assert.Empty(EngineLoop.Exceptions);
         }
 

@@ -29,6 +29,10 @@ namespace Game.Tests
             Mission<DelayTutorialMission>(root).countDownTimeInSec = 0.5f;
             var area = Mission<MoveToAreaTutorialMission>(root);
             area.destAreas.Add(new GameObject("Area").AddComponent<BoxCollider>());
+            var areaLook = area.destAreas[0].gameObject.AddComponent<MeshRenderer>();
+            area.hasMeshRenderer = area.isFlashing = true;
+            area.flashStartColor = area.flashEndColor = Color.red;
+            area.flashLength = 1f;
             var dialog = Mission<DialogTriggerTutorialMission>(root);
             dialog.shade = new GameObject("Shade");
             dialog.dialogTracker = new GameObject("Dialog").AddComponent<TutorialDialogTracker>();
@@ -51,6 +55,8 @@ namespace Game.Tests
             Assert.Equal(1, manager.MissionIndex);
             EngineLoop.RunFrames(30);
             Assert.Equal(2, manager.MissionIndex);
+            Assert.False(areaLook.enabled);
+            Assert.Equal(Color.red, areaLook.material.GetColor("_Color"));
 
             TutorialMissionTracker.CollisionFinished();
             Assert.False(area.destAreas[0].gameObject.activeSelf);

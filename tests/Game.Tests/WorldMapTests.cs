@@ -311,6 +311,10 @@ namespace Game.Tests
             input.OnPointerDown(e);
             Assert.Equal(new Vector2(3, 4), input.DraggedScreenPosition);
             input.OnPointerUp(e);
+            input.OnBeginDrag(e);
+            input.OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(5, 6) });
+            Assert.Equal(new Vector2(5, 6), input.DraggedScreenPosition);
+            input.OnEndDrag(e);
             input.OnPointerClick(e);
             EngineLoop.RunFrame();
             input.OnPointerClick(e);
