@@ -78,6 +78,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASpawnSetPlacesEachTeamAtTheSpawnPointsOfOneClusterOfItsSide()
+        {
+            var encounter = StartFight(arena: root =>
+            {
+                var set = Prop<PlayerSpawnSet>(root, "SpawnSet");
+                foreach (var x in new[] { 20f, 40f, 60f })
+                {
+                    var cluster = Prop<PlayerSpawnCluster>(set.gameObject, "Cluster" + x);
+                    cluster.isFriendly = x < 50f;
+                    for (int i = 0; i < 2; i++) Prop<PlayerSpawnPoint>(cluster.gameObject, "Point" + i).transform.position = new Vector3(x, 0f, i * 3f);
+                }
+            });
+            NoExceptions();
+            var friendlies = Object.FindObjectsOfType<FriendlyCharacter>().Select(f => f.transform.position).ToArray();
+            Assert.Equal(2, friendlies.Length);
+            Assert.Single(friendlies.Select(p => Mathf.Round(p.x)).Distinct());
+            Assert.Contains(Mathf.Round(friendlies[0].x), new[] { 20f, 40f });
+            Assert.Equal(new[] { 0f, 3f }, friendlies.Select(p => Mathf.Round(p.z)).OrderBy(z => z));
+            Assert.Equal(60f, Object.FindObjectOfType<AICharacter>().transform.position.x, 3);
+        }
+
+        [Fact]
         public void EndingTheTurnLetsTheAIShootItsRoundThenBeginsTheNextFriendlyRound()
         {
             var sequenced = new List<string>();
@@ -176,6 +198,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ADebugOverrideDealsItsOwnDeckAndTheReloadButtonRedealsTheDiscardsForAllTheMana()
+        {
+            var fire = Power("InfurnusFireball");
+            var ice = Power("FrostcrawlerIceShard");
+            var powers = ScriptableObject.CreateInstance<SlugPowerSetOverride>();
+            typeof(SlugPowerSetOverride).GetField("Powers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .SetValue(powers, new List<SlugPower> { fire, null, ice, fire });
+            ReloadDeck reload = null;
+            var encounter = StartFight(debugOverride: true, arena: root => reload = Prop<ReloadDeck>(root, "ReloadButton"),
+                scene: e => e.GetComponent<CombatEncounterDebugOverride>().FriendlyDeckOverride = powers);
+            var team = Get<CombatState>(encounter).FriendlyState;
+            var deck = (MutableSlugPowerDeck)team.Deck;
+            Assert.Equal(new[] { ice, fire, fire }, deck.CardsInHand.OrderBy(c => c.name));
+            Assert.Equal(0, deck.DeckSize);
+            while (deck.CardsInHand.Count > 0) deck.ConsumeCard(0);
+            deck.Refresh();
+            Assert.Empty(deck.CardsInHand);
+
+            reload.ReplenishDeck();
+            Assert.Equal(new[] { ice, fire, fire }, deck.CardsInHand.OrderBy(c => c.name));
+            Assert.Equal(0, deck.DeckSize);
+            Assert.Equal(0, team.CurrentMana);
+            NoExceptions();
+        }
+
+        [Fact]
         public void TeamManaFollowsTheRoundAndStaysWithinTheCeiling()
         {
             var config = Resources.Load<ManaConfig>("Constants/FriendlyManaConfig");
@@ -267,6 +315,28 @@ namespace Game.Tests
                 Assert.Equal(2, team.Count);
                 Assert.Contains(team, c => c.name == "Eli");
             }
+        }
+
+        [Fact]
+        public void AnEncounterPicksItsOptionByWeightAndGivesNoneWithoutScenesOrOptions()
+        {
+            var encounter = ScriptableObject.CreateInstance<SlugThreeCombatEncounter>();
+            Assert.Null(encounter.GenerateRandomizedCombatEncounter());
+            void Set(string field, object value) => typeof(SlugThreeCombatEncounter).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(encounter, value);
+            Set("ScenePool", new[] { Resources.Load<SlugThreeCombatScene>("Data/CombatScenes/Arena") });
+            Assert.Null(encounter.GenerateRandomizedCombatEncounter());
+            var teams = new[] { ScriptableObject.CreateInstance<EnemyTeam>(), Resources.Load<EnemyTeam>("Data/Teams/Bandits") };
+            List<EnemyTeam> Picks(float first, float second)
+            {
+                Set("Options", new List<SlugThreeCombatEncounter.CombatEncounterOption> {
+                    new SlugThreeCombatEncounter.CombatEncounterOption { EnemyTeam = teams[0], Weight = first },
+                    new SlugThreeCombatEncounter.CombatEncounterOption { EnemyTeam = teams[1], Weight = second } });
+                return Enumerable.Range(0, 40).Select(i => encounter.GenerateRandomizedCombatEncounter().EnemyTeam).Distinct().ToList();
+            }
+            Assert.Equal(new[] { teams[1] }, Picks(0f, 1f));
+            Assert.Equal(new[] { teams[0] }, Picks(1f, 0f));
+            Assert.Equal(2, Picks(0f, 0f).Count);
+            Assert.Throws<System.ArgumentOutOfRangeException>(() => encounter.GenerateCombatEncounter(0, 2));
         }
 
         [Fact]
@@ -365,7 +435,8 @@ namespace Game.Tests
             var resolution = Object.FindObjectOfType<CombatResolution>();
             Assert.True(resolution.VictoryScreen.activeSelf);
             Assert.False(resolution.DefeatScreen.activeSelf);
-            resolution.FinishVictoryScreen();
+            resolution.VictoryScreen.GetComponent<FinishVictoryScreen>().Finish();
+            Assert.False(resolution.VictoryScreen.activeSelf);
             Assert.Null(TestHost.Resolve<PendingCombatEncounter>().PeekPendingEncounter());
             NoExceptions();
         }
@@ -381,6 +452,37 @@ namespace Game.Tests
             Assert.True(resolution.DefeatScreen.activeSelf);
             Get<IPendingCombatEncounterCanceller>(encounter).TryCancelCombatEncounter();
             Assert.Null(TestHost.Resolve<PendingCombatEncounter>().PeekPendingEncounter());
+            NoExceptions();
+        }
+
+        [Fact]
+        public void ASceneTargetWithAnAlignmentIsListedWithItsTeamWhileEnabled()
+        {
+            var targets = new Dictionary<bool, ShotTarget>();
+            var bandit = Resources.Load<EnemyClass>("Data/Classes/Bandit").GetEnemyClassInfo();
+            var encounter = StartFight(arena: root =>
+            {
+                foreach (var friendly in new[] { false, true })
+                {
+                    var target = targets[friendly] = Prop<ShotTarget>(root, friendly ? "Ally" : "Dummy");
+                    target.gameObject.AddComponent<SphereCollider>();
+                    target.gameObject.AddComponent<AlignmentSource>().IsOnFriendlyTeam = friendly;
+                    target.gameObject.AddComponent<EnemyClassSource>().ClassInfo = bandit;
+                    target.gameObject.AddComponent<CombatActor>();
+                    target.gameObject.AddComponent<AlignedShotTarget>();
+                }
+            });
+            var state = Get<CombatState>(encounter);
+            List<IShotTarget> Listed(System.Action<CombatState, List<IShotTarget>> list) { var l = new List<IShotTarget>(); list(state, l); return l; }
+            Assert.Contains(targets[false], Listed((s, l) => s.ListEnemyTargets(l)));
+            Assert.DoesNotContain(targets[true], Listed((s, l) => s.ListEnemyTargets(l)));
+            Assert.Contains(targets[true], Listed((s, l) => s.ListTargets(l)));
+            Assert.Same(bandit, targets[false].GetComponent<AlignedShotTarget>().InjectResolveType<EnemyClassInfo>());
+
+            targets[false].gameObject.SetActive(false);
+            Assert.DoesNotContain(targets[false], Listed((s, l) => s.ListTargets(l)));
+            targets[false].gameObject.SetActive(true);
+            Assert.Contains(targets[false], Listed((s, l) => s.ListEnemyTargets(l)));
             NoExceptions();
         }
 
