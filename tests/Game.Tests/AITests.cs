@@ -68,10 +68,30 @@ namespace Game.Tests
             EngineLoop.RunFrames(2);
             Assert.Equal("No nodes in nav graph", fling.Error.Message);
 
-            ai.ResourceState.ModifyMoves(-9);
             ai.ResourceState.ModifyShots(-9);
+            var evade = module.ComputePlan(lens, Sling, Sling);
+            EngineLoop.RunFrames(2);
+            Assert.Equal("No nodes in nav graph", evade.Error.Message);
+            ai.ResourceState.ModifyMoves(-9);
             var none = module.ComputePlan(lens, Sling, Sling);
             Assert.Equal("no valid plans", none.Error.Message);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // Where to walk to shoot comes from the recast navmesh's cells, which the plain recast scan leaves empty.
+        [Fact]
+        public void WalkingAIOutOfRangeWithNoSampledCellsPlansNothing()
+        {
+            var encounter = Skirmish();
+            foreach (var friendly in Object.FindObjectsOfType<FriendlyCharacter>())
+                friendly.transform.position += new Vector3(0, 0, 40);
+            var ai = AIRound(encounter);
+            typeof(EnemyClassInfo).GetField("MoveStyle").SetValue(ai.EnemyClassInfo, EnemyClass.MovementStyle.NavAgent);
+            var plan = ai.GetComponent<AIModule>().ComputePlan(Navigate(ai), Sling);
+            EngineLoop.RunFrames(2);
+
+            Assert.True(plan.IsResolved(), plan.Error?.ToString());
+            Assert.Empty(plan.Result.Actions);
             Assert.Empty(EngineLoop.Exceptions);
         }
 

@@ -107,16 +107,37 @@ namespace Game.Tests
             responders.AddComponent<OnActionGiveMoves>().DispatchEvent(wrapper);
             Assert.Equal(1, tracker.RemainingMoves);
             responders.AddComponent<OnActionDisableShooting>().DispatchEvent(wrapper);
-            responders.AddComponent<OnActionImmobilizeTarget>().DispatchEvent(wrapper);
-            var friction = responders.AddComponent<OnActionModifyFriction>();
-            friction.DispatchEvent(wrapper);
             var state = encounter.InjectResolveType<CombatState>().StateForCharacter(character).Resources;
+            var disable = responders.AddComponent<OnActionDisableMovement>();
+            disable.DispatchEvent(wrapper);
+            Assert.True(state.MovementIsDisabled);
+            responders.AddComponent<OnActionImmobilizeTarget>().DispatchEvent(wrapper);
+            var rig = character.GetComponent<PhysicsRig>();
+            var slide = rig.ComputeProjectedDistance(Vector3.forward);
+            var friction = responders.AddComponent<OnActionModifyFriction>();
+            friction.FrictionMultiplier = 0.5f;
+            friction.DispatchEvent(wrapper);
+            EngineLoop.RunFrame();
+            Assert.Equal(2 * slide, rig.ComputeProjectedDistance(Vector3.forward), 3);
             Assert.True(state.ShootingIsDisabled && state.MovementIsDisabled);
             Assert.True(character.GetComponent<Rigidbody>().isKinematic);
 
             contact.Resolve();
             Assert.False(state.ShootingIsDisabled || state.MovementIsDisabled);
             Assert.False(character.GetComponent<Rigidbody>().isKinematic);
+            Assert.Equal(slide, rig.ComputeProjectedDistance(Vector3.forward), 3);
+            var lasting = new ZenjectSwitchBladeComponentWrapper(character, new TypeValuePair(typeof(IPromise), new Deferred()));
+            disable.DispatchEvent(lasting);
+            friction.DispatchEvent(lasting);
+            EngineLoop.RunFrame();
+            Assert.True(state.MovementIsDisabled);
+            Assert.Equal(2 * slide, rig.ComputeProjectedDistance(Vector3.forward), 3);
+            Object.Destroy(disable);
+            friction.gameObject.GameplayDestroy();
+            EngineLoop.RunFrame();
+            Assert.False(state.MovementIsDisabled);
+            Assert.Equal(slide, rig.ComputeProjectedDistance(Vector3.forward), 3);
+            responders = new GameObject("Trap");
 
             var mana = team.CurrentMana;
             responders.AddComponent<GainTemporaryManaOnAction>().DispatchEvent(wrapper);
@@ -164,6 +185,15 @@ namespace Game.Tests
             trap.Damage = 1;
             trap.DispatchEvent(wrapper);
             Assert.Equal(hp.MaxHits - 1, hp.RemainingHits);
+            var factory = ShotTests.Power<SlugSource>(encounter).InjectResolveType<ISwitchBladeObjectFactory<CustomizableKinematicShotInfo, KinematicSpawnableShot>>();
+            var shot = factory.Create(new CustomizableKinematicShotInfo(new Vector3(0, 50, 0), 0.3f, new Vector3(3, 0, 0), null, false, true, 5, new FireInstructions()));
+            var blast = ShotTests.Under<DamagePlayerOnAction>(shot, "Blast");
+            blast.Damage = 1;
+            blast.verticalImpulse = 1;
+            blast.DispatchEvent(wrapper);
+            Assert.Equal(hp.MaxHits - 2, hp.RemainingHits);
+            var push = character.GetComponent<PhysicsRig>().CurrentVelocity;
+            Assert.True(push.x > 0 && push.y > 0 && push.z == 0);
 
             var drain = trap.gameObject.AddComponent<OnActionDrainTarget>();
             drain.movesToDrain = 1;
@@ -252,6 +282,55 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SoccerBombIsKickedByCollisionsAndGoesOffOnLandingOrAtAWall()
+        {
+            var encounter = AITests.Skirmish();
+            var rig = Object.FindObjectOfType<FriendlyCharacter>().GetComponent<PhysicsRig>();
+            rig.gameObject.layer = LayerMask.NameToLayer("Player");
+            SoccerBomb Bomb(string name)
+            {
+                var body = ShotTests.Under<Rigidbody>(encounter, name);
+                body.useGravity = false;
+                body.gameObject.AddComponent<SphereCollider>();
+                var made = body.gameObject.AddComponent<SoccerBomb>();
+                made.shotForce = 4;
+                made.upForce = 1;
+                made.explosionPrefab = new GameObject(name + "Boom");
+                return made;
+            }
+            var bomb = Bomb("Bomb");
+            var wallBomb = Bomb("WallBomb");
+            EngineLoop.RunFrame();
+            var ground = new Collision { collider = ShotTests.Under<BoxCollider>(encounter, "Ground").gameObject.AddComponent<TargetableTerrain>().GetComponent<Collider>() };
+            var kick = new Collision { collider = rig.GetComponent<Collider>() };
+            rig.GetComponent<Rigidbody>().velocity = new Vector3(3, 0, 0);
+            bomb.SendMessage("OnCollisionEnter", kick);
+            Assert.Equal(Vector3.zero, bomb.GetComponent<Rigidbody>().velocity);
+            bomb.SendMessage("OnCollisionStay", ground);
+            bomb.SendMessage("OnCollisionEnter", kick);
+
+            var flight = bomb.GetComponent<Rigidbody>().velocity;
+            Assert.True(Vector3.Distance(new Vector3(4, 1, 0).normalized, flight.normalized) < 1e-3f);
+            Assert.Equal(Vector3.zero, rig.GetComponent<Rigidbody>().velocity);
+            Assert.Equal(8, bomb.RemainingRounds);
+            bomb.SendMessage("OnCollisionExit", ground);
+            bomb.explodeOnGrounded = true;
+            EngineLoop.RunFrame();
+            Assert.True(bomb != null);
+            bomb.SendMessage("OnCollisionStay", ground);
+            var wall = ShotTests.Under<BoxCollider>(encounter, "Wall");
+            typeof(Wall).GetField("DoDestroyOnContact", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(wall.gameObject.AddComponent<Wall>(), true);
+            wallBomb.SendMessage("OnTriggerEnter", (Collider)wall);
+            EngineLoop.RunFrame();
+
+            Assert.True(bomb == null);
+            Assert.NotNull(GameObject.Find("BombBoom(Clone)"));
+            Assert.True(wallBomb == null);
+            Assert.Null(GameObject.Find("WallBombBoom(Clone)"));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
         public void TractorShotTowsTheCharacterItTouchesUntilTheBeamRunsOut()
         {
             var encounter = AITests.Skirmish();
@@ -261,7 +340,9 @@ namespace Game.Tests
             shot.velocity = new Vector3(0, 0, 5);
             shot.transform.position = target.transform.position + new Vector3(-2, 0, 0);
             var tractor = shot.gameObject.AddComponent<TractorManager>();
+            tractor.fixedRotation = true;
             EngineLoop.RunFrame();
+            Assert.Equal(Vector3.forward, tractor.transform.forward);
             tractor.SendMessage("OnTriggerEnter", target.GetComponent<Collider>());
             var beam = shot.GetComponentInChildren<TractorBeam>();
             EngineLoop.RunFrame();
@@ -270,6 +351,37 @@ namespace Game.Tests
             Assert.True(beam.GetComponent<LineRenderer>().enabled);
             EngineLoop.RunFrames(100);
             Assert.False(beam.enabled || beam.GetComponent<LineRenderer>().enabled);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void TetherSpawnedFromAShotTowsOnlyItsShooter()
+        {
+            var encounter = AITests.Skirmish();
+            var enemy = Object.FindObjectOfType<AICharacter>();
+            var shooter = encounter.InjectResolveType<CombatSelectionController>().SelectedPlayer;
+            enemy.gameObject.AddComponent<TrySelectTargetOnClick>();
+            EngineLoop.RunFrame();
+            enemy.GetComponent<TrySelectTargetOnClick>().OnPointerClick(null);
+            var shot = System.Array.Find(Object.FindObjectsOfType<KinematicSpawnableShot>(), s => s.gameObject.activeInHierarchy);
+            var tether = ShotTests.Under<Rigidbody>(encounter, "Tether");
+            tether.useGravity = false;
+            tether.gameObject.AddComponent<TractorManager>().ignoreShooter = false;
+            var spawner = ShotTests.Under<InstantiatePrefabOnAction>(shot, "Spawner");
+            spawner.Prefab = tether.gameObject;
+            EngineLoop.RunFrame();
+            spawner.DispatchEvent(new ZenjectSwitchBladeComponentWrapper(enemy));
+            var spawned = GameObject.Find("Tether(Clone)");
+            Assert.Same(shooter, spawned.GetComponent<ShotOriginComponent>().Origin);
+            EngineLoop.RunFrame();
+            spawned.SendMessage("OnTriggerEnter", enemy.GetComponent<Collider>());
+            Assert.Null(spawned.GetComponentInChildren<TractorBeam>());
+            spawned.SendMessage("OnTriggerEnter", shooter.GetComponent<Collider>());
+            Assert.NotNull(spawned.GetComponentInChildren<TractorBeam>());
+            spawned.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, 5);
+            EngineLoop.RunFrame();
+
+            Assert.True(shooter.GetComponent<PhysicsRig>().CurrentVelocity.z > 0);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -291,6 +403,9 @@ namespace Game.Tests
             Assert.Equal(2f, rig.GetComponent<Rigidbody>().velocity.x, 3);
             Assert.True(hover.transform.forward == Vector3.right);
             Assert.Equal(2 * Time.fixedDeltaTime, lift.velocity.y, 4);
+            rig.GetComponent<Rigidbody>().velocity = new Vector3(0.5f, 0, 0);
+            EngineLoop.RunFrame();
+            Assert.Equal(Vector3.zero, rig.GetComponent<Rigidbody>().velocity);
             Assert.Empty(EngineLoop.Exceptions);
         }
 

@@ -66,6 +66,16 @@ namespace Game.Tests
             solver.MaxRadius = 5;
             Assert.Null(solver.Calculate(target, new Shooter(Vector3.zero, 0.5f, null)));
             Assert.Equal(5f, solver.EffectiveRadius);
+            solver.MaxRadius = 0;
+            Assert.Null(solver.EffectiveRadius);
+            var shooter = new Shooter(Vector3.zero, 0.5f, null);
+            Assert.Equal(Vector3.right, ((KinematicFiringSolution)solver.Calculate(Target(encounter, new Vector3(0.8f, 0, 0)), shooter)).PointBlankVelocity);
+            solver.Shot = ShotPrefab(true);
+            var arc = (KinematicFiringSolution)solver.Calculate(target, shooter);
+            Assert.Equal(10f, arc.InitialVelocity.magnitude, 3);
+            Assert.Equal(6 - arc.Origin.x, arc.InitialVelocity.x * 2 * arc.InitialVelocity.y / -Physics.gravity.y, 2);
+            solver.Velocity = 5;
+            Assert.Null(solver.Calculate(target, shooter));
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -82,6 +92,9 @@ namespace Game.Tests
             Assert.True(solution.InitialVelocity.x > 0);
             var near = (KinematicFiringSolution)solver.Calculate(Target(encounter, new Vector3(0.5f, 0, 0)), new Shooter(Vector3.zero, 0, null));
             Assert.Equal(Vector3.right, near.PointBlankVelocity);
+            Assert.Null(solver.Calculate(Target(encounter, new Vector3(3, 20, 0)), new Shooter(Vector3.zero, 0, null)));
+            solver.MaxRadius = 5;
+            Assert.Null(solver.Calculate(target, new Shooter(Vector3.zero, 0, null)));
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -100,6 +113,10 @@ namespace Game.Tests
             Assert.Equal(new Vector3(5, 0, 0), shot.Body.velocity);
             Assert.True(shot.InjectResolveType<IShotOriginProvider>() != null);
             Assert.True(state.AnyInterstitialLensesExist);
+            Assert.Same(target, target.TargetCollider.InjectResolveType<IShotTarget>());
+            var stand = Target(encounter, new Vector3(6, 0, 2));
+            target.Property = stand;
+            Assert.Same(stand, target.TargetCollider.InjectResolveType<IShotTarget>());
             var hits = new List<Collider>();
             shot.GetComponent<ExplodeOnContact>().OnShotHitTarget.AddListener(hits.Add);
             shot.SendMessage("OnTriggerEnter", target.TargetCollider);
@@ -163,6 +180,17 @@ namespace Game.Tests
             Assert.False(kick.Finished.IsPending());
             Assert.False(caster.GetComponent<Rigidbody>().isKinematic);
             Assert.True(kick == null);
+            var dropped = factory.Create(new SpawnableKick.SpawnableKickConfig(caster, 2.5f, 4));
+            dropped.gameObject.GameplayDestroy();
+            EngineLoop.RunFrame();
+            Assert.True(dropped.Finished.IsResolved());
+            Assert.False(caster.GetComponent<Rigidbody>().isKinematic);
+            var cut = factory.Create(new SpawnableKick.SpawnableKickConfig(caster, 2.5f, 4));
+            var hp = caster.InjectResolveType<HPModule>();
+            hp.DoDamage(hp.RemainingHits);
+            EngineLoop.RunFrames(2);
+            Assert.Equal("Canceled", cut.Finished.Error.Message);
+            Assert.True(cut == null);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -174,6 +202,11 @@ namespace Game.Tests
             body.GetComponent<Rigidbody>().useGravity = false;
             body.ApplyForceMode(new Vector3(2, 0, 0), ForceMode.VelocityChange);
             Assert.Equal(new Vector3(2, 0, 0), body.RawVelocity);
+            body.GetComponent<Rigidbody>().mass = 2;
+            body.ApplyForceMode(new Vector3(0, 0, 4), ForceMode.Impulse);
+            body.ApplyForceMode(new Vector3(0, 0, 4 / Time.fixedDeltaTime), ForceMode.Force);
+            body.ApplyForceMode(new Vector3(0, 1 / Time.fixedDeltaTime, 0), ForceMode.Acceleration);
+            Assert.True(Vector3.Distance(new Vector3(2, 1, 4), body.RawVelocity) < 1e-3f);
             var lob = Resources.Load<LobShot>("BasicShotPrefabs/Shots/SpawnableLob");
             var thrown = Object.Instantiate(lob);
             thrown.ShootAt(new SpawnableShotConfig { Direction = Vector3.forward, Power = 0.5f });
@@ -294,9 +327,18 @@ namespace Game.Tests
             EngineLoop.RunFrame();
 
             Assert.Equal(new IShotTarget[] { near }, visualizer.CurrentlyAvailableTargets);
+            Assert.NotNull(visualizer.CurrentSolutionForTarget(near));
+            Assert.Null(visualizer.CurrentSolutionForTarget(far));
+            Assert.Equal(Vector3.right, visualizer.Shooter.ShotOrigin);
             var ring = visualizer.GetComponentInChildren<TargetUI>();
             Assert.Equal(Vector3.right, ring.transform.position);
             Assert.Equal(24f, ring.ScaleWithRadius.transform.localScale.x);
+            typeof(CombatEncounter).GetField("IsTutorialEncounter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(encounter, true);
+            var tutorial = new GameObject("BattleUI").AddComponent<TutorialBattleUI>();
+            Assert.Null(visualizer.TargetUIInfo);
+            tutorial.enableBasicShotVisualizer = true;
+            Assert.Equal(12f, visualizer.TargetUIInfo.Value.Radius);
+            visualizer.Finish();
 
             var power = (BRSlugPower)encounter.InjectResolveType<ISwitchBladeObjectFactory<SlugPower, ISlugPowerGenerator>>()
                 .Create(Resources.Load<SlugPower>("Data/Slugs/SlugPower/InfurnusFireball"));
@@ -315,7 +357,58 @@ namespace Game.Tests
             radial.Finish();
             EngineLoop.RunFrame();
             Assert.True((Component)radial == null);
+            Assert.True(visualizer == null);
             Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // No power asset pairs a directional mapper with splash parts; one is put together from the Resources parts as a power prefab would list them.
+        [Fact]
+        public void DirectionalLobPowerAimsAtTheGroundPointUnderThePointer()
+        {
+            var encounter = Fight();
+            Camera.main.transform.position = new Vector3(0, 10, 0);
+            Camera.main.transform.rotation = Quaternion.Euler(90, 0, 0);
+            var power = Power<BRSlugPower>(encounter);
+            foreach (var (field, part) in new[] { ("ShotMapperPrefabs", "DirectionalShotMapper"), ("PathGeneratorPrefabs", "LobPath"), ("PowerComponentPrefabs", "FireballBurst") })
+                ((List<GameObject>)typeof(BRSlugPower).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(power)).Add(Resources.Load<GameObject>("SlugPowerPrefabs/Parts/" + part));
+            EngineLoop.RunFrame();
+            var aim = power.SpawnVisualizer(new VisGeneratorInfo());
+            EngineLoop.RunFrame();
+            var shooter = new Shooter(new Vector3(0, 0.5f, 0), 0.5f, null);
+            aim.UpdateVisualization(new PointerFiringSolutionRequest { ScreenPosition = Camera.main.WorldToScreenPoint(new Vector3(0, 0.5f, 6)), Shooter = shooter });
+            EngineLoop.RunFrame();
+
+            Assert.NotNull(aim.CurrentVisualization.Solution);
+            Assert.Equal(10f, ((ITargetUIInfo)aim).TargetUIInfo.Value.Radius);
+            Assert.Equal(new Vector3(0, 0.5f, 0), ((ITargetUIInfo)aim).TargetUIInfo.Value.Origin);
+            Assert.Equal<IShooter>(shooter, ((IShooterSource)aim).Shooter);
+            var strip = ((Component)aim).GetComponentInChildren<SplashThicknessUI>().ScaleAndPositionWithRadius.transform;
+            Assert.True(strip.gameObject.activeSelf);
+            Assert.Equal(0.5f, strip.localScale.x, 3);
+            Assert.Equal(5.3f, strip.localScale.z, 1);
+            Assert.True(Vector3.Distance(Vector3.forward, strip.forward) < 1e-3f);
+
+            Assert.Null(power.Calculate(Target(encounter, new Vector3(0, 0, 11)), shooter));
+            Assert.Null(power.Calculate(Target(encounter, new Vector3(0, 0, 1.5f)), shooter));
+            power.Calculate(Target(encounter, new Vector3(3, -2, 4)), shooter).Execute(new FireInstructions());
+            var lob = GameObject.Find("CustomKinematicSpawableShot").GetComponent<KinematicSpawnableShot>();
+            Assert.True(lob.Body.useGravity);
+            Assert.Equal(lob.Body.velocity.y, new Vector2(lob.Body.velocity.x, lob.Body.velocity.z).magnitude, 3);
+            Assert.Equal(0.75f, lob.Body.velocity.x / lob.Body.velocity.z, 3);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void ShotRadiusComesFromItsSourceBehaviourOrItsSphereCollider()
+        {
+            var encounter = Fight();
+            var shot = Under<SphereCollider>(encounter, "Shot");
+            shot.radius = 0.3f;
+            Assert.Equal(0.3f, shot.InjectResolveType<IShotRadiusSource>().Radius);
+            var blast = shot.gameObject.AddComponent<SphereColliderShotRadiusSourceBehaviour>();
+            blast.Collider = Under<SphereCollider>(shot, "Blast");
+            blast.Collider.radius = 2;
+            Assert.Equal(2f, shot.InjectResolveType<IShotRadiusSource>().Radius);
         }
 
         [Fact]
