@@ -230,16 +230,22 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
+        // The selected character clicks the enemy and fires its basic shot: the shot in flight.
+        static KinematicSpawnableShot ShootTheEnemy(CombatEncounter encounter, out AICharacter enemy, out FriendlyCharacter shooter)
+        {
+            enemy = Object.FindObjectOfType<AICharacter>();
+            shooter = encounter.InjectResolveType<CombatSelectionController>().SelectedPlayer;
+            enemy.gameObject.AddComponent<TrySelectTargetOnClick>();
+            EngineLoop.RunFrame();
+            enemy.GetComponent<TrySelectTargetOnClick>().OnPointerClick(null);
+            return System.Array.Find(Object.FindObjectsOfType<KinematicSpawnableShot>(), s => s.gameObject.activeInHierarchy);
+        }
+
         [Fact]
         public void ZigZagTailPushesTheHitTargetAwayFromTheShooter()
         {
             var encounter = AITests.Skirmish();
-            var enemy = Object.FindObjectOfType<AICharacter>();
-            var shooter = encounter.InjectResolveType<CombatSelectionController>().SelectedPlayer;
-            enemy.gameObject.AddComponent<TrySelectTargetOnClick>();
-            EngineLoop.RunFrame();
-            enemy.GetComponent<TrySelectTargetOnClick>().OnPointerClick(null);
-            var shot = System.Array.Find(Object.FindObjectsOfType<KinematicSpawnableShot>(), s => s.gameObject.activeInHierarchy);
+            var shot = ShootTheEnemy(encounter, out var enemy, out var shooter);
             var tail = ShotTests.Under<ZigZagPush>(shot, "Tail");
             tail.Damage = 1;
             var hp = new ZenjectSwitchBladeComponentWrapper(enemy).Resolve<HPModule>();
@@ -358,12 +364,7 @@ namespace Game.Tests
         public void TetherSpawnedFromAShotTowsOnlyItsShooter()
         {
             var encounter = AITests.Skirmish();
-            var enemy = Object.FindObjectOfType<AICharacter>();
-            var shooter = encounter.InjectResolveType<CombatSelectionController>().SelectedPlayer;
-            enemy.gameObject.AddComponent<TrySelectTargetOnClick>();
-            EngineLoop.RunFrame();
-            enemy.GetComponent<TrySelectTargetOnClick>().OnPointerClick(null);
-            var shot = System.Array.Find(Object.FindObjectsOfType<KinematicSpawnableShot>(), s => s.gameObject.activeInHierarchy);
+            var shot = ShootTheEnemy(encounter, out var enemy, out var shooter);
             var tether = ShotTests.Under<Rigidbody>(encounter, "Tether");
             tether.useGravity = false;
             tether.gameObject.AddComponent<TractorManager>().ignoreShooter = false;
