@@ -153,6 +153,7 @@ namespace Pathfinding
 			}
 		}
 
+		// A line is obstructed when it leaves the navmesh; with no rasterized navmesh every line does.
 		public bool Linecast(Vector3 origin, Vector3 end, GraphNode hint) => true;
 	}
 }
