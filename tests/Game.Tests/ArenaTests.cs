@@ -258,20 +258,29 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
+        // A soccer bomb in the arena, kicked with a force of 4 and a lift of 1.
+        static SoccerBomb Bomb(CombatEncounter encounter, string name)
+        {
+            var body = ShotTests.Under<Rigidbody>(encounter, name);
+            body.useGravity = false;
+            body.gameObject.AddComponent<SphereCollider>();
+            var bomb = body.gameObject.AddComponent<SoccerBomb>();
+            bomb.shotForce = 4;
+            bomb.upForce = 1;
+            bomb.explosionPrefab = new GameObject(name + "Boom");
+            return bomb;
+        }
+
         [Fact]
         public void SoccerBombIsKickedOffTheGroundCountsRoundsThenExplodes()
         {
             var encounter = AITests.Skirmish();
             var rig = Object.FindObjectOfType<FriendlyCharacter>().GetComponent<PhysicsRig>();
             rig.gameObject.layer = LayerMask.NameToLayer("Player");
-            var body = ShotTests.Under<Rigidbody>(encounter, "Bomb");
-            body.gameObject.AddComponent<SphereCollider>();
-            var bomb = body.gameObject.AddComponent<SoccerBomb>();
-            bomb.shotForce = 4;
-            bomb.upForce = 1;
+            var bomb = Bomb(encounter, "Bomb");
+            var body = bomb.GetComponent<Rigidbody>();
             bomb.blastCountDownWithRounds = true;
             bomb.RemainingRounds = 2;
-            bomb.explosionPrefab = new GameObject("Boom");
             EngineLoop.RunFrame();
             bomb.SendMessage("OnTriggerStay", ShotTests.Under<BoxCollider>(encounter, "Ground").gameObject.AddComponent<TargetableTerrain>().GetComponent<Collider>());
             rig.GetComponent<Rigidbody>().velocity = new Vector3(3, 0, 0);
@@ -283,7 +292,7 @@ namespace Game.Tests
             Object.FindObjectOfType<EndTurn>().DoEndTurn();
             EngineLoop.RunFrames(2);
             Assert.True(bomb == null);
-            Assert.NotNull(GameObject.Find("Boom(Clone)"));
+            Assert.NotNull(GameObject.Find("BombBoom(Clone)"));
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -293,19 +302,8 @@ namespace Game.Tests
             var encounter = AITests.Skirmish();
             var rig = Object.FindObjectOfType<FriendlyCharacter>().GetComponent<PhysicsRig>();
             rig.gameObject.layer = LayerMask.NameToLayer("Player");
-            SoccerBomb Bomb(string name)
-            {
-                var body = ShotTests.Under<Rigidbody>(encounter, name);
-                body.useGravity = false;
-                body.gameObject.AddComponent<SphereCollider>();
-                var made = body.gameObject.AddComponent<SoccerBomb>();
-                made.shotForce = 4;
-                made.upForce = 1;
-                made.explosionPrefab = new GameObject(name + "Boom");
-                return made;
-            }
-            var bomb = Bomb("Bomb");
-            var wallBomb = Bomb("WallBomb");
+            var bomb = Bomb(encounter, "Bomb");
+            var wallBomb = Bomb(encounter, "WallBomb");
             EngineLoop.RunFrame();
             var ground = new Collision { collider = ShotTests.Under<BoxCollider>(encounter, "Ground").gameObject.AddComponent<TargetableTerrain>().GetComponent<Collider>() };
             var kick = new Collision { collider = rig.GetComponent<Collider>() };
