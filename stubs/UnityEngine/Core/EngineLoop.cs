@@ -48,10 +48,12 @@ namespace UnityEngine
                 phase = Phase.Fixed; stamp++;
                 Time.inFixedStep = true;
                 Broadcast("FixedUpdate");
+                Physics.Step(Time.fixedDeltaTime);
                 Time.inFixedStep = false;
                 ResumeCoroutines();
                 phase = Phase.Update; stamp++;
                 Broadcast("Update");
+                Animator.Step(Time.deltaTime);
                 ResumeCoroutines();
                 RunInvokes();
                 Broadcast("LateUpdate");

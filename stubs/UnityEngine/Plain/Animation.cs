@@ -29,6 +29,9 @@ namespace UnityEngine
 		public int layerCount { get { return runtimeAnimatorController != null ? 1 : 0; } }
 		public AnimatorControllerParameter[] parameters { get { return runtimeAnimatorController != null ? runtimeAnimatorController.parameters : new AnimatorControllerParameter[0]; } }
 
+		// Plays the controllers' states of the active animators by the frame's time (filled in with the states).
+		internal static void Step(float deltaTime) { }
+
 		internal static int Hash(string name) { return name == null ? 0 : name.GetHashCode(); }
 
 		T Get<T>(int id) { object value; return values.TryGetValue(id, out value) && value is T ? (T)value : default(T); }

@@ -130,5 +130,7 @@ namespace UnityEngine
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = -1) { return new Collider[0]; }
 		public static bool CheckSphere(Vector3 position, float radius, int layerMask) { return false; }
 		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore) { }
+
+		internal static void Step(float deltaTime) { }
 	}
 }
