@@ -369,11 +369,15 @@ namespace Game.Tests
             Assert.NotNull(kick);
             Assert.True(float.IsFinite((float)typeof(SpawnableKick).GetField("Impulse", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(kick)));
             shotInFlight.Finish();
+            EngineLoop.RunFrame();
+            Assert.True(kick.Finished.IsResolved());
+            Assert.False(player.GetComponent<Rigidbody>().isKinematic);
             Assert.False(state.AnyInterstitialLensesExist);
 
             player.Dash(Vector3.left, 1f);
-            Assert.False(state.AnyInterstitialLensesExist);
-            Assert.Equal(2, Object.FindObjectsOfType<SpawnableKick>().Length);
+            EngineLoop.RunFrame();
+            Assert.True(state.AnyInterstitialLensesExist);
+            Assert.Null(Object.FindObjectOfType<SpawnableKick>());
             NoExceptions();
         }
 

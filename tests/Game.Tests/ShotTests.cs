@@ -166,15 +166,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void KickLocksTheCasterUntilTheAnimationTriggersIt()
+        public void KickLocksTheCasterUntilItsAnimatorStateTriggersIt()
         {
             var encounter = Fight();
             var caster = Rig(encounter, Vector3.zero);
             var factory = encounter.InjectResolveType<ISwitchBladeObjectFactory<SpawnableKick.SpawnableKickConfig, SpawnableKick>>();
             var kick = factory.Create(new SpawnableKick.SpawnableKickConfig(caster, 2.5f, 4));
             Assert.True(caster.GetComponent<Rigidbody>().isKinematic);
+            Assert.True(kick.Finished.IsPending());
 
-            ScriptableObject.CreateInstance<TriggerKick>().OnStateEnter(kick.GetComponent<Animator>(), default(AnimatorStateInfo), 0);
             EngineLoop.RunFrame();
 
             Assert.False(kick.Finished.IsPending());

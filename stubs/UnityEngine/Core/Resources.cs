@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: ScriptableObject, TextAsset and Resources, read from the Resources folder beside the program.
 // <path>.json holding {"components": [...], "children": [...]} is a prefab; any other <path>.json is a ScriptableObject
-// (its class from "$type", else the type asked for); <path>.xml/.txt/.bytes is a TextAsset. Art and prefabs with no file are blank placeholders.
+// (its class from "$type", else the type asked for), or an animator controller asked for as one ({"parameters": [...], "states": [...]});
+// <path>.xml/.txt/.bytes is a TextAsset. Art and prefabs with no file are blank placeholders.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -107,9 +108,10 @@ namespace UnityEngine
             string key = concrete != null ? path : typedKey;
             if (strict && concrete == null && root.EnumerateObject().Any(p => !p.Name.StartsWith("$") && JsonReader.Member(type, p.Name) == null)) return null;
             concrete ??= type;
-            if (!typeof(ScriptableObject).IsAssignableFrom(concrete) || concrete.IsAbstract)
+            bool controller = concrete == typeof(RuntimeAnimatorController);
+            if (!controller && (!typeof(ScriptableObject).IsAssignableFrom(concrete) || concrete.IsAbstract))
                 return assets[key] = new TextAsset(text) { name = Name(path) };
-            var so = ScriptableObject.Create(concrete);
+            var so = controller ? new RuntimeAnimatorController() : (Object)ScriptableObject.Create(concrete);
             so.name = Name(path);
             assets[key] = so;
             new JsonReader(path).Populate(so, root, false);

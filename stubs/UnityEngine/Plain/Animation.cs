@@ -1,9 +1,30 @@
-// Stand-in for the Unity engine: animation (Animator stores its parameters and current states; nothing is animated).
+// Stand-in for the Unity engine: animation (Animator stores its parameters; with a controller it plays the controller's states in order,
+// each for its length, calling OnStateEnter and OnStateExit of the state machine behaviours listed on each; nothing is drawn).
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
-	public class RuntimeAnimatorController : Object { public AnimatorControllerParameter[] parameters = new AnimatorControllerParameter[0]; }
+	public class RuntimeAnimatorController : Object
+	{
+		public AnimatorControllerParameter[] parameters = new AnimatorControllerParameter[0];
+		internal State[] states = new State[0];
+
+		// A state of the controller's layer 0, as its asset lists it: name, length in seconds, and the behaviours' type names.
+		internal class State
+		{
+			public string name;
+			public float length;
+			public string[] behaviours = new string[0];
+			StateMachineBehaviour[] instances;
+
+			internal StateMachineBehaviour[] Behaviours
+			{
+				get { return instances ?? (instances = behaviours.Select(b => (StateMachineBehaviour)ScriptableObject.CreateInstance(Resources.FindType(b))).ToArray()); }
+			}
+		}
+	}
 
 	public class AnimatorControllerParameter
 	{
@@ -24,13 +45,70 @@ namespace UnityEngine
 		public RuntimeAnimatorController runtimeAnimatorController;
 		readonly Dictionary<int, object> values = new Dictionary<int, object>();
 		readonly Dictionary<int, AnimatorStateInfo> states = new Dictionary<int, AnimatorStateInfo>();
+		// Layer 0's play of the controller: its current state (null: none yet, or one the controller does not hold, which stays still)
+		// and the seconds spent in it; after a Play, the next step calls the exit of the state left and the enter of the new one.
+		[NonSerialized] RuntimeAnimatorController.State current, left;
+		[NonSerialized] AnimatorStateInfo leftInfo;
+		[NonSerialized] float time;
+		[NonSerialized] bool entering;
 
 		public bool isInitialized { get { return runtimeAnimatorController != null; } }
 		public int layerCount { get { return runtimeAnimatorController != null ? 1 : 0; } }
 		public AnimatorControllerParameter[] parameters { get { return runtimeAnimatorController != null ? runtimeAnimatorController.parameters : new AnimatorControllerParameter[0]; } }
 
-		// Plays the controllers' states of the active animators by the frame's time (filled in with the states).
-		internal static void Step(float deltaTime) { }
+		// Plays the controllers' states of the enabled animators of active objects by the frame's time.
+		internal static void Step(float deltaTime)
+		{
+			foreach (var animator in EngineLoop.objects.ToArray().SelectMany(g => g.components.OfType<Animator>().ToArray()))
+				if (!animator.destroyed && animator.isActiveAndEnabled && animator.runtimeAnimatorController != null) animator.Advance(deltaTime);
+		}
+
+		// The first step enters the first state; then each state passes to the next when its length has run; the last one stays.
+		void Advance(float deltaTime)
+		{
+			var all = runtimeAnimatorController.states;
+			if (!states.ContainsKey(0))
+			{
+				if (all.Length == 0) return;
+				Enter(all[0], 0f);
+			}
+			else if (!entering) time += deltaTime;
+			while (!destroyed && isActiveAndEnabled)
+			{
+				if (entering)
+				{
+					entering = false;
+					var from = left;
+					left = null;
+					if (from != null) foreach (var b in from.Behaviours) b.OnStateExit(this, leftInfo, 0);
+					if (current != null) foreach (var b in current.Behaviours) b.OnStateEnter(this, Info(current), 0);
+					continue;
+				}
+				int next = Array.IndexOf(all, current) + 1;
+				if (current == null || next == 0 || next >= all.Length || time < current.length) break;
+				Enter(all[next], time - current.length);
+			}
+			if (current != null) states[0] = Info(current);
+		}
+
+		// Makes the state current at once (its enter is called by the next step), leaving the one whose enter was called.
+		void Enter(RuntimeAnimatorController.State state, float seconds)
+		{
+			if (!entering && current != null)
+			{
+				left = current;
+				leftInfo = Info(current);
+			}
+			entering = true;
+			current = state;
+			time = seconds;
+			if (state != null) states[0] = Info(state);
+		}
+
+		AnimatorStateInfo Info(RuntimeAnimatorController.State state)
+		{
+			return new AnimatorStateInfo { stateName = state.name, normalizedTime = state.length > 0f ? time / state.length : 0f };
+		}
 
 		internal static int Hash(string name) { return name == null ? 0 : name.GetHashCode(); }
 
@@ -54,15 +132,19 @@ namespace UnityEngine
 			return state;
 		}
 
+		// Plays the named state from the given normalized time; a state of the controller then runs on from there.
 		public void Play(string stateName, int layer, float normalizedTime)
 		{
-			states[layer] = new AnimatorStateInfo { stateName = stateName, normalizedTime = normalizedTime };
+			var state = layer == 0 && runtimeAnimatorController != null ? runtimeAnimatorController.states.FirstOrDefault(s => s.name == stateName) : null;
+			if (layer == 0) Enter(state, state != null ? normalizedTime * state.length : 0f);
+			if (state == null) states[layer] = new AnimatorStateInfo { stateName = stateName, normalizedTime = normalizedTime };
 		}
 	}
 
 	public class StateMachineBehaviour : ScriptableObject
 	{
 		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+		public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 	}
 
 	public class Animation : Behaviour

@@ -23,6 +23,7 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
     private LensManager<BounceLens, float> BounceLenses = new LensManager<BounceLens, float>(1f);
     private Deferred DeathBegun = new Deferred();
     private Deferred<PlayerDeathOutcome> DeathFinished = new Deferred<PlayerDeathOutcome>();
+    private RoundLens DashLens;
 
     public event Action<ShotResult> OnFire;
     public event Action<DamageResult> OnDamaged;
@@ -88,9 +89,11 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
         }
     }
 
+    // A dash holds the round's interstitial sequence until the body comes to rest, so that actions queued behind it (the dash's kick) wait for it.
     public void Dash(Vector3 impulse)
     {
         KinematicsModule.ApplyAdjustedImpulse(impulse);
+        DashLens = DashLens ?? this.InjectResolveType<CombatState>().RequestInterstitialLensForCurrentRound();
         if (OnDash != null)
         {
             OnDash(new DashConfiguration(new AimResult(impulse)));
@@ -145,10 +148,24 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
             Kinematics.ApplyRawVelocityChange(-Vector3.ClampMagnitude(sliding, slowdown));
         }
 
+        if (DashLens != null && !Kinematics.IsPhysicallyActive)
+        {
+            DashLens.Finish();
+            DashLens = null;
+        }
+
         if (!DeathBegun.IsPending() && DeathFinished.IsPending() && !Kinematics.IsPhysicallyActive)
         {
             DeathFinished.Resolve(default(PlayerDeathOutcome));
             gameObject.GameplayDestroy();
+        }
+    }
+
+    void OnGameplayDestroy()
+    {
+        if (DashLens != null)
+        {
+            DashLens.Finish();
         }
     }
 
