@@ -33,10 +33,14 @@ namespace Game.Tests
             return DALRARA.SwitchBlade.SwitchBladeStatic.InjectResolveType<T>(optional, identifier);
         }
 
-        // The combat scene's root as loading the scene gives it: two friendly and two enemy spawn points.
+        // The combat scene's root as loading the scene gives it: a ground, two friendly and two enemy spawn points.
         public static GameObject CombatSceneRoot()
         {
             var root = new GameObject("CombatEncounter");
+            var ground = new GameObject("Ground").AddComponent<BoxCollider>();
+            ground.transform.SetParent(root.transform);
+            ground.size = new Vector3(40f, 1f, 40f);
+            ground.transform.position = new Vector3(0f, -0.5f, 0f);
             for (int i = 0; i < 4; i++)
             {
                 var point = new GameObject("Spawn" + i).AddComponent<PlayerSpawnPoint>();

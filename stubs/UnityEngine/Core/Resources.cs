@@ -174,7 +174,7 @@ namespace UnityEngine
                     parent.children.Add(g.transform);
                 }
                 if (e.TryGetProperty("active", out var active)) g.activeSelfField = active.GetBoolean();
-                if (e.TryGetProperty("layer", out var layer)) g.layer = layer.GetInt32();
+                if (e.TryGetProperty("layer", out var layer)) g.layer = layer.ValueKind == JsonValueKind.String ? LayerMask.NameToLayer(layer.GetString()) : layer.GetInt32();
                 if (e.TryGetProperty("tag", out var tag)) g.tag = tag.GetString();
                 var claimed = new HashSet<Component>();
                 if (e.TryGetProperty("components", out var components))
