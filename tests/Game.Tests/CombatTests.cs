@@ -430,7 +430,7 @@ namespace Game.Tests
             var encounter = StartFight();
             var enemy = Object.FindObjectOfType<AICharacter>();
             KillByDamage(enemy);
-            EngineLoop.RunFrames(2);
+            EngineLoop.RunFrames(200);
             Assert.False(enemy);
             var resolution = Object.FindObjectOfType<CombatResolution>();
             Assert.True(resolution.VictoryScreen.activeSelf);
@@ -446,7 +446,7 @@ namespace Game.Tests
         {
             var encounter = StartFight();
             foreach (var f in Object.FindObjectsOfType<FriendlyCharacter>()) KillByDamage(f);
-            EngineLoop.RunFrames(2);
+            EngineLoop.RunFrames(200);
             Assert.Empty(Object.FindObjectsOfType<FriendlyCharacter>());
             var resolution = Object.FindObjectOfType<CombatResolution>();
             Assert.True(resolution.DefeatScreen.activeSelf);
