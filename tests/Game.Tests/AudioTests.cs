@@ -145,31 +145,34 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MuteTogglesTheMixerVolumesRemembersThemAndHoldsOverrides()
+        public void MutedMusicAndSoundStayMutedAtTheNextStartAndOverridesHoldTheMusic()
         {
-            TestHost.Start();
-            PlayerPrefs.SetInt("MuteSFX", 1);
-            new GameObject("GameInitializer").AddComponent<GameInitializer>();
-            EngineLoop.RunFrame();
-            var handler = TestHost.Resolve<AudioMuteHandler>();
-            var mixer = Resources.Load<AudioMixer>("Audio/Mixer/Master");
-            float Volume(string parameter) { mixer.GetFloat(parameter, out float v); return v; }
-            Assert.True(handler.PlayerMutedSFX);
-            Assert.Equal(-80f, Volume("SFXVolume"));
-            Assert.Equal(0f, Volume("MusicVolume"));
+            ToggleAudioMute MusicToggle()
+            {
+                var toggle = new GameObject("MuteMusic").AddComponent<ToggleAudioMute>();
+                toggle.IsForMusic = true;
+                toggle.MuteImage = toggle.gameObject.AddComponent<Image>();
+                toggle.MutedSprite = new Sprite();
+                toggle.UnmutedSprite = new Sprite();
+                EngineLoop.RunFrame();
+                return toggle;
+            }
+            float Volume(string parameter) { Resources.Load<AudioMixer>("Audio/Mixer/Master").GetFloat(parameter, out float v); return v; }
 
-            var toggle = new GameObject("MuteMusic").AddComponent<ToggleAudioMute>();
-            toggle.IsForMusic = true;
-            toggle.MuteImage = toggle.gameObject.AddComponent<Image>();
-            toggle.MutedSprite = new Sprite();
-            toggle.UnmutedSprite = new Sprite();
-            EngineLoop.RunFrame();
+            TestHost.Boot();
+            var toggle = MusicToggle();
             Assert.Same(toggle.UnmutedSprite, toggle.MuteImage.sprite);
+            Assert.Equal(0f, Volume("MusicVolume"));
             toggle.ToggleMute();
-            EngineLoop.RunFrame();
-            Assert.Same(toggle.MutedSprite, toggle.MuteImage.sprite);
+            TestHost.Resolve<AudioMuteHandler>().ToggleMuteSFX();
             Assert.Equal(-80f, Volume("MusicVolume"));
-            Assert.Equal(1, PlayerPrefs.GetInt("MuteMusic"));
+
+            TestHost.Restart();
+            var handler = TestHost.Resolve<AudioMuteHandler>();
+            toggle = MusicToggle();
+            Assert.True(handler.PlayerMutedMusic && handler.PlayerMutedSFX);
+            Assert.Same(toggle.MutedSprite, toggle.MuteImage.sprite);
+            Assert.Equal(new[] { -80f, -80f }, new[] { Volume("MusicVolume"), Volume("SFXVolume") });
 
             toggle.ToggleMute();
             var lens = handler.RequestMuteMusicOverride();
@@ -178,7 +181,6 @@ namespace Game.Tests
             Assert.Equal(0f, Volume("MusicVolume"));
             handler.ToggleMuteSFX();
             Assert.Equal(0f, Volume("SFXVolume"));
-            Assert.Equal(0, PlayerPrefs.GetInt("MuteSFX"));
             Assert.Empty(EngineLoop.Exceptions);
         }
     }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -10,17 +9,6 @@ namespace Game.Tests
     public class SavingTests
     {
         const string Locale = "Data.txt?tag=CurrentPlayerLocale";
-
-        // The game quits and starts again: only the save file on the device stays.
-        internal static void Restart()
-        {
-            string file = Path.Combine(Application.persistentDataPath, PersistentDataManager.FileName);
-            string saved = File.Exists(file) ? File.ReadAllText(file) : null;
-            TestHost.Start();
-            if (saved != null) File.WriteAllText(Path.Combine(Application.persistentDataPath, PersistentDataManager.FileName), saved);
-            new GameObject("GameInitializer").AddComponent<GameInitializer>();
-            EngineLoop.RunFrame();
-        }
 
         [Fact]
         public void TheInventoryIsSavedAndLoadedBackOnTheNextStart()
@@ -33,7 +21,7 @@ namespace Game.Tests
             inventory.AddEquipSlug(slug);
             inventory.ModifyCoinBalance(300);
 
-            Restart();
+            TestHost.Restart();
             var loaded = TestHost.Resolve<PlayerInventory>();
 
             Assert.NotSame(inventory, loaded);
@@ -59,11 +47,11 @@ namespace Game.Tests
 
             var moved = new PlayerLocale("WorldGraph", "MainStory", "StartWaypoint", "Bridge");
             info.UpdateLocale(moved);
-            Restart();
+            TestHost.Restart();
             Assert.Equal(moved, TestHost.Resolve<PlayerInformationService>().Locale);
 
             ES2.Save(new Dictionary<string, string> { { "StoryId", "Other" }, { "SceneId", "Other" } }, Locale);
-            Restart();
+            TestHost.Restart();
             Assert.Equal(start, TestHost.Resolve<PlayerInformationService>().Locale);
             Assert.Empty(EngineLoop.Exceptions);
         }
@@ -100,7 +88,7 @@ namespace Game.Tests
             TestHost.Resolve<WGStoryManager>().RecreateStory("MainStory");
 
             new GameObject("ResetButton").AddComponent<BeginResetProfileProcedure>().ResetProfile();
-            Restart();
+            TestHost.Restart();
 
             Assert.Equal(0, TestHost.Resolve<PlayerInventory>().CoinBalance);
             Assert.Equal(2, TestHost.Resolve<PlayerInventory>().OwnedSlugInstances.Count);

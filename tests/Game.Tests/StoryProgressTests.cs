@@ -40,7 +40,7 @@ namespace Game.Tests
             Assert.Equal(0, snapshot.GetTotalStoryCompletions("MainStory"));
             Assert.True(snapshot.GetStoryElementIsComplete("MainStory", "BridgeFight"));
 
-            SavingTests.Restart();
+            TestHost.Restart();
             stories = TestHost.Resolve<WGStoryManager>();
             observer = stories.ObservableStory;
             Assert.Equal(WGStoryState.Completed, observer.GetStoryState("MainStory"));

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Reflection;
 using UnityEngine;
 
@@ -7,10 +9,14 @@ namespace Game.Tests
     public static class TestHost
     {
         const BindingFlags Static = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
+        static readonly string AppFolder = Path.Combine(AppContext.BaseDirectory, "AppFolder");
 
-        public static void Start(string sceneName = "Boot")
+        // A fresh install, unless the app's folder (saves and settings) is kept, as a new start of the game keeps it.
+        public static void Start(string sceneName = "Boot", bool keepAppFolder = false)
         {
+            Application.persistentDataPath = AppFolder;
             EngineLoop.Reset();
+            if (!keepAppFolder && Directory.Exists(AppFolder)) Directory.Delete(AppFolder, true);
             typeof(DALRARA.SwitchBlade.SwitchBladeBehaviourExtensions).GetField("serviceInstance", Static).SetValue(null, null);
             typeof(GameInitializer).GetField("HasInitialized", Static).SetValue(null, false);
             typeof(PersistentDataManager).GetField("instance", Static).SetValue(null, null);
@@ -21,12 +27,15 @@ namespace Game.Tests
         }
 
         // The game's first scene: GameInitializer builds the DI root and the global services.
-        public static void Boot()
+        public static void Boot(bool keepAppFolder = false)
         {
-            Start();
+            Start("Boot", keepAppFolder);
             new GameObject("GameInitializer").AddComponent<GameInitializer>();
             EngineLoop.RunFrame();
         }
+
+        // The game quits and starts again on the same device.
+        public static void Restart() => Boot(true);
 
         public static T Resolve<T>(bool optional = false, string identifier = null)
         {

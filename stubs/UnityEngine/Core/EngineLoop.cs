@@ -68,7 +68,7 @@ namespace UnityEngine
             finally { InFrame = false; phase = Phase.None; Time.inFixedStep = false; }
         }
 
-        // Destroys every object and clears time, scenes, coroutines, PlayerPrefs and loaded assets (between tests).
+        // Destroys every object and clears time, scenes, coroutines and loaded assets (between tests); the app quits, its folder stays.
         public static void Reset()
         {
             foreach (var g in objects.Where(g => g.transform.parentT == null).ToArray()) DestroyNow(g);
@@ -77,7 +77,6 @@ namespace UnityEngine
             Exceptions.Clear();
             Time.Reset();
             SceneManager.Reset();
-            PlayerPrefs.DeleteAll();
             Application.Reset();
             phase = Phase.None;
         }

@@ -1,8 +1,9 @@
-// Stand-in for the Unity engine: Time, Application and PlayerPrefs.
+// Stand-in for the Unity engine: Time, Application (its folder lasts from one start to the next) and PlayerPrefs (kept in that folder).
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 
 namespace UnityEngine
 {
@@ -47,7 +48,9 @@ namespace UnityEngine
 
     public static class Application
     {
-        static string persistent;
+        // The app's folder, named by company and product as the engine names it: the company of the project's
+        // package name (com.cyvetro.slugthree) and the product name its analytics report.
+        static string persistent = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "cyvetro", "Slugterra: Guardian Force");
 
         public static event LogCallback logMessageReceived;
         internal static void RaiseLog(object message, LogType type, string stackTrace = "") => logMessageReceived?.Invoke(message?.ToString(), stackTrace, type);
@@ -61,18 +64,11 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
         public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
 
+        // Lasts from one start to the next; the host may point it at a folder of its own (tests do).
         public static string persistentDataPath
         {
-            get
-            {
-                if (persistent == null)
-                {
-                    persistent = Path.Combine(Path.GetTempPath(), "UnityStandIn", Environment.ProcessId.ToString(CultureInfo.InvariantCulture));
-                    AppDomain.CurrentDomain.ProcessExit += (s, e) => Reset();
-                }
-                Directory.CreateDirectory(persistent);
-                return persistent;
-            }
+            get { Directory.CreateDirectory(persistent); return persistent; }
+            set => persistent = value;
         }
 
         public static bool isLoadingLevel => SceneManagement.SceneManager.IsLoading;
@@ -83,25 +79,49 @@ namespace UnityEngine
         public static void LoadLevel(int index) => SceneManagement.SceneManager.LoadScene(index);
         public static void CaptureScreenshot(string filename) { }
 
+        // The app quits: PlayerPrefs are written to its folder, and the next start reads them back.
         internal static void Reset()
         {
             isPlaying = false;
             targetFrameRate = -1;
-            if (persistent != null && Directory.Exists(persistent)) Directory.Delete(persistent, true);
+            PlayerPrefs.Quit();
         }
     }
 
+    // Read from the app's folder at their first use in a start; written there by Save and when the app quits.
     public static class PlayerPrefs
     {
-        static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        static Dictionary<string, int> loaded;
+
+        static PlayerPrefs() { AppDomain.CurrentDomain.ProcessExit += (s, e) => Quit(); }
+
+        static string FilePath => Path.Combine(Application.persistentDataPath, "prefs");
+
+        static Dictionary<string, int> values
+        {
+            get
+            {
+                if (loaded != null) return loaded;
+                loaded = new Dictionary<string, int>();
+                if (File.Exists(FilePath))
+                    foreach (var pref in XElement.Load(FilePath).Elements("pref")) loaded[(string)pref.Attribute("name")] = (int)pref;
+                return loaded;
+            }
+        }
 
         public static bool HasKey(string key) => values.ContainsKey(key);
-        public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
+        public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetInt(string key, int value) => values[key] = value;
-        public static void SetFloat(string key, float value) => values[key] = value;
-        public static void DeleteAll() => values.Clear();
-        public static void Save() { }
+
+        public static void Save()
+        {
+            new XElement("prefs", values.Select(p => new XElement("pref", new XAttribute("name", p.Key), p.Value))).Save(FilePath);
+        }
+
+        internal static void Quit()
+        {
+            if (loaded != null) Save();
+            loaded = null;
+        }
     }
 }
