@@ -1,5 +1,9 @@
+using System;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace Game.Tests
 {
@@ -7,10 +11,14 @@ namespace Game.Tests
     public static class TestHost
     {
         const BindingFlags Static = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
+        static readonly string AppFolder = Path.Combine(AppContext.BaseDirectory, "AppFolder");
 
-        public static void Start(string sceneName = "Boot")
+        // A fresh install, unless the app's folder (saves and settings) is kept, as a new start of the game keeps it.
+        public static void Start(string sceneName = "Boot", bool keepAppFolder = false)
         {
+            Application.persistentDataPath = AppFolder;
             EngineLoop.Reset();
+            if (!keepAppFolder && Directory.Exists(AppFolder)) Directory.Delete(AppFolder, true);
             typeof(DALRARA.SwitchBlade.SwitchBladeBehaviourExtensions).GetField("serviceInstance", Static).SetValue(null, null);
             typeof(GameInitializer).GetField("HasInitialized", Static).SetValue(null, false);
             typeof(PersistentDataManager).GetField("instance", Static).SetValue(null, null);
@@ -21,22 +29,82 @@ namespace Game.Tests
         }
 
         // The game's first scene: GameInitializer builds the DI root and the global services.
-        public static void Boot()
+        public static void Boot(bool keepAppFolder = false)
         {
-            Start();
+            Start("Boot", keepAppFolder);
             new GameObject("GameInitializer").AddComponent<GameInitializer>();
             EngineLoop.RunFrame();
         }
+
+        // The game quits and starts again on the same device.
+        public static void Restart() => Boot(true);
 
         public static T Resolve<T>(bool optional = false, string identifier = null)
         {
             return DALRARA.SwitchBlade.SwitchBladeStatic.InjectResolveType<T>(optional, identifier);
         }
 
-        // The combat scene's root as loading the scene gives it: two friendly and two enemy spawn points.
+        // The object a touch at a screen point lands on: the nearest collider under it, as the camera's physics raycaster finds it.
+        public static GameObject Under(Vector2 screen)
+        {
+            var hits = Physics.RaycastAll(Camera.main.ScreenPointToRay(screen), float.MaxValue, -1);
+            return hits.Length > 0 ? hits[0].collider.gameObject : null;
+        }
+
+        // A tap, as the event system delivers it: down, up and click to the nearest handlers up the touched object's hierarchy.
+        public static void Tap(GameObject target, Vector2? screen = null)
+        {
+            var data = Pointer(target, screen ?? (Vector2)Camera.main.WorldToScreenPoint(target.transform.position));
+            Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
+            Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
+            Send<IPointerClickHandler>(target, h => h.OnPointerClick(data));
+        }
+
+        public static void Tap(Vector2 screen) => Tap(Under(screen), screen);
+
+        // A drag from one screen point to another over a few frames, begun on the touched object and dropped where it ends.
+        public static void Drag(GameObject target, Vector2 from, Vector2 to, int steps = 5)
+        {
+            var data = Pointer(target, from);
+            Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
+            Send<IInitializePotentialDragHandler>(target, h => h.OnInitializePotentialDrag(data));
+            Send<IBeginDragHandler>(target, h => h.OnBeginDrag(data));
+            for (int i = 1; i <= steps; i++)
+            {
+                EngineLoop.RunFrame();
+                data.position = Vector2.Lerp(from, to, i / (float)steps);
+                Send<IDragHandler>(target, h => h.OnDrag(data));
+            }
+            Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
+            var end = Camera.main != null ? Under(to) : null;
+            if (end != null) Send<IDropHandler>(end, h => h.OnDrop(data));
+            Send<IEndDragHandler>(target, h => h.OnEndDrag(data));
+        }
+
+        public static void Drag(Vector2 from, Vector2 to, int steps = 5) => Drag(Under(from), from, to, steps);
+
+        static PointerEventData Pointer(GameObject target, Vector2 screen) =>
+            new PointerEventData(EventSystem.current) { position = screen, pointerDrag = target, pointerCurrentRaycast = new RaycastResult { gameObject = target } };
+
+        static void Send<T>(GameObject target, Action<T> handle)
+        {
+            for (var t = target.transform; t != null; t = t.parent)
+            {
+                var handlers = t.GetComponents<MonoBehaviour>().Where(b => b.isActiveAndEnabled).OfType<T>().ToArray();
+                if (handlers.Length == 0) continue;
+                foreach (var h in handlers) handle(h);
+                return;
+            }
+        }
+
+        // The combat scene's root as loading the scene gives it: a ground, two friendly and two enemy spawn points.
         public static GameObject CombatSceneRoot()
         {
             var root = new GameObject("CombatEncounter");
+            var ground = new GameObject("Ground").AddComponent<BoxCollider>();
+            ground.transform.SetParent(root.transform);
+            ground.size = new Vector3(40f, 1f, 40f);
+            ground.transform.position = new Vector3(0f, -0.5f, 0f);
             for (int i = 0; i < 4; i++)
             {
                 var point = new GameObject("Spawn" + i).AddComponent<PlayerSpawnPoint>();
