@@ -339,45 +339,55 @@ namespace Game.Tests
             Assert.Throws<System.ArgumentOutOfRangeException>(() => encounter.GenerateCombatEncounter(0, 2));
         }
 
+        // Once the bodies rest on the ground, a drag pulls the selected character back from its friend: it is flung towards it.
+        static (FriendlyCharacter, Rigidbody, Vector3, Vector3) FlingTowardsFriend(CombatEncounter encounter, float pull)
+        {
+            EngineLoop.RunFrames(30);
+            var player = Get<CombatSelectionController>(encounter).SelectedPlayer;
+            var friend = Object.FindObjectsOfType<FriendlyCharacter>().Single(f => f != player).GetComponent<Rigidbody>();
+            var start = player.transform.position;
+            var toFriend = (friend.position - start).normalized;
+            TestHost.Drag(Camera.main.WorldToScreenPoint(start), Camera.main.WorldToScreenPoint(start - toFriend * pull));
+            return (player, friend, start, toFriend);
+        }
+
         [Fact]
-        public void AFlingDashesTheSelectedCharacterAndItsKickLandsOnContact()
+        public void AFlungCharacterSlidesToAHaltUnderItsFrictionThenItsKickPushesTheCharactersNearby()
         {
             var encounter = StartFight();
             var state = Get<CombatState>(encounter);
             var controller = Get<CombatSelectionController>(encounter);
-            var player = controller.SelectedPlayer;
-            var camera = Camera.main;
-            camera.transform.position = player.transform.position + Vector3.up * 10f;
-            camera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
-            var drag = player.GetComponentInChildren<DragHandler>();
-            var shotInFlight = state.RequestInterstitialLensForCurrentRound();
-
-            drag.OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { position = camera.WorldToScreenPoint(player.transform.position + new Vector3(0.5f, 0f, 0f)) });
-            Assert.Null(drag.CurrentDrag);
-            drag.OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { position = camera.WorldToScreenPoint(player.transform.position + new Vector3(5f, 0f, 0f)) });
-            Assert.Equal(2f, Vector3.Distance(drag.CurrentDrag.Value.DragPoint, drag.transform.position), 3);
-            drag.OnEndDrag(null);
-
+            // Pulled back a little past the fling's dead zone, it slides about a metre towards its friend, halts, and then kicks.
+            var (player, friend, start, toFriend) = FlingTowardsFriend(encounter, 1.12f);
             Assert.Equal(0, state.StateForCharacter(player).Resources.RemainingMoves);
-            Assert.True(player.GetComponent<Rigidbody>().velocity.x < -1f);
-            Assert.False(controller.CanEndPlayerTurn);
-            Assert.Null(Object.FindObjectOfType<SpawnableKick>());
+            int frames = 0;
+            while (state.AnyInterstitialLensesExist)
+            {
+                Assert.False(controller.CanEndPlayerTurn);
+                Assert.Equal(Vector3.zero, friend.velocity);
+                EngineLoop.RunFrame();
+                Assert.InRange(++frames, 1, 60);
+            }
 
-            var enemy = Object.FindObjectOfType<AICharacter>();
-            player.SendMessage("OnCollisionEnter", new Collision { collider = enemy.GetComponent<Collider>() });
-            var kick = Object.FindObjectOfType<SpawnableKick>();
-            Assert.NotNull(kick);
-            Assert.True(float.IsFinite((float)typeof(SpawnableKick).GetField("Impulse", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(kick)));
-            shotInFlight.Finish();
-            EngineLoop.RunFrame();
-            Assert.True(kick.Finished.IsResolved());
-            Assert.False(player.GetComponent<Rigidbody>().isKinematic);
-            Assert.False(state.AnyInterstitialLensesExist);
-
-            player.Dash(Vector3.left, 1f);
-            EngineLoop.RunFrame();
-            Assert.True(state.AnyInterstitialLensesExist);
+            Assert.True(frames > 10);
+            Assert.InRange(Vector3.Dot(player.transform.position - start, toFriend), 0.9f, 1.6f);
+            Assert.True(Vector3.Dot(friend.velocity, toFriend) > 1f);
+            Assert.True(Vector3.Dot(player.GetComponent<Rigidbody>().velocity, toFriend) < 0f);
+            Assert.True(controller.CanEndPlayerTurn);
             Assert.Null(Object.FindObjectOfType<SpawnableKick>());
+            NoExceptions();
+        }
+
+        [Fact]
+        public void AFlingIntoAnotherCharacterKicksItOnContact()
+        {
+            var encounter = StartFight();
+            var (player, friend, start, toFriend) = FlingTowardsFriend(encounter, 2f);
+            for (int frame = 0; frame < 10 && friend.velocity == Vector3.zero; frame++) EngineLoop.RunFrame();
+
+            Assert.InRange(Vector3.Dot(player.transform.position - start, toFriend), 1.8f, 2.1f);
+            Assert.True(Vector3.Dot(friend.velocity, toFriend) > 1f);
+            Assert.True(Vector3.Dot(player.GetComponent<Rigidbody>().velocity, toFriend) < 0f);
             NoExceptions();
         }
 

@@ -67,7 +67,7 @@ public class DashModule : SwitchBladeInitializableBehaviour
     {
         if (KickDeferred != null && KickDeferred.IsPending())
         {
-            var physicsRig = col.collider.InjectResolveType<PhysicsRig>();
+            var physicsRig = col.collider.InjectResolveType<PhysicsRig>(true);
             if (physicsRig != null)
             {
                 physicsRig.KinematicsModule.TeleportTo(physicsRig.transform.position);

@@ -188,7 +188,7 @@ public class SequenceController : ISequenceController
                     participant.SequencedParticipant.BeginParticipating();
                 }
             }
-            return true;
+            return CurrentParticipantPromise.IsPending();
         }
         else
         {
