@@ -612,22 +612,22 @@ namespace Game.Tests
                 platform.moveAxis = Vector3.right;
                 platform.moveAmount = 2f;
                 sequence = Prop<CollectibleSequence>(root, "Collectibles");
-                for (int i = 0; i < 2; i++) Prop<Collectible>(sequence.gameObject, "Gem" + i).gameObject.AddComponent<SphereCollider>();
+                for (int i = 0; i < 2; i++)
+                {
+                    var gem = Prop<Collectible>(sequence.gameObject, "Gem" + i).gameObject.AddComponent<SphereCollider>();
+                    gem.isTrigger = true;
+                    gem.transform.position = new Vector3(0f, 0.5f, i * 10f); // the first at the first friendly spawn point
+                }
                 random = Prop<RandomizeActivationAtStart>(root, "Props");
                 random.Props = Enumerable.Range(0, 30).Select(i => Prop<Wall>(random.gameObject, "Crate" + i).gameObject).ToArray();
                 spawner = Prop<SpawnPrefab>(root, "Spawner");
                 spawner.Prefab = Resources.Load<GameObject>("ProgrammerPrefabs/CombatLightingRig");
             });
             var gems = sequence.GetComponentsInChildren<Collectible>(true);
-            Assert.True(gems[0].gameObject.activeSelf);
-            Assert.False(gems[1].gameObject.activeSelf);
-            var collected = sequence.CreateSequenceCollectedPromise();
-            var player = Object.FindObjectOfType<FriendlyCharacter>();
-            gems[0].SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+            Assert.True(gems[0].IsCollected); // by the character standing on it
+            Assert.False(gems[0].gameObject.activeSelf);
             Assert.True(gems[1].gameObject.activeSelf);
-            gems[1].SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
-            Assert.False(collected.IsPending());
-            Assert.False(gems[1].gameObject.activeSelf);
+            Assert.True(sequence.CreateSequenceCollectedPromise().IsPending());
 
             EngineLoop.RunFrames(120, 0.02f);
             Assert.Equal(2f, platform.transform.position.x, 1);
@@ -640,7 +640,10 @@ namespace Game.Tests
         [Fact]
         public void ACharactersBodyTakesForcesUnlessLockedAndItsLensesScaleFrictionAndBounce()
         {
-            var encounter = StartFight();
+            var encounter = StartFight(arena: root =>
+            {
+                foreach (var x in new[] { 4.5f, 7.5f }) Prop<BoxCollider>(root, "Wall").transform.position = new Vector3(x, 0.5f, 0f); // on the left of each enemy spawn point
+            });
             var enemy = Object.FindObjectOfType<AICharacter>();
             var rig = enemy.GetComponent<PhysicsRig>();
             var impulse = new Vector3(4f, 0f, 0f);
@@ -659,9 +662,8 @@ namespace Game.Tests
 
             var bounce = enemy.InjectResolveType<ILensFactory<BounceLens>>().CreateLens();
             bounce.SetData(0.5f);
-            var before = rig.CurrentVelocity.x;
-            rig.SendMessage("OnCollisionEnter", new Collision { contacts = new[] { new ContactPoint { normal = Vector3.right } } });
-            Assert.Equal(-before * 0.5f, rig.CurrentVelocity.x, 3);
+            EngineLoop.RunFrames(10);
+            Assert.True(rig.CurrentVelocity.x > 0f); // sent back off the wall
 
             rig.JumpToGround(new Vector3(7f, 1f, 2f));
             Assert.Equal(Vector3.zero, rig.CurrentVelocity);

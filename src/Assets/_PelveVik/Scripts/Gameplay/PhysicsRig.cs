@@ -23,6 +23,7 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
     private LensManager<BounceLens, float> BounceLenses = new LensManager<BounceLens, float>(1f);
     private Deferred DeathBegun = new Deferred();
     private Deferred<PlayerDeathOutcome> DeathFinished = new Deferred<PlayerDeathOutcome>();
+    private Vector3 VelocityBeforeContacts;
 
     public event Action<ShotResult> OnFire;
     public event Action<DamageResult> OnDamaged;
@@ -150,9 +151,10 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
             DeathFinished.Resolve(default(PlayerDeathOutcome));
             gameObject.GameplayDestroy();
         }
+        VelocityBeforeContacts = Body.velocity;
     }
 
-    // A bounce lens sends the body back off what it hits, its speed into the contact scaled by the lenses' multipliers.
+    // A bounce lens sends the body back off what it hits, its speed into the contact (before the contact stopped it) scaled by the lenses' multipliers.
     void OnCollisionEnter(Collision collision)
     {
         if (!IsInitialized || BounceLenses.Lenses.Count == 0 || collision.contacts.Length == 0)
@@ -160,7 +162,7 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
             return;
         }
         var normal = collision.contacts[0].normal;
-        var into = Vector3.Dot(Body.velocity, normal);
+        var into = Vector3.Dot(VelocityBeforeContacts, normal);
         if (into < 0f)
         {
             Kinematics.ApplyRawVelocityChange(-normal * into * (1f + Multiplier(BounceLenses)));
