@@ -73,14 +73,16 @@ namespace Game.Tests
         }
 
         // Start -- Gate -- Far -- an anonymous waypoint, along x.
-        static WorldGraph OpenLine() => OpenMap(() =>
+        static WorldGraph OpenLine() => OpenMap(OpenLineContent);
+
+        static void OpenLineContent()
         {
             var cps = Line(0, 5, 10, 15);
             Waypoint(cps[0], Start);
             Waypoint(cps[1], "Gate");
             Waypoint(cps[2], "Far");
             Waypoint(cps[3], null);
-        });
+        }
 
         static T Get<T>(WorldGraph graph) => graph.InjectResolveType<T>();
         static WGStoryManager Stories => TestHost.Resolve<WGStoryManager>();
@@ -244,6 +246,9 @@ namespace Game.Tests
             player.OnUpdateDestination += destinations.Add;
             int walks = 0;
             player.GetComponentInChildren<CharacterRenderer>().OnWalk.AddListener(() => walks++);
+            var zone = new GameObject("Zone").AddComponent<WorldCharacterContactSensor>(); // a zone of the scene at Far
+            zone.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+            zone.transform.position = new Vector3(10, 0, 0);
             Click(state.GetWaypoint("Far"));
             EngineLoop.RunFrames(30);
             Assert.Equal(WorldPlayerCharacter.MoveType.Walk, player.CurrentMoveType);
@@ -259,9 +264,30 @@ namespace Game.Tests
             Assert.Equal("Far", TestHost.Resolve<PlayerInformationService>().Locale.CurrentWaypointId);
             Assert.Equal(player.transform.position, Get<IWorldPlayerCharacterDelegate>(graph).RespawnPosition);
             Assert.True(Near(player.transform.position, Object.FindObjectOfType<MoveReticuleRenderer>().transform.position));
-            var zone = new GameObject("Zone").AddComponent<WorldCharacterContactSensor>();
-            zone.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
             Assert.True(zone.PlayerIsTouching(player));
+        }
+
+        [Fact]
+        public void ATapOrADragOnTheGroundWalksThePlayerThere()
+        {
+            var graph = OpenMap(() =>
+            {
+                OpenLineContent();
+                var ground = new GameObject("Ground", typeof(WorldNavSelectable), typeof(WorldInputController)).AddComponent<BoxCollider>();
+                ground.gameObject.layer = LayerMask.NameToLayer("Navigation");
+                ground.size = new Vector3(40, 1, 40);
+                ground.transform.position = new Vector3(0, -0.5f, 0);
+            });
+            Camera.main.transform.position = new Vector3(7, 20, 0);
+            Camera.main.transform.rotation = Quaternion.Euler(90, 0, 0);
+            var player = Player;
+            TestHost.Tap(Camera.main.WorldToScreenPoint(new Vector3(7, 0, 0.5f)));
+            EngineLoop.RunFrames(200);
+
+            Assert.True(Near(new Vector3(7, 0, 0), player.transform.position));
+            TestHost.Drag(Camera.main.WorldToScreenPoint(new Vector3(8, 0, 0.8f)), Camera.main.WorldToScreenPoint(new Vector3(13, 0, -0.5f)), 60);
+            Assert.InRange(player.transform.position.x, 10f, 13f);
+            Assert.Empty(EngineLoop.Exceptions);
         }
 
         [Fact]

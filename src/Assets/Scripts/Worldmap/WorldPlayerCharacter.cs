@@ -709,7 +709,7 @@ public class WorldPlayerCharacter : SwitchBladeInitializableBehaviour
 		{
 			IsPendingClickReset = true;
 		}
-		else if(!MoveByClicksOnly && result.ResultType == WorldInputController.ClickResultType.DragRelease)
+		else if(!MoveByClicksOnly && result.ResultType == WorldInputController.ClickResultType.PointerDown)
 		{
 			IsPendingClickReset = true;
 		}

@@ -104,6 +104,7 @@ public class GlobalZenjectInstaller : Installer
         // World Graph Story Manager
         Container.Bind<WGStoryManager>().ToSingle();
         Container.Bind<IWGReadableStoryProvider>().ToLookup<WGStoryManager>();
+        Container.Bind<WorldNavSelectable>().ToComponentInParent<WorldNavSelectable>();
 
         // Dialog System
         Container.Bind<CanvasCharacterFactory>().ToSingle();
