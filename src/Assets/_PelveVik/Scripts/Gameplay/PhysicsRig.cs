@@ -24,6 +24,7 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
     private Deferred DeathBegun = new Deferred();
     private Deferred<PlayerDeathOutcome> DeathFinished = new Deferred<PlayerDeathOutcome>();
     private RoundLens DashLens;
+    private Vector3 VelocityBeforeContacts;
 
     public event Action<ShotResult> OnFire;
     public event Action<DamageResult> OnDamaged;
@@ -159,6 +160,7 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
             DeathFinished.Resolve(default(PlayerDeathOutcome));
             gameObject.GameplayDestroy();
         }
+        VelocityBeforeContacts = Body.velocity;
     }
 
     void OnGameplayDestroy()
@@ -169,7 +171,7 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
         }
     }
 
-    // A bounce lens sends the body back off what it hits, its speed into the contact scaled by the lenses' multipliers.
+    // A bounce lens sends the body back off what it hits, its speed into the contact (before the contact stopped it) scaled by the lenses' multipliers.
     void OnCollisionEnter(Collision collision)
     {
         if (!IsInitialized || BounceLenses.Lenses.Count == 0 || collision.contacts.Length == 0)
@@ -177,7 +179,7 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
             return;
         }
         var normal = collision.contacts[0].normal;
-        var into = Vector3.Dot(Body.velocity, normal);
+        var into = Vector3.Dot(VelocityBeforeContacts, normal);
         if (into < 0f)
         {
             Kinematics.ApplyRawVelocityChange(-normal * into * (1f + Multiplier(BounceLenses)));
