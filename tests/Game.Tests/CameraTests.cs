@@ -89,16 +89,22 @@ namespace Game.Tests
             var handler = root.InjectResolveType<ICameraHandlerSource>().CameraHandler;
             var camera = Camera.main;
             var handle = handler.RequestOverride();
-            handle.Target = Target(new Vector3(5, 0, 0), new Vector3(90, 0, 0));
-            handle.Config = Smooth(20f);
-            var goal = CameraHeading.FromTargetInfo(camera, handle.Target.TargetInfo).CameraPosition;
+            handle.Target = Target(new Vector3(5, 0, 0), new Vector3(45, 30, 0));
             EngineLoop.RunFrame(0.05f);
-            var before = camera.transform.position;
-            Assert.True(Vector3.Distance(before, goal) > 1f);
+            handle.Config = Smooth(20f);
 
-            // The shift lands the base layer on its destination; layer 1 takes up the difference and eases back with its default config.
-            handler.ShiftToDestination();
-            Near(before, camera.transform.position);
+            // The shift lands the base layer on its destination; layer 1 takes up the difference, heading too, and eases back with its default
+            // config; a second shift while it eases leaves the camera where it is as well.
+            foreach (var eulers in new[] { new Vector3(90, 0, 0), new Vector3(30, 120, 0) })
+            {
+                handle.Target = Target(new Vector3(5, 0, 0), eulers);
+                var (before, turned) = (camera.transform.position, camera.transform.rotation);
+                handler.ShiftToDestination();
+                Near(before, camera.transform.position);
+                Assert.True(Quaternion.Angle(turned, camera.transform.rotation) < 0.01f);
+                EngineLoop.RunFrame(0.05f);
+            }
+            var goal = CameraHeading.FromTargetInfo(camera, handle.Target.TargetInfo).CameraPosition;
             EngineLoop.RunFrames(60, 0.05f);
             Near(goal, camera.transform.position, 0.05f);
 
