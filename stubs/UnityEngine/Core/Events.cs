@@ -1,6 +1,9 @@
-// Stand-in for the Unity engine: UnityEvent and UnityAction.
+// Stand-in for the Unity engine: UnityEvent and UnityAction; an event's persistent calls (read from data) run before the listeners added in code.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events
 {
@@ -8,13 +11,37 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
+    // A call wired in data: a public method of the target, with its argument if it takes one (else the event's own argument).
+    [Serializable]
+    internal class PersistentCall
+    {
+        public Object target;
+        public string method;
+        public object argument;
+        public bool hasArgument;
+    }
+
     [Serializable]
     public abstract class UnityEventBase
     {
         [NonSerialized] internal readonly List<Delegate> listeners = new List<Delegate>();
+        internal List<PersistentCall> calls = new List<PersistentCall>();
 
         protected void Add(Delegate d) => listeners.Add(d);
         protected void Remove(Delegate d) => listeners.Remove(d);
+
+        protected void InvokeCalls(params object[] eventArgs)
+        {
+            foreach (var call in calls.ToArray())
+            {
+                if (Object.IsNull(call.target)) continue;
+                var args = call.hasArgument ? new[] { call.argument } : eventArgs;
+                var method = call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+                    .First(m => m.Name == call.method && m.GetParameters().Length == args.Length);
+                try { method.Invoke(call.target, args); }
+                catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+            }
+        }
     }
 
     [Serializable]
@@ -22,7 +49,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) => Add(call);
         public void RemoveListener(UnityAction call) => Remove(call);
-        public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
+        public void Invoke() { InvokeCalls(); foreach (UnityAction a in listeners.ToArray()) a(); }
     }
 
     [Serializable]
@@ -30,6 +57,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
         public void RemoveListener(UnityAction<T0> call) => Remove(call);
-        public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0); }
+        public void Invoke(T0 arg0) { InvokeCalls(arg0); foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0); }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: ScriptableObject, TextAsset and Resources, read from the Resources folder beside the program.
 // <path>.json holding {"components": [...], "children": [...]} is a prefab; any other <path>.json is a ScriptableObject
 // (its class from "$type", else the type asked for); <path>.xml/.txt/.bytes is a TextAsset. Art and prefabs with no file are blank placeholders.
+// A UnityEvent field is a list of persistent calls.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,6 +11,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Text.Json;
+using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -236,11 +238,29 @@ namespace UnityEngine
                     foreach (var x in e.EnumerateArray()) list.Add(Read(x, t.GetGenericArguments()[0]));
                     return list;
                 }
+                if (typeof(UnityEventBase).IsAssignableFrom(t) && e.ValueKind == JsonValueKind.Array)
+                {
+                    var unityEvent = (UnityEventBase)Serializer.New(t);
+                    foreach (var c in e.EnumerateArray()) unityEvent.calls.Add(Call(c));
+                    return unityEvent;
+                }
                 var concrete = e.TryGetProperty("$type", out var typeName) ? FindType(typeName.GetString()) : t;
                 var value = Serializer.New(concrete);
                 if (!Serializer.IsEngine(concrete) && !concrete.IsValueType) Serializer.InitDefaults(value, 1);
                 Populate(value, e, false);
                 return value;
+            }
+
+            // A persistent call of a UnityEvent: {"target": "./Path", "type": "ComponentType", "method": "PublicMethod", "argument": value}.
+            PersistentCall Call(JsonElement c)
+            {
+                var type = FindType(c.GetProperty("type").GetString());
+                var call = new PersistentCall { method = c.GetProperty("method").GetString() };
+                call.target = Reference(c.GetProperty("target").GetString(), type)
+                    ?? throw new InvalidDataException("Resources '" + path + "': no " + type.Name + " at '" + c.GetProperty("target").GetString() + "'");
+                if (call.hasArgument = c.TryGetProperty("argument", out var argument))
+                    call.argument = Read(argument, type.GetMethods().First(m => m.Name == call.method && m.GetParameters().Length == 1).GetParameters()[0].ParameterType);
+                return call;
             }
 
             Object Reference(string s, Type t)

@@ -91,7 +91,7 @@ namespace UnityEngine
                 return list;
             }
             if (!IsSerializable(t) || depth >= 10) return skip;
-            if (IsEngine(t) && !(v is UnityEventBase)) return v;
+            if (IsEngine(t) && !(v is UnityEventBase || v is PersistentCall)) return v;
             var inst = New(t);
             CopyFields(v, inst, map, depth + 1);
             return inst;

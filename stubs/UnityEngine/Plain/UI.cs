@@ -1,4 +1,6 @@
-// Stand-in for the Unity engine: canvases and UnityEngine.UI components (they hold their values; nothing is drawn).
+// Stand-in for the Unity engine: canvases and UnityEngine.UI components (they hold their values; nothing is drawn; Button and Toggle are
+// pointer-click handlers that invoke their events).
+using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -53,18 +55,33 @@ namespace UnityEngine.UI
 	public class Selectable : UIBehaviour
 	{
 		public bool interactable = true;
+
+		// As Unity's: interactable while active and enabled, unless a CanvasGroup above it is not interactable.
+		public bool IsInteractable() => isActiveAndEnabled && interactable && GetComponentsInParent<CanvasGroup>().All(g => g.interactable);
 	}
 
-	public class Button : Selectable
+	public class Button : Selectable, IPointerClickHandler
 	{
 		public class ButtonClickedEvent : UnityEvent { }
 
 		public ButtonClickedEvent onClick = new ButtonClickedEvent();
+
+		public void OnPointerClick(PointerEventData eventData) { if (IsInteractable()) onClick.Invoke(); }
 	}
 
-	public class Toggle : Selectable
+	public class Toggle : Selectable, IPointerClickHandler
 	{
+		public class ToggleEvent : UnityEvent<bool> { }
+
 		public bool isOn;
+		public ToggleEvent onValueChanged = new ToggleEvent();
+
+		public void OnPointerClick(PointerEventData eventData)
+		{
+			if (!IsInteractable()) return;
+			isOn = !isOn;
+			onValueChanged.Invoke(isOn);
+		}
 	}
 
 	public class LayoutElement : UIBehaviour
