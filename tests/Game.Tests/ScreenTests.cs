@@ -13,7 +13,7 @@ namespace Game.Tests
     {
         static T Child<T>(Component parent) where T : Component => CollectionTests.UI<T>(typeof(T).Name, parent.transform);
 
-        static void RunUntilLoaded(string scene)
+        internal static void RunUntilLoaded(string scene)
         {
             for (int i = 0; i < 200 && (SceneManager.GetActiveScene().name != scene || !TestHost.Resolve<AsyncLoadManager>().CanBeginAsyncLoad); i++) EngineLoop.RunFrame(0.05f);
         }

@@ -62,6 +62,12 @@ namespace Game.Tests
             TestHost.Boot();
             SceneManager.LoadScene("WorldGraph");
             EngineLoop.RunFrame();
+            return MapScene(content, onGraph);
+        }
+
+        // The map scene's root objects as loading it gives them: its camera, the splines' manager, its content and the WorldGraph.
+        internal static WorldGraph MapScene(Action content, Action<GameObject> onGraph = null)
+        {
             new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
             new GameObject("Curvy").AddComponent<CurvyGlobalManager>();
             content();
@@ -70,6 +76,16 @@ namespace Game.Tests
             var graph = go.AddComponent<WorldGraph>();
             EngineLoop.RunFrames(3);
             return graph;
+        }
+
+        // The story's map: the waypoints MainStory names along the path from the cave mouth to the exit, and across the river the far
+        // shore, which only the ferry reaches.
+        internal static void StoryWaypoints()
+        {
+            var path = Line(-5, 0, 5, 10, 15, 20);
+            var ids = new[] { "CaveMouth", Start, "Campsite", "Ambush", "Ferry", "Exit" };
+            for (int i = 0; i < ids.Length; i++) Waypoint(path[i], ids[i]);
+            Waypoint(Spline(new Vector3(0, 0, 30), new Vector3(5, 0, 30))[0], "FarShore");
         }
 
         // Start -- Gate -- Far -- an anonymous waypoint, along x.
@@ -402,7 +418,7 @@ namespace Game.Tests
             Populate<WGOverrideSoundtrack>(graph, t => t.InScenes.Add(Cavern));
             Populate<WGSpawnPrefabInScenes>(graph, t => t.Prefab = new GameObject("Decor"));
             Populate<WGOverrideSoundtrack>(graph, t => { });
-            Assert.Single(Object.FindObjectsOfType<SoundtrackOverride>().Where(o => o.Priority == -int.MaxValue));
+            Assert.Equal(2, Object.FindObjectsOfType<SoundtrackOverride>().Count(o => o.Priority == -int.MaxValue)); // MainStory's and the last one
             Assert.NotNull(GameObject.Find("Decor(Clone)"));
             Assert.Empty(EngineLoop.Exceptions);
         }
@@ -470,87 +486,118 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
-        [Fact]
-        public void TalkingAtANodeCompletesItsElementOnceTheDialogIsRead()
+        // The player walks to a story element's waypoint by tapping its node; its node's button shows while they stand there.
+        static GameObject WalkTo<T>(string waypoint) where T : Component, IWaypointProvider
         {
-            var graph = OpenLine();
-            var dialog = Dialog();
-            Populate<WGConversation>(graph, t => { t.Location = At(ThisScene, "Far"); t.DialogPrefab = dialog; }, "Talk");
-            var node = Node<GraphConversation>("Far");
-            var marker = new GameObject("Speech bubble");
-            node.GetComponent<GraphNodeCompletionObserver>().ActiveWhenIncomplete.Add(marker);
-            node.StartConversation();
-            EngineLoop.RunFrames(2);
-            Assert.False(Stories.ObservableStory.GetStoryElementIsComplete("MainStory", "Talk"));
-            TestHost.Resolve<DialogQueue>().ConsumeCurrent();
-            EngineLoop.RunFrames(2);
-            Assert.True(Stories.ObservableStory.GetStoryElementIsComplete("MainStory", "Talk"));
-            Assert.False(marker.activeSelf);
-            Assert.Empty(EngineLoop.Exceptions);
+            var state = Object.FindObjectOfType<WorldGraphState>();
+            TestHost.Tap(state.GetWaypoint(waypoint).gameObject);
+            for (int i = 0; i < 900 && !state.IsWaypointSelected(waypoint); i++) EngineLoop.RunFrame();
+            EngineLoop.RunFrame();
+            var button = Node<T>(waypoint).GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == "Button").gameObject;
+            Assert.True(button.GetComponent<Animator>().GetBool("PlayerIsPresent"));
+            return button;
         }
 
-        [Fact]
-        public void TakingLootPaysIntoTheInventoryAndShowsTheReportUnderASnapshotLock()
+        static void Shows(string name, string line)
         {
-            var graph = OpenLine();
-            var inventory = TestHost.Resolve<PlayerInventory>();
-            int coins = inventory.CoinBalance;
-            var node = Node<GraphLootNode>(Start);
-            node.ApplyLootBox();
             EngineLoop.RunFrame();
-            Assert.Equal(coins + 100, inventory.CoinBalance);
-            Assert.True(Stories.ObservableStory.GetStoryElementIsComplete("MainStory", "MainStoryChest"));
+            var entry = TestHost.Resolve<DialogQueue>().Content.GetComponentInChildren<DialogEntry>();
+            Assert.Equal((name, line), (entry.CharacterName.text, entry.Dialog.text));
+        }
+
+        static void TapDialog() => TestHost.Tap(TestHost.Resolve<DialogQueue>().Canvas.gameObject);
+
+        [Fact]
+        public void TheChestsButtonPaysItsLootAndShowsTheReportUnderASnapshotLockUntilTapped()
+        {
+            var graph = OpenMap(StoryWaypoints);
+            var coins = TestHost.Resolve<PlayerInventory>().CoinBalance;
+            var button = WalkTo<GraphLootNode>(Start);
+            TestHost.Tap(button);
+            Assert.Equal(coins + 100, TestHost.Resolve<PlayerInventory>().CoinBalance);
             Assert.False(graph.Observer.GetStoryElementIsComplete("MainStory", "MainStoryChest"));
             var report = Object.FindObjectOfType<PopulateLootReport>();
+            EngineLoop.RunFrame();
             Assert.Equal("+ 100", report.CoinText.text);
-            report.Next();
+            TestHost.Tap(report.gameObject);
             EngineLoop.RunFrames(2);
             Assert.Null(Object.FindObjectOfType<PopulateLootReport>());
             Assert.True(graph.Observer.GetStoryElementIsComplete("MainStory", "MainStoryChest"));
-            Assert.False(node.IsLootAvailable);
-            Assert.False(node.GetComponent<LootNodeAvailabilityObserver>().ActiveWhenIncomplete[0].activeSelf);
+            Assert.False(button.activeInHierarchy);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
         [Fact]
-        public void ATransportCompletesTheStoryAndLoadsTheCavernOfItsLocale()
+        public void TheFightsButtonStartsTheEncounterItNamesAfterTheBanditsLine()
         {
-            var graph = OpenLine();
-            Populate<WGEntryExit>(graph, t =>
-            {
-                t.GlobalWaypoint = Locale(ThisScene, "Gate");
-                t.EntranceLocation = Locale(Cavern, Start);
-                t.ExitLocation = At(ThisScene, "Far");
-            });
-            Node<GraphTransport>("Far").ExecuteTravel();
-            EngineLoop.RunFrames(5);
-            Assert.Equal(WGStoryState.Completed, Stories.ObservableStory.GetStoryState("MainStory"));
-            var pending = TestHost.Resolve<PendingWorldGraph>();
-            Assert.True(pending.PeekPendingLocale(out var locale));
-            Assert.Equal(new PlayerLocale("WorldGraph", "MainStory", "Gate", "Gate"), locale);
-            Assert.Equal(WGStoryState.InProgress, pending.PeekPendingSnapshot().GetStoryState("MainStory"));
-            Assert.Equal(1, TestHost.Resolve<SlugThreeSceneManager>().TotalTransitionsDuringSession);
-            Assert.Empty(EngineLoop.Exceptions);
-        }
-
-        [Fact]
-        public void AFightNodeKeepsItsChosenCombatAndLoadsItAfterItsDialog()
-        {
-            var graph = OpenLine();
-            var encounter = Resources.Load<SlugThreeCombatEncounter>("Data/CombatEncounter/FirstSkirmish");
-            var dialog = Dialog();
-            Populate<WGCombatEncounter>(graph, t => { t.Location = At(ThisScene, "Gate"); t.Encounter = encounter; t.PreCombatDialog = dialog; }, "Fight");
-            var fight = Node<GraphCombatEncounter>("Gate");
-            Assert.Equal(new Vector3(5, 0, 0) + Offset, fight.transform.position);
-            using (var data = Stories.GetReadableStoryElement("MainStory", "Fight"))
-                Assert.True(data.TryReadInt("optionindex", out _) && data.TryReadInt("sceneindex", out _));
-            fight.StartEncounter();
-            EngineLoop.RunFrames(2);
+            OpenMap(StoryWaypoints);
+            TestHost.Tap(WalkTo<GraphCombatEncounter>("Ambush"));
+            Shows("Bandit", "Your slugs or your coins, slinger!");
             Assert.Equal(0, TestHost.Resolve<SlugThreeSceneManager>().TotalTransitionsDuringSession);
-            TestHost.Resolve<DialogQueue>().ConsumeCurrent();
+            var encounter = Node<GraphCombatEncounter>("Ambush").Encounter;
+            TapDialog();
+            ScreenTests.RunUntilLoaded(encounter.CombatScene.RuntimePath);
+            Assert.Same(encounter, TestHost.Resolve<PendingCombatEncounter>().PeekPendingEncounter());
+            Assert.Equal(Resources.Load<EnemyTeam>("Data/Teams/Bandits"), encounter.EnemyTeam);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void TheFerrysButtonCarriesThePlayerToTheFarShore()
+        {
+            OpenMap(StoryWaypoints);
+            TestHost.Tap(WalkTo<GraphTransport>("Ferry"));
+            EngineLoop.RunFrame();
+            ScreenTests.RunUntilLoaded("WorldGraph");
+            MapScene(StoryWaypoints);
+            Assert.True(Near(new Vector3(0, 0, 30), Player.transform.position));
+            Assert.NotNull(WalkTo<GraphTransport>("FarShore"));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void MarloTalksAtTheCampsiteInTheDevicesLanguageAndTheTalkCompletesItsElement()
+        {
+            OpenMap(StoryWaypoints);
+            var button = WalkTo<GraphConversation>("Campsite");
+            TestHost.Tap(button);
+            Shows("Marlo", "Eli! You made it through the cave.");
+            TapDialog();
+            Shows("Eli", "Barely. What lies ahead?");
+            TapDialog();
+            Shows("Marlo", "Bandits by the river. Keep your slugs close.");
+            Assert.False(Stories.ObservableStory.GetStoryElementIsComplete("MainStory", "MainStoryTalk"));
+            TapDialog();
             EngineLoop.RunFrames(2);
-            Assert.Equal(1, TestHost.Resolve<SlugThreeSceneManager>().TotalTransitionsDuringSession);
-            Assert.Same(fight.Encounter, TestHost.Resolve<PendingCombatEncounter>().PeekPendingEncounter());
+            Assert.True(Stories.ObservableStory.GetStoryElementIsComplete("MainStory", "MainStoryTalk"));
+            Assert.False(TestHost.Resolve<DialogQueue>().Canvas.gameObject.activeSelf);
+            try
+            {
+                Application.systemLanguage = SystemLanguage.French;
+                TestHost.Tap(button);
+                Shows("Marlo", "Éli! Tu as traversé la caverne.");
+                TapDialog();
+                Shows("Éli", "De justesse. Qu'est-ce qui nous attend?");
+                TapDialog();
+                Shows("Marlo", "Des bandits près de la rivière. Garde tes limaces près de toi.");
+            }
+            finally { Application.systemLanguage = SystemLanguage.English; }
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void TheExitsButtonCompletesTheStoryAndTheMapOpensItAfreshAtTheGlobalWaypoint()
+        {
+            OpenMap(StoryWaypoints);
+            TestHost.Tap(WalkTo<GraphTransport>("Exit"));
+            Assert.Equal(WGStoryState.Completed, Stories.ObservableStory.GetStoryState("MainStory"));
+            Assert.Equal(WGStoryState.InProgress, TestHost.Resolve<PendingWorldGraph>().PeekPendingSnapshot().GetStoryState("MainStory"));
+            EngineLoop.RunFrame();
+            ScreenTests.RunUntilLoaded("WorldGraph");
+            MapScene(StoryWaypoints);
+            Assert.Equal(1, Stories.ObservableStory.GetTotalStoryCompletions("MainStory"));
+            Assert.Equal(WGStoryState.InProgress, Stories.ObservableStory.GetStoryState("MainStory"));
+            Assert.True(Near(Vector3.zero, Player.transform.position));
             Assert.Empty(EngineLoop.Exceptions);
         }
 

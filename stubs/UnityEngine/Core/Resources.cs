@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: ScriptableObject, TextAsset and Resources, read from the Resources folder beside the program.
 // <path>.json holding {"components": [...], "children": [...]} is a prefab; any other <path>.json is a ScriptableObject
 // (its class from "$type", else the type asked for); <path>.xml/.txt/.bytes is a TextAsset. Art and prefabs with no file are blank placeholders.
-// A UnityEvent field is a list of persistent calls.
+// A UnityEvent field is a list of persistent calls; an animator controller is <path>.json of its parameters.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -109,6 +109,12 @@ namespace UnityEngine
             string key = concrete != null ? path : typedKey;
             if (strict && concrete == null && root.EnumerateObject().Any(p => !p.Name.StartsWith("$") && JsonReader.Member(type, p.Name) == null)) return null;
             concrete ??= type;
+            if (concrete == typeof(RuntimeAnimatorController))
+            {
+                var controller = new RuntimeAnimatorController { name = Name(path) };
+                new JsonReader(path).Populate(controller, root, false);
+                return assets[key] = controller;
+            }
             if (!typeof(ScriptableObject).IsAssignableFrom(concrete) || concrete.IsAbstract)
                 return assets[key] = new TextAsset(text) { name = Name(path) };
             var so = ScriptableObject.Create(concrete);

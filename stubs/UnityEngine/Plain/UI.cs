@@ -73,15 +73,17 @@ namespace UnityEngine.UI
 	{
 		public class ToggleEvent : UnityEvent<bool> { }
 
-		public bool isOn;
+		bool on;
 		public ToggleEvent onValueChanged = new ToggleEvent();
 
-		public void OnPointerClick(PointerEventData eventData)
+		// As Unity's: a change of isOn invokes onValueChanged.
+		public bool isOn
 		{
-			if (!IsInteractable()) return;
-			isOn = !isOn;
-			onValueChanged.Invoke(isOn);
+			get { return on; }
+			set { if (on == value) return; on = value; onValueChanged.Invoke(value); }
 		}
+
+		public void OnPointerClick(PointerEventData eventData) { if (IsInteractable()) isOn = !isOn; }
 	}
 
 	public class LayoutElement : UIBehaviour
