@@ -49,39 +49,23 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
     
-        [Fact]
-        public void StoreFromTheMapSnapshotsTheStoryAndBackReturnsToTheMap()
-        {
-            TestHost.Boot();
-            var manager = TestHost.Resolve<SlugThreeSceneManager>();
-            var pending = TestHost.Resolve<PendingWorldGraph>();
-            SceneManager.LoadScene("WorldGraph");
-            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
-            new GameObject("Curvy").AddComponent<FluffyUnderware.Curvy.CurvyGlobalManager>();
-            var spline = new GameObject("Path", typeof(FluffyUnderware.Curvy.CurvySpline), typeof(WorldGraphPathSpline));
-            var waypoint = new GameObject("Waypoint").AddComponent<WorldGraphWaypoint>();
-            waypoint.Location = CollectionTests.UI<FluffyUnderware.Curvy.CurvySplineSegment>("CP", spline.transform);
-            waypoint.GraphNodeID = Resources.Load<IDWorldGraphNode>("Data/WorldGraphNodes/StartWaypoint");
-            var graph = new GameObject("WorldGraph").AddComponent<WorldGraph>();
-            var store = Child<BeginStoreProcedure>(graph);
-            EngineLoop.RunFrames(3);
-            Assert.Null(pending.PeekPendingSnapshot());
-
-            store.LoadStore();
-            Assert.NotNull(pending.PeekPendingSnapshot());
-            RunUntilLoaded("Store");
-            Assert.Equal(new[] { "Store" }, manager.SceneHistory);
-            manager.GoBack();
-            RunUntilLoaded("WorldGraph");
-            Assert.Equal(new[] { "Store", "WorldGraph" }, manager.SceneHistory);
-            Assert.False(manager.CanGoBack);
-            Assert.Empty(EngineLoop.Exceptions);
-        }
 
         // The Store scene as loading it would: the selection root (its container gives the info popup) and the store page.
         static SlugStore Store(int count)
         {
             SceneManager.LoadScene("Store");
+            return Store(Enumerable.Range(0, count).Select(i =>
+            {
+                var info = ScriptableObject.CreateInstance<SlugStoreInfo>();
+                info.Slug = Resources.Load<Slug>(i % 2 == 0 ? "Data/Slugs/Slug/Infurnus" : "Data/Slugs/Slug/Frostcrawler");
+                info.Price = i == 0 ? 100 : 1000;
+                info.Rarity = (Rarity)(i % 3);
+                return info;
+            }).ToArray());
+        }
+
+        static SlugStore Store(SlugStoreInfo[] catalogue)
+        {
             var root = new GameObject("SlugSelection").AddComponent<SlugSelection>();
             var store = Child<SlugStore>(root);
             CollectionTests.Set(store, "PageNumberText", Child<Text>(store));
@@ -89,24 +73,15 @@ namespace Game.Tests
             CollectionTests.Set(store, "NextButton", CollectionTests.UI<Button>("Next", store.transform));
             store.ItemRows = new[] { new GameObject("Row0"), new GameObject("Row1") };
             foreach (var row in store.ItemRows) row.transform.SetParent(store.transform);
-            store.SlugInfos = Enumerable.Range(0, count).Select(i =>
-            {
-                var info = ScriptableObject.CreateInstance<SlugStoreInfo>();
-                info.Slug = Resources.Load<Slug>(i % 2 == 0 ? "Data/Slugs/Slug/Infurnus" : "Data/Slugs/Slug/Frostcrawler");
-                info.Price = i == 0 ? 100 : 1000;
-                info.Rarity = (Rarity)(i % 3);
-                return info;
-            }).ToArray();
+            store.SlugInfos = catalogue;
             EngineLoop.RunFrames(2);
             return store;
         }
 
         [Fact]
-        public void StorePagesAndBuysWithCoinsElseOffersCoinStore()
+        public void StorePagesEightSlugsAtATime()
         {
             TestHost.Boot();
-            var inventory = TestHost.Resolve<PlayerInventory>();
-            inventory.ModifyCoinBalance(500 - inventory.CoinBalance);
             var store = Store(10);
             var items = store.GetComponentsInChildren<SlugStoreItem>();
             Assert.Equal(8, items.Length);
@@ -117,25 +92,79 @@ namespace Game.Tests
             Assert.Equal(2, store.GetComponentsInChildren<SlugStoreItem>().Length);
             store.PreviousPage();
             EngineLoop.RunFrames(2);
-            items = store.GetComponentsInChildren<SlugStoreItem>();
+            Assert.Equal(8, store.GetComponentsInChildren<SlugStoreItem>().Length);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        static GameObject Tapped(Component within, string name) => within.GetComponentsInChildren<Button>().First(b => b.name == name).gameObject;
+
+        // The chest's coins buy the catalogue's Infurnus; Frostcrawler costs more, so the store offers coins, which billing does not sell.
+        [Fact]
+        public void TheChestsCoinsBuyASlugFromTheCatalogueAndTooFewCoinsAskToBuyCoins()
+        {
+            TestHost.Boot();
+            var inventory = TestHost.Resolve<PlayerInventory>();
+            SceneManager.LoadScene("WorldGraph");
+            WorldMapTests.MapScene(WorldMapTests.StoryWaypoints);
+            TestHost.Tap(Tapped(Object.FindObjectOfType<GraphLootNode>(), "Button"));
+            TestHost.Tap(Object.FindObjectOfType<PopulateLootReport>().gameObject);
+            TestHost.Tap(Tapped(Object.FindObjectOfType<NavigationBar>(), "Store"));
+            RunUntilLoaded("Store");
+            var items = Store(Resources.LoadAll<SlugStoreInfo>("Data/SlugStore")).GetComponentsInChildren<SlugStoreItem>();
+            Assert.Equal(new[] { "UNCOMMON\nFROSTCRAWLER", "COMMON\nINFURNUS" }, items.Select(i => i.TextName.text));
+            Assert.Equal(100, inventory.CoinBalance);
 
             int owned = inventory.OwnedSlugInstances.Count;
-            items[0].Buy();
-            Assert.Equal(400, inventory.CoinBalance);
+            TestHost.Tap(Tapped(items[1], "Buy"));
+            Assert.Equal(0, inventory.CoinBalance);
             Assert.Equal(owned + 1, inventory.OwnedSlugInstances.Count);
-            Assert.True(inventory.OwnedSlugInstances.Last().Identified);
-            var display = Object.FindObjectOfType<SlugInfoDisplay>();
-            Assert.NotNull(display);
+            Assert.Equal("Infurnus", inventory.OwnedSlugInstances.Last().Slug.name);
+            TestHost.Tap(Object.FindObjectOfType<SlugInfoDisplay>().gameObject);
 
-            items[1].Buy();
-            Assert.Equal(400, inventory.CoinBalance);
+            TestHost.Tap(Tapped(items[0], "Buy"));
             var popup = Object.FindObjectOfType<ConfirmationPopup>();
-            Assert.True(popup.ButtonCancel.gameObject.activeSelf);
+            Assert.Equal("Not enough coins.", popup.TextMessage.text);
             var iap = TestHost.Resolve<IAPStore>();
             Assert.False(iap.gameObject.activeSelf);
-            popup.Accept();
+            TestHost.Tap(popup.ButtonOk.gameObject);
             Assert.True(iap.gameObject.activeSelf);
-            EngineLoop.RunFrame();
+            EngineLoop.RunFrames(10);
+            Assert.Equal(0, inventory.CoinBalance);
+            Assert.Equal(owned + 1, inventory.OwnedSlugInstances.Count);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // A scene's back button, as the camp, the collection and the store hold one.
+        static GameObject BackButton()
+        {
+            var back = new GameObject("Back").AddComponent<BeginBackwardsProcedure>();
+            back.gameObject.AddComponent<Button>().onClick.AddListener(back.LoadLastScene);
+            return back.gameObject;
+        }
+
+        [Fact]
+        public void PlayOpensTheMapWhoseNavigationBarReachesTheCampTheCollectionAndTheStoreAndBack()
+        {
+            TestHost.Boot();
+            var play = new GameObject("Play").AddComponent<BeginCavernProcedure>(); // the boot scene's Play button
+            play.gameObject.AddComponent<Button>().onClick.AddListener(play.LoadCavern);
+            TestHost.Tap(play.gameObject);
+            foreach (var (button, scene) in new[] { ("Campfire", "Camp"), ("Arsenal", "SlugSelection"), ("Store", "Store") })
+            {
+                RunUntilLoaded("WorldGraph");
+                WorldMapTests.MapScene(WorldMapTests.StoryWaypoints);
+                TestHost.Tap(Tapped(Object.FindObjectOfType<NavigationBar>(), button));
+                Assert.NotNull(TestHost.Resolve<PendingWorldGraph>().PeekPendingSnapshot());
+                RunUntilLoaded(scene);
+                if (scene == "Camp") new GameObject("Camp").AddComponent<Camp>();
+                else new GameObject("SlugSelection").AddComponent<SlugSelection>();
+                EngineLoop.RunFrame();
+                TestHost.Tap(BackButton());
+            }
+            RunUntilLoaded("WorldGraph");
+            var manager = TestHost.Resolve<SlugThreeSceneManager>();
+            Assert.Equal(new[] { "WorldGraph", "Camp", "WorldGraph", "SlugSelection", "WorldGraph", "Store", "WorldGraph" }, manager.SceneHistory);
+            Assert.False(manager.CanGoBack);
             Assert.Empty(EngineLoop.Exceptions);
         }
     
@@ -255,20 +284,22 @@ namespace Game.Tests
         }
     
         [Fact]
-        public void CombatProceduresLoadTheEncounterSceneAndForfeitReturnsToCavern()
+        public void TheCampsDebugListLoadsAnEncounterSceneOnceAndForfeitReturnsToCavern()
         {
             TestHost.Boot();
             var manager = TestHost.Resolve<SlugThreeSceneManager>();
             var pending = TestHost.Resolve<PendingCombatEncounter>();
-            var info = Resources.Load<SlugThreeCombatEncounter>("Data/CombatEncounter/FirstSkirmish").GenerateRandomizedCombatEncounter();
-            string combatScene = info.CombatScene.RuntimePath;
+            TestHost.Resolve<Zenject.DiContainer>().Rebind<DALRARA.SwitchBlade.Util.ReleaseBuildService.IReleaseBuildService>().ToInstance(new SlugThreeBuildConfiguration(false));
             SceneManager.LoadScene("Camp");
-            var camp = new GameObject("Camp").AddComponent<Camp>();
-            var fight = Child<BeginCombatProcedure>(camp);
-            EngineLoop.RunFrame();
-            fight.LoadCombat(info);
-            fight.LoadCombat(info);
-            Assert.Same(info, pending.PeekPendingEncounter());
+            new GameObject("Camp").AddComponent<Camp>();
+            EngineLoop.RunFrames(2);
+            var fight = Assert.Single(Object.FindObjectsOfType<GenerateCombatEncounter>()); // the debug list: a button for each encounter
+            Assert.Equal("FirstSkirmish", fight.GetComponentInChildren<Text>().text);
+            TestHost.Tap(fight.gameObject);
+            TestHost.Tap(fight.gameObject);
+            var info = pending.PeekPendingEncounter();
+            Assert.Same(Resources.Load<EnemyTeam>("Data/Teams/Bandits"), info.EnemyTeam);
+            string combatScene = info.CombatScene.RuntimePath;
             RunUntilLoaded(combatScene);
             Assert.Equal(1, manager.TotalTransitionsDuringSession);
             Assert.True(manager.CanGoBack);
