@@ -81,6 +81,8 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
     
+        static void Tap(SlugSelectionElement element) => TestHost.Tap(element.GetComponentInChildren<Toggle>().gameObject);
+
         [Fact]
         public void EquipsUpToLoadoutLimitThenPopupShowsEquipped()
         {
@@ -90,24 +92,24 @@ namespace Game.Tests
             var free = Elements(m).Where(e => !inventory.IsEquippedSlug(e.SlugInstance)).ToArray();
             var changes = 0;
             free[0].OnEquippedChanged.AddListener(v => changes++);
-            free[0].OnToggled(true);
-            free[1].OnToggled(true);
+            Tap(free[0]);
+            Tap(free[1]);
             Assert.Equal(1, changes);
             Assert.Equal("4/4", Text(m, "SlugEquippedNumberText"));
             Assert.Equal("SlugSelectIdle", free[0].SlugImage.GetComponentInChildren<SkeletonAnimation>().AnimationName);
 
-            free[2].OnToggled(true);
+            Tap(free[2]);
             Assert.False(inventory.IsEquippedSlug(free[2].SlugInstance));
             Assert.False(free[2].GetComponentInChildren<Toggle>().isOn);
             var popup = Object.FindObjectOfType<ConfirmationPopup>();
             Assert.False(popup.ButtonCancel.gameObject.activeSelf);
-            popup.Accept();
+            TestHost.Tap(popup.ButtonOk.gameObject);
             EngineLoop.RunFrame();
             Assert.Equal(SelectionToggleManager.Filter.EquippedOnly, m.CurrentFilter);
             Assert.Equal(4, Elements(m).Length);
             Assert.Null(Object.FindObjectOfType<ConfirmationPopup>());
 
-            Elements(m)[0].OnToggled(false);
+            Tap(Elements(m)[0]);
             Assert.Equal("3/4", Text(m, "SlugEquippedNumberText"));
             Assert.Empty(EngineLoop.Exceptions);
         }
@@ -145,7 +147,7 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             Assert.Equal(owned, inventory.OwnedSlugInstances.Count);
             shown.Release();
-            Object.FindObjectOfType<ConfirmationPopup>().Accept();
+            TestHost.Tap(Object.FindObjectOfType<ConfirmationPopup>().ButtonOk.gameObject);
             EngineLoop.RunFrame();
             Assert.DoesNotContain(box.SlugInstance, inventory.OwnedSlugInstances);
             Assert.Equal(owned - 1, Elements(m).Length);
@@ -189,9 +191,9 @@ namespace Game.Tests
             Assert.True(all.activeSelf && anyNew.activeSelf && !equipped.activeSelf && !boxes.activeSelf);
             Assert.True(canNew.interactable && canEquipped.interactable && !canAll.interactable);
 
-            element.OnToggled(false);
+            Tap(element);
             Assert.False(reaction.activeSelf);
-            element.OnToggled(true);
+            Tap(element);
             Assert.True(reaction.activeSelf);
 
             m.ShowEquippedOnlyToggle();

@@ -185,7 +185,7 @@ namespace Game.Tests
             var power = Object.FindObjectOfType<SlugPowerInfoDisplay>();
             Assert.Equal(labels[0].ManaCost.text, power.ManaCostText.text);
             power.Remove();
-            display.OnClick();
+            TestHost.Tap(display.gameObject);
             EngineLoop.RunFrame();
             Assert.Null(Object.FindObjectOfType<SlugPowerInfoDisplay>());
             Assert.Null(Object.FindObjectOfType<SlugInfoDisplay>());
@@ -198,7 +198,7 @@ namespace Game.Tests
             var slots = display.GetComponentsInChildren<SlugPowerSlot>(true);
             Assert.All(slots, s => Assert.False(s.GetComponentInChildren<SlugSkillElement>(true).gameObject.activeSelf));
             Assert.Equal("100", display.GetComponentsInChildren<Text>().Single(t => t.name == "Price").text);
-            display.Buy();
+            TestHost.Tap(Tapped(display, "Buy"));
             Assert.Equal(900, inventory.CoinBalance);
             var bought = inventory.OwnedSlugInstances.Last();
             Assert.Equal(bought.Powers.Count, slots.Count(s => s.GetComponentInChildren<SlugSkillElement>(true).gameObject.activeSelf));
@@ -221,12 +221,12 @@ namespace Game.Tests
             Assert.Equal(2, report.SlugRoot.GetComponentsInChildren<LootUIItem>(true).Length);
             Assert.True(report.CoinLootDisplayElements[0].activeSelf);
             Assert.False(report.SlugLootDisplayElements[0].activeSelf);
-            report.Next();
+            TestHost.Tap(report.gameObject);
             EngineLoop.RunFrame();
             Assert.False(report.CoinLootDisplayElements[0].activeSelf);
             Assert.True(report.SlugLootDisplayElements[0].activeSelf);
             Assert.True(report.IsDismissed.IsPending());
-            report.Next();
+            TestHost.Tap(report.gameObject);
             EngineLoop.RunFrames(3);
             Assert.False(report.SlugLootDisplayElements[0].activeSelf);
             Assert.True(report.IsDismissed.IsResolved());
@@ -315,7 +315,7 @@ namespace Game.Tests
             forfeit.PopupForfeitConfirmation();
             var popup = Object.FindObjectOfType<ConfirmationPopup>();
             Assert.Equal("Player_Responds_Yes", popup.ButtonOk.GetComponentInChildren<Text>().text);
-            popup.Accept();
+            TestHost.Tap(popup.ButtonOk.gameObject);
             var locale = TestHost.Resolve<PlayerInformationService>().Locale;
             string cavern = TestHost.Resolve<WorldGraphSceneDatabase>().SceneInfoForSceneId(locale.SceneId).RuntimePath;
             RunUntilLoaded(cavern);
@@ -516,7 +516,7 @@ namespace Game.Tests
             var clicks = 0;
             var click = copy.gameObject.AddComponent<ClickHandler>();
             click.OnSelected.AddListener(() => clicks++);
-            click.OnPointerClick(null);
+            TestHost.Tap(click.gameObject);
             EngineLoop.RunFrame();
             Assert.Equal(0.25f, copy.ToUpdate.alpha);
             Assert.False(copy.ToUpdate.interactable);

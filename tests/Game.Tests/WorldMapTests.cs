@@ -248,7 +248,7 @@ namespace Game.Tests
         }
 
         // Job 3
-        static void Click(WorldGraphNode node) => node.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+        static void Click(WorldGraphNode node) => TestHost.Tap(node.gameObject);
 
         [Fact]
         public void ClickingANodeWalksThePlayerThereAlongThePath()
@@ -490,10 +490,11 @@ namespace Game.Tests
         static GameObject WalkTo<T>(string waypoint) where T : Component, IWaypointProvider
         {
             var state = Object.FindObjectOfType<WorldGraphState>();
+            var button = Node<T>(waypoint).GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == "Button").gameObject;
+            Assert.Equal(state.IsWaypointSelected(waypoint), button.GetComponent<Animator>().GetBool("PlayerIsPresent"));
             TestHost.Tap(state.GetWaypoint(waypoint).gameObject);
             for (int i = 0; i < 900 && !state.IsWaypointSelected(waypoint); i++) EngineLoop.RunFrame();
             EngineLoop.RunFrame();
-            var button = Node<T>(waypoint).GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == "Button").gameObject;
             Assert.True(button.GetComponent<Animator>().GetBool("PlayerIsPresent"));
             return button;
         }
@@ -543,7 +544,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheFerrysButtonCarriesThePlayerToTheFarShore()
+        public void TheFerrysButtonCarriesThePlayerToTheFarShoreWhereTheChaptersButtonStartsIt()
         {
             OpenMap(StoryWaypoints);
             TestHost.Tap(WalkTo<GraphTransport>("Ferry"));
@@ -552,6 +553,10 @@ namespace Game.Tests
             MapScene(StoryWaypoints);
             Assert.True(Near(new Vector3(0, 0, 30), Player.transform.position));
             Assert.NotNull(WalkTo<GraphTransport>("FarShore"));
+            TestHost.Tap(WalkTo<GraphChapterAndPatrol>("FarShore"));
+            EngineLoop.RunFrame();
+            ScreenTests.RunUntilLoaded("WorldGraph");
+            Assert.Equal("FirstChapter", MapScene(StoryWaypoints).StoryId);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -624,7 +629,7 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             Assert.Equal(text.GetLocalizedString("button_replayChapter", "ui"), node.ChapterDescription.Description);
             Assert.True(node.ActiveWhenPatrol[0].activeSelf && node.ActiveWhenChapterComplete[0].activeSelf);
-            node.LoadPatrol();
+            TestHost.Tap(node.ActiveWhenPatrol[0]);
             EngineLoop.RunFrames(2);
             Assert.True(TestHost.Resolve<PendingWorldGraph>().PeekPendingLocale(out var locale));
             Assert.Equal("Patrol1", locale.StoryId);
