@@ -323,21 +323,16 @@ namespace Game.Tests
             var input = new GameObject("Input").AddComponent<WorldInputController>();
             var clicks = new List<WorldInputController.ClickResult>();
             input.OnClick.AddListener(clicks.Add);
-            var e = new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(3, 4) };
-            input.OnPointerDown(e);
-            Assert.Equal(new Vector2(3, 4), input.DraggedScreenPosition);
-            input.OnPointerUp(e);
-            input.OnBeginDrag(e);
-            input.OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(5, 6) });
-            Assert.Equal(new Vector2(5, 6), input.DraggedScreenPosition);
-            input.OnEndDrag(e);
-            input.OnPointerClick(e);
-            EngineLoop.RunFrame();
-            input.OnPointerClick(e);
-            EngineLoop.RunFrame(0.5f);
-            input.OnPointerClick(e);
+            TestHost.Drag(input.gameObject, new Vector2(3, 4), new Vector2(5, 6));
             Assert.Null(input.DraggedScreenPosition);
-            Assert.Equal(new[] { false, false, true, false }, clicks.Select(c => c.IsDoubleClick));
+            TestHost.Tap(input.gameObject);
+            EngineLoop.RunFrame();
+            TestHost.Tap(input.gameObject);
+            EngineLoop.RunFrame(0.5f);
+            TestHost.Tap(input.gameObject, new Vector2(7, 8));
+            var taps = clicks.Where(c => c.ResultType == WorldInputController.ClickResultType.PointerClick);
+            Assert.Equal(new[] { false, true, false }, taps.Select(c => c.IsDoubleClick));
+            Assert.Equal((new Vector2(3, 4), new Vector2(7, 8)), (clicks[0].ScreenCoordinates, taps.Last().ScreenCoordinates));
             Assert.Equal(WorldInputController.ClickResultType.PointerDown, clicks[0].ResultType);
         }
 

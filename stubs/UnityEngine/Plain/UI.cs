@@ -57,7 +57,7 @@ namespace UnityEngine.UI
 		public bool interactable = true;
 
 		// As Unity's: interactable while active and enabled, unless a CanvasGroup above it is not interactable.
-		public bool IsInteractable() => isActiveAndEnabled && interactable && GetComponentsInParent<CanvasGroup>().All(g => g.interactable);
+		protected bool IsInteractable() => isActiveAndEnabled && interactable && GetComponentsInParent<CanvasGroup>().All(g => g.interactable);
 	}
 
 	public class Button : Selectable, IPointerClickHandler
