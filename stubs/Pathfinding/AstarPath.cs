@@ -1,4 +1,5 @@
-// Stand-in for the A* Pathfinding Project: the AstarPath component (graphs, nearest node, queued paths and work items, flood fill).
+// Stand-in for the A* Pathfinding Project: the AstarPath component (graphs and their scan, nearest node, queued paths and work
+// items, flood fill).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -49,8 +50,12 @@ public class AstarPath : MonoBehaviour
 
 	internal void Enqueue(Path p) { pathQueue.Add(p); }
 
-	// Node graphs are built by code; scanning recomputes their connected areas (recast rasterization is not simulated).
-	public void Scan() { FloodFill(); }
+	// A scan lays the recast graphs' nodes from the colliders (node graphs are built by code), then finds the connected areas.
+	public void Scan()
+	{
+		foreach (var g in graphs) g.Scan();
+		FloodFill();
+	}
 
 	public void FloodFill(GraphNode seed = null)
 	{
@@ -99,7 +104,7 @@ namespace Pathfinding
 		public void AddGraph(NavGraph graph) { graphs = graphs.Concat(new[] { graph }).ToArray(); }
 	}
 
-	// Dynamic navmesh tile updates belong to recast scanning, which is plain here.
+	// Dynamic navmesh tile updates are plain here: the navmesh is laid by a whole scan.
 	public class TileHandlerHelper : MonoBehaviour
 	{
 		public void ForceUpdate() { }

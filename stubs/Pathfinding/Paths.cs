@@ -1,4 +1,5 @@
-// Stand-in for the A* Pathfinding Project: the Seeker and the paths it asks AstarPath to search (A* over node connections).
+// Stand-in for the A* Pathfinding Project: the Seeker and the paths it asks AstarPath to search (A* over node connections,
+// the ends at the points of the end nodes nearest to the start and end).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,7 +35,13 @@ namespace Pathfinding
 		{
 			var walkable = new NNConstraint { constrainDistance = false };
 			GraphNode start = astar.GetNearest(startPoint, walkable).node;
-			var targets = new HashSet<GraphNode>(endPoints.Select(e => astar.GetNearest(e, walkable).node).Where(n => n != null && (start == null || n.Area == start.Area)));
+			var ends = new Dictionary<GraphNode, Vector3>();
+			foreach (var e in endPoints)
+			{
+				var n = astar.GetNearest(e, walkable).node;
+				if (n != null && (start == null || n.Area == start.Area) && !ends.ContainsKey(n)) ends[n] = e;
+			}
+			var targets = new HashSet<GraphNode>(ends.Keys);
 			CompleteState = PathCompleteState.Error;
 			if (start != null && targets.Count > 0)
 			{
@@ -50,7 +57,11 @@ namespace Pathfinding
 					if (targets.Contains(current))
 					{
 						for (var n = current; n != null; n = cameFrom.TryGetValue(n, out var prev) ? prev : null) path.Insert(0, n);
+						// The ends are the points of the end nodes nearest to the start and end, as the seeker's modifier sets them.
 						vectorPath = path.Select(n => (Vector3)n.position).ToList();
+						if (path.Count == 1 && start.ClosestPoint(startPoint) != current.ClosestPoint(ends[current])) vectorPath.Add(vectorPath[0]);
+						vectorPath[0] = start.ClosestPoint(startPoint);
+						vectorPath[vectorPath.Count - 1] = current.ClosestPoint(ends[current]);
 						CompleteState = PathCompleteState.Complete;
 						break;
 					}

@@ -1,6 +1,5 @@
+using System.Collections.Generic;
 using System.Linq;
-using DALRARA.SwitchBlade;
-using DALRARA.SwitchBlade.Util.Promise;
 using Pathfinding;
 using UnityEngine;
 using Xunit;
@@ -10,131 +9,99 @@ namespace Game.Tests
     [Collection("Engine")]
     public class AITests
     {
-        // The combat scene as loading it gives: two friendly and two enemy spawn points, then the encounter root.
-        internal static CombatEncounter Skirmish()
+        // The combat scene as loading it gives: the ground and walls, two friendly spawn points (moved by `away`) and two enemy
+        // ones, then the encounter root.
+        internal static CombatEncounter Skirmish(string name = "FirstSkirmish", Vector3 away = default, params Bounds[] walls)
         {
             TestHost.Boot();
-            var asset = Resources.Load<SlugThreeCombatEncounter>("Data/CombatEncounter/FirstSkirmish");
+            var asset = Resources.Load<SlugThreeCombatEncounter>("Data/CombatEncounter/" + name);
             TestHost.Resolve<PendingCombatEncounter>().SetPendingEncounter(asset.GenerateRandomizedCombatEncounter());
             var root = TestHost.CombatSceneRoot();
+            foreach (var point in root.GetComponentsInChildren<PlayerSpawnPoint>().Where(p => p.IsFriendlySpawnPoint))
+                point.transform.position += away;
+            foreach (var bounds in walls)
+            {
+                var wall = new GameObject("Wall").AddComponent<BoxCollider>();
+                wall.transform.SetParent(root.transform);
+                wall.transform.position = bounds.center;
+                wall.size = bounds.size;
+            }
             var encounter = root.AddComponent<CombatEncounter>();
             EngineLoop.RunFrames(3);
             EngineLoop.Exceptions.Clear();
             return encounter;
         }
 
-        static AINavAgentController.AINavAgentLens Navigate(AICharacter ai)
-        {
-            var request = ai.GetComponent<AINavAgentController>().OverrideNavigation();
-            EngineLoop.RunFrame();
-            return request.Result;
-        }
-
         // The friendly turn ends: the AI's round begins.
-        static AICharacter AIRound(CombatEncounter encounter)
+        static AICharacter AIRound()
         {
             Object.FindObjectOfType<EndTurn>().DoEndTurn();
-            EngineLoop.RunFrame();
-            var ai = Object.FindObjectOfType<AICharacter>();
-            ai.ResourceState.Refresh();
-            return ai;
+            return Object.FindObjectOfType<AICharacter>();
         }
 
-        static BasicShotInfo Sling => Resources.Load<BasicShotInfo>("Data/BasicShotInfos/Sling");
+        static float Nearest(Vector3 position) => Object.FindObjectsOfType<FriendlyCharacter>().Min(f => Vector3.Distance(f.transform.position, position));
 
         [Fact]
         public void AIPlansAShotAtAHostileInRange()
         {
-            var ai = AIRound(Skirmish());
-            var plan = ai.GetComponent<AIModule>().ComputePlan(Navigate(ai), Sling);
+            Skirmish();
+            var ai = AIRound();
+            var start = ai.transform.position;
+            EngineLoop.RunFrame();
+            var shot = Object.FindObjectOfType<KinematicSpawnableShot>().transform;
+            var before = Nearest(shot.position);
+            EngineLoop.RunFrames(5);
 
-            Assert.True(plan.IsResolved(), plan.Error?.ToString() + string.Join("\n", EngineLoop.Exceptions));
-            var shoot = Assert.IsType<AIModule.Shoot>(Assert.Single(plan.Result.Actions));
-            Assert.IsType<KinematicFiringSolution>(shoot.Solution);
+            Assert.True(Nearest(shot.position) < before);
+            Assert.Equal(start.x, ai.transform.position.x);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
+        // Out of range, the flinging AI slides round the wall in its way to a spot on the navmesh from which it shoots.
         [Fact]
-        public void AIWithNothingLeftToDoOrNoNavmeshHasNoPlan()
+        public void FlingingAIOutOfRangeSlidesRoundAWallAndShoots()
         {
-            var encounter = Skirmish();
-            foreach (var friendly in Object.FindObjectsOfType<FriendlyCharacter>())
-                friendly.transform.position += new Vector3(0, 0, 40);
-            var ai = AIRound(encounter);
-            var lens = Navigate(ai);
-            var module = ai.GetComponent<AIModule>();
+            Skirmish(away: new Vector3(0f, 0f, 15f), walls: new Bounds(new Vector3(6f, 1f, 3f), new Vector3(4f, 2f, 0.5f)));
+            var ai = AIRound();
+            EngineLoop.RunFrames(300);
 
-            var fling = module.ComputePlan(lens, Sling);
-            EngineLoop.RunFrames(2);
-            Assert.Equal("No nodes in nav graph", fling.Error.Message);
-
-            ai.ResourceState.ModifyShots(-9);
-            var evade = module.ComputePlan(lens, Sling, Sling);
-            EngineLoop.RunFrames(2);
-            Assert.Equal("No nodes in nav graph", evade.Error.Message);
-            ai.ResourceState.ModifyMoves(-9);
-            var none = module.ComputePlan(lens, Sling, Sling);
-            Assert.Equal("no valid plans", none.Error.Message);
+            Assert.True(ai.transform.position.z > 3.25f);
+            Assert.Equal(0, ai.ResourceState.RemainingMoves);
+            Assert.Equal(0, ai.ResourceState.RemainingShots);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
-        // Where to walk to shoot comes from the recast navmesh's cells, which the plain recast scan leaves empty.
-        [Fact]
-        public void WalkingAIOutOfRangeWithNoSampledCellsPlansNothing()
-        {
-            var encounter = Skirmish();
-            foreach (var friendly in Object.FindObjectsOfType<FriendlyCharacter>())
-                friendly.transform.position += new Vector3(0, 0, 40);
-            var ai = AIRound(encounter);
-            typeof(EnemyClassInfo).GetField("MoveStyle").SetValue(ai.EnemyClassInfo, EnemyClass.MovementStyle.NavAgent);
-            var plan = ai.GetComponent<AIModule>().ComputePlan(Navigate(ai), Sling);
-            EngineLoop.RunFrames(2);
-
-            Assert.True(plan.IsResolved(), plan.Error?.ToString());
-            Assert.Empty(plan.Result.Actions);
-            Assert.Empty(EngineLoop.Exceptions);
-        }
-
+        // Out of range, the walking AI's agent walks the navmesh's path through a door in the wall with its forces locked, then shoots.
         [Fact]
         public void NavAgentWalksAMultiNodePathWithItsForcesLocked()
         {
-            var encounter = Skirmish();
-            var ai = Object.FindObjectOfType<AICharacter>();
-            var start = ai.transform.position;
-            var graph = new PointGraph();
-            var nodes = new[] { start, start + new Vector3(0, 0, 4), start + new Vector3(4, 0, 4), start + new Vector3(4, 0, 0) }
-                .Select(p => graph.AddNode(new PointNode(AstarPath.active), (Int3)p)).ToArray();
-            for (int i = 1; i < nodes.Length; i++)
-            {
-                nodes[i - 1].AddConnection(nodes[i], (uint)(nodes[i].position - nodes[i - 1].position).costMagnitude);
-                nodes[i].AddConnection(nodes[i - 1], (uint)(nodes[i].position - nodes[i - 1].position).costMagnitude);
-            }
-            AstarPath.active.astarData.AddGraph(graph);
-            AstarPath.active.Scan();
-            var lens = Navigate(ai);
+            Skirmish("StalkerAmbush", new Vector3(6f, 0f, 15f),
+                new Bounds(new Vector3(-3f, 1f, 3f), new Vector3(19f, 2f, 0.5f)), new Bounds(new Vector3(14.25f, 1f, 3f), new Vector3(11.5f, 2f, 0.5f)));
+            var ai = AIRound();
             var body = ai.GetComponent<Rigidbody>();
-            Assert.True(ai.GetComponentInChildren<Seeker>().enabled);
-            Assert.False(ai.GetComponentInChildren<NavmeshCut>().enabled);
+            var walked = new List<Vector3>();
+            for (int i = 0; i < 300; i++, EngineLoop.RunFrame())
+                if (body.isKinematic) walked.Add(ai.transform.position);
 
-            var plan = lens.CalculatePaths(new[] { start + new Vector3(4, 0, 1) });
-            EngineLoop.RunFrame();
-            Assert.Equal(4, plan.Result.Points.Count);
-            var walked = new NavMeshPath { status = NavMeshPathStatus.PathComplete, corners = plan.Result.Points.ToArray() };
-            Assert.Equal(12f, walked.GetPathLength(), 3);
-            walked.status = NavMeshPathStatus.PathInvalid;
-            Assert.Equal(0f, walked.GetPathLength());
-            var move = lens.NavigateTo(start + new Vector3(4, 0, 0));
-            EngineLoop.RunFrames(3);
-            Assert.True(body.isKinematic);
-            Assert.True(move.IsPending());
-            for (int i = 0; i < 300 && move.IsPending(); i++) EngineLoop.RunFrame();
-
-            Assert.True(move.IsResolved());
+            Assert.Contains(walked, p => p.z > 3.25f);
+            Assert.DoesNotContain(walked, p => Physics.CheckSphere(p, 0.45f, 1));
             Assert.False(body.isKinematic);
-            Assert.True(Vector3.Distance(start + new Vector3(4, 0, 0), ai.transform.position) < 0.01f);
-            lens.Finish();
-            EngineLoop.RunFrame();
+            Assert.Equal(0, ai.ResourceState.RemainingShots);
             Assert.False(ai.GetComponentInChildren<Seeker>().enabled);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // In range, the AI shoots, then flings itself beyond its hostiles' sling reach (12) with the moves it has left.
+        [Fact]
+        public void AIThatHasShotMovesOutOfReach()
+        {
+            Skirmish("StalkerAmbush");
+            var ai = AIRound();
+            EngineLoop.RunFrames(200);
+
+            Assert.Equal(0, ai.ResourceState.RemainingShots);
+            Assert.Equal(0, ai.ResourceState.RemainingMoves);
+            Assert.True(Nearest(ai.transform.position) > 12f);
             Assert.Empty(EngineLoop.Exceptions);
         }
     }
