@@ -293,8 +293,9 @@ namespace Game.Tests
             SceneManager.LoadScene("Camp");
             new GameObject("Camp").AddComponent<Camp>();
             EngineLoop.RunFrames(2);
-            var fight = Assert.Single(Object.FindObjectsOfType<GenerateCombatEncounter>()); // the debug list: a button for each encounter
-            Assert.Equal("FirstSkirmish", fight.GetComponentInChildren<Text>().text);
+            var list = Object.FindObjectsOfType<GenerateCombatEncounter>(); // the debug list: a button for each encounter
+            Assert.Equal(new[] { "FirstSkirmish", "StalkerAmbush" }, list.Select(b => b.GetComponentInChildren<Text>().text));
+            var fight = list[0];
             TestHost.Tap(fight.gameObject);
             TestHost.Tap(fight.gameObject);
             var info = pending.PeekPendingEncounter();

@@ -251,6 +251,7 @@ namespace UnityEngine
 			float size = own.Select(c => c.bounds.extents).Select(e => Mathf.Min(e.x, Mathf.Min(e.y, e.z))).DefaultIfEmpty(0.5f).Min();
 			var step = body.velocity * deltaTime;
 			int count = Mathf.Clamp(Mathf.CeilToInt(step.magnitude / Mathf.Max(0.5f * size, 0.01f)), 1, 32);
+			bool resting = false;
 			for (int i = 0; i < count; i++)
 			{
 				body.position += body.velocity * (deltaTime / count);
@@ -267,10 +268,13 @@ namespace UnityEngine
 							if (depth > 0f) body.position += normal * depth;
 							float into = Vector3.Dot(body.velocity, normal);
 							if (into < 0f) body.velocity -= normal * into;
+							resting = true;
 						}
 						Record(now, a, b, contact);
 					}
 			}
+			// A body resting on something with less energy than its sleep threshold goes to sleep.
+			if (resting && 0.5f * body.velocity.sqrMagnitude < body.sleepThreshold) body.velocity = Vector3.zero;
 		}
 
 		static (Collider, Collider) Key(Collider a, Collider b) { return a.GetHashCode() < b.GetHashCode() ? (a, b) : (b, a); }
