@@ -73,6 +73,7 @@ namespace UnityEngine
         {
             foreach (var g in objects.Where(g => g.transform.parentT == null).ToArray()) DestroyNow(g);
             Resources.Clear();
+            Physics.all.Clear();
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); pendingDestroys.Clear(); pendingLoads.Clear();
             Exceptions.Clear();
             Time.Reset();

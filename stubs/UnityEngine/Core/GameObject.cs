@@ -48,6 +48,7 @@ namespace UnityEngine
         {
             c.go = this;
             components.Add(c);
+            if (c is Collider collider) Physics.all.Add(collider);
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));

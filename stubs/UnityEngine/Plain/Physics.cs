@@ -140,6 +140,7 @@ namespace UnityEngine
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 		public static float sleepThreshold = 0.005f;
 
+		internal static readonly List<Collider> all = new List<Collider>();
 		static readonly HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
 		static Dictionary<(Collider, Collider), Contact> touching = new Dictionary<(Collider, Collider), Contact>();
 
@@ -196,8 +197,7 @@ namespace UnityEngine
 
 		static Collider[] Colliders(int layerMask)
 		{
-			return EngineLoop.objects.Where(g => (layerMask & (1 << g.layer)) != 0 && g.activeInHierarchy)
-				.SelectMany(g => g.components.OfType<Collider>()).Where(c => c.Live).ToArray();
+			return all.Where(c => (layerMask & (1 << c.gameObject.layer)) != 0 && c.Live).ToArray();
 		}
 
 		static bool Touches(Collider a, Collider b, Rigidbody bodyA, out Contact contact)
@@ -212,6 +212,7 @@ namespace UnityEngine
 		// then the contacts begun, kept and ended send their messages to both sides.
 		internal static void Step(float deltaTime)
 		{
+			Physics.all.RemoveAll(c => c.destroyed);
 			var all = Colliders(-1);
 			var bodies = EngineLoop.objects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Rigidbody>()).Where(r => r != null).ToArray();
 			var now = new Dictionary<(Collider, Collider), Contact>();
