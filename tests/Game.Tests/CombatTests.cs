@@ -398,11 +398,11 @@ namespace Game.Tests
             var state = Get<CombatState>(encounter);
             var controller = Get<CombatSelectionController>(encounter);
             var other = Object.FindObjectsOfType<FriendlyCharacter>().Single(f => f != controller.SelectedPlayer);
-            other.GetComponentInChildren<DragHandler>().OnInitializePotentialDrag(null);
+            TestHost.Tap(other.InteractionCollider.gameObject);
             Assert.Same(other, controller.SelectedPlayer);
             Assert.False(controller.TrySelectCharacter(null));
 
-            Object.FindObjectOfType<AICharacter>().InjectResolveType<IShotTargetSelectionDelegate>().SelectTarget();
+            TestHost.Tap(Object.FindObjectOfType<AICharacter>().gameObject);
             Assert.Equal(0, state.StateForCharacter(other).Resources.RemainingShots);
             Assert.True(state.AnyInterstitialLensesExist);
             Assert.False(controller.CanEndPlayerTurn);

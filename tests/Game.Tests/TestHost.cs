@@ -44,12 +44,13 @@ namespace Game.Tests
             return DALRARA.SwitchBlade.SwitchBladeStatic.InjectResolveType<T>(optional, identifier);
         }
 
-        // The host's part of a touch, as the event system sends it: each event goes to the handlers of the nearest object up the hierarchy
+        // The host's part of a touch, as the event system sends it (a press readies a drag): each event goes to the handlers of the nearest object up the hierarchy
         // from the touched one that handles it, with the touch's screen point (given, else the object's screen point under Camera.main).
         public static void Tap(GameObject touched, Vector2? position = null)
         {
             var e = Touch(touched, position);
             Send<IPointerDownHandler>(touched, h => h.OnPointerDown(e));
+            Send<IInitializePotentialDragHandler>(Up<IDragHandler>(touched)?.gameObject, h => h.OnInitializePotentialDrag(e));
             Send<IPointerUpHandler>(touched, h => h.OnPointerUp(e));
             Send<IPointerClickHandler>(touched, h => h.OnPointerClick(e));
         }
