@@ -65,10 +65,11 @@ namespace Game.Tests
             Send<IBeginDragHandler>(e.pointerDrag, h => h.OnBeginDrag(e));
             for (int i = 1; i <= moves; i++)
             {
-                EngineLoop.RunFrame();
                 e.position = Vector2.Lerp(from, to, (float)i / moves);
-                if (i == moves) e.pointerCurrentRaycast = new RaycastResult { gameObject = dropOn, worldPosition = dropOn ? dropOn.transform.position : Vector3.zero };
+                var over = i == moves ? dropOn : Camera.main ? Under(e.position) : null; // once moved, the touch is over what lies under it
+                e.pointerCurrentRaycast = new RaycastResult { gameObject = over, worldPosition = over ? over.transform.position : Vector3.zero };
                 Send<IDragHandler>(e.pointerDrag, h => h.OnDrag(e));
+                EngineLoop.RunFrame(); // the move's frame: the game sees the touch where it moved, at its end too before it lifts
             }
             Send<IPointerUpHandler>(touched, h => h.OnPointerUp(e));
             Send<IDropHandler>(dropOn, h => h.OnDrop(e));

@@ -57,7 +57,7 @@ namespace Game.Tests
         }
 
         // The host's part: boot, load the map scene with its content, and create its WorldGraph.
-        static WorldGraph OpenMap(Action content, Action<GameObject> onGraph = null)
+        internal static WorldGraph OpenMap(Action content, Action<GameObject> onGraph = null)
         {
             TestHost.Boot();
             SceneManager.LoadScene("WorldGraph");
@@ -508,7 +508,7 @@ namespace Game.Tests
         }
 
         // The player walks to a story element's waypoint by tapping its node; its node's button shows while they stand there.
-        static GameObject WalkTo<T>(string waypoint) where T : Component, IWaypointProvider
+        internal static GameObject WalkTo<T>(string waypoint) where T : Component, IWaypointProvider
         {
             var state = Object.FindObjectOfType<WorldGraphState>();
             var button = Node<T>(waypoint).GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == "Button").gameObject;
@@ -527,7 +527,7 @@ namespace Game.Tests
             Assert.Equal((name, line), (entry.CharacterName.text, entry.Dialog.text));
         }
 
-        static void TapDialog() => TestHost.Tap(TestHost.Resolve<DialogQueue>().Canvas.gameObject);
+        internal static void TapDialog() => TestHost.Tap(TestHost.Resolve<DialogQueue>().Canvas.gameObject);
 
         [Fact]
         public void TheChestsButtonPaysItsLootAndShowsTheReportUnderASnapshotLockUntilTapped()

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: animation (Animator stores its parameters; with a controller it plays the controller's states in order,
-// each for its length, calling OnStateEnter and OnStateExit of the state machine behaviours listed on each; nothing is drawn).
+// each for its length, a state with a trigger entered only when that trigger is set, calling OnStateEnter and OnStateExit of the state
+// machine behaviours listed on each; nothing is drawn).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,11 +12,13 @@ namespace UnityEngine
 		public AnimatorControllerParameter[] parameters = new AnimatorControllerParameter[0];
 		internal State[] states = new State[0];
 
-		// A state of the controller's layer 0, as its asset lists it: name, length in seconds, and the behaviours' type names.
+		// A state of the controller's layer 0, as its asset lists it: name, length in seconds, the trigger that enters it from any state
+		// (none: it follows the one before it), and the behaviours' type names.
 		internal class State
 		{
 			public string name;
 			public float length;
+			public string trigger;
 			public string[] behaviours = new string[0];
 			StateMachineBehaviour[] instances;
 
@@ -85,7 +88,7 @@ namespace UnityEngine
 					continue;
 				}
 				int next = Array.IndexOf(all, current) + 1;
-				if (current == null || next == 0 || next >= all.Length || time < current.length) break;
+				if (current == null || next == 0 || next >= all.Length || all[next].trigger != null || time < current.length) break;
 				Enter(all[next], time - current.length);
 			}
 			if (current != null) states[0] = Info(current);
@@ -121,8 +124,15 @@ namespace UnityEngine
 		public float GetFloat(string name) { return Get<float>(Hash(name)); }
 		public void SetInteger(int id, int value) { values[id] = value; }
 		public int GetInteger(string name) { return Get<int>(Hash(name)); }
-		public void SetTrigger(string name) { values[Hash(name)] = true; }
-		public void SetTrigger(int id) { values[id] = true; }
+		public void SetTrigger(string name) { SetTrigger(Hash(name)); }
+
+		// A trigger that a state of the controller waits for enters that state (and is used up); any other is stored.
+		public void SetTrigger(int id)
+		{
+			var state = runtimeAnimatorController != null ? runtimeAnimatorController.states.FirstOrDefault(s => s.trigger != null && Hash(s.trigger) == id) : null;
+			if (state != null) Enter(state, 0f);
+			else values[id] = true;
+		}
 		public void ResetTrigger(int id) { values[id] = false; }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

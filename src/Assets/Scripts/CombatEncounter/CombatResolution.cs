@@ -9,6 +9,7 @@ public class CombatResolution : SwitchBladeInitializableBehaviour, IPendingComba
     [SwitchBladeInject] private CombatState State;
     [SwitchBladeInject] private PendingCombatEncounter Encounter;
     [SwitchBladeInject] private PlayerInventory Inventory;
+    [SwitchBladeInject] private ISwitchBladeObjectFactory<PopulateLootReport.LootReportInfo, PopulateLootReport> LootReportFactory;
     [SwitchBladeInjectOptional] private SlugThreeAnalyticsService AnalyticsService;
 
     private bool Resolved;
@@ -24,6 +25,7 @@ public class CombatResolution : SwitchBladeInitializableBehaviour, IPendingComba
         }
         if (!State.AreEnemiesPresent) {
             Resolve(AnalyticsCombatOutcomeType.encounter_victory, VictoryScreen);
+            ShowLoot(Encounter.PeekPendingEncounter());
             Encounter.ReportPendingCombatEncounterWon();
         } else if (!State.AreFriendliesPresent) {
             Resolve(AnalyticsCombatOutcomeType.encounter_defeat, DefeatScreen);
@@ -47,15 +49,20 @@ public class CombatResolution : SwitchBladeInitializableBehaviour, IPendingComba
         if (VictoryScreen != null) {
             VictoryScreen.SetActive(false);
         }
-        CombatEncounterInfo info;
-        if (Encounter.TryConsumePendingEncounter(out info) && info.LootBox != null) {
+        Encounter.TryConsumePendingEncounter();
+        if (ReturnToCavern != null) {
+            ReturnToCavern.LoadCavern();
+        }
+    }
+
+    // The won encounter's loot goes to the inventory, and its report shows over the victory screen.
+    private void ShowLoot(CombatEncounterInfo info) {
+        if (info != null && info.LootBox != null) {
             var loot = Inventory.ProcessLoot(info.LootBox);
             if (AnalyticsService != null && loot != null) {
                 AnalyticsService.ReportLoot(AnalyticsLootSource.loot_reward, loot);
             }
-        }
-        if (ReturnToCavern != null) {
-            ReturnToCavern.LoadCavern();
+            LootReportFactory.Create(new PopulateLootReport.LootReportInfo(loot));
         }
     }
 
