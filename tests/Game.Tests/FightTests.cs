@@ -84,11 +84,11 @@ namespace Game.Tests
             Settle();
         }
 
-        // A card the team's mana pays for, dragged from the hand onto the ground before the bandit.
-        static void PlayCard()
+        // A card the team's mana pays for, dragged from the hand onto the ground 3 m beside the character, clear of the others.
+        static void PlayCard(FriendlyCharacter hero)
         {
             var card = Object.FindObjectOfType<IconQueue>().Nodes.First(n => new[] { "Ice Shard", "Fireball" }.Contains(n.transform.GetChild(0).name));
-            TestHost.Drag(card.gameObject, card.transform.position, Screen(Bandit, new Vector3(0f, 0f, -3f)));
+            TestHost.Drag(card.gameObject, card.transform.position, Screen(hero, new Vector3(0f, 0f, hero.transform.position.z > 0f ? -3f : 3f)));
             Settle();
         }
 
@@ -110,7 +110,7 @@ namespace Game.Tests
             TestHost.Tap(bandit.gameObject);
             Settle();
             Assert.Equal(2, Hp(bandit));
-            PlayCard();
+            PlayCard(hero);
             Assert.Equal(0, State.FriendlyState.CurrentMana);
             Assert.Equal(2, Object.FindObjectOfType<IconQueue>().Nodes.Count);
 
@@ -140,6 +140,60 @@ namespace Game.Tests
             Assert.True(Stories.ObservableStory.GetStoryElementIsComplete("MainStory", "MainStoryFight"));
             Assert.Equal(coins + 50, TestHost.Resolve<PlayerInventory>().CoinBalance);
             Assert.Null(TestHost.Resolve<PendingCombatEncounter>().PeekPendingEncounter());
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void TheBanditFlingsInAndShootsUntilTheSlingersFallAndTheDefeatLeadsBackToTheMap()
+        {
+            Ambush(14f, 17f); // out of the slingers' reach
+            var bandit = Bandit;
+            var start = bandit.transform.position;
+            EndTurn();
+            Assert.True(bandit.transform.position.x < start.x - 2f); // flung closer over the navmesh
+            Assert.True(Friends.Sum(Hp) < 4);
+            for (int round = 0; round < 5 && !Resolved; round++) EndTurn();
+            Assert.True(Hud.DefeatScreen.activeSelf);
+            Assert.Empty(Friends);
+
+            TestHost.Tap(Hud.DefeatScreen);
+            ScreenTests.RunUntilLoaded("WorldGraph");
+            WorldMapTests.MapScene(WorldMapTests.StoryWaypoints);
+            Assert.False(Stories.ObservableStory.GetStoryElementIsComplete("MainStory", "MainStoryFight"));
+            Assert.Null(TestHost.Resolve<PendingCombatEncounter>().PeekPendingEncounter());
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // The HUD shows the team's deck and mana, whose turn it is, and each character's hit points, moves and shots, as they change.
+        [Fact]
+        public void TheHudShowsTheFightsValuesAsTheyChange()
+        {
+            Ambush(6f, 10f);
+            var bandit = Bandit;
+            var hero = Friends.Single(f => On(f, "Hud/Expanded"));
+            bool[] Mana() => Enumerable.Range(0, 3).Select(i => On(Hud, "ManaDisplay/Mana/Drop" + i) && On(Hud, "ManaDisplay/Mana/Drop" + i + "/Full")).ToArray();
+            Assert.Equal(("3", "3"), (Shown(Hud, "Deck"), Shown(bandit, "Hud/HitPoints")));
+            Assert.Equal(("2", "1", "1"), (Shown(hero, "Hud/HitPoints"), Shown(hero, "Hud/Moves"), Shown(hero, "Hud/Shots")));
+            Assert.Equal(new[] { true, false, false }, Mana());
+            Assert.True(On(Hud, "FriendlyTurn/Banner") && On(hero, "Hud/Turn"));
+
+            TestHost.Tap(bandit.gameObject);
+            Settle();
+            FlingIntoBandit(hero);
+            PlayCard(hero);
+            Assert.Equal(("2", "0", "0"), (Shown(bandit, "Hud/HitPoints"), Shown(hero, "Hud/Moves"), Shown(hero, "Hud/Shots")));
+            Assert.Equal(new[] { false, false, false }, Mana());
+
+            TestHost.Tap(Object.FindObjectOfType<EndTurn>().gameObject);
+            EngineLoop.RunFrames(2);
+            Assert.False(On(Hud, "FriendlyTurn/Banner") || On(hero, "Hud/Turn"));
+            Assert.True(On(bandit, "Hud/Turn"));
+            Settle();
+            Assert.True(Friends.Sum(f => int.Parse(Shown(f, "Hud/HitPoints"))) < 4); // the bandit's shots
+            Assert.True(On(Hud, "FriendlyTurn/Banner"));
+            Assert.Equal(new[] { true, true, false }, Mana());
+            Assert.Equal("2", Shown(Hud, "Deck"));
+            Assert.All(Friends.Where(f => Hp(f) > 0), f => Assert.Equal(("1", "1"), (Shown(f, "Hud/Moves"), Shown(f, "Hud/Shots"))));
             Assert.Empty(EngineLoop.Exceptions);
         }
     }
