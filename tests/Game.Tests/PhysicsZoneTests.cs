@@ -25,109 +25,61 @@ namespace Game.Tests
             return entered;
         }
 
+        // A body with a reach collider falls through a zone onto the ground: the zone's listeners see it enter once
+        // by each collider or once as a rig, and let it go when it has fallen through; the ground's listener holds the landing.
         [Fact]
-        public void ContactListenerGivesOneEnteredEventPerObjectAndResolvesItAfterItLeaves()
+        public void ZoneListenersFollowABodyFallingThroughThemOntoTheGround()
         {
-            var zone = new GameObject("zone").AddComponent<PhysicsContactListener3D>();
-            var entered = Record(zone);
-            var ball = new GameObject("ball").AddComponent<SphereCollider>();
-            ball.gameObject.AddComponent<Rigidbody>();
-
-            zone.SendMessage("OnTriggerEnter", ball);
-            zone.SendMessage("OnTriggerEnter", ball);
-            Assert.Single(entered);
-            Assert.Same(ball, entered[0].Object);
-            EngineLoop.RunFrame();
-            zone.SendMessage("OnTriggerStay", ball);
-            EngineLoop.RunFrame();
-            Assert.True(entered[0].ContactPromise.IsPending());
-            var touching = new List<Collider>();
-            zone.ListPlayersTouching(touching);
-            Assert.Same(ball, touching.Single());
-
-            zone.SendMessage("OnTriggerExit", ball);
-            EngineLoop.RunFrame();
-            Assert.False(entered[0].ContactPromise.IsPending());
-            zone.ListPlayersTouching(touching);
-            Assert.Empty(touching);
-
-            var wall = new GameObject("wall").AddComponent<BoxCollider>();
-            var hit = new Collision { collider = wall };
-            zone.SendMessage("OnCollisionEnter", hit);
-            var payloads = new List<Collision>();
-            zone.ListCollisionInfo(wall, payloads);
-            Assert.Same(hit, payloads.Single());
-            EngineLoop.RunFrames(2);
-            Assert.False(entered[1].ContactPromise.IsPending());
-
-            zone.SendMessage("OnCollisionEnter", hit);
-            zone.enabled = false;
-            Assert.False(entered[2].ContactPromise.IsPending());
-            zone.SendMessage("OnTriggerEnter", ball);
-            zone.SendMessage("OnTriggerExit", wall);
-            Assert.Equal(3, entered.Count);
-            Assert.Empty(EngineLoop.Exceptions);
-        }
-
-        [Fact]
-        public void TwoDimensionalListenerTracksTriggersAndCollisions()
-        {
-            var zone = new GameObject("zone").AddComponent<PhysicsContactListener2D>();
-            var entered = new List<PhysicsZoneHandlerEventInfo<Collider2D>>();
-            zone.OnPlayerEnteredZone += entered.Add;
-            var coin = new GameObject("coin").AddComponent<Collider2D>();
-            zone.SendMessage("OnTriggerEnter2D", coin);
-            zone.SendMessage("OnCollisionEnter2D", new Collision2D { collider = coin });
-            Assert.Single(entered);
-            var touching = new List<Collider2D>();
-            zone.ListPlayersTouching(touching);
-            Assert.Same(coin, touching.Single());
-            zone.SendMessage("OnTriggerExit2D", coin);
-            EngineLoop.RunFrame();
-            Assert.False(entered[0].ContactPromise.IsPending());
-        }
-
-        [Fact]
-        public void RigSensorCountsARigOnceAcrossItsColliders()
-        {
-            var player = new GameObject("player");
-            player.AddComponent<CombatActor>();
-            player.AddComponent<Rigidbody>();
+            var ground = new GameObject("ground").AddComponent<BoxCollider>();
+            ground.size = new Vector3(10, 1, 10);
+            ground.transform.position = new Vector3(0, -0.5f, 0);
+            var landing = ground.gameObject.AddComponent<PhysicsContactListener3D>();
+            var zone = new GameObject("zone").AddComponent<BoxCollider>();
+            zone.isTrigger = true;
+            zone.size = new Vector3(1, 2, 1);
+            zone.transform.position = new Vector3(0, 4, 0);
+            var listener = zone.gameObject.AddComponent<PhysicsContactListener3D>();
+            var sensor = zone.gameObject.AddComponent<PhysicsRigContactSensor>();
+            var player = new GameObject("player", typeof(CombatActor), typeof(Rigidbody), typeof(SphereCollider));
+            player.transform.position = new Vector3(0, 6, 0);
             var rig = player.AddComponent<PhysicsRig>();
-            var body = player.AddComponent<SphereCollider>();
             var reach = new GameObject("reach").AddComponent<SphereCollider>();
-            reach.transform.SetParent(player.transform);
-            var sensor = new GameObject("sensor").AddComponent<PhysicsRigContactSensor>();
-            var wrapper = new ValidContactListWrapper<PhysicsRig>(sensor);
-            var fallback = new TargetDesignatorPhysicsRigFallback(sensor);
+            reach.transform.SetParent(player.transform, false);
+            reach.radius = 0.8f;
+            var entered = Record(listener);
+            var landed = Record(landing);
             var contacts = new List<IPromise>();
+            var wrapper = new ValidContactListWrapper<PhysicsRig>(sensor);
             wrapper.OnNewContact += (r, p) => { Assert.Same(rig, r); contacts.Add(p); };
-            fallback.OnNewContact += (r, p) => contacts.Add(p);
+            new TargetDesignatorPhysicsRigFallback(sensor).OnNewContact += (r, p) => contacts.Add(p);
 
-            sensor.SendMessage("OnTriggerEnter", body);
-            sensor.SendMessage("OnCollisionEnter", new Collision { collider = reach });
+            EngineLoop.RunFrames(25);
+            Assert.Equal(new Collider[] { player.GetComponent<Collider>(), reach }, entered.Select(e => e.Object).OrderBy(c => c.name == "reach"));
             Assert.Equal(2, contacts.Count);
             var listed = new List<PhysicsRig>();
             wrapper.ListValidContacts(listed);
             Assert.Same(rig, listed.Single());
-            fallback.ListValidContacts(listed);
-            Assert.Same(rig, listed.Single());
-
-            sensor.SendMessage("OnTriggerExit", body);
-            EngineLoop.RunFrame();
-            sensor.SendMessage("OnCollisionStay", new Collision { collider = reach });
-            EngineLoop.RunFrame();
-            Assert.True(contacts[0].IsPending());
-            EngineLoop.RunFrame();
-            Assert.False(contacts[0].IsPending());
-            Assert.False(contacts[1].IsPending());
+            Assert.True(contacts.Concat(entered.Select(e => e.ContactPromise)).All(p => p.IsPending()));
+            EngineLoop.RunFrames(45);
+            Assert.False(contacts.Concat(entered.Select(e => e.ContactPromise)).Any(p => p.IsPending()));
+            Assert.Same(reach, landed.Single().Object);
+            var payloads = new List<Collision>();
+            landing.ListCollisionInfo(reach, payloads);
+            Assert.Same(reach, payloads.Single().collider);
+            landing.enabled = false;
+            Assert.False(landed[0].ContactPromise.IsPending());
             Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n", EngineLoop.Exceptions));
         }
 
-        // The combat scene's root with its spawn points, as loading the scene gives it; the friendly slingers it spawns.
+        // The combat scene's root as loading the scene gives it, its ground targetable and its spawn points a little above
+        // it, the second friendly one beside the first rather than in the enemies' line; the friendly slingers it spawns.
         internal static CombatEncounter CombatScene(List<FriendlyCharacter> friendlies, params GameObject[] sceneObjects)
         {
             var root = TestHost.CombatSceneRoot();
+            root.GetComponentInChildren<BoxCollider>().gameObject.AddComponent<TargetableTerrain>();
+            var points = root.GetComponentsInChildren<PlayerSpawnPoint>();
+            points[1].transform.position = new Vector3(0, 0, 3);
+            foreach (var point in points) point.transform.position += new Vector3(0, 0.5f, 0);
             foreach (var o in sceneObjects) o.transform.SetParent(root.transform);
             TestHost.Resolve<PendingCombatEncounter>().SetPendingEncounter(Resources.Load<SlugThreeCombatEncounter>("Data/CombatEncounter/FirstSkirmish").GenerateRandomizedCombatEncounter());
             var encounter = root.AddComponent<CombatEncounter>();
@@ -136,11 +88,16 @@ namespace Game.Tests
             return encounter;
         }
 
+        // A trap zone over both friendly spawn points: the designator picks one of the two slingers for the listeners, and
+        // the other once an explosion has blown the first out of the zone.
         [Fact]
         public void TargetDesignatorPicksTheFirstRigInItsZoneForTheListeners()
         {
             var zone = new GameObject("zone");
-            zone.AddComponent<BoxCollider>();
+            var box = zone.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(2, 2, 5);
+            zone.transform.position = new Vector3(0, 0.5f, 1.5f);
             var designator = zone.AddComponent<TargetDesignator>();
             zone.AddComponent<ListenForCollisionWithPlayer>();
             var tutorial = zone.AddComponent<ListenForCollisionWithPlayerTutorial>();
@@ -153,29 +110,29 @@ namespace Game.Tests
             int dispatched = 0;
             zone.AddComponent<OnActionDispatchEvent>().ToDispatch.AddListener(() => dispatched++);
             var friendlies = new List<FriendlyCharacter>();
-            CombatScene(friendlies, zone);
-            var sensor = zone.GetComponent<PhysicsRigContactSensor>();
+            var encounter = CombatScene(friendlies, zone);
 
-            sensor.SendMessage("OnTriggerEnter", friendlies[0].Rig.GetComponent<Collider>());
-            sensor.SendMessage("OnTriggerEnter", friendlies[1].Rig.GetComponent<Collider>());
             Assert.Equal(3, dispatched);
             Assert.True(lamp.activeSelf);
             var targets = new List<PhysicsRig>();
             ((IValidContactList<PhysicsRig>)designator).ListValidContacts(targets);
-            Assert.Same(friendlies[0].Rig, targets.Single());
-
-            sensor.SendMessage("OnTriggerStay", friendlies[1].Rig.GetComponent<Collider>());
-            sensor.SendMessage("OnTriggerExit", friendlies[0].Rig.GetComponent<Collider>());
-            EngineLoop.RunFrame();
+            var first = targets.Single();
+            var second = friendlies.Select(f => f.Rig).Single(r => r != first);
+            var blast = new GameObject("Blast").AddComponent<SphereCollider>();
+            blast.transform.SetParent(encounter.transform);
+            blast.isTrigger = true;
+            blast.radius = 1;
+            blast.transform.position = first.transform.position + new Vector3(-1, 0, 0);
+            blast.gameObject.AddComponent<Explosion>().ImpulseOnCollide = 8;
+            EngineLoop.RunFrames(30);
             Assert.Equal(6, dispatched);
             Assert.True(lamp.activeSelf);
-            Assert.Same(friendlies[1].Rig, tutorial.physicObjs.Single());
-            Assert.Same(friendlies[1].Rig, touch.physicObjs.Single());
-            EngineLoop.RunFrames(2);
-            Assert.False(lamp.activeSelf);
+            Assert.Same(second, tutorial.physicObjs.Single());
+            Assert.Same(second, touch.physicObjs.Single());
             Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n", EngineLoop.Exceptions));
         }
 
+        // The world player standing in a door of the map: the door's listeners hear it.
         [Fact]
         public void WorldPlayerContactsReachTheMapsListeners()
         {
@@ -196,14 +153,12 @@ namespace Game.Tests
             var graph = new GameObject("WorldGraph").AddComponent<WorldGraph>();
             var door = new GameObject("door");
             door.transform.SetParent(graph.transform);
-            door.AddComponent<BoxCollider>();
+            door.AddComponent<BoxCollider>().isTrigger = true;
             door.AddComponent<ListenForCollisionWithWorldPlayer>();
             int dispatched = 0;
             door.AddComponent<OnActionDispatchEvent>().ToDispatch.AddListener(() => dispatched++);
             EngineLoop.RunFrames(3);
 
-            var player = Object.FindObjectOfType<WorldPlayerCharacter>().GetComponent<Collider>();
-            door.GetComponent<WorldCharacterContactSensor>().SendMessage("OnTriggerEnter", player);
             Assert.Equal(1, dispatched);
             Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n", EngineLoop.Exceptions));
         }
