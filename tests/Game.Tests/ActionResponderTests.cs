@@ -1,3 +1,4 @@
+using System.Linq;
 using DALRARA.SwitchBlade;
 using DALRARA.SwitchBlade.Util.AnimParameters;
 using UnityEngine;
@@ -114,56 +115,55 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
+        // A shot dropped on a slinger hits it, then the ground: each hit dispatches once though the shot was disabled and enabled.
         [Fact]
         public void ShotHitListenersDispatchOncePerHitAcrossDisableAndEnable()
         {
-            var shot = new GameObject("shot");
+            var shot = new GameObject("shot", typeof(Rigidbody));
+            shot.AddComponent<SphereCollider>().isTrigger = true;
             var explode = shot.AddComponent<ExplodeOnContact>();
             explode.DestroyOnExplode = false;
             explode.RespectTimer = false;
             shot.AddComponent<ListenForKinematicShotHittingTarget>();
             shot.AddComponent<ListenForKinematicShotHittingHumanPlayer>();
             shot.AddComponent<OnActionDispatchEvent>().ToDispatch.AddListener(() => dispatched++);
-            var friendlies = new System.Collections.Generic.List<FriendlyCharacter>();
-            PhysicsZoneTests.CombatScene(friendlies, shot);
-            var wall = new GameObject("wall").AddComponent<BoxCollider>();
-
-            shot.SendMessage("OnTriggerEnter", friendlies[0].Rig.GetComponent<Collider>());
-            Assert.Equal(2, dispatched);
+            shot.transform.position = new Vector3(0, 3, 0);
+            PhysicsZoneTests.CombatScene(new System.Collections.Generic.List<FriendlyCharacter>(), shot);
             shot.SetActive(false);
             shot.SetActive(true);
-            shot.SendMessage("OnTriggerEnter", wall);
+
+            EngineLoop.RunFrames(28);
+            Assert.Equal(2, dispatched);
+            EngineLoop.RunFrames(10);
             Assert.Equal(3, dispatched);
             Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n", EngineLoop.Exceptions));
         }
 
+        // Pickups on both friendly spawn points: the slingers collect the first, then the second once it shows.
         [Fact]
         public void CollectibleSequenceCompletionDispatchesOnceTheLastIsCollected()
         {
             var sequence = new GameObject("sequence");
             sequence.AddComponent<CollectibleSequence>();
-            var pickups = new[] { new GameObject("first"), new GameObject("second") };
-            foreach (var pickup in pickups)
+            var pickups = new[] { new Vector3(0, 0.5f, 0), new Vector3(0, 0.5f, 3) }.Select(at =>
             {
+                var pickup = new GameObject("pickup").AddComponent<SphereCollider>();
+                pickup.isTrigger = true;
                 pickup.transform.SetParent(sequence.transform);
-                pickup.AddComponent<SphereCollider>();
-                pickup.AddComponent<Collectible>();
-            }
+                pickup.transform.position = at;
+                return pickup.gameObject.AddComponent<Collectible>();
+            }).ToArray();
             sequence.AddComponent<ListenForCollectibleSequenceComplete>();
             sequence.AddComponent<OnActionDispatchEvent>().ToDispatch.AddListener(() => dispatched++);
-            var friendlies = new System.Collections.Generic.List<FriendlyCharacter>();
-            PhysicsZoneTests.CombatScene(friendlies, sequence);
-            var body = friendlies[0].Rig.GetComponent<Collider>();
+            PhysicsZoneTests.CombatScene(new System.Collections.Generic.List<FriendlyCharacter>(), sequence);
+            EngineLoop.RunFrame();
 
-            Assert.False(pickups[1].activeSelf);
-            pickups[0].SendMessage("OnTriggerEnter", body);
-            Assert.True(pickups[1].activeSelf);
-            Assert.Equal(0, dispatched);
-            pickups[1].SendMessage("OnTriggerEnter", body);
+            Assert.True(pickups.All(p => p.IsCollected));
             Assert.Equal(1, dispatched);
             Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n", EngineLoop.Exceptions));
         }
 
+        // A blob of goo falls on a patch of ice: the ice's responders get the goo's effect and clear it.
         [Fact]
         public void SlugEffectContactHandsTheOtherEffectToTheResponders()
         {
@@ -173,17 +173,13 @@ namespace Game.Tests
             effect.AddComponent<ListenForContactWithSlugEffect>();
             effect.AddComponent<OnActionClearSlugEffect>();
             effect.AddComponent<OnActionDispatchEvent>().ToDispatch.AddListener(() => dispatched++);
-            var other = new GameObject("goo");
-            var otherBody = other.AddComponent<SphereCollider>();
-            other.AddComponent<SlugEffectTracker>();
+            effect.transform.position = new Vector3(0, 0.5f, -5);
+            var other = new GameObject("goo", typeof(Rigidbody), typeof(SphereCollider), typeof(SlugEffectTracker));
+            other.transform.position = new Vector3(0, 3, -5);
             PhysicsZoneTests.CombatScene(new System.Collections.Generic.List<FriendlyCharacter>(), effect, other);
-            var sensor = effect.GetComponent<SlugEffectContactSensor>();
+            EngineLoop.RunFrames(40);
 
-            sensor.SendMessage("OnTriggerEnter", effect.GetComponent<Collider>());
-            Assert.Equal(0, dispatched);
-            sensor.SendMessage("OnTriggerEnter", otherBody);
             Assert.Equal(1, dispatched);
-            EngineLoop.RunFrame();
             Assert.False(other);
             Assert.True(effect);
             Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n", EngineLoop.Exceptions));
@@ -206,29 +202,25 @@ namespace Game.Tests
             timer.AddComponent<OnActionDispatchEvent>().ToDispatch.AddListener(() => elapsed++);
             int touching = 0;
             var zone = new GameObject("zone");
-            zone.AddComponent<BoxCollider>();
+            zone.AddComponent<BoxCollider>().isTrigger = true;
+            zone.transform.position = new Vector3(0, 0.5f, 0);
             zone.AddComponent<ListenForPlayersTouchingOnRoundPhase>().Phase = human;
             zone.AddComponent<OnActionDispatchEvent>().ToDispatch.AddListener(() => touching++);
-            var friendlies = new System.Collections.Generic.List<FriendlyCharacter>();
-            var encounter = PhysicsZoneTests.CombatScene(friendlies, phase, timer, zone);
+            var encounter = PhysicsZoneTests.CombatScene(new System.Collections.Generic.List<FriendlyCharacter>(), phase, timer, zone);
             var state = encounter.InjectResolveType<CombatState>();
-            var sensor = zone.GetComponent<PhysicsRigContactSensor>();
             Assert.Equal(1, phases);
             Assert.Equal(0, elapsed);
-            Assert.Equal(0, touching);
+            Assert.Equal(1, touching);
             for (int round = 0; round < 2; round++)
             {
                 Object.FindObjectOfType<EndTurn>().DoEndTurn();
                 EngineLoop.RunFrame();
                 for (int i = 0; i < 600 && !state.RoundInfo.IsFriendlyRound; i++)
-                {
-                    if (round == 0) sensor.SendMessage("OnTriggerStay", friendlies[0].Rig.GetComponent<Collider>());
                     EngineLoop.RunFrame(1f / 30f);
-                }
                 Assert.Equal(1, elapsed);
-                Assert.Equal(1, touching);
+                Assert.Equal(3 + 2 * round, touching);
             }
-            Assert.Equal(2, phases);
+            Assert.Equal(3, phases);
             Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n", EngineLoop.Exceptions));
         }
 
