@@ -19,6 +19,13 @@ namespace Game.Tests
             return zone.gameObject.AddComponent<T>();
         }
 
+        // The arena as loading its scene gives it, holding the given scene objects; its friendly slingers stand on the ground.
+        static CombatEncounter Arena(List<FriendlyCharacter> friendlies, params GameObject[] sceneObjects)
+        {
+            TestHost.Boot();
+            return PhysicsZoneTests.CombatScene(friendlies, sceneObjects);
+        }
+
         static PhysicsRig FloatingRig(Component encounter, Vector3 at)
         {
             var rig = ShotTests.Rig(encounter, at);
@@ -29,26 +36,21 @@ namespace Game.Tests
         [Fact]
         public void ForceEmitterPushesCharactersInsideItsZone()
         {
-            var encounter = AITests.Skirmish();
-            var characters = Object.FindObjectsOfType<FriendlyCharacter>();
-            var inside = characters[0].GetComponent<PhysicsRig>();
-            var outside = characters[1].GetComponent<PhysicsRig>();
-            var emitter = Zone<ForceEmitter>(encounter, inside.transform.position - new Vector3(0, 0, 2.5f), 5);
-            emitter.effectiveRadius = 5;
+            var friendlies = new List<FriendlyCharacter>();
+            var encounter = Arena(friendlies);
+            var inside = friendlies[0].Rig;
+            var emitter = Zone<ForceEmitter>(encounter, inside.transform.position + Vector3.left, 1.5f);
+            emitter.effectiveRadius = 2;
             emitter.emitMode = ForceEmitMode.AbsoluteDirection;
             emitter.emissionType = ForceEmissionType.Acceleration;
-            outside.transform.position = emitter.transform.position + new Vector3(0, 0, -8);
-            EngineLoop.RunFrame();
-            emitter.SendMessage("OnTriggerEnter", inside.GetComponent<Collider>());
-            emitter.SendMessage("OnTriggerEnter", outside.GetComponent<Collider>());
+            EngineLoop.RunFrames(2);
+
             var touching = new List<PhysicsRig>();
             emitter.GetComponent<PhysicsRigContactSensor>().ListPlayersTouching(touching);
-            Assert.Equal(new[] { inside, outside }, touching);
-            EngineLoop.RunFrame();
-
+            Assert.Equal(new[] { inside }, touching);
             Assert.True(inside.CurrentVelocity.z > 0);
             Assert.Equal(0f, inside.CurrentVelocity.x);
-            Assert.Equal(0f, outside.CurrentVelocity.z);
+            Assert.Equal(0f, friendlies[1].Rig.CurrentVelocity.z);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -63,9 +65,8 @@ namespace Game.Tests
             var hits = new List<Collider>();
             explosion.OnShotHitTarget.AddListener(hits.Add);
             EngineLoop.RunFrame();
-            Assert.True(state.AnyInterstitialLensesExist);
-            explosion.SendMessage("OnTriggerEnter", rig.GetComponent<Collider>());
 
+            Assert.True(state.AnyInterstitialLensesExist);
             Assert.Equal(new[] { rig.GetComponent<Collider>() }, hits);
             Assert.True(rig.CurrentVelocity.x > 0 && rig.CurrentVelocity.y > 0);
             EngineLoop.RunFrames(20);
@@ -151,24 +152,24 @@ namespace Game.Tests
             Assert.Equal(deck - 1, team.Deck.CardsInDeck.Count);
             responders.transform.position = new Vector3(5, 0, 5);
             responders.AddComponent<OnActionSnapToPoint>().DispatchEvent(wrapper);
-            Assert.Equal(new Vector3(5, 0, 5), character.transform.position);
+            Assert.Equal(new Vector3(5, 0.5f, 5), character.transform.position);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
+        // An explosion beside a slinger standing in a sling zone knocks it sideways: the zone relaunches it upwards and goes.
         [Fact]
         public void SlingZoneRelaunchesAMovingCharacterThenGoes()
         {
-            var encounter = AITests.Skirmish();
-            var rig = Object.FindObjectOfType<FriendlyCharacter>().GetComponent<PhysicsRig>();
-            var zone = Zone<SlingZone>(encounter, rig.transform.position, 2);
+            var friendlies = new List<FriendlyCharacter>();
+            var encounter = Arena(friendlies);
+            var rig = friendlies[0].Rig;
+            var zone = Zone<SlingZone>(encounter, rig.transform.position, 1.5f);
             var kill = zone.gameObject.AddComponent<KillArea>();
-            EngineLoop.RunFrame();
-            rig.GetComponent<Rigidbody>().velocity = new Vector3(3, 0, 0);
-            zone.SendMessage("OnTriggerEnter", rig.GetComponent<Collider>());
-            Assert.Equal(new[] { rig.gameObject }, kill.Touching);
-            EngineLoop.RunFrame();
+            Zone<Explosion>(encounter, rig.transform.position + Vector3.left, 1);
+            EngineLoop.RunFrames(2);
 
-            Assert.True(rig.CurrentVelocity.y > 0);
+            Assert.Equal(new[] { rig.gameObject }, kill.Touching);
+            Assert.True(rig.CurrentVelocity.y > 5);
             Assert.True(zone == null);
             Assert.Empty(EngineLoop.Exceptions);
         }
@@ -605,9 +606,10 @@ namespace Game.Tests
             var fireball = Resources.Load<GameObject>("SlugPowerPrefabs/InfurnusFireball").GetComponent<BRSlugPower>();
             ((List<GameObject>)typeof(BRSlugPower).GetField("PowerComponentPrefabs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(fireball)).Add(part.gameObject);
             var power = (BRSlugPower)encounter.InjectResolveType<ISwitchBladeObjectFactory<SlugPower, ISlugPowerGenerator>>().Create(Resources.Load<SlugPower>("Data/Slugs/SlugPower/InfurnusFireball"));
-            var shooter = ShotTests.Rig(encounter, Vector3.zero);
-            shooter.GetComponent<Rigidbody>().useGravity = false;
-            power.Calculate(ShotTests.Target(encounter, new Vector3(0, 0, 6)), new Shooter(Vector3.zero, 0.5f, null)).Execute(new FireInstructions(null, shooter));
+            var shooter = FloatingRig(encounter, new Vector3(0, -50, 0));
+            var target = ShotTests.Target(encounter, new Vector3(0, 0, 6));
+            target.gameObject.layer = LayerMask.NameToLayer("Interaction");
+            power.Calculate(target, new Shooter(Vector3.zero, 0.5f, null)).Execute(new FireInstructions(null, shooter));
 
             var shot = GameObject.Find("CustomKinematicSpawableShot").transform;
             var sparks = System.Array.Find(shot.GetComponentsInChildren<Transform>(), t => t.name == "Sparks(Clone)");
