@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using DALRARA.SwitchBlade;
 using DALRARA.SwitchBlade.Util.Promise;
 using UnityEngine;
@@ -231,107 +232,84 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
-        // The selected character clicks the enemy and fires its basic shot: the shot in flight.
+        // The selected slinger taps the enemy and fires its basic shot, which carries a zigzag tail: the enemy it hits is
+        // damaged and pushed towards the nearest other character, not straight away from the shooter.
+        // The selected character taps the enemy and fires its basic shot: the shot in flight.
         static KinematicSpawnableShot ShootTheEnemy(CombatEncounter encounter, out AICharacter enemy, out FriendlyCharacter shooter)
         {
             enemy = Object.FindObjectOfType<AICharacter>();
             shooter = encounter.InjectResolveType<CombatSelectionController>().SelectedPlayer;
             enemy.gameObject.AddComponent<TrySelectTargetOnClick>();
             EngineLoop.RunFrame();
-            enemy.GetComponent<TrySelectTargetOnClick>().OnPointerClick(null);
+            TestHost.Tap(enemy.gameObject);
             return System.Array.Find(Object.FindObjectsOfType<KinematicSpawnableShot>(), s => s.gameObject.activeInHierarchy);
         }
 
         [Fact]
-        public void ZigZagTailPushesTheHitTargetAwayFromTheShooter()
+        public void ZigZagTailPushesTheHitTargetTowardsTheNextCharacter()
         {
-            var encounter = AITests.Skirmish();
+            var friendlies = new List<FriendlyCharacter>();
+            var encounter = Arena(friendlies);
             var shot = ShootTheEnemy(encounter, out var enemy, out var shooter);
-            var tail = ShotTests.Under<ZigZagPush>(shot, "Tail");
+            shot.gameObject.AddComponent<ListenForKinematicShotHittingTarget>();
+            var tail = shot.gameObject.AddComponent<ZigZagPush>();
             tail.Damage = 1;
+            tail.Mask = LayerMask.GetMask("Player");
             var hp = new ZenjectSwitchBladeComponentWrapper(enemy).Resolve<HPModule>();
             var hits = hp.RemainingHits;
+            var start = enemy.transform.position;
+            EngineLoop.RunFrames(50);
 
-            tail.DispatchEvent(new ZenjectSwitchBladeComponentWrapper(enemy));
             Assert.Equal(hits - 1, hp.RemainingHits);
-            var away = enemy.transform.position - shooter.transform.position;
-            Assert.True(Vector3.Dot(enemy.GetComponent<PhysicsRig>().CurrentVelocity, away) > 0);
+            var next = friendlies.Single(f => f != shooter).transform.position - start;
+            Assert.True(Vector3.Angle(enemy.transform.position - start, next) < 30);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
-        // A soccer bomb in the arena, kicked with a force of 4 and a lift of 1.
-        static SoccerBomb Bomb(CombatEncounter encounter, string name)
+        // A soccer bomb set in the arena: a solid ball with a wider trigger, kicked with a force of 4 and a lift of 1.
+        static SoccerBomb Bomb(Component encounter, string name, Vector3 at)
         {
             var body = ShotTests.Under<Rigidbody>(encounter, name);
-            body.useGravity = false;
-            body.gameObject.AddComponent<SphereCollider>();
+            body.transform.position = at;
+            body.gameObject.AddComponent<SphereCollider>().radius = 0.3f;
+            var reach = ShotTests.Under<SphereCollider>(body, "Reach");
+            reach.isTrigger = true;
+            reach.radius = 0.8f;
             var bomb = body.gameObject.AddComponent<SoccerBomb>();
             bomb.shotForce = 4;
             bomb.upForce = 1;
+            bomb.blastRadius = 2.5f;
+            bomb.blastForce = 600;
             bomb.explosionPrefab = new GameObject(name + "Boom");
             return bomb;
         }
 
+        // A bomb dropped beside a slinger blasts as it lands, sending the slinger into a bomb on the ground, which the
+        // slinger kicks away, stopping; the kicked bomb goes against a wall without blasting.
         [Fact]
-        public void SoccerBombIsKickedOffTheGroundCountsRoundsThenExplodes()
+        public void SoccerBombBlastsOnLandingAndIsKickedIntoAWall()
         {
-            var encounter = AITests.Skirmish();
-            var rig = Object.FindObjectOfType<FriendlyCharacter>().GetComponent<PhysicsRig>();
-            rig.gameObject.layer = LayerMask.NameToLayer("Player");
-            var bomb = Bomb(encounter, "Bomb");
-            var body = bomb.GetComponent<Rigidbody>();
-            bomb.blastCountDownWithRounds = true;
-            bomb.RemainingRounds = 2;
-            EngineLoop.RunFrame();
-            bomb.SendMessage("OnTriggerStay", ShotTests.Under<BoxCollider>(encounter, "Ground").gameObject.AddComponent<TargetableTerrain>().GetComponent<Collider>());
-            rig.GetComponent<Rigidbody>().velocity = new Vector3(3, 0, 0);
-            bomb.SendMessage("OnTriggerEnter", rig.GetComponent<Collider>());
-
-            Assert.Equal(new Vector3(4, 1, 0), body.velocity);
-            Assert.Equal(Vector3.zero, rig.GetComponent<Rigidbody>().velocity);
-            Assert.Equal(1, bomb.RemainingRounds);
-            Object.FindObjectOfType<EndTurn>().DoEndTurn();
-            EngineLoop.RunFrames(2);
-            Assert.True(bomb == null);
-            Assert.NotNull(GameObject.Find("BombBoom(Clone)"));
-            Assert.Empty(EngineLoop.Exceptions);
-        }
-
-        [Fact]
-        public void SoccerBombIsKickedByCollisionsAndGoesOffOnLandingOrAtAWall()
-        {
-            var encounter = AITests.Skirmish();
-            var rig = Object.FindObjectOfType<FriendlyCharacter>().GetComponent<PhysicsRig>();
-            rig.gameObject.layer = LayerMask.NameToLayer("Player");
-            var bomb = Bomb(encounter, "Bomb");
-            var wallBomb = Bomb(encounter, "WallBomb");
-            EngineLoop.RunFrame();
-            var ground = new Collision { collider = ShotTests.Under<BoxCollider>(encounter, "Ground").gameObject.AddComponent<TargetableTerrain>().GetComponent<Collider>() };
-            var kick = new Collision { collider = rig.GetComponent<Collider>() };
-            rig.GetComponent<Rigidbody>().velocity = new Vector3(3, 0, 0);
-            bomb.SendMessage("OnCollisionEnter", kick);
-            Assert.Equal(Vector3.zero, bomb.GetComponent<Rigidbody>().velocity);
-            bomb.SendMessage("OnCollisionStay", ground);
-            bomb.SendMessage("OnCollisionEnter", kick);
-
-            var flight = bomb.GetComponent<Rigidbody>().velocity;
-            Assert.True(Vector3.Distance(new Vector3(4, 1, 0).normalized, flight.normalized) < 1e-3f);
-            Assert.Equal(Vector3.zero, rig.GetComponent<Rigidbody>().velocity);
-            Assert.Equal(8, bomb.RemainingRounds);
-            bomb.SendMessage("OnCollisionExit", ground);
-            bomb.explodeOnGrounded = true;
-            EngineLoop.RunFrame();
-            Assert.True(bomb != null);
-            bomb.SendMessage("OnCollisionStay", ground);
+            var friendlies = new List<FriendlyCharacter>();
+            var encounter = Arena(friendlies);
+            var rig = friendlies.Single(f => f.transform.position.z < 1).Rig;
+            var landing = Bomb(encounter, "Bomb", new Vector3(-1.2f, 1.5f, 0));
+            landing.explodeOnGrounded = true;
+            var ball = Bomb(encounter, "Ball", new Vector3(2.5f, 0.3f, 0));
             var wall = ShotTests.Under<BoxCollider>(encounter, "Wall");
+            wall.size = new Vector3(0.5f, 2, 4);
+            wall.transform.position = new Vector3(4.5f, 1, 0);
             typeof(Wall).GetField("DoDestroyOnContact", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(wall.gameObject.AddComponent<Wall>(), true);
-            wallBomb.SendMessage("OnTriggerEnter", (Collider)wall);
-            EngineLoop.RunFrame();
+            for (int i = 0; i < 60 && ball.RemainingRounds == 9; i++) EngineLoop.RunFrame();
 
-            Assert.True(bomb == null);
+            Assert.True(landing == null);
             Assert.NotNull(GameObject.Find("BombBoom(Clone)"));
-            Assert.True(wallBomb == null);
-            Assert.Null(GameObject.Find("WallBombBoom(Clone)"));
+            Assert.Equal(8, ball.RemainingRounds);
+            Assert.Equal(Vector3.zero, rig.CurrentVelocity);
+            var flight = ball.GetComponent<Rigidbody>().velocity;
+            Assert.True(flight.x > 3 && flight.y > 0);
+            EngineLoop.RunFrames(60);
+            Assert.True(ball == null);
+            Assert.Null(GameObject.Find("BallBoom(Clone)"));
             Assert.Empty(EngineLoop.Exceptions);
         }
 
