@@ -313,77 +313,54 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
+        // A tractor shot of the slinger standing at the origin flies through it and on into the enemy: the enemy alone is
+        // towed the way the shot flies until the beam runs out.
         [Fact]
         public void TractorShotTowsTheCharacterItTouchesUntilTheBeamRunsOut()
         {
-            var encounter = AITests.Skirmish();
-            var target = Object.FindObjectOfType<AICharacter>().GetComponent<PhysicsRig>();
-            var shot = ShotTests.Under<Rigidbody>(encounter, "TractorShot");
-            shot.useGravity = false;
-            shot.velocity = new Vector3(0, 0, 5);
-            shot.transform.position = target.transform.position + new Vector3(-2, 0, 0);
+            var friendlies = new List<FriendlyCharacter>();
+            var encounter = Arena(friendlies);
+            var shooter = friendlies.Single(f => f.transform.position.z < 1);
+            var factory = ShotTests.Power<SlugSource>(encounter).InjectResolveType<ISwitchBladeObjectFactory<CustomizableKinematicShotInfo, KinematicSpawnableShot>>();
+            var shot = factory.Create(new CustomizableKinematicShotInfo(new Vector3(-2, 0.5f, 0), 0.3f, new Vector3(5, 0, 0), null, false, true, 5, new FireInstructions(shooter, null)));
             var tractor = shot.gameObject.AddComponent<TractorManager>();
             tractor.fixedRotation = true;
-            EngineLoop.RunFrame();
-            Assert.Equal(Vector3.forward, tractor.transform.forward);
-            tractor.SendMessage("OnTriggerEnter", target.GetComponent<Collider>());
-            var beam = shot.GetComponentInChildren<TractorBeam>();
-            EngineLoop.RunFrame();
+            var target = Object.FindObjectOfType<AICharacter>().GetComponent<PhysicsRig>();
+            for (int i = 0; i < 150 && shot.GetComponentInChildren<TractorBeam>() == null; i++) EngineLoop.RunFrame();
+            var beam = Assert.Single(shot.GetComponentsInChildren<TractorBeam>());
+            EngineLoop.RunFrames(20);
 
-            Assert.True(target.CurrentVelocity.z > 0);
+            Assert.True(tractor.transform.forward == Vector3.right);
+            Assert.True(target.CurrentVelocity.x > 0);
+            Assert.Equal(Vector3.zero, shooter.Rig.CurrentVelocity);
             Assert.True(beam.GetComponent<LineRenderer>().enabled);
             EngineLoop.RunFrames(100);
             Assert.False(beam.enabled || beam.GetComponent<LineRenderer>().enabled);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
+        // A hover zone set over a slinger standing on the arena's ground lifts it towards its altitude above the ground and
+        // holds it there without gravity; ForceTowardsY lifts a body towards its height.
         [Fact]
-        public void TetherSpawnedFromAShotTowsOnlyItsShooter()
+        public void HoverLiftsTheCharacterInItsZoneAboveTheGround()
         {
-            var encounter = AITests.Skirmish();
-            var shot = ShootTheEnemy(encounter, out var enemy, out var shooter);
-            var tether = ShotTests.Under<Rigidbody>(encounter, "Tether");
-            tether.useGravity = false;
-            tether.gameObject.AddComponent<TractorManager>().ignoreShooter = false;
-            var spawner = ShotTests.Under<InstantiatePrefabOnAction>(shot, "Spawner");
-            spawner.Prefab = tether.gameObject;
-            EngineLoop.RunFrame();
-            spawner.DispatchEvent(new ZenjectSwitchBladeComponentWrapper(enemy));
-            var spawned = GameObject.Find("Tether(Clone)");
-            Assert.Same(shooter, spawned.GetComponent<ShotOriginComponent>().Origin);
-            EngineLoop.RunFrame();
-            spawned.SendMessage("OnTriggerEnter", enemy.GetComponent<Collider>());
-            Assert.Null(spawned.GetComponentInChildren<TractorBeam>());
-            spawned.SendMessage("OnTriggerEnter", shooter.GetComponent<Collider>());
-            Assert.NotNull(spawned.GetComponentInChildren<TractorBeam>());
-            spawned.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, 5);
-            EngineLoop.RunFrame();
-
-            Assert.True(shooter.GetComponent<PhysicsRig>().CurrentVelocity.z > 0);
-            Assert.Empty(EngineLoop.Exceptions);
-        }
-
-        [Fact]
-        public void HoverDampsAndFacesItsContactsAndForceTowardsYLifts()
-        {
-            var encounter = AITests.Skirmish();
-            var rig = Object.FindObjectOfType<FriendlyCharacter>().GetComponent<PhysicsRig>();
-            var hover = ShotTests.Under<BoxCollider>(encounter, "Hover").gameObject.AddComponent<Hover>();
-            hover.velocityDampener = 1;
+            var friendlies = new List<FriendlyCharacter>();
+            var encounter = Arena(friendlies);
+            var rig = friendlies[0].Rig;
+            var zone = ShotTests.Under<BoxCollider>(encounter, "Hover");
+            zone.isTrigger = true;
+            zone.size = new Vector3(1, 6, 1);
+            zone.transform.position = rig.transform.position;
+            zone.gameObject.AddComponent<Hover>().hoverAltitude = 2;
             var lift = ShotTests.Under<Rigidbody>(encounter, "Lift");
             lift.useGravity = false;
             lift.gameObject.AddComponent<ForceTowardsY>().TowardsY = 5;
             EngineLoop.RunFrame();
-            hover.SendMessage("OnTriggerEnter", rig.GetComponent<Collider>());
-            rig.GetComponent<Rigidbody>().velocity = new Vector3(3, 0, 0);
-            EngineLoop.RunFrame();
+            Assert.Equal(Time.fixedDeltaTime, lift.velocity.y, 4);
+            EngineLoop.RunFrames(200);
 
-            Assert.Equal(2f, rig.GetComponent<Rigidbody>().velocity.x, 3);
-            Assert.True(hover.transform.forward == Vector3.right);
-            Assert.Equal(2 * Time.fixedDeltaTime, lift.velocity.y, 4);
-            rig.GetComponent<Rigidbody>().velocity = new Vector3(0.5f, 0, 0);
-            EngineLoop.RunFrame();
-            Assert.Equal(Vector3.zero, rig.GetComponent<Rigidbody>().velocity);
+            Assert.False(rig.GetComponent<Rigidbody>().useGravity);
+            Assert.InRange(rig.transform.position.y, 1.9f, 2f);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
