@@ -364,50 +364,70 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
+        // A minion set beside a slinger finds it by its designator's overlap sphere, counting its two colliders as one
+        // and leaving out the slinger farther off, and is propelled towards it.
         [Fact]
-        public void RespondersPropelSpawnBounceAndStretchTheManaCurve()
+        public void DesignatorOverlapFindsTheNearRigAndPropelsTheMinionThere()
+        {
+            var friendlies = new List<FriendlyCharacter>();
+            var encounter = Arena(friendlies);
+            var rig = friendlies[0].Rig;
+            var minion = ShotTests.Under<Rigidbody>(encounter, "Minion");
+            minion.useGravity = false;
+            minion.transform.position = rig.transform.position + new Vector3(-3, 0, 0);
+            minion.gameObject.AddComponent<BoxCollider>();
+            var designator = minion.gameObject.AddComponent<TargetDesignator>();
+            typeof(TargetDesignator).GetField("UseOverlapSphere", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(designator, true);
+            designator.SphereRadius = 3;
+            designator.maxNumberOfTargets = 2;
+            var propel = minion.gameObject.AddComponent<PropelToTargetOnAction>();
+            propel.PropulsionForce = 10;
+            EngineLoop.RunFrame();
+            var targets = new List<PhysicsRig>();
+            ((IValidContactList<PhysicsRig>)designator).ListValidContacts(targets);
+            Assert.Equal(new[] { rig }, targets);
+            propel.DispatchEvent(new ZenjectSwitchBladeComponentWrapper(rig));
+            EngineLoop.RunFrame();
+
+            Assert.True(minion.velocity.x > 0 && minion.velocity.z == 0);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // A slinger given a bounce while its contact lasts bounces off the ground it falls on, and only rests once the
+        // contact ends; a ward spawns where it was touched; the mana curve stretches.
+        [Fact]
+        public void RespondersBounceSpawnAndStretchTheManaCurve()
         {
             var encounter = AITests.Skirmish();
             var character = Object.FindObjectOfType<FriendlyCharacter>();
-            var rig = character.GetComponent<PhysicsRig>();
+            var rig = character.Rig;
             var contact = new Deferred();
             var wrapper = new ZenjectSwitchBladeComponentWrapper(character, new TypeValuePair(typeof(IPromise), contact));
-            var minion = ShotTests.Under<Rigidbody>(encounter, "Minion");
-            minion.useGravity = false;
-            minion.transform.position = rig.transform.position + new Vector3(0, 0, -3);
-            minion.gameObject.AddComponent<BoxCollider>();
-            minion.gameObject.AddComponent<TargetDesignator>();
-            var propel = minion.gameObject.AddComponent<PropelToTargetOnAction>();
-            propel.PropulsionForce = 10;
-            var spawn = minion.gameObject.AddComponent<InstantiatePrefabOnAction>();
+            var trap = ShotTests.Under<OnActionModifyBounce>(encounter, "Trap");
+            trap.BounceMultiplier = 0.5f;
+            var spawn = trap.gameObject.AddComponent<InstantiatePrefabOnAction>();
             spawn.Prefab = new GameObject("Ward");
             spawn.PositionAtContactPoint = spawn.SlugCreated = spawn.InstantiateOnlyOnce = true;
-            var bounce = minion.gameObject.AddComponent<OnActionModifyBounce>();
-            bounce.BounceMultiplier = 0.5f;
             EngineLoop.RunFrame();
-            minion.SendMessage("OnTriggerEnter", rig.GetComponent<Collider>());
-            propel.DispatchEvent(wrapper);
+            trap.DispatchEvent(wrapper);
             spawn.DispatchEvent(wrapper);
             spawn.DispatchEvent(wrapper);
-            bounce.DispatchEvent(wrapper);
-            EngineLoop.RunFrame();
+            var at = rig.transform.position;
+            float rise = 0;
+            for (int i = 0; i < 30; i++, EngineLoop.RunFrame()) rise = Mathf.Max(rise, rig.CurrentVelocity.y);
 
-            Assert.True(minion.velocity.z > 0 && minion.velocity.x == 0);
+            Assert.True(rise > 0.5f);
             var ward = Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "Ward(Clone)");
-            Assert.Equal(rig.transform.position, ward.position);
+            Assert.Equal(at, ward.position);
             Assert.NotNull(ward.GetComponent<SlugEffectTracker>());
-            var wall = new Collision { contacts = new[] { new ContactPoint { normal = Vector3.right } } };
-            rig.GetComponent<Rigidbody>().velocity = new Vector3(-4, 0, 0);
-            rig.SendMessage("OnCollisionEnter", wall);
-            Assert.Equal(2f, rig.GetComponent<Rigidbody>().velocity.x, 3);
             contact.Resolve();
-            rig.GetComponent<Rigidbody>().velocity = new Vector3(-4, 0, 0);
-            rig.SendMessage("OnCollisionEnter", wall);
-            Assert.Equal(-4f, rig.GetComponent<Rigidbody>().velocity.x, 3);
+            EngineLoop.RunFrames(30);
+            Assert.Equal(0.5f, rig.transform.position.y, 3);
+            Assert.Equal(Vector3.zero, rig.CurrentVelocity);
 
             var team = character.CurrentState;
             var mana = team.MaxMana;
-            minion.gameObject.AddComponent<AddManaCurveOffsetOnAction>().DispatchEvent(wrapper);
+            trap.gameObject.AddComponent<AddManaCurveOffsetOnAction>().DispatchEvent(wrapper);
             Assert.True(team.MaxMana > mana);
             Assert.Empty(EngineLoop.Exceptions);
         }
