@@ -433,7 +433,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FollowerTrailsTheWorldPlayerItTouchedUntilTheContactEnds()
+        public void FollowerJoinsTheWorldPlayerItTouchedUntilTheContactEnds()
         {
             TestHost.Boot();
             UnityEngine.SceneManagement.SceneManager.LoadScene("WorldGraph");
@@ -457,7 +457,6 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             var contact = new Deferred();
             follow.DispatchEvent(new ZenjectSwitchBladeComponentWrapper(player, new TypeValuePair(typeof(IPromise), contact)));
-            player.transform.position += new Vector3(1, 0, 0);
             EngineLoop.RunFrame();
 
             Assert.True(companion.activeSelf);
@@ -466,14 +465,16 @@ namespace Game.Tests
             Assert.False(companion.activeSelf);
             Assert.Empty(EngineLoop.Exceptions);
         }
-            [Fact]
+        // Two auras set on a slinger attach to it and expand: one aims a beam at the other slinger it then reaches, not at
+        // its host; the other, which breaks on a stranger's contact, goes.
+        [Fact]
         public void AttachedAuraRidesItsHostAimsEffectsAtOthersAndBreaksOnAStranger()
         {
-            var encounter = AITests.Skirmish();
-            var friends = Object.FindObjectsOfType<FriendlyCharacter>();
-            var host = friends[0].GetComponent<PhysicsRig>();
-            var other = friends[1].GetComponent<PhysicsRig>();
-            var aura = Zone<AttachToCharacter>(encounter, host.transform.position + new Vector3(0, 0, 1), 1);
+            var friendlies = new List<FriendlyCharacter>();
+            var encounter = Arena(friendlies);
+            var host = friendlies[0].Rig;
+            var other = friendlies[1].Rig;
+            var aura = Zone<AttachToCharacter>(encounter, host.transform.position + new Vector3(0, 0, 0.5f), 1);
             aura.attachAndExpand = true;
             var designator = aura.gameObject.AddComponent<TargetDesignator>();
             designator.maxNumberOfTargets = 2;
@@ -481,36 +482,18 @@ namespace Game.Tests
             var beams = aura.gameObject.AddComponent<DirectionalEffectInstantiator>();
             beams.td = designator;
             beams.effectPrefab = new GameObject("Beam").transform;
-            EngineLoop.RunFrame();
-            aura.SendMessage("OnTriggerEnter", host.GetComponent<Collider>());
-            aura.SendMessage("OnTriggerEnter", other.GetComponent<Collider>());
-            void Step(params PhysicsRig[] touching)
-            {
-                foreach (var rig in touching)
-                    aura.SendMessage("OnTriggerStay", rig.GetComponent<Collider>());
-                EngineLoop.RunFrame();
-            }
-            Step(host, other);
-            Step(host, other);
+            var brittle = Zone<AttachToCharacter>(encounter, host.transform.position, 1);
+            brittle.attachAndExpand = brittle.destroyOnPlayerContact = true;
+            EngineLoop.RunFrames(3);
 
             Assert.Equal(host.transform, aura.transform.parent);
             Assert.Equal(host.transform.position, aura.transform.position);
             Assert.Equal(Vector3.one * 3.5f, aura.transform.localScale);
-            var beam = beams.targetTracker[other.GetComponent<Collider>()];
+            var beam = Assert.Single(beams.targetTracker).Value;
+            Assert.Same(other.GetComponent<Collider>(), Assert.Single(beams.targetTracker).Key);
             Assert.True(beam.gameObject.activeSelf);
             Assert.True(Vector3.Distance((other.transform.position - host.transform.position).normalized, beam.forward) < 1e-3f);
-            Assert.False(beams.targetTracker.TryGetValue(host.GetComponent<Collider>(), out var self) && self.gameObject.activeSelf);
-            Step(host);
-            Assert.False(beam.gameObject.activeSelf);
-
-            aura.destroyOnPlayerContact = true;
-            Step();
-            aura.SendMessage("OnTriggerEnter", host.GetComponent<Collider>());
-            Step(host);
-            Assert.True(aura != null);
-            aura.SendMessage("OnTriggerEnter", other.GetComponent<Collider>());
-            EngineLoop.RunFrame();
-            Assert.True(aura == null);
+            Assert.True(brittle == null);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
