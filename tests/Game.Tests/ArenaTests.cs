@@ -497,13 +497,19 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
+        // A sled on slippery ground, dragged back and flung: it slides, leaves an ice brick along its first five units and
+        // goes once it stops with no moves left.
         [Fact]
         public void DraggedSledIsFlungLeavesAnIceTrailAndGoesWhenSpent()
         {
             var encounter = ShotTests.Fight();
             Camera.main.transform.position = new Vector3(0, 10, 0);
             Camera.main.transform.rotation = Quaternion.Euler(90, 0, 0);
-            var sled = ShotTests.Rig(encounter, Vector3.zero).GetComponent<Rigidbody>();
+            var ground = ShotTests.Under<BoxCollider>(encounter, "Ground");
+            ground.size = new Vector3(40, 1, 40);
+            ground.transform.position = new Vector3(0, -0.5f, 0);
+            var sled = ShotTests.Rig(encounter, new Vector3(0, 0.5f, 0));
+            sled.Friction = 0.08f;
             sled.gameObject.AddComponent<LineRenderer>().enabled = false;
             var drag = sled.gameObject.AddComponent<DragToMove>();
             drag.maxFling = 3;
@@ -514,24 +520,22 @@ namespace Game.Tests
             var trail = sled.gameObject.AddComponent<IceTrailGenerator>();
             trail.IcePrefab = new GameObject("Ice");
             EngineLoop.RunFrame();
-            var pointer = new UnityEngine.EventSystems.PointerEventData(null);
-            pointer.position = Camera.main.WorldToScreenPoint(new Vector3(-10, 0, 0));
-            drag.OnDrag(pointer);
+            TestHost.Drag(sled.gameObject, Camera.main.WorldToScreenPoint(sled.transform.position), Camera.main.WorldToScreenPoint(new Vector3(-10, 0.5f, 0)));
             EngineLoop.RunFrame();
-            drag.Fling();
-            drag.Fling();
-
             Assert.True(sled.GetComponent<LineRenderer>().enabled);
-            Assert.Equal(3f, sled.velocity.x, 2);
-            Assert.Equal(0f, sled.velocity.z, 2);
-            sled.position = new Vector3(6, 0, 0);
+            drag.Fling();
+            drag.Fling();
             EngineLoop.RunFrame();
+
+            Assert.Equal(3f, sled.CurrentVelocity.x, 1);
+            Assert.Equal(0f, sled.CurrentVelocity.z, 2);
+            EngineLoop.RunFrames(140);
             var brick = GameObject.Find("Ice(Clone)").transform;
-            Assert.Equal(new Vector3(3, -0.5f, 0), brick.position);
-            Assert.Equal(new Vector3(1, 6, 1), brick.localScale);
+            Assert.Equal(2.5f, brick.position.x, 1);
+            Assert.Equal(0f, brick.position.y, 3);
+            Assert.InRange(brick.localScale.y, 5f, 5.1f);
             Assert.True(Vector3.Distance(brick.up, Vector3.right) < 1e-3f);
-            sled.velocity = new Vector3(0.1f, 0, 0);
-            EngineLoop.RunFrames(2);
+            EngineLoop.RunFrames(60);
             Assert.True(sled == null);
             Assert.Empty(EngineLoop.Exceptions);
         }
