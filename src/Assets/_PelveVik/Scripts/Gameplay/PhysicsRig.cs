@@ -23,7 +23,6 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
     private LensManager<BounceLens, float> BounceLenses = new LensManager<BounceLens, float>(1f);
     private Deferred DeathBegun = new Deferred();
     private Deferred<PlayerDeathOutcome> DeathFinished = new Deferred<PlayerDeathOutcome>();
-    private Vector3 StepVelocity;
 
     public event Action<ShotResult> OnFire;
     public event Action<DamageResult> OnDamaged;
@@ -145,7 +144,6 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
             var slowdown = Friction * Multiplier(FrictionLenses) * -Physics.gravity.y * Time.fixedDeltaTime;
             Kinematics.ApplyRawVelocityChange(-Vector3.ClampMagnitude(sliding, slowdown));
         }
-        StepVelocity = Body.velocity;
 
         if (!DeathBegun.IsPending() && DeathFinished.IsPending() && !Kinematics.IsPhysicallyActive)
         {
@@ -154,7 +152,7 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
         }
     }
 
-    // A bounce lens sends the body back off what it hits, its speed into the contact before the physics step scaled by the lenses' multipliers.
+    // A bounce lens sends the body back off what it hits, its speed into the contact scaled by the lenses' multipliers.
     void OnCollisionEnter(Collision collision)
     {
         if (!IsInitialized || BounceLenses.Lenses.Count == 0 || collision.contacts.Length == 0)
@@ -162,10 +160,10 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
             return;
         }
         var normal = collision.contacts[0].normal;
-        var into = Vector3.Dot(StepVelocity, normal);
+        var into = Vector3.Dot(Body.velocity, normal);
         if (into < 0f)
         {
-            Kinematics.ApplyRawVelocityChange(-normal * (into * Multiplier(BounceLenses) + Vector3.Dot(Body.velocity, normal)));
+            Kinematics.ApplyRawVelocityChange(-normal * into * (1f + Multiplier(BounceLenses)));
         }
     }
 
