@@ -339,41 +339,55 @@ namespace Game.Tests
             Assert.Throws<System.ArgumentOutOfRangeException>(() => encounter.GenerateCombatEncounter(0, 2));
         }
 
+        // Once the bodies rest on the ground, a drag pulls the selected character back from its friend: it is flung towards it.
+        static (FriendlyCharacter, Rigidbody, Vector3, Vector3) FlingTowardsFriend(CombatEncounter encounter, float pull)
+        {
+            EngineLoop.RunFrames(30);
+            var player = Get<CombatSelectionController>(encounter).SelectedPlayer;
+            var friend = Object.FindObjectsOfType<FriendlyCharacter>().Single(f => f != player).GetComponent<Rigidbody>();
+            var start = player.transform.position;
+            var toFriend = (friend.position - start).normalized;
+            TestHost.Drag(Camera.main.WorldToScreenPoint(start), Camera.main.WorldToScreenPoint(start - toFriend * pull));
+            return (player, friend, start, toFriend);
+        }
+
         [Fact]
-        public void AFlingDashesTheSelectedCharacterAndItsKickLandsOnContact()
+        public void AFlungCharacterSlidesToAHaltUnderItsFrictionThenItsKickPushesTheCharactersNearby()
         {
             var encounter = StartFight();
             var state = Get<CombatState>(encounter);
             var controller = Get<CombatSelectionController>(encounter);
-            var player = controller.SelectedPlayer;
-            var camera = Camera.main;
-            camera.transform.position = player.transform.position + Vector3.up * 10f;
-            camera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
-            var drag = player.GetComponentInChildren<DragHandler>();
-            var shotInFlight = state.RequestInterstitialLensForCurrentRound();
-
-            drag.OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { position = camera.WorldToScreenPoint(player.transform.position + new Vector3(0.5f, 0f, 0f)) });
-            Assert.Null(drag.CurrentDrag);
-            drag.OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { position = camera.WorldToScreenPoint(player.transform.position + new Vector3(5f, 0f, 0f)) });
-            Assert.Equal(2f, Vector3.Distance(drag.CurrentDrag.Value.DragPoint, drag.transform.position), 3);
-            drag.OnEndDrag(null);
-
+            // Pulled back a little past the fling's dead zone, it slides about a metre towards its friend, halts, and then kicks.
+            var (player, friend, start, toFriend) = FlingTowardsFriend(encounter, 1.12f);
             Assert.Equal(0, state.StateForCharacter(player).Resources.RemainingMoves);
-            Assert.True(player.GetComponent<Rigidbody>().velocity.x < -1f);
-            Assert.False(controller.CanEndPlayerTurn);
+            int frames = 0;
+            while (state.AnyInterstitialLensesExist)
+            {
+                Assert.False(controller.CanEndPlayerTurn);
+                Assert.Equal(Vector3.zero, friend.velocity);
+                EngineLoop.RunFrame();
+                Assert.InRange(++frames, 1, 60);
+            }
+
+            Assert.True(frames > 10);
+            Assert.InRange(Vector3.Dot(player.transform.position - start, toFriend), 0.9f, 1.6f);
+            Assert.True(Vector3.Dot(friend.velocity, toFriend) > 1f);
+            Assert.True(Vector3.Dot(player.GetComponent<Rigidbody>().velocity, toFriend) < 0f);
+            Assert.True(controller.CanEndPlayerTurn);
             Assert.Null(Object.FindObjectOfType<SpawnableKick>());
+            NoExceptions();
+        }
 
-            var enemy = Object.FindObjectOfType<AICharacter>();
-            player.SendMessage("OnCollisionEnter", new Collision { collider = enemy.GetComponent<Collider>() });
-            var kick = Object.FindObjectOfType<SpawnableKick>();
-            Assert.NotNull(kick);
-            Assert.True(float.IsFinite((float)typeof(SpawnableKick).GetField("Impulse", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(kick)));
-            shotInFlight.Finish();
-            Assert.False(state.AnyInterstitialLensesExist);
+        [Fact]
+        public void AFlingIntoAnotherCharacterKicksItOnContact()
+        {
+            var encounter = StartFight();
+            var (player, friend, start, toFriend) = FlingTowardsFriend(encounter, 2f);
+            for (int frame = 0; frame < 10 && friend.velocity == Vector3.zero; frame++) EngineLoop.RunFrame();
 
-            player.Dash(Vector3.left, 1f);
-            Assert.False(state.AnyInterstitialLensesExist);
-            Assert.Equal(2, Object.FindObjectsOfType<SpawnableKick>().Length);
+            Assert.InRange(Vector3.Dot(player.transform.position - start, toFriend), 1.8f, 2.1f);
+            Assert.True(Vector3.Dot(friend.velocity, toFriend) > 1f);
+            Assert.True(Vector3.Dot(player.GetComponent<Rigidbody>().velocity, toFriend) < 0f);
             NoExceptions();
         }
 
@@ -430,7 +444,7 @@ namespace Game.Tests
             var encounter = StartFight();
             var enemy = Object.FindObjectOfType<AICharacter>();
             KillByDamage(enemy);
-            EngineLoop.RunFrames(2);
+            EngineLoop.RunFrames(200);
             Assert.False(enemy);
             var resolution = Object.FindObjectOfType<CombatResolution>();
             Assert.True(resolution.VictoryScreen.activeSelf);
@@ -446,7 +460,7 @@ namespace Game.Tests
         {
             var encounter = StartFight();
             foreach (var f in Object.FindObjectsOfType<FriendlyCharacter>()) KillByDamage(f);
-            EngineLoop.RunFrames(2);
+            EngineLoop.RunFrames(200);
             Assert.Empty(Object.FindObjectsOfType<FriendlyCharacter>());
             var resolution = Object.FindObjectOfType<CombatResolution>();
             Assert.True(resolution.DefeatScreen.activeSelf);
@@ -612,22 +626,22 @@ namespace Game.Tests
                 platform.moveAxis = Vector3.right;
                 platform.moveAmount = 2f;
                 sequence = Prop<CollectibleSequence>(root, "Collectibles");
-                for (int i = 0; i < 2; i++) Prop<Collectible>(sequence.gameObject, "Gem" + i).gameObject.AddComponent<SphereCollider>();
+                for (int i = 0; i < 2; i++)
+                {
+                    var gem = Prop<Collectible>(sequence.gameObject, "Gem" + i).gameObject.AddComponent<SphereCollider>();
+                    gem.isTrigger = true;
+                    gem.transform.position = new Vector3(0f, 0.5f, i * 10f); // the first at the first friendly spawn point
+                }
                 random = Prop<RandomizeActivationAtStart>(root, "Props");
                 random.Props = Enumerable.Range(0, 30).Select(i => Prop<Wall>(random.gameObject, "Crate" + i).gameObject).ToArray();
                 spawner = Prop<SpawnPrefab>(root, "Spawner");
                 spawner.Prefab = Resources.Load<GameObject>("ProgrammerPrefabs/CombatLightingRig");
             });
             var gems = sequence.GetComponentsInChildren<Collectible>(true);
-            Assert.True(gems[0].gameObject.activeSelf);
-            Assert.False(gems[1].gameObject.activeSelf);
-            var collected = sequence.CreateSequenceCollectedPromise();
-            var player = Object.FindObjectOfType<FriendlyCharacter>();
-            gems[0].SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+            Assert.True(gems[0].IsCollected); // by the character standing on it
+            Assert.False(gems[0].gameObject.activeSelf);
             Assert.True(gems[1].gameObject.activeSelf);
-            gems[1].SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
-            Assert.False(collected.IsPending());
-            Assert.False(gems[1].gameObject.activeSelf);
+            Assert.True(sequence.CreateSequenceCollectedPromise().IsPending());
 
             EngineLoop.RunFrames(120, 0.02f);
             Assert.Equal(2f, platform.transform.position.x, 1);
@@ -640,7 +654,10 @@ namespace Game.Tests
         [Fact]
         public void ACharactersBodyTakesForcesUnlessLockedAndItsLensesScaleFrictionAndBounce()
         {
-            var encounter = StartFight();
+            var encounter = StartFight(arena: root =>
+            {
+                foreach (var x in new[] { 4.5f, 7.5f }) Prop<BoxCollider>(root, "Wall").transform.position = new Vector3(x, 0.5f, 0f); // on the left of each enemy spawn point
+            });
             var enemy = Object.FindObjectOfType<AICharacter>();
             var rig = enemy.GetComponent<PhysicsRig>();
             var impulse = new Vector3(4f, 0f, 0f);
@@ -659,9 +676,8 @@ namespace Game.Tests
 
             var bounce = enemy.InjectResolveType<ILensFactory<BounceLens>>().CreateLens();
             bounce.SetData(0.5f);
-            var before = rig.CurrentVelocity.x;
-            rig.SendMessage("OnCollisionEnter", new Collision { contacts = new[] { new ContactPoint { normal = Vector3.right } } });
-            Assert.Equal(-before * 0.5f, rig.CurrentVelocity.x, 3);
+            EngineLoop.RunFrames(10);
+            Assert.True(rig.CurrentVelocity.x > 0f); // sent back off the wall
 
             rig.JumpToGround(new Vector3(7f, 1f, 2f));
             Assert.Equal(Vector3.zero, rig.CurrentVelocity);

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -10,10 +11,14 @@ namespace Game.Tests
     public static class TestHost
     {
         const BindingFlags Static = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
+        static readonly string AppFolder = Path.Combine(AppContext.BaseDirectory, "AppFolder");
 
-        public static void Start(string sceneName = "Boot")
+        // A fresh install, unless the app's folder (saves and settings) is kept, as a new start of the game keeps it.
+        public static void Start(string sceneName = "Boot", bool keepAppFolder = false)
         {
+            Application.persistentDataPath = AppFolder;
             EngineLoop.Reset();
+            if (!keepAppFolder && Directory.Exists(AppFolder)) Directory.Delete(AppFolder, true);
             typeof(DALRARA.SwitchBlade.SwitchBladeBehaviourExtensions).GetField("serviceInstance", Static).SetValue(null, null);
             typeof(GameInitializer).GetField("HasInitialized", Static).SetValue(null, false);
             typeof(PersistentDataManager).GetField("instance", Static).SetValue(null, null);
@@ -24,16 +29,78 @@ namespace Game.Tests
         }
 
         // The game's first scene: GameInitializer builds the DI root and the global services.
-        public static void Boot()
+        public static void Boot(bool keepAppFolder = false)
         {
-            Start();
+            Start("Boot", keepAppFolder);
             new GameObject("GameInitializer").AddComponent<GameInitializer>();
             EngineLoop.RunFrame();
         }
 
+        // The game quits and starts again on the same device.
+        public static void Restart() => Boot(true);
+
         public static T Resolve<T>(bool optional = false, string identifier = null)
         {
             return DALRARA.SwitchBlade.SwitchBladeStatic.InjectResolveType<T>(optional, identifier);
+        }
+
+        // The host's part of a touch, as the event system sends it: each event goes to the handlers of the nearest object up the hierarchy
+        // from the touched one that handles it, with the touch's screen point (given, else the object's screen point under Camera.main).
+        public static void Tap(GameObject touched, Vector2? position = null)
+        {
+            var e = Touch(touched, position);
+            Send<IPointerDownHandler>(touched, h => h.OnPointerDown(e));
+            Send<IPointerUpHandler>(touched, h => h.OnPointerUp(e));
+            Send<IPointerClickHandler>(touched, h => h.OnPointerClick(e));
+        }
+
+        // A touch that moves from one screen point to another over some frames; a drop goes to the object under its end, if one is given.
+        public static void Drag(GameObject touched, Vector2 from, Vector2 to, GameObject dropOn = null, int moves = 5)
+        {
+            var e = Touch(touched, from);
+            e.pointerDrag = Up<IDragHandler>(touched)?.gameObject;
+            Send<IPointerDownHandler>(touched, h => h.OnPointerDown(e));
+            Send<IInitializePotentialDragHandler>(e.pointerDrag, h => h.OnInitializePotentialDrag(e));
+            Send<IBeginDragHandler>(e.pointerDrag, h => h.OnBeginDrag(e));
+            for (int i = 1; i <= moves; i++)
+            {
+                EngineLoop.RunFrame();
+                e.position = Vector2.Lerp(from, to, (float)i / moves);
+                if (i == moves) e.pointerCurrentRaycast = new RaycastResult { gameObject = dropOn, worldPosition = dropOn ? dropOn.transform.position : Vector3.zero };
+                Send<IDragHandler>(e.pointerDrag, h => h.OnDrag(e));
+            }
+            Send<IPointerUpHandler>(touched, h => h.OnPointerUp(e));
+            Send<IDropHandler>(dropOn, h => h.OnDrop(e));
+            Send<IEndDragHandler>(e.pointerDrag, h => h.OnEndDrag(e));
+        }
+
+        static PointerEventData Touch(GameObject touched, Vector2? position)
+        {
+            if (!touched.activeInHierarchy) throw new InvalidOperationException("'" + touched.name + "' is not shown, so it cannot be touched");
+            var at = touched.transform.position;
+            return new PointerEventData(EventSystem.current)
+            {
+                position = position ?? (Camera.main ? (Vector2)Camera.main.WorldToScreenPoint(at) : Vector2.zero),
+                pointerCurrentRaycast = new RaycastResult { gameObject = touched, worldPosition = at },
+            };
+        }
+
+        static Component Up<T>(GameObject touched) where T : class
+        {
+            for (var t = touched ? touched.transform : null; t != null; t = t.parent)
+            {
+                var handler = t.GetComponents<Component>().FirstOrDefault(c => c is T && (!(c is Behaviour b) || b.isActiveAndEnabled));
+                if (handler != null) return handler;
+            }
+            return null;
+        }
+
+        static void Send<T>(GameObject touched, Action<T> handle) where T : class
+        {
+            var handler = Up<T>(touched);
+            if (handler == null) return;
+            foreach (var c in handler.GetComponents<Component>())
+                if (c is T h && (!(c is Behaviour b) || b.isActiveAndEnabled)) handle(h);
         }
 
         // The object a touch at a screen point lands on: the nearest collider under it, as the camera's physics raycaster finds it.
@@ -43,51 +110,9 @@ namespace Game.Tests
             return hits.Length > 0 ? hits[0].collider.gameObject : null;
         }
 
-        // A tap, as the event system delivers it: down, up and click to the nearest handlers up the touched object's hierarchy.
-        public static void Tap(GameObject target, Vector2? screen = null)
-        {
-            var data = Pointer(target, screen ?? (Vector2)Camera.main.WorldToScreenPoint(target.transform.position));
-            Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
-            Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
-            Send<IPointerClickHandler>(target, h => h.OnPointerClick(data));
-        }
-
         public static void Tap(Vector2 screen) => Tap(Under(screen), screen);
 
-        // A drag from one screen point to another over a few frames, begun on the touched object and dropped where it ends.
-        public static void Drag(GameObject target, Vector2 from, Vector2 to, int steps = 5)
-        {
-            var data = Pointer(target, from);
-            Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
-            Send<IInitializePotentialDragHandler>(target, h => h.OnInitializePotentialDrag(data));
-            Send<IBeginDragHandler>(target, h => h.OnBeginDrag(data));
-            for (int i = 1; i <= steps; i++)
-            {
-                EngineLoop.RunFrame();
-                data.position = Vector2.Lerp(from, to, i / (float)steps);
-                Send<IDragHandler>(target, h => h.OnDrag(data));
-            }
-            Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
-            var end = Camera.main != null ? Under(to) : null;
-            if (end != null) Send<IDropHandler>(end, h => h.OnDrop(data));
-            Send<IEndDragHandler>(target, h => h.OnEndDrag(data));
-        }
-
-        public static void Drag(Vector2 from, Vector2 to, int steps = 5) => Drag(Under(from), from, to, steps);
-
-        static PointerEventData Pointer(GameObject target, Vector2 screen) =>
-            new PointerEventData(EventSystem.current) { position = screen, pointerDrag = target, pointerCurrentRaycast = new RaycastResult { gameObject = target } };
-
-        static void Send<T>(GameObject target, Action<T> handle)
-        {
-            for (var t = target.transform; t != null; t = t.parent)
-            {
-                var handlers = t.GetComponents<MonoBehaviour>().Where(b => b.isActiveAndEnabled).OfType<T>().ToArray();
-                if (handlers.Length == 0) continue;
-                foreach (var h in handlers) handle(h);
-                return;
-            }
-        }
+        public static void Drag(Vector2 from, Vector2 to, int moves = 5) => Drag(Under(from), from, to, Under(to), moves);
 
         // The combat scene's root as loading the scene gives it: a ground, two friendly and two enemy spawn points.
         public static GameObject CombatSceneRoot()

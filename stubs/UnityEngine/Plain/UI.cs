@@ -1,4 +1,6 @@
-// Stand-in for the Unity engine: canvases and UnityEngine.UI components (they hold their values; nothing is drawn).
+// Stand-in for the Unity engine: canvases and UnityEngine.UI components (they hold their values; nothing is drawn; Button and Toggle are
+// pointer-click handlers that invoke their events).
+using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -53,18 +55,35 @@ namespace UnityEngine.UI
 	public class Selectable : UIBehaviour
 	{
 		public bool interactable = true;
+
+		// As Unity's: interactable while active and enabled, unless a CanvasGroup above it is not interactable.
+		protected bool IsInteractable() => isActiveAndEnabled && interactable && GetComponentsInParent<CanvasGroup>().All(g => g.interactable);
 	}
 
-	public class Button : Selectable
+	public class Button : Selectable, IPointerClickHandler
 	{
 		public class ButtonClickedEvent : UnityEvent { }
 
 		public ButtonClickedEvent onClick = new ButtonClickedEvent();
+
+		public void OnPointerClick(PointerEventData eventData) { if (IsInteractable()) onClick.Invoke(); }
 	}
 
-	public class Toggle : Selectable
+	public class Toggle : Selectable, IPointerClickHandler
 	{
-		public bool isOn;
+		public class ToggleEvent : UnityEvent<bool> { }
+
+		bool on;
+		public ToggleEvent onValueChanged = new ToggleEvent();
+
+		// As Unity's: a change of isOn invokes onValueChanged.
+		public bool isOn
+		{
+			get { return on; }
+			set { if (on == value) return; on = value; onValueChanged.Invoke(value); }
+		}
+
+		public void OnPointerClick(PointerEventData eventData) { if (IsInteractable()) isOn = !isOn; }
 	}
 
 	public class LayoutElement : UIBehaviour

@@ -23,6 +23,8 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
     private LensManager<BounceLens, float> BounceLenses = new LensManager<BounceLens, float>(1f);
     private Deferred DeathBegun = new Deferred();
     private Deferred<PlayerDeathOutcome> DeathFinished = new Deferred<PlayerDeathOutcome>();
+    private RoundLens DashLens;
+    private Vector3 VelocityBeforeContacts;
 
     public event Action<ShotResult> OnFire;
     public event Action<DamageResult> OnDamaged;
@@ -88,9 +90,11 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
         }
     }
 
+    // A dash holds the round's interstitial sequence until the body comes to rest, so that actions queued behind it (the dash's kick) wait for it.
     public void Dash(Vector3 impulse)
     {
         KinematicsModule.ApplyAdjustedImpulse(impulse);
+        DashLens = DashLens ?? this.InjectResolveType<CombatState>().RequestInterstitialLensForCurrentRound();
         if (OnDash != null)
         {
             OnDash(new DashConfiguration(new AimResult(impulse)));
@@ -145,14 +149,29 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
             Kinematics.ApplyRawVelocityChange(-Vector3.ClampMagnitude(sliding, slowdown));
         }
 
+        if (DashLens != null && !Kinematics.IsPhysicallyActive)
+        {
+            DashLens.Finish();
+            DashLens = null;
+        }
+
         if (!DeathBegun.IsPending() && DeathFinished.IsPending() && !Kinematics.IsPhysicallyActive)
         {
             DeathFinished.Resolve(default(PlayerDeathOutcome));
             gameObject.GameplayDestroy();
         }
+        VelocityBeforeContacts = Body.velocity;
     }
 
-    // A bounce lens sends the body back off what it hits, its speed into the contact scaled by the lenses' multipliers.
+    void OnGameplayDestroy()
+    {
+        if (DashLens != null)
+        {
+            DashLens.Finish();
+        }
+    }
+
+    // A bounce lens sends the body back off what it hits, its speed into the contact (before the contact stopped it) scaled by the lenses' multipliers.
     void OnCollisionEnter(Collision collision)
     {
         if (!IsInitialized || BounceLenses.Lenses.Count == 0 || collision.contacts.Length == 0)
@@ -160,7 +179,7 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
             return;
         }
         var normal = collision.contacts[0].normal;
-        var into = Vector3.Dot(Body.velocity, normal);
+        var into = Vector3.Dot(VelocityBeforeContacts, normal);
         if (into < 0f)
         {
             Kinematics.ApplyRawVelocityChange(-normal * into * (1f + Multiplier(BounceLenses)));
