@@ -540,6 +540,66 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
+        // Spawn points set a little above the arena's ground: each slinger appears standing on the ground below its point.
+        [Fact]
+        public void SpawnPointsStandTheirCharactersOnTheGroundBelow()
+        {
+            Arena(new List<FriendlyCharacter>());
+
+            foreach (var rig in Object.FindObjectsOfType<PhysicsRig>())
+                Assert.Equal(0.5f, rig.transform.position.y, 3);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // A shadow under a lamp hanging over the ground lies on the ground below it, shrinking with the height; under one
+        // hanging past the ground's edge it stays where it hangs.
+        [Fact]
+        public void ShadowsSeekTheGroundBelowThem()
+        {
+            TestHost.Start();
+            var ground = new GameObject("Ground").AddComponent<BoxCollider>();
+            ground.size = new Vector3(10, 1, 10);
+            ground.transform.position = new Vector3(0, -0.5f, 0);
+            var shadows = new[] { new Vector3(2, 5, 0), new Vector3(20, 5, 0) }.Select(at =>
+            {
+                var lamp = new GameObject("Lamp");
+                lamp.transform.position = at;
+                var shadow = new GameObject("Shadow").AddComponent<AlignToGround>();
+                shadow.transform.SetParent(lamp.transform, false);
+                shadow.Mask = 1;
+                return shadow.transform;
+            }).ToArray();
+            EngineLoop.RunFrame();
+
+            Assert.True(shadows[0].position == new Vector3(2, 0.1f, 0));
+            Assert.Equal(0.8f, shadows[0].localScale.x, 3);
+            Assert.Equal(new Vector3(20, 5, 0), shadows[1].position);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // The fireball with a part that keeps it 3 away from characters: no solution at a target with a slinger beside it,
+        // one at a target standing alone.
+        [Fact]
+        public void MinDistanceConditionRefusesTargetsNearPlayers()
+        {
+            var encounter = ShotTests.Fight();
+            var part = new GameObject("Distance").AddComponent<BRMinDistanceFromPlayersCondition>();
+            part.MinDistance = 3;
+            var fireball = Resources.Load<GameObject>("SlugPowerPrefabs/InfurnusFireball").GetComponent<BRSlugPower>();
+            ((List<GameObject>)typeof(BRSlugPower).GetField("PowerComponentPrefabs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(fireball)).Add(part.gameObject);
+            var power = (BRSlugPower)encounter.InjectResolveType<ISwitchBladeObjectFactory<SlugPower, ISlugPowerGenerator>>().Create(Resources.Load<SlugPower>("Data/Slugs/SlugPower/InfurnusFireball"));
+            var bystander = ShotTests.Target(encounter, new Vector3(3, 0, 6));
+            bystander.Property = bystander;
+            bystander.gameObject.layer = LayerMask.NameToLayer("Player");
+            var crowded = ShotTests.Target(encounter, new Vector3(0, 0, 6));
+            var alone = ShotTests.Target(encounter, new Vector3(-6, 0, 0));
+            foreach (var target in new[] { crowded, alone }) target.gameObject.layer = LayerMask.NameToLayer("Interaction");
+
+            Assert.Null(power.Calculate(crowded, new Shooter(Vector3.zero, 0.5f, null)));
+            Assert.NotNull(power.Calculate(alone, new Shooter(Vector3.zero, 0.5f, null)));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
         [Fact]
         public void ParticleEffectGoesOnlyWhenItsParticlesFinish()
         {
