@@ -593,7 +593,7 @@ namespace Game.Tests
             bystander.gameObject.layer = LayerMask.NameToLayer("Player");
             var crowded = ShotTests.Target(encounter, new Vector3(0, 0, 6));
             var alone = ShotTests.Target(encounter, new Vector3(-6, 0, 0));
-            foreach (var target in new[] { crowded, alone }) target.gameObject.layer = LayerMask.NameToLayer("Interaction");
+            foreach (var target in new[] { crowded, alone }) target.gameObject.layer = LayerMask.NameToLayer("Interaction"); // unmet by the path sweep
 
             Assert.Null(power.Calculate(crowded, new Shooter(Vector3.zero, 0.5f, null)));
             Assert.NotNull(power.Calculate(alone, new Shooter(Vector3.zero, 0.5f, null)));
@@ -630,7 +630,7 @@ namespace Game.Tests
             var power = (BRSlugPower)encounter.InjectResolveType<ISwitchBladeObjectFactory<SlugPower, ISlugPowerGenerator>>().Create(Resources.Load<SlugPower>("Data/Slugs/SlugPower/InfurnusFireball"));
             var shooter = FloatingRig(encounter, new Vector3(0, -50, 0));
             var target = ShotTests.Target(encounter, new Vector3(0, 0, 6));
-            target.gameObject.layer = LayerMask.NameToLayer("Interaction");
+            target.gameObject.layer = LayerMask.NameToLayer("Interaction"); // a layer the power's path sweep does not meet
             power.Calculate(target, new Shooter(Vector3.zero, 0.5f, null)).Execute(new FireInstructions(null, shooter));
 
             var shot = GameObject.Find("CustomKinematicSpawableShot").transform;
