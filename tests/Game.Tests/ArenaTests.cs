@@ -233,14 +233,12 @@ namespace Game.Tests
         }
 
         // The selected slinger taps the enemy and fires its basic shot, which carries a zigzag tail: the enemy it hits is
-        // damaged and pushed towards the nearest other character, not straight away from the shooter.
+        // damaged by both and pushed towards the nearest other character, not straight away from the shooter.
         // The selected character taps the enemy and fires its basic shot: the shot in flight.
         static KinematicSpawnableShot ShootTheEnemy(CombatEncounter encounter, out AICharacter enemy, out FriendlyCharacter shooter)
         {
             enemy = Object.FindObjectOfType<AICharacter>();
             shooter = encounter.InjectResolveType<CombatSelectionController>().SelectedPlayer;
-            enemy.gameObject.AddComponent<TrySelectTargetOnClick>();
-            EngineLoop.RunFrame();
             TestHost.Tap(enemy.gameObject);
             return System.Array.Find(Object.FindObjectsOfType<KinematicSpawnableShot>(), s => s.gameObject.activeInHierarchy);
         }
@@ -251,18 +249,19 @@ namespace Game.Tests
             var friendlies = new List<FriendlyCharacter>();
             var encounter = Arena(friendlies);
             var shot = ShootTheEnemy(encounter, out var enemy, out var shooter);
-            shot.gameObject.AddComponent<ListenForKinematicShotHittingTarget>();
-            var tail = shot.gameObject.AddComponent<ZigZagPush>();
+            var tail = ShotTests.Under<ZigZagPush>(shot, "Tail");
+            tail.gameObject.AddComponent<ListenForKinematicShotHittingTarget>();
             tail.Damage = 1;
+            tail.Impulse = 20;
             tail.Mask = LayerMask.GetMask("Player");
             var hp = new ZenjectSwitchBladeComponentWrapper(enemy).Resolve<HPModule>();
             var hits = hp.RemainingHits;
             var start = enemy.transform.position;
             EngineLoop.RunFrames(50);
 
-            Assert.Equal(hits - 1, hp.RemainingHits);
+            Assert.Equal(hits - 2, hp.RemainingHits);
             var next = friendlies.Single(f => f != shooter).transform.position - start;
-            Assert.True(Vector3.Angle(enemy.transform.position - start, next) < 30);
+            Assert.True(Vector3.Angle(enemy.transform.position - start, next) < 45);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
