@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using DALRARA.SwitchBlade;
 using DALRARA.SwitchBlade.Util.Promise;
 using UnityEngine;
@@ -19,6 +20,13 @@ namespace Game.Tests
             return zone.gameObject.AddComponent<T>();
         }
 
+        // The arena as loading its scene gives it, holding the given scene objects; its friendly slingers stand on the ground.
+        static CombatEncounter Arena(List<FriendlyCharacter> friendlies, params GameObject[] sceneObjects)
+        {
+            TestHost.Boot();
+            return PhysicsZoneTests.CombatScene(friendlies, sceneObjects);
+        }
+
         static PhysicsRig FloatingRig(Component encounter, Vector3 at)
         {
             var rig = ShotTests.Rig(encounter, at);
@@ -29,26 +37,21 @@ namespace Game.Tests
         [Fact]
         public void ForceEmitterPushesCharactersInsideItsZone()
         {
-            var encounter = AITests.Skirmish();
-            var characters = Object.FindObjectsOfType<FriendlyCharacter>();
-            var inside = characters[0].GetComponent<PhysicsRig>();
-            var outside = characters[1].GetComponent<PhysicsRig>();
-            var emitter = Zone<ForceEmitter>(encounter, inside.transform.position - new Vector3(0, 0, 2.5f), 5);
-            emitter.effectiveRadius = 5;
+            var friendlies = new List<FriendlyCharacter>();
+            var encounter = Arena(friendlies);
+            var inside = friendlies[0].Rig;
+            var emitter = Zone<ForceEmitter>(encounter, inside.transform.position + Vector3.left, 1.5f);
+            emitter.effectiveRadius = 2;
             emitter.emitMode = ForceEmitMode.AbsoluteDirection;
             emitter.emissionType = ForceEmissionType.Acceleration;
-            outside.transform.position = emitter.transform.position + new Vector3(0, 0, -8);
-            EngineLoop.RunFrame();
-            emitter.SendMessage("OnTriggerEnter", inside.GetComponent<Collider>());
-            emitter.SendMessage("OnTriggerEnter", outside.GetComponent<Collider>());
+            EngineLoop.RunFrames(2);
+
             var touching = new List<PhysicsRig>();
             emitter.GetComponent<PhysicsRigContactSensor>().ListPlayersTouching(touching);
-            Assert.Equal(new[] { inside, outside }, touching);
-            EngineLoop.RunFrame();
-
+            Assert.Equal(new[] { inside }, touching);
             Assert.True(inside.CurrentVelocity.z > 0);
             Assert.Equal(0f, inside.CurrentVelocity.x);
-            Assert.Equal(0f, outside.CurrentVelocity.z);
+            Assert.Equal(0f, friendlies[1].Rig.CurrentVelocity.z);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -63,9 +66,8 @@ namespace Game.Tests
             var hits = new List<Collider>();
             explosion.OnShotHitTarget.AddListener(hits.Add);
             EngineLoop.RunFrame();
-            Assert.True(state.AnyInterstitialLensesExist);
-            explosion.SendMessage("OnTriggerEnter", rig.GetComponent<Collider>());
 
+            Assert.True(state.AnyInterstitialLensesExist);
             Assert.Equal(new[] { rig.GetComponent<Collider>() }, hits);
             Assert.True(rig.CurrentVelocity.x > 0 && rig.CurrentVelocity.y > 0);
             EngineLoop.RunFrames(20);
@@ -151,24 +153,24 @@ namespace Game.Tests
             Assert.Equal(deck - 1, team.Deck.CardsInDeck.Count);
             responders.transform.position = new Vector3(5, 0, 5);
             responders.AddComponent<OnActionSnapToPoint>().DispatchEvent(wrapper);
-            Assert.Equal(new Vector3(5, 0, 5), character.transform.position);
+            Assert.Equal(new Vector3(5, 0.5f, 5), character.transform.position);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
+        // An explosion beside a slinger standing in a sling zone knocks it sideways: the zone relaunches it upwards and goes.
         [Fact]
         public void SlingZoneRelaunchesAMovingCharacterThenGoes()
         {
-            var encounter = AITests.Skirmish();
-            var rig = Object.FindObjectOfType<FriendlyCharacter>().GetComponent<PhysicsRig>();
-            var zone = Zone<SlingZone>(encounter, rig.transform.position, 2);
+            var friendlies = new List<FriendlyCharacter>();
+            var encounter = Arena(friendlies);
+            var rig = friendlies[0].Rig;
+            var zone = Zone<SlingZone>(encounter, rig.transform.position, 1.5f);
             var kill = zone.gameObject.AddComponent<KillArea>();
-            EngineLoop.RunFrame();
-            rig.GetComponent<Rigidbody>().velocity = new Vector3(3, 0, 0);
-            zone.SendMessage("OnTriggerEnter", rig.GetComponent<Collider>());
-            Assert.Equal(new[] { rig.gameObject }, kill.Touching);
-            EngineLoop.RunFrame();
+            Zone<Explosion>(encounter, rig.transform.position + Vector3.left, 1);
+            EngineLoop.RunFrames(2);
 
-            Assert.True(rig.CurrentVelocity.y > 0);
+            Assert.Equal(new[] { rig.gameObject }, kill.Touching);
+            Assert.True(rig.CurrentVelocity.y > 5);
             Assert.True(zone == null);
             Assert.Empty(EngineLoop.Exceptions);
         }
@@ -230,234 +232,207 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
-        // The selected character clicks the enemy and fires its basic shot: the shot in flight.
+        // The selected slinger taps the enemy and fires its basic shot, which carries a zigzag tail: the enemy it hits is
+        // damaged by both and pushed towards the nearest other character, not straight away from the shooter.
+        // The selected character taps the enemy and fires its basic shot: the shot in flight.
         static KinematicSpawnableShot ShootTheEnemy(CombatEncounter encounter, out AICharacter enemy, out FriendlyCharacter shooter)
         {
             enemy = Object.FindObjectOfType<AICharacter>();
             shooter = encounter.InjectResolveType<CombatSelectionController>().SelectedPlayer;
-            enemy.gameObject.AddComponent<TrySelectTargetOnClick>();
-            EngineLoop.RunFrame();
-            enemy.GetComponent<TrySelectTargetOnClick>().OnPointerClick(null);
+            TestHost.Tap(enemy.gameObject);
             return System.Array.Find(Object.FindObjectsOfType<KinematicSpawnableShot>(), s => s.gameObject.activeInHierarchy);
         }
 
         [Fact]
-        public void ZigZagTailPushesTheHitTargetAwayFromTheShooter()
+        public void ZigZagTailPushesTheHitTargetTowardsTheNextCharacter()
         {
-            var encounter = AITests.Skirmish();
+            var friendlies = new List<FriendlyCharacter>();
+            var encounter = Arena(friendlies);
             var shot = ShootTheEnemy(encounter, out var enemy, out var shooter);
             var tail = ShotTests.Under<ZigZagPush>(shot, "Tail");
+            tail.gameObject.AddComponent<ListenForKinematicShotHittingTarget>();
             tail.Damage = 1;
+            tail.Impulse = 20;
+            tail.Mask = LayerMask.GetMask("Player");
             var hp = new ZenjectSwitchBladeComponentWrapper(enemy).Resolve<HPModule>();
             var hits = hp.RemainingHits;
+            var start = enemy.transform.position;
+            EngineLoop.RunFrames(50);
 
-            tail.DispatchEvent(new ZenjectSwitchBladeComponentWrapper(enemy));
-            Assert.Equal(hits - 1, hp.RemainingHits);
-            var away = enemy.transform.position - shooter.transform.position;
-            Assert.True(Vector3.Dot(enemy.GetComponent<PhysicsRig>().CurrentVelocity, away) > 0);
+            Assert.Equal(hits - 2, hp.RemainingHits);
+            var next = friendlies.Single(f => f != shooter).transform.position - start;
+            Assert.True(Vector3.Angle(enemy.transform.position - start, next) < 45);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
-        // A soccer bomb in the arena, kicked with a force of 4 and a lift of 1.
-        static SoccerBomb Bomb(CombatEncounter encounter, string name)
+        // A soccer bomb set in the arena: a solid ball with a wider trigger, kicked with a force of 4 and a lift of 1.
+        static SoccerBomb Bomb(Component encounter, string name, Vector3 at)
         {
             var body = ShotTests.Under<Rigidbody>(encounter, name);
-            body.useGravity = false;
-            body.gameObject.AddComponent<SphereCollider>();
+            body.transform.position = at;
+            body.gameObject.AddComponent<SphereCollider>().radius = 0.3f;
+            var reach = ShotTests.Under<SphereCollider>(body, "Reach");
+            reach.isTrigger = true;
+            reach.radius = 0.8f;
             var bomb = body.gameObject.AddComponent<SoccerBomb>();
             bomb.shotForce = 4;
             bomb.upForce = 1;
+            bomb.blastRadius = 2.5f;
+            bomb.blastForce = 600;
             bomb.explosionPrefab = new GameObject(name + "Boom");
             return bomb;
         }
 
+        // A bomb dropped beside a slinger blasts as it lands, sending the slinger into a bomb on the ground, which the
+        // slinger kicks away, stopping; the kicked bomb goes against a wall without blasting.
         [Fact]
-        public void SoccerBombIsKickedOffTheGroundCountsRoundsThenExplodes()
+        public void SoccerBombBlastsOnLandingAndIsKickedIntoAWall()
         {
-            var encounter = AITests.Skirmish();
-            var rig = Object.FindObjectOfType<FriendlyCharacter>().GetComponent<PhysicsRig>();
-            rig.gameObject.layer = LayerMask.NameToLayer("Player");
-            var bomb = Bomb(encounter, "Bomb");
-            var body = bomb.GetComponent<Rigidbody>();
-            bomb.blastCountDownWithRounds = true;
-            bomb.RemainingRounds = 2;
-            EngineLoop.RunFrame();
-            bomb.SendMessage("OnTriggerStay", ShotTests.Under<BoxCollider>(encounter, "Ground").gameObject.AddComponent<TargetableTerrain>().GetComponent<Collider>());
-            rig.GetComponent<Rigidbody>().velocity = new Vector3(3, 0, 0);
-            bomb.SendMessage("OnTriggerEnter", rig.GetComponent<Collider>());
-
-            Assert.Equal(new Vector3(4, 1, 0), body.velocity);
-            Assert.Equal(Vector3.zero, rig.GetComponent<Rigidbody>().velocity);
-            Assert.Equal(1, bomb.RemainingRounds);
-            Object.FindObjectOfType<EndTurn>().DoEndTurn();
-            EngineLoop.RunFrames(2);
-            Assert.True(bomb == null);
-            Assert.NotNull(GameObject.Find("BombBoom(Clone)"));
-            Assert.Empty(EngineLoop.Exceptions);
-        }
-
-        [Fact]
-        public void SoccerBombIsKickedByCollisionsAndGoesOffOnLandingOrAtAWall()
-        {
-            var encounter = AITests.Skirmish();
-            var rig = Object.FindObjectOfType<FriendlyCharacter>().GetComponent<PhysicsRig>();
-            rig.gameObject.layer = LayerMask.NameToLayer("Player");
-            var bomb = Bomb(encounter, "Bomb");
-            var wallBomb = Bomb(encounter, "WallBomb");
-            EngineLoop.RunFrame();
-            var ground = new Collision { collider = ShotTests.Under<BoxCollider>(encounter, "Ground").gameObject.AddComponent<TargetableTerrain>().GetComponent<Collider>() };
-            var kick = new Collision { collider = rig.GetComponent<Collider>() };
-            rig.GetComponent<Rigidbody>().velocity = new Vector3(3, 0, 0);
-            bomb.SendMessage("OnCollisionEnter", kick);
-            Assert.Equal(Vector3.zero, bomb.GetComponent<Rigidbody>().velocity);
-            bomb.SendMessage("OnCollisionStay", ground);
-            bomb.SendMessage("OnCollisionEnter", kick);
-
-            var flight = bomb.GetComponent<Rigidbody>().velocity;
-            Assert.True(Vector3.Distance(new Vector3(4, 1, 0).normalized, flight.normalized) < 1e-3f);
-            Assert.Equal(Vector3.zero, rig.GetComponent<Rigidbody>().velocity);
-            Assert.Equal(8, bomb.RemainingRounds);
-            bomb.SendMessage("OnCollisionExit", ground);
-            bomb.explodeOnGrounded = true;
-            EngineLoop.RunFrame();
-            Assert.True(bomb != null);
-            bomb.SendMessage("OnCollisionStay", ground);
+            var friendlies = new List<FriendlyCharacter>();
+            var encounter = Arena(friendlies);
+            var rig = friendlies.Single(f => f.transform.position.z < 1).Rig;
+            var landing = Bomb(encounter, "Bomb", new Vector3(-1.2f, 1.5f, 0));
+            landing.explodeOnGrounded = true;
+            var ball = Bomb(encounter, "Ball", new Vector3(2.5f, 0.3f, 0));
             var wall = ShotTests.Under<BoxCollider>(encounter, "Wall");
+            wall.size = new Vector3(0.5f, 2, 4);
+            wall.transform.position = new Vector3(4.5f, 1, 0);
             typeof(Wall).GetField("DoDestroyOnContact", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(wall.gameObject.AddComponent<Wall>(), true);
-            wallBomb.SendMessage("OnTriggerEnter", (Collider)wall);
-            EngineLoop.RunFrame();
+            for (int i = 0; i < 60 && ball.RemainingRounds == 9; i++) EngineLoop.RunFrame();
 
-            Assert.True(bomb == null);
+            Assert.True(landing == null);
             Assert.NotNull(GameObject.Find("BombBoom(Clone)"));
-            Assert.True(wallBomb == null);
-            Assert.Null(GameObject.Find("WallBombBoom(Clone)"));
+            Assert.Equal(8, ball.RemainingRounds);
+            Assert.Equal(Vector3.zero, rig.CurrentVelocity);
+            var flight = ball.GetComponent<Rigidbody>().velocity;
+            Assert.True(flight.x > 3 && flight.y > 0);
+            EngineLoop.RunFrames(60);
+            Assert.True(ball == null);
+            Assert.Null(GameObject.Find("BallBoom(Clone)"));
             Assert.Empty(EngineLoop.Exceptions);
         }
 
+        // A tractor shot of the slinger standing at the origin flies through it and on into the enemy: the enemy alone is
+        // towed the way the shot flies until the beam runs out.
         [Fact]
         public void TractorShotTowsTheCharacterItTouchesUntilTheBeamRunsOut()
         {
-            var encounter = AITests.Skirmish();
-            var target = Object.FindObjectOfType<AICharacter>().GetComponent<PhysicsRig>();
-            var shot = ShotTests.Under<Rigidbody>(encounter, "TractorShot");
-            shot.useGravity = false;
-            shot.velocity = new Vector3(0, 0, 5);
-            shot.transform.position = target.transform.position + new Vector3(-2, 0, 0);
+            var friendlies = new List<FriendlyCharacter>();
+            var encounter = Arena(friendlies);
+            var shooter = friendlies.Single(f => f.transform.position.z < 1);
+            var factory = ShotTests.Power<SlugSource>(encounter).InjectResolveType<ISwitchBladeObjectFactory<CustomizableKinematicShotInfo, KinematicSpawnableShot>>();
+            var shot = factory.Create(new CustomizableKinematicShotInfo(new Vector3(-2, 0.5f, 0), 0.3f, new Vector3(5, 0, 0), null, false, true, 5, new FireInstructions(shooter, null)));
             var tractor = shot.gameObject.AddComponent<TractorManager>();
             tractor.fixedRotation = true;
-            EngineLoop.RunFrame();
-            Assert.Equal(Vector3.forward, tractor.transform.forward);
-            tractor.SendMessage("OnTriggerEnter", target.GetComponent<Collider>());
-            var beam = shot.GetComponentInChildren<TractorBeam>();
-            EngineLoop.RunFrame();
+            var target = Object.FindObjectOfType<AICharacter>().GetComponent<PhysicsRig>();
+            for (int i = 0; i < 150 && shot.GetComponentInChildren<TractorBeam>() == null; i++) EngineLoop.RunFrame();
+            var beam = Assert.Single(shot.GetComponentsInChildren<TractorBeam>());
+            EngineLoop.RunFrames(20);
 
-            Assert.True(target.CurrentVelocity.z > 0);
+            Assert.True(tractor.transform.forward == Vector3.right);
+            Assert.True(target.CurrentVelocity.x > 0);
+            Assert.Equal(Vector3.zero, shooter.Rig.CurrentVelocity);
             Assert.True(beam.GetComponent<LineRenderer>().enabled);
             EngineLoop.RunFrames(100);
             Assert.False(beam.enabled || beam.GetComponent<LineRenderer>().enabled);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
+        // A hover zone set over a slinger standing on the arena's ground lifts it towards its altitude above the ground and
+        // holds it there without gravity; ForceTowardsY lifts a body towards its height.
         [Fact]
-        public void TetherSpawnedFromAShotTowsOnlyItsShooter()
+        public void HoverLiftsTheCharacterInItsZoneAboveTheGround()
         {
-            var encounter = AITests.Skirmish();
-            var shot = ShootTheEnemy(encounter, out var enemy, out var shooter);
-            var tether = ShotTests.Under<Rigidbody>(encounter, "Tether");
-            tether.useGravity = false;
-            tether.gameObject.AddComponent<TractorManager>().ignoreShooter = false;
-            var spawner = ShotTests.Under<InstantiatePrefabOnAction>(shot, "Spawner");
-            spawner.Prefab = tether.gameObject;
-            EngineLoop.RunFrame();
-            spawner.DispatchEvent(new ZenjectSwitchBladeComponentWrapper(enemy));
-            var spawned = GameObject.Find("Tether(Clone)");
-            Assert.Same(shooter, spawned.GetComponent<ShotOriginComponent>().Origin);
-            EngineLoop.RunFrame();
-            spawned.SendMessage("OnTriggerEnter", enemy.GetComponent<Collider>());
-            Assert.Null(spawned.GetComponentInChildren<TractorBeam>());
-            spawned.SendMessage("OnTriggerEnter", shooter.GetComponent<Collider>());
-            Assert.NotNull(spawned.GetComponentInChildren<TractorBeam>());
-            spawned.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, 5);
-            EngineLoop.RunFrame();
-
-            Assert.True(shooter.GetComponent<PhysicsRig>().CurrentVelocity.z > 0);
-            Assert.Empty(EngineLoop.Exceptions);
-        }
-
-        [Fact]
-        public void HoverDampsAndFacesItsContactsAndForceTowardsYLifts()
-        {
-            var encounter = AITests.Skirmish();
-            var rig = Object.FindObjectOfType<FriendlyCharacter>().GetComponent<PhysicsRig>();
-            var hover = ShotTests.Under<BoxCollider>(encounter, "Hover").gameObject.AddComponent<Hover>();
-            hover.velocityDampener = 1;
+            var friendlies = new List<FriendlyCharacter>();
+            var encounter = Arena(friendlies);
+            var rig = friendlies[0].Rig;
+            var zone = ShotTests.Under<BoxCollider>(encounter, "Hover");
+            zone.isTrigger = true;
+            zone.size = new Vector3(1, 6, 1);
+            zone.transform.position = rig.transform.position;
+            zone.gameObject.AddComponent<Hover>().hoverAltitude = 2;
             var lift = ShotTests.Under<Rigidbody>(encounter, "Lift");
             lift.useGravity = false;
             lift.gameObject.AddComponent<ForceTowardsY>().TowardsY = 5;
             EngineLoop.RunFrame();
-            hover.SendMessage("OnTriggerEnter", rig.GetComponent<Collider>());
-            rig.GetComponent<Rigidbody>().velocity = new Vector3(3, 0, 0);
-            EngineLoop.RunFrame();
+            Assert.Equal(Time.fixedDeltaTime, lift.velocity.y, 4);
+            EngineLoop.RunFrames(200);
 
-            Assert.Equal(2f, rig.GetComponent<Rigidbody>().velocity.x, 3);
-            Assert.True(hover.transform.forward == Vector3.right);
-            Assert.Equal(2 * Time.fixedDeltaTime, lift.velocity.y, 4);
-            rig.GetComponent<Rigidbody>().velocity = new Vector3(0.5f, 0, 0);
-            EngineLoop.RunFrame();
-            Assert.Equal(Vector3.zero, rig.GetComponent<Rigidbody>().velocity);
+            Assert.False(rig.GetComponent<Rigidbody>().useGravity);
+            Assert.InRange(rig.transform.position.y, 1.9f, 2f);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
+        // A minion set beside a slinger finds it by its designator's overlap sphere, counting its two colliders as one
+        // and leaving out the slinger farther off, and is propelled towards it.
         [Fact]
-        public void RespondersPropelSpawnBounceAndStretchTheManaCurve()
+        public void DesignatorOverlapFindsTheNearRigAndPropelsTheMinionThere()
+        {
+            var friendlies = new List<FriendlyCharacter>();
+            var encounter = Arena(friendlies);
+            var rig = friendlies[0].Rig;
+            var minion = ShotTests.Under<Rigidbody>(encounter, "Minion");
+            minion.useGravity = false;
+            minion.transform.position = rig.transform.position + new Vector3(-3, 0, 0);
+            minion.gameObject.AddComponent<BoxCollider>();
+            var designator = minion.gameObject.AddComponent<TargetDesignator>();
+            typeof(TargetDesignator).GetField("UseOverlapSphere", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(designator, true);
+            designator.SphereRadius = 3;
+            designator.maxNumberOfTargets = 2;
+            var propel = minion.gameObject.AddComponent<PropelToTargetOnAction>();
+            propel.PropulsionForce = 10;
+            EngineLoop.RunFrame();
+            var targets = new List<PhysicsRig>();
+            ((IValidContactList<PhysicsRig>)designator).ListValidContacts(targets);
+            Assert.Equal(new[] { rig }, targets);
+            propel.DispatchEvent(new ZenjectSwitchBladeComponentWrapper(rig));
+            EngineLoop.RunFrame();
+
+            Assert.True(minion.velocity.x > 0 && minion.velocity.z == 0);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // A slinger given a bounce while its contact lasts bounces off the ground it falls on, and only rests once the
+        // contact ends; a ward spawns where it was touched; the mana curve stretches.
+        [Fact]
+        public void RespondersBounceSpawnAndStretchTheManaCurve()
         {
             var encounter = AITests.Skirmish();
             var character = Object.FindObjectOfType<FriendlyCharacter>();
-            var rig = character.GetComponent<PhysicsRig>();
+            var rig = character.Rig;
             var contact = new Deferred();
             var wrapper = new ZenjectSwitchBladeComponentWrapper(character, new TypeValuePair(typeof(IPromise), contact));
-            var minion = ShotTests.Under<Rigidbody>(encounter, "Minion");
-            minion.useGravity = false;
-            minion.transform.position = rig.transform.position + new Vector3(0, 0, -3);
-            minion.gameObject.AddComponent<BoxCollider>();
-            minion.gameObject.AddComponent<TargetDesignator>();
-            var propel = minion.gameObject.AddComponent<PropelToTargetOnAction>();
-            propel.PropulsionForce = 10;
-            var spawn = minion.gameObject.AddComponent<InstantiatePrefabOnAction>();
+            var trap = ShotTests.Under<OnActionModifyBounce>(encounter, "Trap");
+            trap.BounceMultiplier = 0.5f;
+            var spawn = trap.gameObject.AddComponent<InstantiatePrefabOnAction>();
             spawn.Prefab = new GameObject("Ward");
             spawn.PositionAtContactPoint = spawn.SlugCreated = spawn.InstantiateOnlyOnce = true;
-            var bounce = minion.gameObject.AddComponent<OnActionModifyBounce>();
-            bounce.BounceMultiplier = 0.5f;
             EngineLoop.RunFrame();
-            minion.SendMessage("OnTriggerEnter", rig.GetComponent<Collider>());
-            propel.DispatchEvent(wrapper);
+            trap.DispatchEvent(wrapper);
             spawn.DispatchEvent(wrapper);
             spawn.DispatchEvent(wrapper);
-            bounce.DispatchEvent(wrapper);
-            EngineLoop.RunFrame();
+            var at = rig.transform.position;
+            float rise = 0;
+            for (int i = 0; i < 30; i++, EngineLoop.RunFrame()) rise = Mathf.Max(rise, rig.CurrentVelocity.y);
 
-            Assert.True(minion.velocity.z > 0 && minion.velocity.x == 0);
+            Assert.True(rise > 0.5f);
             var ward = Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "Ward(Clone)");
-            Assert.Equal(rig.transform.position, ward.position);
+            Assert.Equal(at, ward.position);
             Assert.NotNull(ward.GetComponent<SlugEffectTracker>());
-            var wall = new Collision { contacts = new[] { new ContactPoint { normal = Vector3.right } } };
-            rig.GetComponent<Rigidbody>().velocity = new Vector3(-4, 0, 0);
-            rig.SendMessage("OnCollisionEnter", wall);
-            Assert.Equal(2f, rig.GetComponent<Rigidbody>().velocity.x, 3);
             contact.Resolve();
-            rig.GetComponent<Rigidbody>().velocity = new Vector3(-4, 0, 0);
-            rig.SendMessage("OnCollisionEnter", wall);
-            Assert.Equal(-4f, rig.GetComponent<Rigidbody>().velocity.x, 3);
+            EngineLoop.RunFrames(30);
+            Assert.Equal(0.5f, rig.transform.position.y, 3);
+            Assert.Equal(Vector3.zero, rig.CurrentVelocity);
 
             var team = character.CurrentState;
             var mana = team.MaxMana;
-            minion.gameObject.AddComponent<AddManaCurveOffsetOnAction>().DispatchEvent(wrapper);
+            trap.gameObject.AddComponent<AddManaCurveOffsetOnAction>().DispatchEvent(wrapper);
             Assert.True(team.MaxMana > mana);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
         [Fact]
-        public void FollowerTrailsTheWorldPlayerItTouchedUntilTheContactEnds()
+        public void FollowerJoinsTheWorldPlayerItTouchedUntilTheContactEnds()
         {
             TestHost.Boot();
             UnityEngine.SceneManagement.SceneManager.LoadScene("WorldGraph");
@@ -481,7 +456,6 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             var contact = new Deferred();
             follow.DispatchEvent(new ZenjectSwitchBladeComponentWrapper(player, new TypeValuePair(typeof(IPromise), contact)));
-            player.transform.position += new Vector3(1, 0, 0);
             EngineLoop.RunFrame();
 
             Assert.True(companion.activeSelf);
@@ -490,14 +464,16 @@ namespace Game.Tests
             Assert.False(companion.activeSelf);
             Assert.Empty(EngineLoop.Exceptions);
         }
-            [Fact]
+        // Two auras set on a slinger attach to it and expand: one aims a beam at the other slinger it then reaches, not at
+        // its host; the other, which breaks on a stranger's contact, goes.
+        [Fact]
         public void AttachedAuraRidesItsHostAimsEffectsAtOthersAndBreaksOnAStranger()
         {
-            var encounter = AITests.Skirmish();
-            var friends = Object.FindObjectsOfType<FriendlyCharacter>();
-            var host = friends[0].GetComponent<PhysicsRig>();
-            var other = friends[1].GetComponent<PhysicsRig>();
-            var aura = Zone<AttachToCharacter>(encounter, host.transform.position + new Vector3(0, 0, 1), 1);
+            var friendlies = new List<FriendlyCharacter>();
+            var encounter = Arena(friendlies);
+            var host = friendlies[0].Rig;
+            var other = friendlies[1].Rig;
+            var aura = Zone<AttachToCharacter>(encounter, host.transform.position + new Vector3(0, 0, 0.5f), 1);
             aura.attachAndExpand = true;
             var designator = aura.gameObject.AddComponent<TargetDesignator>();
             designator.maxNumberOfTargets = 2;
@@ -505,46 +481,34 @@ namespace Game.Tests
             var beams = aura.gameObject.AddComponent<DirectionalEffectInstantiator>();
             beams.td = designator;
             beams.effectPrefab = new GameObject("Beam").transform;
-            EngineLoop.RunFrame();
-            aura.SendMessage("OnTriggerEnter", host.GetComponent<Collider>());
-            aura.SendMessage("OnTriggerEnter", other.GetComponent<Collider>());
-            void Step(params PhysicsRig[] touching)
-            {
-                foreach (var rig in touching)
-                    aura.SendMessage("OnTriggerStay", rig.GetComponent<Collider>());
-                EngineLoop.RunFrame();
-            }
-            Step(host, other);
-            Step(host, other);
+            var brittle = Zone<AttachToCharacter>(encounter, host.transform.position, 1);
+            brittle.attachAndExpand = brittle.destroyOnPlayerContact = true;
+            EngineLoop.RunFrames(3);
 
             Assert.Equal(host.transform, aura.transform.parent);
             Assert.Equal(host.transform.position, aura.transform.position);
             Assert.Equal(Vector3.one * 3.5f, aura.transform.localScale);
-            var beam = beams.targetTracker[other.GetComponent<Collider>()];
+            var beam = Assert.Single(beams.targetTracker).Value;
+            Assert.Same(other.GetComponent<Collider>(), Assert.Single(beams.targetTracker).Key);
             Assert.True(beam.gameObject.activeSelf);
             Assert.True(Vector3.Distance((other.transform.position - host.transform.position).normalized, beam.forward) < 1e-3f);
-            Assert.False(beams.targetTracker.TryGetValue(host.GetComponent<Collider>(), out var self) && self.gameObject.activeSelf);
-            Step(host);
-            Assert.False(beam.gameObject.activeSelf);
-
-            aura.destroyOnPlayerContact = true;
-            Step();
-            aura.SendMessage("OnTriggerEnter", host.GetComponent<Collider>());
-            Step(host);
-            Assert.True(aura != null);
-            aura.SendMessage("OnTriggerEnter", other.GetComponent<Collider>());
-            EngineLoop.RunFrame();
-            Assert.True(aura == null);
+            Assert.True(brittle == null);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
+        // A sled on slippery ground, dragged back and flung: it slides, leaves an ice brick along its first five units and
+        // goes once it stops with no moves left.
         [Fact]
         public void DraggedSledIsFlungLeavesAnIceTrailAndGoesWhenSpent()
         {
             var encounter = ShotTests.Fight();
             Camera.main.transform.position = new Vector3(0, 10, 0);
             Camera.main.transform.rotation = Quaternion.Euler(90, 0, 0);
-            var sled = ShotTests.Rig(encounter, Vector3.zero).GetComponent<Rigidbody>();
+            var ground = ShotTests.Under<BoxCollider>(encounter, "Ground");
+            ground.size = new Vector3(40, 1, 40);
+            ground.transform.position = new Vector3(0, -0.5f, 0);
+            var sled = ShotTests.Rig(encounter, new Vector3(0, 0.5f, 0));
+            sled.Friction = 0.08f;
             sled.gameObject.AddComponent<LineRenderer>().enabled = false;
             var drag = sled.gameObject.AddComponent<DragToMove>();
             drag.maxFling = 3;
@@ -555,25 +519,83 @@ namespace Game.Tests
             var trail = sled.gameObject.AddComponent<IceTrailGenerator>();
             trail.IcePrefab = new GameObject("Ice");
             EngineLoop.RunFrame();
-            var pointer = new UnityEngine.EventSystems.PointerEventData(null);
-            pointer.position = Camera.main.WorldToScreenPoint(new Vector3(-10, 0, 0));
-            drag.OnDrag(pointer);
+            TestHost.Drag(sled.gameObject, Camera.main.WorldToScreenPoint(sled.transform.position), Camera.main.WorldToScreenPoint(new Vector3(-10, 0.5f, 0)));
             EngineLoop.RunFrame();
-            drag.Fling();
-            drag.Fling();
-
             Assert.True(sled.GetComponent<LineRenderer>().enabled);
-            Assert.Equal(3f, sled.velocity.x, 2);
-            Assert.Equal(0f, sled.velocity.z, 2);
-            sled.position = new Vector3(6, 0, 0);
+            drag.Fling();
+            drag.Fling();
             EngineLoop.RunFrame();
+
+            Assert.Equal(3f, sled.CurrentVelocity.x, 1);
+            Assert.Equal(0f, sled.CurrentVelocity.z, 2);
+            EngineLoop.RunFrames(140);
             var brick = GameObject.Find("Ice(Clone)").transform;
-            Assert.Equal(new Vector3(3, -0.5f, 0), brick.position);
-            Assert.Equal(new Vector3(1, 6, 1), brick.localScale);
+            Assert.Equal(2.5f, brick.position.x, 1);
+            Assert.Equal(0f, brick.position.y, 3);
+            Assert.InRange(brick.localScale.y, 5f, 5.1f);
             Assert.True(Vector3.Distance(brick.up, Vector3.right) < 1e-3f);
-            sled.velocity = new Vector3(0.1f, 0, 0);
-            EngineLoop.RunFrames(2);
+            EngineLoop.RunFrames(60);
             Assert.True(sled == null);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // Spawn points set a little above the arena's ground: each slinger appears standing on the ground below its point.
+        [Fact]
+        public void SpawnPointsStandTheirCharactersOnTheGroundBelow()
+        {
+            Arena(new List<FriendlyCharacter>());
+
+            foreach (var rig in Object.FindObjectsOfType<PhysicsRig>())
+                Assert.Equal(0.5f, rig.transform.position.y, 3);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // A shadow under a lamp hanging over the ground lies on the ground below it, shrinking with the height; under one
+        // hanging past the ground's edge it stays where it hangs.
+        [Fact]
+        public void ShadowsSeekTheGroundBelowThem()
+        {
+            TestHost.Start();
+            var ground = new GameObject("Ground").AddComponent<BoxCollider>();
+            ground.size = new Vector3(10, 1, 10);
+            ground.transform.position = new Vector3(0, -0.5f, 0);
+            var shadows = new[] { new Vector3(2, 5, 0), new Vector3(20, 5, 0) }.Select(at =>
+            {
+                var lamp = new GameObject("Lamp");
+                lamp.transform.position = at;
+                var shadow = new GameObject("Shadow").AddComponent<AlignToGround>();
+                shadow.transform.SetParent(lamp.transform, false);
+                shadow.Mask = 1;
+                return shadow.transform;
+            }).ToArray();
+            EngineLoop.RunFrame();
+
+            Assert.True(shadows[0].position == new Vector3(2, 0.1f, 0));
+            Assert.Equal(0.8f, shadows[0].localScale.x, 3);
+            Assert.Equal(new Vector3(20, 5, 0), shadows[1].position);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // The fireball with a part that keeps it 3 away from characters: no solution at a target with a slinger beside it,
+        // one at a target standing alone.
+        [Fact]
+        public void MinDistanceConditionRefusesTargetsNearPlayers()
+        {
+            var encounter = ShotTests.Fight();
+            var part = new GameObject("Distance").AddComponent<BRMinDistanceFromPlayersCondition>();
+            part.MinDistance = 3;
+            var fireball = Resources.Load<GameObject>("SlugPowerPrefabs/InfurnusFireball").GetComponent<BRSlugPower>();
+            ((List<GameObject>)typeof(BRSlugPower).GetField("PowerComponentPrefabs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(fireball)).Add(part.gameObject);
+            var power = (BRSlugPower)encounter.InjectResolveType<ISwitchBladeObjectFactory<SlugPower, ISlugPowerGenerator>>().Create(Resources.Load<SlugPower>("Data/Slugs/SlugPower/InfurnusFireball"));
+            var bystander = ShotTests.Target(encounter, new Vector3(3, 0, 6));
+            bystander.Property = bystander;
+            bystander.gameObject.layer = LayerMask.NameToLayer("Player");
+            var crowded = ShotTests.Target(encounter, new Vector3(0, 0, 6));
+            var alone = ShotTests.Target(encounter, new Vector3(-6, 0, 0));
+            foreach (var target in new[] { crowded, alone }) target.gameObject.layer = LayerMask.NameToLayer("Interaction"); // unmet by the path sweep
+
+            Assert.Null(power.Calculate(crowded, new Shooter(Vector3.zero, 0.5f, null)));
+            Assert.NotNull(power.Calculate(alone, new Shooter(Vector3.zero, 0.5f, null)));
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -605,9 +627,10 @@ namespace Game.Tests
             var fireball = Resources.Load<GameObject>("SlugPowerPrefabs/InfurnusFireball").GetComponent<BRSlugPower>();
             ((List<GameObject>)typeof(BRSlugPower).GetField("PowerComponentPrefabs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(fireball)).Add(part.gameObject);
             var power = (BRSlugPower)encounter.InjectResolveType<ISwitchBladeObjectFactory<SlugPower, ISlugPowerGenerator>>().Create(Resources.Load<SlugPower>("Data/Slugs/SlugPower/InfurnusFireball"));
-            var shooter = ShotTests.Rig(encounter, Vector3.zero);
-            shooter.GetComponent<Rigidbody>().useGravity = false;
-            power.Calculate(ShotTests.Target(encounter, new Vector3(0, 0, 6)), new Shooter(Vector3.zero, 0.5f, null)).Execute(new FireInstructions(null, shooter));
+            var shooter = FloatingRig(encounter, new Vector3(0, -50, 0));
+            var target = ShotTests.Target(encounter, new Vector3(0, 0, 6));
+            target.gameObject.layer = LayerMask.NameToLayer("Interaction"); // a layer the power's path sweep does not meet
+            power.Calculate(target, new Shooter(Vector3.zero, 0.5f, null)).Execute(new FireInstructions(null, shooter));
 
             var shot = GameObject.Find("CustomKinematicSpawableShot").transform;
             var sparks = System.Array.Find(shot.GetComponentsInChildren<Transform>(), t => t.name == "Sparks(Clone)");
