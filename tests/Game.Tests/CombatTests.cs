@@ -520,8 +520,7 @@ namespace Game.Tests
             hp.DoDamage(5, Vector3.zero);
             Assert.True(spine.GetBool("Die"));
             Assert.Contains(Object.FindObjectsOfType<AudioSource>(), a => a.clip.name == "MaleFatallyWounded");
-            renderer.GetComponent<Animator>().Play("Destroyed", 0, 0f);
-            EngineLoop.RunFrames(2);
+            EngineLoop.RunFrames(200); // the body rests, the death finishes, the renderer's explosion plays and ends in its Destroyed state
             Assert.False(renderer);
             NoExceptions();
         }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: animation (Animator stores its parameters; with a controller it plays the controller's states in order,
-// each for its length, calling OnStateEnter and OnStateExit of the state machine behaviours listed on each; nothing is drawn).
+// each for its length (a state with none stays), or goes to a state when the trigger that the state names is set, calling OnStateEnter
+// and OnStateExit of the state machine behaviours listed on each; nothing is drawn).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,11 +12,13 @@ namespace UnityEngine
 		public AnimatorControllerParameter[] parameters = new AnimatorControllerParameter[0];
 		internal State[] states = new State[0];
 
-		// A state of the controller's layer 0, as its asset lists it: name, length in seconds, and the behaviours' type names.
+		// A state of the controller's layer 0, as its asset lists it: name, length in seconds, the trigger that leads to it from any
+		// state, and the behaviours' type names.
 		internal class State
 		{
 			public string name;
 			public float length;
+			public string trigger;
 			public string[] behaviours = new string[0];
 			StateMachineBehaviour[] instances;
 
@@ -63,7 +66,8 @@ namespace UnityEngine
 				if (!animator.destroyed && animator.isActiveAndEnabled && animator.runtimeAnimatorController != null) animator.Advance(deltaTime);
 		}
 
-		// The first step enters the first state; then each state passes to the next when its length has run; the last one stays.
+		// The first step enters the first state; then each state passes to the next when its length has run; the last one, and one
+		// without a length, stays; a set trigger that a state names leads to that state.
 		void Advance(float deltaTime)
 		{
 			var all = runtimeAnimatorController.states;
@@ -73,6 +77,12 @@ namespace UnityEngine
 				Enter(all[0], 0f);
 			}
 			else if (!entering) time += deltaTime;
+			var triggered = all.FirstOrDefault(s => s.trigger != null && Get<bool>(Hash(s.trigger)));
+			if (triggered != null)
+			{
+				values[Hash(triggered.trigger)] = false;
+				Enter(triggered, 0f);
+			}
 			while (!destroyed && isActiveAndEnabled)
 			{
 				if (entering)
@@ -85,7 +95,7 @@ namespace UnityEngine
 					continue;
 				}
 				int next = Array.IndexOf(all, current) + 1;
-				if (current == null || next == 0 || next >= all.Length || time < current.length) break;
+				if (current == null || next == 0 || next >= all.Length || current.length <= 0f || time < current.length) break;
 				Enter(all[next], time - current.length);
 			}
 			if (current != null) states[0] = Info(current);
