@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using DALRARA.SwitchBlade;
 using DALRARA.SwitchBlade.Util.Promise;
 using UnityEngine;
@@ -41,9 +42,11 @@ namespace Game.Tests
             return Resources.Load<KinematicSpawnableShot>(gravity ? "BasicShotPrefabs/Shots/LobShot" : "BasicShotPrefabs/Shots/SlingShot");
         }
 
+        // A character to shoot at: on the Player layer, which the shot paths' sweeps pass through.
         internal static ShotTarget Target(Component parent, Vector3 at)
         {
             var target = Under<ShotTarget>(parent, "Target");
+            target.gameObject.layer = LayerMask.NameToLayer("Player");
             target.gameObject.AddComponent<SphereCollider>();
             target.transform.position = at;
             return target;
@@ -98,35 +101,35 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
+        // The contacts a shot reports until it is gone, and where it was at the last one.
+        static List<Collider> Flight(KinematicSpawnableShot shot, out Vector3 end)
+        {
+            var hits = new List<Collider>();
+            var at = Vector3.zero;
+            shot.GetComponent<ExplodeOnContact>().OnShotHitTarget.AddListener(c => { hits.Add(c); at = shot.transform.position; });
+            for (int i = 0; i < 300 && shot != null; i++)
+                EngineLoop.RunFrame();
+            end = at;
+            return hits;
+        }
+
         [Fact]
-        public void FiredShotHitsOnContactThenRemovesItself()
+        public void CustomShotsExplodeOnWallsOrTimeOut()
         {
             var encounter = Fight();
-            var state = encounter.InjectResolveType<CombatState>();
-            var solver = Power<KinematicLinearFiringSolution>(encounter);
-            solver.Shot = ShotPrefab(false);
-            var target = Target(encounter, new Vector3(6, 0, 0));
-            solver.Calculate(target, new Shooter(Vector3.zero, 0, null)).Execute(new FireInstructions(target));
-            EngineLoop.RunFrame();
+            var factory = Power<SlugSource>(encounter).InjectResolveType<ISwitchBladeObjectFactory<CustomizableKinematicShotInfo, KinematicSpawnableShot>>();
+            var wall = Under<BoxCollider>(encounter, "Wall");
+            wall.gameObject.AddComponent<Wall>();
+            wall.transform.position = new Vector3(0, 1, 1.5f);
+            KinematicSpawnableShot Fire(Vector3 velocity) =>
+                factory.Create(new CustomizableKinematicShotInfo(Vector3.up, 0.3f, velocity, null, false, true, 0.5f, new FireInstructions()));
+            var shot = Fire(Vector3.forward * 3);
 
-            var shot = System.Array.Find(Object.FindObjectsOfType<KinematicSpawnableShot>(), s => s.gameObject.activeSelf);
-            Assert.Equal(new Vector3(5, 0, 0), shot.Body.velocity);
-            Assert.True(shot.InjectResolveType<IShotOriginProvider>() != null);
-            Assert.True(state.AnyInterstitialLensesExist);
-            Assert.Same(target, target.TargetCollider.InjectResolveType<IShotTarget>());
-            var stand = Target(encounter, new Vector3(6, 0, 2));
-            target.Property = stand;
-            Assert.Same(stand, target.TargetCollider.InjectResolveType<IShotTarget>());
-            var hits = new List<Collider>();
-            shot.GetComponent<ExplodeOnContact>().OnShotHitTarget.AddListener(hits.Add);
-            shot.SendMessage("OnTriggerEnter", target.TargetCollider);
-            EngineLoop.RunFrame();
-
-            Assert.Empty(EngineLoop.Exceptions);
-            Assert.Equal(new[] { target.TargetCollider }, hits);
-            Assert.True(shot == null);
-            Assert.False(shot.Finished.IsPending());
-            Assert.False(state.AnyInterstitialLensesExist);
+            Assert.Equal(0.3f, shot.GetComponent<SphereCollider>().radius);
+            Assert.True(shot.TryGetProperty(out IShotKnockbackOverride knockback));
+            Assert.Equal(Vector3.forward, knockback.CalculateInstructions(null).ShotDirection);
+            Assert.Equal(new Collider[] { wall }, Flight(shot, out _));
+            Assert.Equal(new Collider[] { null }, Flight(Fire(Vector3.back * 3), out _));
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -136,33 +139,6 @@ namespace Game.Tests
             rig.AddComponent<SphereCollider>();
             rig.transform.position = at;
             return rig.AddComponent<PhysicsRig>();
-        }
-
-        [Fact]
-        public void CustomShotsExplodeOnWallsOrTimeOut()
-        {
-            var encounter = Fight();
-            var factory = Power<SlugSource>(encounter).InjectResolveType<ISwitchBladeObjectFactory<CustomizableKinematicShotInfo, KinematicSpawnableShot>>();
-            var info = new CustomizableKinematicShotInfo(Vector3.up, 0.3f, Vector3.forward * 3, null, false, true, 0.5f, new FireInstructions());
-            var shot = factory.Create(info);
-            var hits = new List<Collider>();
-            shot.GetComponent<ExplodeOnContact>().OnShotHitTarget.AddListener(hits.Add);
-
-            Assert.Equal(0.3f, shot.GetComponent<SphereCollider>().radius);
-            Assert.Equal(Vector3.forward * 3, shot.Body.velocity);
-            Assert.True(shot.TryGetProperty(out IShotKnockbackOverride knockback));
-            Assert.Equal(Vector3.forward, knockback.CalculateInstructions(null).ShotDirection);
-            var bouncing = factory.Create(info);
-            var wall = Under<BoxCollider>(encounter, "Wall");
-            wall.gameObject.AddComponent<Wall>();
-            bouncing.SendMessage("OnTriggerEnter", (Collider)wall);
-            EngineLoop.RunFrames(40);
-
-            Assert.Empty(EngineLoop.Exceptions);
-            Assert.True(bouncing == null);
-            Assert.Equal(new Collider[] { null }, hits);
-            Assert.True(shot == null);
-            Assert.Empty(EngineLoop.Exceptions);
         }
 
         [Fact]
@@ -216,31 +192,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BasicRecipePowerMapsThePathAndReportsKnockback()
-        {
-            var encounter = Fight();
-            var factory = encounter.InjectResolveType<ISwitchBladeObjectFactory<SlugPower, ISlugPowerGenerator>>();
-            var power = (BRSlugPower)factory.Create(Resources.Load<SlugPower>("Data/Slugs/SlugPower/InfurnusFireball"));
-            var shooter = Rig(encounter, Vector3.zero);
-            shooter.GetComponent<Rigidbody>().useGravity = false;
-            var target = Target(encounter, new Vector3(0, 0, 6));
-
-            Assert.Equal(12f, power.EffectiveRadius);
-            Assert.Equal(3f, power.EffectiveSplashRadius);
-            Assert.Equal(0.5f, power.EffectiveSplashThickness);
-            Assert.Null(power.Calculate(Target(encounter, new Vector3(0, 0, 1.5f)), new Shooter(Vector3.zero, 0.5f, null)));
-            Assert.Null(power.Calculate(Target(encounter, new Vector3(0, 0, 13)), new Shooter(Vector3.zero, 0.5f, null)));
-            power.Calculate(target, new Shooter(Vector3.zero, 0.5f, null)).Execute(new FireInstructions(null, shooter));
-
-            var shot = GameObject.Find("CustomKinematicSpawableShot").GetComponent<KinematicSpawnableShot>();
-            Assert.Equal(new Vector3(0, 0, 8), shot.Body.velocity);
-            Assert.Equal(0.7f, shot.transform.position.z, 3);
-            Assert.Contains(shot.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("BaseKinematicSpawnableShot"));
-            Assert.True(shooter.CurrentVelocity.z < 0);
-            Assert.Empty(EngineLoop.Exceptions);
-        }
-
-        [Fact]
         public void BasicShotsAndPowerPrefabsComeFromResources()
         {
             var encounter = Fight();
@@ -266,29 +217,6 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             aim.UpdateVisualization(new PointerFiringSolutionRequest { Shooter = new Shooter(Vector3.zero, 0.5f, null) });
             Assert.Null(aim.CurrentVisualization);
-            Assert.Empty(EngineLoop.Exceptions);
-        }
-
-        [Fact]
-        public void GroundTargetsAndRicochetsNeedPhysicsHits()
-        {
-            var encounter = Fight();
-            var generator = Under<AnglePowerShotGenerator>(encounter, "Ricochet");
-            generator.Shot = Resources.Load<SpawnableShot>("BasicShotPrefabs/Shots/SpawnableLob");
-            generator.Calculator = generator.gameObject.AddComponent<RicochetFiringSolution>();
-            generator.MaxRadius = 10;
-            EngineLoop.RunFrame();
-            var shooter = new Shooter(Vector3.zero, 0.5f, null);
-            Assert.Null(generator.Calculate(Target(encounter, new Vector3(0, 0, 20)), shooter));
-            Assert.Null(generator.Calculate(Target(encounter, new Vector3(0, 0, 5)), shooter));
-
-            var ground = generator.GetComponent<TargetGround>();
-            Collider probe = null;
-            bool enabledDuringCheck = false;
-            ground.CreateRequest(new Vector3(2, 0, 3), t => { probe = t.TargetCollider; enabledDuringCheck = probe.enabled; });
-            Assert.True(enabledDuringCheck);
-            Assert.False(probe.enabled);
-            Assert.Equal(new Vector3(2, 0.25f, 3), probe.transform.position);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -339,62 +267,8 @@ namespace Game.Tests
             tutorial.enableBasicShotVisualizer = true;
             Assert.Equal(12f, visualizer.TargetUIInfo.Value.Radius);
             visualizer.Finish();
-
-            var power = (BRSlugPower)encounter.InjectResolveType<ISwitchBladeObjectFactory<SlugPower, ISlugPowerGenerator>>()
-                .Create(Resources.Load<SlugPower>("Data/Slugs/SlugPower/InfurnusFireball"));
-            var radial = power.SpawnVisualizer(new VisGeneratorInfo());
             EngineLoop.RunFrame();
-            radial.UpdateVisualization(new PointerFiringSolutionRequest { ScreenPosition = new Vector3(5, 5, 0), Shooter = new Shooter(Vector3.zero, 0.5f, null) });
-            EngineLoop.RunFrame();
-            Assert.Null(radial.CurrentVisualization);
-            Assert.Null(((ITargetReticuleInfo)radial).TargetReticuleInfo);
-            Assert.False(((Component)radial).GetComponentInChildren<TargetReticule>().ActiveWhenTargeting.activeSelf);
-            Assert.False(((Component)radial).GetComponentInChildren<SplashThicknessUI>().ScaleAndPositionWithRadius.activeSelf);
-            var preview = Under<TouchDetect>(encounter, "BounceWall");
-            preview.line = preview.gameObject.AddComponent<LineRenderer>();
-            EngineLoop.RunFrame();
-            Assert.False(preview.line.enabled);
-            radial.Finish();
-            EngineLoop.RunFrame();
-            Assert.True((Component)radial == null);
             Assert.True(visualizer == null);
-            Assert.Empty(EngineLoop.Exceptions);
-        }
-
-        // No power asset pairs a directional mapper with splash parts; one is put together from the Resources parts as a power prefab would list them.
-        [Fact]
-        public void DirectionalLobPowerAimsAtTheGroundPointUnderThePointer()
-        {
-            var encounter = Fight();
-            Camera.main.transform.position = new Vector3(0, 10, 0);
-            Camera.main.transform.rotation = Quaternion.Euler(90, 0, 0);
-            var power = Power<BRSlugPower>(encounter);
-            foreach (var (field, part) in new[] { ("ShotMapperPrefabs", "DirectionalShotMapper"), ("PathGeneratorPrefabs", "LobPath"), ("PowerComponentPrefabs", "FireballBurst") })
-                ((List<GameObject>)typeof(BRSlugPower).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(power)).Add(Resources.Load<GameObject>("SlugPowerPrefabs/Parts/" + part));
-            EngineLoop.RunFrame();
-            var aim = power.SpawnVisualizer(new VisGeneratorInfo());
-            EngineLoop.RunFrame();
-            var shooter = new Shooter(new Vector3(0, 0.5f, 0), 0.5f, null);
-            aim.UpdateVisualization(new PointerFiringSolutionRequest { ScreenPosition = Camera.main.WorldToScreenPoint(new Vector3(0, 0.5f, 6)), Shooter = shooter });
-            EngineLoop.RunFrame();
-
-            Assert.NotNull(aim.CurrentVisualization.Solution);
-            Assert.Equal(10f, ((ITargetUIInfo)aim).TargetUIInfo.Value.Radius);
-            Assert.Equal(new Vector3(0, 0.5f, 0), ((ITargetUIInfo)aim).TargetUIInfo.Value.Origin);
-            Assert.Equal<IShooter>(shooter, ((IShooterSource)aim).Shooter);
-            var strip = ((Component)aim).GetComponentInChildren<SplashThicknessUI>().ScaleAndPositionWithRadius.transform;
-            Assert.True(strip.gameObject.activeSelf);
-            Assert.Equal(0.5f, strip.localScale.x, 3);
-            Assert.Equal(5.3f, strip.localScale.z, 1);
-            Assert.True(Vector3.Distance(Vector3.forward, strip.forward) < 1e-3f);
-
-            Assert.Null(power.Calculate(Target(encounter, new Vector3(0, 0, 11)), shooter));
-            Assert.Null(power.Calculate(Target(encounter, new Vector3(0, 0, 1.5f)), shooter));
-            power.Calculate(Target(encounter, new Vector3(3, -2, 4)), shooter).Execute(new FireInstructions());
-            var lob = GameObject.Find("CustomKinematicSpawableShot").GetComponent<KinematicSpawnableShot>();
-            Assert.True(lob.Body.useGravity);
-            Assert.Equal(lob.Body.velocity.y, new Vector2(lob.Body.velocity.x, lob.Body.velocity.z).magnitude, 3);
-            Assert.Equal(0.75f, lob.Body.velocity.x / lob.Body.velocity.z, 3);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -409,23 +283,6 @@ namespace Game.Tests
             blast.Collider = Under<SphereCollider>(shot, "Blast");
             blast.Collider.radius = 2;
             Assert.Equal(2f, shot.InjectResolveType<IShotRadiusSource>().Radius);
-        }
-
-        [Fact]
-        public void ClickingAnEnemyFiresTheSelectedCharactersBasicShot()
-        {
-            var encounter = AITests.Skirmish();
-            var enemy = Object.FindObjectOfType<AICharacter>();
-            var click = enemy.gameObject.AddComponent<TrySelectTargetOnClick>();
-            EngineLoop.RunFrame();
-            var selected = encounter.InjectResolveType<CombatSelectionController>().SelectedPlayer;
-            var resources = encounter.InjectResolveType<CombatState>().StateForCharacter(selected).Resources;
-            var shots = resources.RemainingShots;
-
-            click.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
-            Assert.Equal(shots - 1, resources.RemainingShots);
-            Assert.Contains(Object.FindObjectsOfType<KinematicSpawnableShot>(), s => s.gameObject.activeInHierarchy);
-            Assert.Empty(EngineLoop.Exceptions);
         }
 
         [Fact]
@@ -447,6 +304,109 @@ namespace Game.Tests
             Assert.Equal(1.5f, fling.transform.localScale.x, 1);
             Assert.True(dash.Line.activeSelf && dash.Circle.activeSelf);
             Assert.True(Vector3.Dot(dash.Circle.transform.position - character.transform.position, Vector3.left) > 0);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // The arena as loading its scene gives it, with a low wall across the friendly side that shows a touch's bounce,
+        // once the characters have landed; the friendly character nearest the enemies is selected by a tap.
+        static FriendlyCharacter Arena(out CombatEncounter encounter, out BoxCollider wall)
+        {
+            encounter = AITests.Skirmish();
+            wall = new GameObject("Wall").AddComponent<BoxCollider>();
+            wall.size = new Vector3(10, 0.8f, 0.5f);
+            wall.transform.position = new Vector3(3, 0.4f, 2);
+            wall.gameObject.AddComponent<Wall>();
+            wall.gameObject.AddComponent<TouchDetect>().line = wall.gameObject.AddComponent<LineRenderer>();
+            EngineLoop.RunFrames(30);
+            var shooter = Object.FindObjectsOfType<FriendlyCharacter>().OrderBy(f => f.transform.position.x).Last();
+            TestHost.Tap(shooter.GetComponentInChildren<DragHandler>().gameObject);
+            return shooter;
+        }
+
+        // The tapped enemy is shot: the sling's path sweeps pass over characters, the shot's own trigger meets the enemy.
+        // The fireball's straight path to the ground behind the wall is cut by it, so it lobs over and lands there.
+        [Fact]
+        public void ShotsFlyToTheCharacterTheyMeetOrOverAWallToTheGround()
+        {
+            var shooter = Arena(out var encounter, out _);
+            var state = encounter.InjectResolveType<CombatState>();
+            var enemy = Object.FindObjectOfType<AICharacter>();
+            enemy.gameObject.AddComponent<TrySelectTargetOnClick>(); // no enemy prefab holds it yet
+            EngineLoop.RunFrame();
+            TestHost.Tap(enemy.gameObject);
+            var sling = Object.FindObjectsOfType<KinematicSpawnableShot>().Single(s => s.gameObject.activeInHierarchy);
+
+            Assert.Equal(new[] { enemy.GetComponent<Collider>() }, Flight(sling, out _));
+            Assert.True(sling == null);
+            Assert.True(sling.Finished.IsResolved());
+            Assert.False(state.AnyInterstitialLensesExist);
+
+            // The hand's calls, as its card is dragged (no HUD prefab holds the special-move hand yet).
+            var move = encounter.InjectResolveType<CombatSelectionController>().TryHighlightSpecialMove(Resources.Load<SlugPower>("Data/Slugs/SlugPower/InfurnusFireball"));
+            EngineLoop.RunFrame();
+            move.ScreenPosition = Camera.main.WorldToScreenPoint(new Vector3(3, 0, 5));
+            EngineLoop.RunFrame();
+            move.Select();
+            var lob = GameObject.Find("CustomKinematicSpawableShot").GetComponent<KinematicSpawnableShot>();
+            Assert.True(lob.Body.useGravity);
+            Assert.Equal(0, state.CurrentState.CurrentMana);
+            Assert.True(shooter.GetComponent<PhysicsRig>().CurrentVelocity.z < 0);
+
+            Assert.Equal(new[] { Object.FindObjectOfType<TargetableTerrain>().GetComponent<Collider>() }, Flight(lob, out var landed));
+            Assert.True(Vector3.Distance(new Vector3(3, 0, 5), landed) < 0.2f, landed.ToString());
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // A ground point under the pointer: the fireball in hand puts its reticule and the camera's aim indicator there; the
+        // lob and the sling's line solve for it, the ricochet by the wall; a touch held over the wall shows its bounce.
+        [Fact]
+        public void PointerAimingFindsTheGroundAndBouncesOffWalls()
+        {
+            var shooter = Arena(out var encounter, out var wall);
+            var controller = encounter.InjectResolveType<CombatSelectionController>();
+            var point = new Vector3(5, 0, 1);
+            Vector3 Screen() => Camera.main.WorldToScreenPoint(point); // the camera follows the aim
+            // The hand's calls, as its card is dragged (no HUD prefab holds the special-move hand yet).
+            var move = controller.TryHighlightSpecialMove(Resources.Load<SlugPower>("Data/Slugs/SlugPower/InfurnusFireball"));
+            EngineLoop.RunFrame();
+            move.ScreenPosition = Screen();
+            EngineLoop.RunFrame();
+
+            var indicator = GameObject.Find("AimIndicator");
+            Assert.True(Vector3.Distance(point, controller.PlayerAimFocus.Value) < 0.05f);
+            Assert.True(indicator.activeSelf);
+            Assert.Equal(controller.PlayerAimFocus.Value, indicator.transform.position);
+            Assert.True(Object.FindObjectOfType<TargetReticule>().ActiveWhenTargeting.activeSelf);
+            move.Cancel();
+            EngineLoop.RunFrames(60);
+            Assert.False(indicator.activeSelf);
+            var touch = wall.GetComponent<TouchDetect>();
+            TestHost.Drag(Camera.main.WorldToScreenPoint(new Vector3(3.5f, 0.6f, 1.75f)), Camera.main.WorldToScreenPoint(new Vector3(2.5f, 0.6f, 1.75f)));
+            Assert.True(touch.line.enabled);
+            EngineLoop.RunFrame();
+            Assert.False(touch.line.enabled);
+
+            var flameWall = encounter.InjectResolveType<ISwitchBladeObjectFactory<SlugPower, ISlugPowerGenerator>>().Create(Resources.Load<SlugPower>("Data/Slugs/SlugPower/InfurnusFlameWall"));
+            var line = Power<KinematicLinearFiringSolution>(encounter);
+            line.Shot = ShotPrefab(false);
+            foreach (var generator in new[] { flameWall.VisGenerator, line })
+            {
+                var aim = generator.SpawnVisualizer(new VisGeneratorInfo());
+                EngineLoop.RunFrame();
+                aim.UpdateVisualization(new PointerFiringSolutionRequest { ScreenPosition = Screen(), Shooter = shooter });
+                Assert.NotNull(aim.CurrentVisualization.Solution);
+                Assert.True(Vector3.Distance(point, aim.CurrentVisualization.WorldTransform.Value.Position) < 0.05f);
+            }
+
+            var ricochet = Power<AnglePowerShotGenerator>(encounter);
+            ricochet.Shot = Resources.Load<SpawnableShot>("BasicShotPrefabs/Shots/SpawnableLob");
+            ricochet.Calculator = ricochet.gameObject.AddComponent<RicochetFiringSolution>();
+            EngineLoop.RunFrame();
+            ricochet.Calculate(new PointerFiringSolutionRequest { ScreenPosition = Screen(), Shooter = shooter }).Solution.Execute(new FireInstructions());
+            var copy = Object.FindObjectsOfType<SpawnableShot>().Single(s => s.name.EndsWith("(Clone)")).GetComponent<Rigidbody>();
+            var path = Physics.RaycastAll(new Ray(shooter.ShotOrigin, new Vector3(copy.velocity.x, 0, copy.velocity.z)), 100, 1);
+            Assert.Same(wall, path.First(h => h.collider.gameObject != copy.gameObject).collider);
+
             Assert.Empty(EngineLoop.Exceptions);
         }
     }

@@ -14,6 +14,7 @@ namespace Game.Tests
         public static void Start(string sceneName = "Boot")
         {
             EngineLoop.Reset();
+            Input.Held = null;
             typeof(DALRARA.SwitchBlade.SwitchBladeBehaviourExtensions).GetField("serviceInstance", Static).SetValue(null, null);
             typeof(GameInitializer).GetField("HasInitialized", Static).SetValue(null, false);
             typeof(PersistentDataManager).GetField("instance", Static).SetValue(null, null);
@@ -48,6 +49,7 @@ namespace Game.Tests
         {
             var data = Pointer(target, screen ?? (Vector2)Camera.main.WorldToScreenPoint(target.transform.position));
             Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
+            Send<IInitializePotentialDragHandler>(target, h => h.OnInitializePotentialDrag(data));
             Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
             Send<IPointerClickHandler>(target, h => h.OnPointerClick(data));
         }
@@ -63,10 +65,12 @@ namespace Game.Tests
             Send<IBeginDragHandler>(target, h => h.OnBeginDrag(data));
             for (int i = 1; i <= steps; i++)
             {
+                Input.Held = data.position;
                 EngineLoop.RunFrame();
                 data.position = Vector2.Lerp(from, to, i / (float)steps);
                 Send<IDragHandler>(target, h => h.OnDrag(data));
             }
+            Input.Held = null;
             Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
             var end = Camera.main != null ? Under(to) : null;
             if (end != null) Send<IDropHandler>(end, h => h.OnDrop(data));
@@ -97,6 +101,7 @@ namespace Game.Tests
             ground.transform.SetParent(root.transform);
             ground.size = new Vector3(40f, 1f, 40f);
             ground.transform.position = new Vector3(0f, -0.5f, 0f);
+            ground.gameObject.AddComponent<TargetableTerrain>();
             for (int i = 0; i < 4; i++)
             {
                 var point = new GameObject("Spawn" + i).AddComponent<PlayerSpawnPoint>();

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: input (nothing is ever pressed).
+// Stand-in for the Unity engine: input (mouse button 0 is down while the host's part holds a touch; no keys).
 namespace UnityEngine
 {
 	public enum KeyCode { K = 107 }
@@ -6,9 +6,13 @@ namespace UnityEngine
 	public static class Input
 	{
 		public static bool multiTouchEnabled = true;
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
 
-		public static bool GetMouseButton(int button) { return false; }
+		// The host's part: the screen point held down by a touch, null when none is.
+		public static Vector3? Held;
+
+		public static Vector3 mousePosition { get { return Held ?? Vector3.zero; } }
+
+		public static bool GetMouseButton(int button) { return button == 0 && Held.HasValue; }
 		public static bool GetKeyDown(KeyCode key) { return false; }
 	}
 }

@@ -9,7 +9,7 @@ public partial class BRTargetableTerrainShotMapper
             mapped = default(BasicRecipeMappedShot);
             return false;
         }
-        var target = new BasicRecipeMappedShotTarget(hit.point, null, false, ShouldBlockTerrain, TerrainBlockingMask);
+        var target = new BasicRecipeMappedShotTarget(hit.point, hit.normal, false, ShouldBlockTerrain, TerrainBlockingMask);
         mapped = new BasicRecipeMappedShot(new BasicRecipeMappedShotLocation(new PointerWorldTransform(hit.point, hit.normal), target));
         return true;
     }
