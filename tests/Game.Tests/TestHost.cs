@@ -19,6 +19,7 @@ namespace Game.Tests
             Application.persistentDataPath = AppFolder;
             EngineLoop.Reset();
             if (!keepAppFolder && Directory.Exists(AppFolder)) Directory.Delete(AppFolder, true);
+            Input.Held = null;
             typeof(DALRARA.SwitchBlade.SwitchBladeBehaviourExtensions).GetField("serviceInstance", Static).SetValue(null, null);
             typeof(GameInitializer).GetField("HasInitialized", Static).SetValue(null, false);
             typeof(PersistentDataManager).GetField("instance", Static).SetValue(null, null);
@@ -65,11 +66,13 @@ namespace Game.Tests
             Send<IBeginDragHandler>(e.pointerDrag, h => h.OnBeginDrag(e));
             for (int i = 1; i <= moves; i++)
             {
+                Input.Held = e.position;
                 EngineLoop.RunFrame();
                 e.position = Vector2.Lerp(from, to, (float)i / moves);
                 if (i == moves) e.pointerCurrentRaycast = new RaycastResult { gameObject = dropOn, worldPosition = dropOn ? dropOn.transform.position : Vector3.zero };
                 Send<IDragHandler>(e.pointerDrag, h => h.OnDrag(e));
             }
+            Input.Held = null;
             Send<IPointerUpHandler>(touched, h => h.OnPointerUp(e));
             Send<IDropHandler>(dropOn, h => h.OnDrop(e));
             Send<IEndDragHandler>(e.pointerDrag, h => h.OnEndDrag(e));
@@ -123,6 +126,7 @@ namespace Game.Tests
             ground.transform.SetParent(root.transform);
             ground.size = new Vector3(40f, 1f, 40f);
             ground.transform.position = new Vector3(0f, -0.5f, 0f);
+            ground.gameObject.AddComponent<TargetableTerrain>();
             for (int i = 0; i < 4; i++)
             {
                 var point = new GameObject("Spawn" + i).AddComponent<PlayerSpawnPoint>();
