@@ -19,6 +19,7 @@ namespace Game.Tests
             Application.persistentDataPath = AppFolder;
             EngineLoop.Reset();
             if (!keepAppFolder && Directory.Exists(AppFolder)) Directory.Delete(AppFolder, true);
+            Input.Held = null;
             typeof(DALRARA.SwitchBlade.SwitchBladeBehaviourExtensions).GetField("serviceInstance", Static).SetValue(null, null);
             typeof(GameInitializer).GetField("HasInitialized", Static).SetValue(null, false);
             typeof(PersistentDataManager).GetField("instance", Static).SetValue(null, null);
@@ -69,8 +70,10 @@ namespace Game.Tests
                 var over = i == moves ? dropOn : Camera.main ? Under(e.position) : null; // once moved, the touch is over what lies under it
                 e.pointerCurrentRaycast = new RaycastResult { gameObject = over, worldPosition = over ? over.transform.position : Vector3.zero };
                 Send<IDragHandler>(e.pointerDrag, h => h.OnDrag(e));
+                Input.Held = e.position;
                 EngineLoop.RunFrame(); // the move's frame: the game sees the touch where it moved, at its end too before it lifts
             }
+            Input.Held = null;
             Send<IPointerUpHandler>(touched, h => h.OnPointerUp(e));
             Send<IDropHandler>(dropOn, h => h.OnDrop(e));
             Send<IEndDragHandler>(e.pointerDrag, h => h.OnEndDrag(e));
@@ -124,6 +127,7 @@ namespace Game.Tests
             ground.transform.SetParent(root.transform);
             ground.size = new Vector3(40f, 1f, 40f);
             ground.transform.position = new Vector3(0f, -0.5f, 0f);
+            ground.gameObject.AddComponent<TargetableTerrain>();
             for (int i = 0; i < 4; i++)
             {
                 var point = new GameObject("Spawn" + i).AddComponent<PlayerSpawnPoint>();

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: animation (Animator stores its parameters; with a controller it plays the controller's states in order,
-// each for its length, a state with a trigger entered only when that trigger is set, calling OnStateEnter and OnStateExit of the state
-// machine behaviours listed on each; nothing is drawn).
+// each for its length (a state with none stays), or goes to a state when the trigger that the state names is set, calling OnStateEnter
+// and OnStateExit of the state machine behaviours listed on each; nothing is drawn).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,8 +12,8 @@ namespace UnityEngine
 		public AnimatorControllerParameter[] parameters = new AnimatorControllerParameter[0];
 		internal State[] states = new State[0];
 
-		// A state of the controller's layer 0, as its asset lists it: name, length in seconds, the trigger that enters it from any state
-		// (none: it follows the one before it), and the behaviours' type names.
+		// A state of the controller's layer 0, as its asset lists it: name, length in seconds, the trigger that leads to it from any
+		// state, and the behaviours' type names.
 		internal class State
 		{
 			public string name;
@@ -66,7 +66,8 @@ namespace UnityEngine
 				if (!animator.destroyed && animator.isActiveAndEnabled && animator.runtimeAnimatorController != null) animator.Advance(deltaTime);
 		}
 
-		// The first step enters the first state; then each state passes to the next when its length has run; the last one stays.
+		// The first step enters the first state; then each state passes to the next when its length has run; the last one, and one
+		// without a length, stays; a set trigger that a state names leads to that state.
 		void Advance(float deltaTime)
 		{
 			var all = runtimeAnimatorController.states;
@@ -76,6 +77,12 @@ namespace UnityEngine
 				Enter(all[0], 0f);
 			}
 			else if (!entering) time += deltaTime;
+			var triggered = all.FirstOrDefault(s => s.trigger != null && Get<bool>(Hash(s.trigger)));
+			if (triggered != null)
+			{
+				values[Hash(triggered.trigger)] = false;
+				Enter(triggered, 0f);
+			}
 			while (!destroyed && isActiveAndEnabled)
 			{
 				if (entering)
@@ -88,7 +95,7 @@ namespace UnityEngine
 					continue;
 				}
 				int next = Array.IndexOf(all, current) + 1;
-				if (current == null || next == 0 || next >= all.Length || all[next].trigger != null || time < current.length) break;
+				if (current == null || next == 0 || next >= all.Length || current.length <= 0f || time < current.length) break;
 				Enter(all[next], time - current.length);
 			}
 			if (current != null) states[0] = Info(current);
@@ -124,15 +131,8 @@ namespace UnityEngine
 		public float GetFloat(string name) { return Get<float>(Hash(name)); }
 		public void SetInteger(int id, int value) { values[id] = value; }
 		public int GetInteger(string name) { return Get<int>(Hash(name)); }
-		public void SetTrigger(string name) { SetTrigger(Hash(name)); }
-
-		// A trigger that a state of the controller waits for enters that state (and is used up); any other is stored.
-		public void SetTrigger(int id)
-		{
-			var state = runtimeAnimatorController != null ? runtimeAnimatorController.states.FirstOrDefault(s => s.trigger != null && Hash(s.trigger) == id) : null;
-			if (state != null) Enter(state, 0f);
-			else values[id] = true;
-		}
+		public void SetTrigger(string name) { values[Hash(name)] = true; }
+		public void SetTrigger(int id) { values[id] = true; }
 		public void ResetTrigger(int id) { values[id] = false; }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
