@@ -11,7 +11,9 @@ namespace Game.Tests
     {
         // The combat scene as loading it gives: the ground and walls, two friendly spawn points (moved by `away`) and two enemy
         // ones, then the encounter root.
-        internal static CombatEncounter Skirmish(string name = "FirstSkirmish", Vector3 away = default, params Bounds[] walls)
+        internal static CombatEncounter Skirmish(string name = "FirstSkirmish", Vector3 away = default, params Bounds[] walls) => Skirmish(null, name, away, walls);
+
+        internal static CombatEncounter Skirmish(System.Action<GameObject> scene, string name = "FirstSkirmish", Vector3 away = default, params Bounds[] walls)
         {
             TestHost.Boot();
             var asset = Resources.Load<SlugThreeCombatEncounter>("Data/CombatEncounter/" + name);
@@ -26,6 +28,7 @@ namespace Game.Tests
                 wall.transform.position = bounds.center;
                 wall.size = bounds.size;
             }
+            scene?.Invoke(root);
             var encounter = root.AddComponent<CombatEncounter>();
             EngineLoop.RunFrames(3);
             EngineLoop.Exceptions.Clear();
@@ -35,7 +38,7 @@ namespace Game.Tests
         // The friendly turn ends: the AI's round begins.
         static AICharacter AIRound()
         {
-            Object.FindObjectOfType<EndTurn>().DoEndTurn();
+            TestHost.Tap(Object.FindObjectOfType<EndTurn>().gameObject);
             return Object.FindObjectOfType<AICharacter>();
         }
 

@@ -213,7 +213,8 @@ namespace Game.Tests
             Assert.Equal(1, touching);
             for (int round = 0; round < 2; round++)
             {
-                Object.FindObjectOfType<EndTurn>().DoEndTurn();
+                EngineLoop.RunFrame(); // the End Turn button shows the turn may end
+                TestHost.Tap(Object.FindObjectOfType<EndTurn>().gameObject);
                 EngineLoop.RunFrame();
                 for (int i = 0; i < 600 && !state.RoundInfo.IsFriendlyRound; i++)
                     EngineLoop.RunFrame(1f / 30f);

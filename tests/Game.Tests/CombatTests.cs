@@ -119,7 +119,7 @@ namespace Game.Tests
             Assert.Equal(1, state.FriendlyState.CurrentMana);
             ((MutableSlugPowerDeck)state.FriendlyState.Deck).ConsumeCard(0);
 
-            Object.FindObjectOfType<EndTurn>().DoEndTurn();
+            TestHost.Tap(Object.FindObjectOfType<EndTurn>().gameObject);
             EngineLoop.RunFrame();
             Assert.False(state.RoundInfo.IsFriendlyRound);
             for (int i = 0; i < 1000 && !state.RoundInfo.IsFriendlyRound; i++) EngineLoop.RunFrame(0.1f);
@@ -594,7 +594,7 @@ namespace Game.Tests
             Assert.Equal(" 0/1 ", Describe<DescribeMana>(hud));
             Assert.True(Active(hud, "EndTurn/Hint"));
 
-            Object.FindObjectOfType<EndTurn>().DoEndTurn();
+            TestHost.Tap(Object.FindObjectOfType<EndTurn>().gameObject);
             EngineLoop.RunFrames(2);
             Assert.False(state.RoundInfo.IsFriendlyRound);
             Assert.True(Active(enemy, "Hud/Turn"));

@@ -311,7 +311,15 @@ namespace Game.Tests
         // once the characters have landed; the friendly character nearest the enemies is selected by a tap.
         static FriendlyCharacter Arena(out CombatEncounter encounter, out BoxCollider wall)
         {
-            encounter = AITests.Skirmish();
+            encounter = AITests.Skirmish(root =>
+            {
+                // The scene's debug override deals a hand of fireballs.
+                var fireballs = ScriptableObject.CreateInstance<SlugPowerSetOverride>();
+                var fireball = Resources.Load<SlugPower>("Data/Slugs/SlugPower/InfurnusFireball");
+                typeof(SlugPowerSetOverride).GetField("Powers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .SetValue(fireballs, new List<SlugPower> { fireball, fireball, fireball });
+                root.AddComponent<CombatEncounterDebugOverride>().FriendlyDeckOverride = fireballs;
+            });
             wall = new GameObject("Wall").AddComponent<BoxCollider>();
             wall.size = new Vector3(10, 0.8f, 0.5f);
             wall.transform.position = new Vector3(3, 0.4f, 2);
@@ -323,6 +331,15 @@ namespace Game.Tests
             return shooter;
         }
 
+        static PlayerTurnUINode Card => Object.FindObjectOfType<IconQueue>().Nodes[0];
+
+        // The arena's ground that a card held at a screen point aims at, as the camera now sees it: the hand aims a little above the touch.
+        static Vector3 Ground(Vector2 touch)
+        {
+            var aim = touch + new Vector2(0f, Resources.Load<CombatConstants>("Constants/CombatConstants").TouchYOffsetInches * Screen.dpi);
+            return Physics.RaycastAll(Camera.main.ScreenPointToRay(aim), 100f, 1).First(h => h.collider.GetComponent<TargetableTerrain>()).point;
+        }
+
         // The tapped enemy is shot: the sling's path sweeps pass over characters, the shot's own trigger meets the enemy.
         // The fireball's straight path to the ground behind the wall is cut by it, so it lobs over and lands there.
         [Fact]
@@ -331,8 +348,6 @@ namespace Game.Tests
             var shooter = Arena(out var encounter, out _);
             var state = encounter.InjectResolveType<CombatState>();
             var enemy = Object.FindObjectOfType<AICharacter>();
-            enemy.gameObject.AddComponent<TrySelectTargetOnClick>(); // no enemy prefab holds it yet
-            EngineLoop.RunFrame();
             TestHost.Tap(enemy.gameObject);
             var sling = Object.FindObjectsOfType<KinematicSpawnableShot>().Single(s => s.gameObject.activeInHierarchy);
 
@@ -341,19 +356,17 @@ namespace Game.Tests
             Assert.True(sling.Finished.IsResolved());
             Assert.False(state.AnyInterstitialLensesExist);
 
-            // The hand's calls, as its card is dragged (no HUD prefab holds the special-move hand yet).
-            var move = encounter.InjectResolveType<CombatSelectionController>().TryHighlightSpecialMove(Resources.Load<SlugPower>("Data/Slugs/SlugPower/InfurnusFireball"));
-            EngineLoop.RunFrame();
-            move.ScreenPosition = Camera.main.WorldToScreenPoint(new Vector3(3, 0, 5));
-            EngineLoop.RunFrame();
-            move.Select();
+            var held = TestHost.Hold(Card.gameObject, Card.transform.position, Camera.main.WorldToScreenPoint(new Vector3(3, 0, 5)));
+            var aimed = Ground(held.position); // the camera follows the aim
+            TestHost.Lift(Card.gameObject, held);
             var lob = GameObject.Find("CustomKinematicSpawableShot").GetComponent<KinematicSpawnableShot>();
             Assert.True(lob.Body.useGravity);
             Assert.Equal(0, state.CurrentState.CurrentMana);
             Assert.True(shooter.GetComponent<PhysicsRig>().CurrentVelocity.z < 0);
 
             Assert.Equal(new[] { Object.FindObjectOfType<TargetableTerrain>().GetComponent<Collider>() }, Flight(lob, out var landed));
-            Assert.True(Vector3.Distance(new Vector3(3, 0, 5), landed) < 0.2f, landed.ToString());
+            Assert.True(aimed.z > 2.5f);
+            Assert.True(Vector3.Distance(aimed, landed) < 0.2f, landed.ToString());
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -366,19 +379,17 @@ namespace Game.Tests
             var controller = encounter.InjectResolveType<CombatSelectionController>();
             var point = new Vector3(5, 0, 1);
             Vector3 Screen() => Camera.main.WorldToScreenPoint(point); // the camera follows the aim
-            // The hand's calls, as its card is dragged (no HUD prefab holds the special-move hand yet).
-            var move = controller.TryHighlightSpecialMove(Resources.Load<SlugPower>("Data/Slugs/SlugPower/InfurnusFireball"));
-            EngineLoop.RunFrame();
-            move.ScreenPosition = Screen();
-            EngineLoop.RunFrame();
+            var card = Card.gameObject;
+            var held = TestHost.Hold(card, card.transform.position, Screen());
+            EngineLoop.RunFrames(60); // the camera follows the aim and settles
 
             var indicator = GameObject.Find("AimIndicator");
-            Assert.True(Vector3.Distance(point, controller.PlayerAimFocus.Value) < 0.05f);
+            Assert.True(Vector3.Distance(Ground(held.position), controller.PlayerAimFocus.Value) < 0.05f);
             Assert.True(indicator.activeSelf);
-            Assert.Equal(controller.PlayerAimFocus.Value, indicator.transform.position);
+            Assert.True(Vector3.Distance(controller.PlayerAimFocus.Value, indicator.transform.position) < 0.05f);
             Assert.True(Object.FindObjectOfType<TargetReticule>().ActiveWhenTargeting.activeSelf);
-            move.Cancel();
-            EngineLoop.RunFrames(60);
+            TestHost.Lift(card, held); // the fireball goes
+            EngineLoop.RunFrames(120);
             Assert.False(indicator.activeSelf);
             var touch = wall.GetComponent<TouchDetect>();
             TestHost.Drag(Camera.main.WorldToScreenPoint(new Vector3(3.5f, 0.6f, 1.75f)), Camera.main.WorldToScreenPoint(new Vector3(2.5f, 0.6f, 1.75f)));

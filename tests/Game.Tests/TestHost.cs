@@ -57,7 +57,10 @@ namespace Game.Tests
         }
 
         // A touch that moves from one screen point to another over some frames; a drop goes to the object under its end, if one is given.
-        public static void Drag(GameObject touched, Vector2 from, Vector2 to, GameObject dropOn = null, int moves = 5)
+        public static void Drag(GameObject touched, Vector2 from, Vector2 to, GameObject dropOn = null, int moves = 5) => Lift(touched, Hold(touched, from, to, dropOn, moves), dropOn);
+
+        // The same touch, moved and still held down; Lift ends it.
+        public static PointerEventData Hold(GameObject touched, Vector2 from, Vector2 to, GameObject dropOn = null, int moves = 5)
         {
             var e = Touch(touched, from);
             e.pointerDrag = Up<IDragHandler>(touched)?.gameObject;
@@ -73,6 +76,11 @@ namespace Game.Tests
                 Input.Held = e.position;
                 EngineLoop.RunFrame(); // the move's frame: the game sees the touch where it moved, at its end too before it lifts
             }
+            return e;
+        }
+
+        public static void Lift(GameObject touched, PointerEventData e, GameObject dropOn = null)
+        {
             Input.Held = null;
             Send<IPointerUpHandler>(touched, h => h.OnPointerUp(e));
             Send<IDropHandler>(dropOn, h => h.OnDrop(e));
