@@ -1,3 +1,4 @@
+using DALRARA.SwitchBlade;
 using System.Collections.Generic;
 using System.Linq;
 using Pathfinding;
@@ -106,6 +107,19 @@ namespace Game.Tests
             Assert.Equal(0, ai.ResourceState.RemainingMoves);
             Assert.True(Nearest(ai.transform.position) > 11.5f); // its slide, stepped, ends a little short of the projected one
             Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // A bandit whose death has begun, still sliding from the blow, takes no turn.
+        [Fact]
+        public void ADyingAIDoesNotAct()
+        {
+            Skirmish();
+            var ai = Object.FindObjectOfType<AICharacter>();
+            var hp = ai.InjectResolveType<IPhysicalHPModule>();
+            hp.DoDamage(ai.InjectResolveType<HPModule>().RemainingHits, new Vector3(0f, 0f, 8f));
+            AIRound();
+            EngineLoop.RunFrames(30);
+            Assert.Equal(ai.ResourceState.MaxShots, ai.ResourceState.RemainingShots);
         }
     }
 }

@@ -59,7 +59,7 @@ public class AICharacter : SwitchBladeInitializableBehaviour, IGameRoundParticip
 		}
 	}
 
-	// An AI character acts in the rounds of its own team: it plans and carries out actions until its moves and shots are spent.
+	// An AI character acts in the rounds of its own team: it plans and carries out actions until its moves and shots are spent, or its death begins.
 	public void BeginRound(RoundLens lens, RoundInfo info) {
 		if (info.IsFriendlyRound != Info.IsFriendly) {
 			lens.Finish();
@@ -78,7 +78,7 @@ public class AICharacter : SwitchBladeInitializableBehaviour, IGameRoundParticip
 		}
 		var nav = navRequest.Result;
 
-		while (this && IsDestroyed.IsPending()) {
+		while (this && IsDestroyed.IsPending() && Rig.BegunDeathPromise.IsPending()) {
 			var planRequest = Module.ComputePlan(nav, EnemyClassInfo.BasicShotInfoForRound(info), EnemyClassInfo.EvasiveShotInfoForRound(info));
 			while (planRequest.IsPending()) {
 				yield return null;
