@@ -420,5 +420,18 @@ namespace Game.Tests
 
             Assert.Empty(EngineLoop.Exceptions);
         }
+
+        // A power aimed at a set target maps to the targetable ground under it.
+        [Fact]
+        public void TheTerrainMapperFindsTheGroundUnderASetTarget()
+        {
+            AITests.Skirmish();
+            var enemy = Object.FindObjectOfType<AICharacter>();
+            var mapper = new GameObject("Mapper").AddComponent<BRTargetableTerrainShotMapper>();
+            var mapped = mapper.TryMapShotTarget(enemy.InjectResolveType<IShotTarget>(), null);
+            var under = enemy.transform.position;
+            under.y = 0f;
+            Assert.True(Vector3.Distance(under, mapped.MappedLocation.Value.CrosshairLocation.Value.Position) < 0.01f);
+        }
     }
 }
