@@ -117,7 +117,7 @@ namespace Game.Tests
         }
 
         // The object a touch at a screen point lands on: the nearest collider under it, as the camera's physics raycaster finds it.
-        public static GameObject Under(Vector2 screen)
+        static GameObject Under(Vector2 screen)
         {
             var hits = Physics.RaycastAll(Camera.main.ScreenPointToRay(screen), float.MaxValue, -1);
             return hits.Length > 0 ? hits[0].collider.gameObject : null;

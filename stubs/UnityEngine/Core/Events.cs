@@ -11,14 +11,12 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-    // A call wired in data: a public method of the target, with its argument if it takes one (else the event's own argument).
+    // A call wired in data: a public method of the target, given the event's own arguments.
     [Serializable]
     internal class PersistentCall
     {
         public Object target;
         public string method;
-        public object argument;
-        public bool hasArgument;
     }
 
     [Serializable]
@@ -35,10 +33,9 @@ namespace UnityEngine.Events
             foreach (var call in calls.ToArray())
             {
                 if (Object.IsNull(call.target)) continue;
-                var args = call.hasArgument ? new[] { call.argument } : eventArgs;
                 var method = call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
-                    .First(m => m.Name == call.method && m.GetParameters().Length == args.Length);
-                try { method.Invoke(call.target, args); }
+                    .First(m => m.Name == call.method && m.GetParameters().Length == eventArgs.Length);
+                try { method.Invoke(call.target, eventArgs); }
                 catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
             }
         }

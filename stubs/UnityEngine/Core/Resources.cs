@@ -252,16 +252,13 @@ namespace UnityEngine
                 return value;
             }
 
-            // A persistent call of a UnityEvent: {"target": "./Path", "type": "ComponentType", "method": "PublicMethod", "argument": value}.
+            // A persistent call of a UnityEvent: {"target": "./Path", "type": "ComponentType", "method": "PublicMethod"}.
             PersistentCall Call(JsonElement c)
             {
                 var type = FindType(c.GetProperty("type").GetString());
-                var call = new PersistentCall { method = c.GetProperty("method").GetString() };
-                call.target = Reference(c.GetProperty("target").GetString(), type)
+                var target = Reference(c.GetProperty("target").GetString(), type)
                     ?? throw new InvalidDataException("Resources '" + path + "': no " + type.Name + " at '" + c.GetProperty("target").GetString() + "'");
-                if (call.hasArgument = c.TryGetProperty("argument", out var argument))
-                    call.argument = Read(argument, type.GetMethods().First(m => m.Name == call.method && m.GetParameters().Length == 1).GetParameters()[0].ParameterType);
-                return call;
+                return new PersistentCall { target = target, method = c.GetProperty("method").GetString() };
             }
 
             Object Reference(string s, Type t)

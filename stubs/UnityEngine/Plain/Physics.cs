@@ -144,7 +144,7 @@ namespace UnityEngine
 		static readonly HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
 		static Dictionary<(Collider, Collider), Contact> touching = new Dictionary<(Collider, Collider), Contact>();
 
-		struct Contact { public bool trigger; public Vector3 normal, point; }
+		struct Contact { public bool trigger; public Vector3 normal, point; public float separation; }
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -5) { return SphereCast(ray, 0f, out hitInfo, maxDistance, layerMask); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -5) { return SphereCast(new Ray(origin, direction), 0f, out hitInfo, maxDistance, layerMask); }
@@ -204,22 +204,22 @@ namespace UnityEngine
 		{
 			contact = new Contact { trigger = a.isTrigger || b.isTrigger };
 			if (a == b || bodyA != null && b.attachedRigidbody == bodyA || ignored.Contains((a, b)) || !LayersCollide(a, b)) return false;
-			float separation = a.Shape().Separation(b.Shape(), out contact.normal, out contact.point);
-			return contact.trigger ? separation < 0f : separation <= a.contactOffset;
+			contact.separation = a.Shape().Separation(b.Shape(), out contact.normal, out contact.point);
+			return contact.trigger ? contact.separation < 0f : contact.separation <= a.contactOffset;
 		}
 
 		// One fixed step: bodies gain gravity, move by their velocity and stop against the solid colliders they meet;
 		// then the contacts begun, kept and ended send their messages to both sides.
 		internal static void Step(float deltaTime)
 		{
-			Physics.all.RemoveAll(c => c.destroyed);
-			var all = Colliders(-1);
+			all.RemoveAll(c => c.destroyed);
+			var live = Colliders(-1);
 			var bodies = EngineLoop.objects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Rigidbody>()).Where(r => r != null).ToArray();
 			var now = new Dictionary<(Collider, Collider), Contact>();
-			foreach (var body in bodies.Where(r => !r.isKinematic)) Move(body, all, deltaTime, now);
+			foreach (var body in bodies.Where(r => !r.isKinematic)) Move(body, live, deltaTime, now);
 			foreach (var body in bodies)
-				foreach (var a in all.Where(c => c.attachedRigidbody == body))
-					foreach (var b in all)
+				foreach (var a in live.Where(c => c.attachedRigidbody == body))
+					foreach (var b in live)
 					{
 						Contact contact;
 						if (!now.ContainsKey(Key(a, b)) && Touches(a, b, body, out contact) && (contact.trigger || Solid(body, b))) Record(now, a, b, contact);
@@ -243,12 +243,12 @@ namespace UnityEngine
 			return !body.isKinematic || otherBody != null && !otherBody.isKinematic;
 		}
 
-		static void Move(Rigidbody body, Collider[] all, float deltaTime, Dictionary<(Collider, Collider), Contact> now)
+		static void Move(Rigidbody body, Collider[] live, float deltaTime, Dictionary<(Collider, Collider), Contact> now)
 		{
 			if (body.useGravity) body.velocity += gravity * deltaTime;
 			bool freezeY = (body.constraints & RigidbodyConstraints.FreezePositionY) != 0;
 			if (freezeY) body.velocity.y = 0f;
-			var own = all.Where(c => c.attachedRigidbody == body).ToArray();
+			var own = live.Where(c => c.attachedRigidbody == body).ToArray();
 			float size = own.Select(c => c.bounds.extents).Select(e => Mathf.Min(e.x, Mathf.Min(e.y, e.z))).DefaultIfEmpty(0.5f).Min();
 			var step = body.velocity * deltaTime;
 			int count = Mathf.Clamp(Mathf.CeilToInt(step.magnitude / Mathf.Max(0.5f * size, 0.01f)), 1, 32);
@@ -257,16 +257,15 @@ namespace UnityEngine
 			{
 				body.position += body.velocity * (deltaTime / count);
 				foreach (var a in own)
-					foreach (var b in all)
+					foreach (var b in live)
 					{
 						Contact contact;
 						if (!Touches(a, b, body, out contact)) continue;
 						if (!contact.trigger)
 						{
-							Vector3 normal, point;
-							float depth = -a.Shape().Separation(b.Shape(), out normal, out point);
+							var normal = contact.normal;
 							if (freezeY) normal.y = 0f;
-							if (depth > 0f) body.position += normal * depth;
+							if (contact.separation < 0f) body.position -= normal * contact.separation;
 							float into = Vector3.Dot(body.velocity, normal);
 							if (into < 0f) body.velocity -= normal * into;
 							resting = true;
