@@ -12,10 +12,10 @@ namespace Game.Tests
     public class FightTests
     {
         static WGStoryManager Stories => TestHost.Resolve<WGStoryManager>();
-        static CombatState State => Object.FindObjectOfType<CombatEncounter>().InjectResolveType<CombatState>();
+        internal static CombatState State => Object.FindObjectOfType<CombatEncounter>().InjectResolveType<CombatState>();
         static CombatResolution Hud => Object.FindObjectOfType<CombatResolution>();
-        static AICharacter Bandit => Object.FindObjectOfType<AICharacter>();
-        static FriendlyCharacter[] Friends => Object.FindObjectsOfType<FriendlyCharacter>();
+        internal static AICharacter Bandit => Object.FindObjectOfType<AICharacter>();
+        internal static FriendlyCharacter[] Friends => Object.FindObjectsOfType<FriendlyCharacter>();
 
         static BoxCollider Box(Transform root, Vector3 center, Vector3 size)
         {
@@ -27,8 +27,7 @@ namespace Game.Tests
         }
 
         // On the map, the player walks to the fight's node and taps its button, then the bandit's line; the arena loads, and the host
-        // creates its root objects as loading it gives them: a targetable ground walled in from x=-3 to `far`, two friendly spawn points
-        // at x=0 and the enemy's at `enemyX`.
+        // creates its root objects as loading it gives them.
         static void Ambush(float enemyX, float far)
         {
             WorldMapTests.OpenMap(WorldMapTests.StoryWaypoints);
@@ -36,6 +35,13 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             WorldMapTests.TapDialog();
             ScreenTests.RunUntilLoaded("Arena");
+            Arena(enemyX, far);
+        }
+
+        // An arena's root objects: a targetable ground walled in from x=-3 to `far`, two friendly spawn points at x=0 and the enemy's
+        // at `enemyX`; a scene may hold more (`scene`, given the encounter before its first frame).
+        internal static void Arena(float enemyX, float far, System.Action<CombatEncounter> scene = null)
+        {
             var root = new GameObject("CombatEncounter").transform;
             Box(root, new Vector3(0f, -0.5f, 0f), new Vector3(60f, 1f, 60f)).gameObject.AddComponent<TargetableTerrain>();
             foreach (var x in new[] { -3f, far }) Box(root, new Vector3(x, 1f, 0f), new Vector3(1f, 2f, 13f));
@@ -47,12 +53,13 @@ namespace Game.Tests
                 point.IsFriendlySpawnPoint = x == 0f;
                 point.transform.position = new Vector3(x, 0f, z);
             }
-            root.gameObject.AddComponent<CombatEncounter>();
+            var encounter = root.gameObject.AddComponent<CombatEncounter>();
+            scene?.Invoke(encounter);
             EngineLoop.RunFrames(30);
         }
 
-        static Vector2 Screen(Component c, Vector3 offset = default) => Camera.main.WorldToScreenPoint(c.transform.position + offset);
-        static int Hp(Component c) => c ? (int)c.InjectResolveType<HPModule>().RemainingHits : 0;
+        internal static Vector2 Screen(Component c, Vector3 offset = default) => Camera.main.WorldToScreenPoint(c.transform.position + offset);
+        internal static int Hp(Component c) => c ? (int)c.InjectResolveType<HPModule>().RemainingHits : 0;
 
         // What the HUD shows at a path under a character or the HUD: a label's text, or whether an object is shown.
         static string Shown(Component c, string path) => Find(c, path).GetComponent<Text>().text;
@@ -60,7 +67,7 @@ namespace Game.Tests
         static Transform Find(Component c, string path) => path.Split('/').Aggregate(c.transform, (t, n) => t.Cast<Transform>().First(x => x.name == n));
 
         // Frames until what was set going (a slide, a shot, the AI's round) is over and the player may act again, or the fight is over.
-        static void Settle()
+        internal static void Settle()
         {
             for (int i = 0; i < 1200 && (State.AnyInterstitialLensesExist || !State.RoundInfo.IsFriendlyRound) && !Resolved; i++) EngineLoop.RunFrame();
             EngineLoop.RunFrame();
@@ -68,7 +75,7 @@ namespace Game.Tests
 
         static bool Resolved => Hud.VictoryScreen.activeSelf || Hud.DefeatScreen.activeSelf;
 
-        static void EndTurn()
+        internal static void EndTurn()
         {
             TestHost.Tap(Object.FindObjectOfType<EndTurn>().gameObject);
             for (int i = 0; i < 60 && State.RoundInfo.IsFriendlyRound; i++) EngineLoop.RunFrame();
@@ -77,7 +84,7 @@ namespace Game.Tests
         }
 
         // The selected character is pulled back from the bandit by a drag on it: it slides into the bandit and kicks it away.
-        static void FlingIntoBandit(FriendlyCharacter hero)
+        internal static void FlingIntoBandit(FriendlyCharacter hero)
         {
             var toBandit = (Bandit.transform.position - hero.transform.position).normalized;
             TestHost.Drag(Screen(hero), Screen(hero, -3f * toBandit));
@@ -90,6 +97,27 @@ namespace Game.Tests
             var card = Object.FindObjectOfType<IconQueue>().Nodes.First(n => new[] { "Ice Shard", "Fireball" }.Contains(n.transform.GetChild(0).name));
             TestHost.Drag(card.gameObject, card.transform.position, Screen(hero, new Vector3(0f, 0f, hero.transform.position.z > 0f ? -3f : 3f)));
             Settle();
+        }
+
+        // Each friendly character with a shot left shoots the bandit; it shoots back in its turn; until it dies.
+        internal static void ShootUntilDefeated(AICharacter bandit, System.Action onShot = null)
+        {
+            while (true)
+            {
+                foreach (var friend in Friends.Where(f => Hp(f) > 0 && Shown(f, "Hud/Shots") != "0" && Hp(bandit) > 0))
+                {
+                    var hp = Hp(bandit);
+                    TestHost.Tap(friend.InteractionCollider.gameObject);
+                    TestHost.Tap(bandit.gameObject);
+                    Settle();
+                    Assert.Equal(hp - 1, Hp(bandit));
+                    onShot?.Invoke();
+                }
+                if (Hp(bandit) == 0) break;
+                var friendsHp = Friends.Sum(Hp);
+                EndTurn();
+                Assert.True(Friends.Sum(Hp) < friendsHp);
+            }
         }
 
         [Fact]
@@ -114,22 +142,7 @@ namespace Game.Tests
             Assert.Equal(0, State.FriendlyState.CurrentMana);
             Assert.Equal(2, Object.FindObjectOfType<IconQueue>().Nodes.Count);
 
-            // Each friendly character with a shot left shoots the bandit; it shoots back in its turn; until it dies.
-            while (true)
-            {
-                foreach (var friend in Friends.Where(f => Hp(f) > 0 && Shown(f, "Hud/Shots") != "0" && Hp(bandit) > 0))
-                {
-                    var hp = Hp(bandit);
-                    TestHost.Tap(friend.InteractionCollider.gameObject);
-                    TestHost.Tap(bandit.gameObject);
-                    Settle();
-                    Assert.Equal(hp - 1, Hp(bandit));
-                }
-                if (Hp(bandit) == 0) break;
-                var friendsHp = Friends.Sum(Hp);
-                EndTurn();
-                Assert.True(Friends.Sum(Hp) < friendsHp);
-            }
+            ShootUntilDefeated(bandit);
             for (int i = 0; i < 600 && !Resolved; i++) EngineLoop.RunFrame();
             Assert.True(Hud.VictoryScreen.activeSelf);
             Assert.Equal("+ 50", Object.FindObjectOfType<PopulateLootReport>().CoinText.text);

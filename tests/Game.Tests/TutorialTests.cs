@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using System.Linq;
+using DALRARA.SwitchBlade;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -7,75 +10,145 @@ namespace Game.Tests
     [Collection("Engine")]
     public class TutorialTests
     {
-        static T Mission<T>(GameObject manager) where T : TutorialMission
+        static T Mission<T>(GameObject manager) where T : TutorialMission => Scene<T>(typeof(T).Name, manager.transform);
+
+        static T Scene<T>(string name, Transform parent, bool active = true) where T : Component
         {
-            var go = new GameObject(typeof(T).Name);
-            go.transform.SetParent(manager.transform);
+            var go = new GameObject(name);
+            go.transform.SetParent(parent);
+            go.SetActive(active);
             return go.AddComponent<T>();
         }
 
-        [Fact]
-        public void TutorialManagerRunsMissionsInOrderOnTrackerEvents()
+        // The tutorial's arena as its scene holds it: the arena's ground and spawn points, and the tutorial encounter whose tutorialHud
+        // holds the HUD's prefab instance, the mission tracker, the battle UI and the TutorialManager; `missions` gives the manager its
+        // missions and the areas and buttons they name. A `deck` is the tutorial's own deck.
+        static TutorialManager Tutorial(System.Action<GameObject, TutorialMissionTracker> missions, params string[] deck)
         {
             TestHost.Boot();
-            new GameObject("Tracker").AddComponent<TutorialMissionTracker>();
-            var battleUI = new GameObject("BattleUI").AddComponent<TutorialBattleUI>();
-            var root = new GameObject("Tutorial");
-            var manager = root.AddComponent<TutorialManager>();
-            var button = Mission<ButtonTutorialMission>(root);
-            button.button = new GameObject("Button");
-            button.button.SetActive(false);
-            button.disableButtonAfter = true;
-            Mission<DelayTutorialMission>(root).countDownTimeInSec = 0.5f;
-            var area = Mission<MoveToAreaTutorialMission>(root);
-            area.destAreas.Add(new GameObject("Area").AddComponent<BoxCollider>());
-            var areaLook = area.destAreas[0].gameObject.AddComponent<MeshRenderer>();
-            area.hasMeshRenderer = area.isFlashing = true;
-            area.flashStartColor = area.flashEndColor = Color.red;
-            area.flashLength = 1f;
-            var dialog = Mission<DialogTriggerTutorialMission>(root);
-            dialog.shade = new GameObject("Shade");
-            dialog.dialogTracker = new GameObject("Dialog").AddComponent<TutorialDialogTracker>();
-            dialog.dialogTracker.gameObject.SetActive(false);
-            var enemies = Mission<RemoveEnemyTutorialMission>(root);
-            enemies.enemyTrackColliders.Add(new GameObject("E1").AddComponent<BoxCollider>());
-            enemies.enemyTrackColliders.Add(new GameObject("E2").AddComponent<BoxCollider>());
-            var skills = Mission<SkillButtonEnablerTutorialMission>(root);
-            skills.disableSkillCardList.Add("Fireball");
+            TestHost.Resolve<PendingCombatEncounter>().SetPendingEncounter(Resources.Load<SlugThreeCombatEncounter>("Data/CombatEncounter/FirstSkirmish").GenerateRandomizedCombatEncounter());
+            TutorialManager manager = null;
+            FightTests.Arena(6f, 10f, encounter =>
+            {
+                var hud = Scene<TutorialBattleUI>("TutorialHud", encounter.transform, false).gameObject;
+                Object.Instantiate(Resources.Load<GameObject>("ProgrammerPrefabs/HUD"), hud.transform);
+                manager = Scene<TutorialManager>("Tutorial", hud.transform);
+                missions(manager.gameObject, hud.AddComponent<TutorialMissionTracker>());
+                typeof(CombatEncounter).GetField("IsTutorialEncounter", Private).SetValue(encounter, true);
+                encounter.tutorialHud = hud;
+                if (deck.Length == 0) return;
+                var powers = ScriptableObject.CreateInstance<SlugPowerSetOverride>();
+                typeof(SlugPowerSetOverride).GetField("Powers", Private).SetValue(powers, deck.Select(n => Resources.Load<SlugPower>("Data/Slugs/SlugPower/" + n)).ToList());
+                encounter.gameObject.AddComponent<CombatEncounterDebugOverride>().FriendlyDeckOverride = powers;
+            });
+            return manager;
+        }
 
-            EngineLoop.RunFrames(2);
+        const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+
+        static FriendlyCharacter Selected => FightTests.State.InjectResolveType<CombatSelectionController>().SelectedPlayer;
+
+        // A tap on the mission's button, a wait, a slinger flung into the destination area, the dialog tapped to its end, the bandit
+        // shot until it is gone: each step ends its own mission, in turn, and the tutorial is over.
+        [Fact]
+        public void ATutorialFightsMissionsEndOnThePlayersOwnSteps()
+        {
+            GameObject button = null;
+            Collider area = null, marker = null;
+            DialogTriggerTutorialMission dialog = null;
+            var manager = Tutorial((tutorial, tracker) =>
+            {
+                var tap = Mission<ButtonTutorialMission>(tutorial);
+                var click = Scene<Button>("Go", tracker.transform, false);
+                button = tap.button = click.gameObject;
+                click.onClick.AddListener(() => tracker.FinishButton(button)); // the click's wiring, naming the button
+                tap.disableButtonAfter = true;
+                Mission<DelayTutorialMission>(tutorial).countDownTimeInSec = 0.5f;
+                var move = Mission<MoveToAreaTutorialMission>(tutorial);
+                var arena = tracker.transform.parent;
+                area = Scene<BoxCollider>("Destination", arena, false);
+                ((BoxCollider)area).size = new Vector3(1.5f, 1f, 12f);
+                area.transform.position = new Vector3(3f, 0.5f, 0f);
+                area.isTrigger = true;
+                area.gameObject.AddComponent<ListenForCollisionWithPlayerTutorial>();
+                area.gameObject.AddComponent<OnActionDispatchEvent>().ToDispatch.AddListener(tracker.FinishCollision);
+                area.gameObject.AddComponent<MeshRenderer>();
+                move.destAreas.Add(area);
+                move.hasMeshRenderer = move.isRendered = move.isFlashing = true;
+                move.flashStartColor = move.flashEndColor = Color.red;
+                move.flashLength = 1f;
+                dialog = Mission<DialogTriggerTutorialMission>(tutorial);
+                dialog.shade = Scene<Image>("Shade", tracker.transform, false).gameObject;
+                dialog.dialogTracker = Scene<TutorialDialogTracker>("Dialog", tracker.transform, false);
+                dialog.dialogTracker.gameObject.AddComponent<DialogActivator>();
+                foreach (var line in new[] { "tutorial_aim", "tutorial_shoot" })
+                {
+                    var entry = dialog.dialogTracker.gameObject.AddComponent<DialogFactory>();
+                    entry.Character = Resources.Load<SpineCharacter>("Data/SpineCharacters/Eli");
+                    entry.LocalizedStringId = line;
+                }
+                marker = Scene<SphereCollider>("BanditMarker", arena, false);
+                marker.transform.position = new Vector3(-2f, 3f, -5f);
+                Mission<RemoveEnemyTutorialMission>(tutorial).enemyTrackColliders.Add(marker);
+            });
+            var bandit = FightTests.Bandit;
+            var hero = Selected;
             Assert.Equal(0, manager.MissionIndex);
-            Assert.True(button.button.activeSelf);
-            TutorialMissionTracker.CollisionFinished();
-            Assert.Equal(TutorialMission.MissionState.NOT_START, area.state);
-
-            TutorialMissionTracker.ButtonFinished(button.button);
-            Assert.False(button.button.activeSelf);
-            EngineLoop.RunFrames(10);
+            TestHost.Tap(button);
+            EngineLoop.RunFrame();
             Assert.Equal(1, manager.MissionIndex);
-            EngineLoop.RunFrames(30);
+            Assert.False(button.activeSelf || area.gameObject.activeSelf);
+            EngineLoop.RunFrames(20);
+            Assert.Equal(1, manager.MissionIndex);
+            EngineLoop.RunFrames(20);
             Assert.Equal(2, manager.MissionIndex);
-            Assert.False(areaLook.enabled);
-            Assert.Equal(Color.red, areaLook.material.GetColor("_Color"));
+            Assert.True(area.gameObject.activeSelf && area.GetComponent<MeshRenderer>().enabled);
+            Assert.Equal(Color.red, area.GetComponent<MeshRenderer>().material.GetColor("_Color"));
 
-            TutorialMissionTracker.CollisionFinished();
-            Assert.False(area.destAreas[0].gameObject.activeSelf);
+            FightTests.FlingIntoBandit(hero);
+            Assert.Equal(3, manager.MissionIndex);
+            Assert.False(area.gameObject.activeSelf);
+            Assert.True(dialog.shade.activeSelf);
+            WorldMapTests.TapDialog();
             EngineLoop.RunFrame();
-            Assert.True(dialog.shade.activeSelf && dialog.dialogTracker.gameObject.activeSelf);
-            TutorialMissionTracker.DialogFinished();
-            Assert.False(dialog.shade.activeSelf);
-            EngineLoop.RunFrame();
-
-            TutorialMissionTracker.EnemyRemoved();
+            Assert.Equal(3, manager.MissionIndex); // the dialog's first line
+            WorldMapTests.TapDialog();
             EngineLoop.RunFrame();
             Assert.Equal(4, manager.MissionIndex);
-            TutorialMissionTracker.EnemyRemoved();
-            EngineLoop.RunFrames(3);
+            Assert.False(dialog.shade.activeSelf);
+            Assert.True(marker.gameObject.activeSelf);
+
+            FightTests.ShootUntilDefeated(bandit, () => Assert.True(FightTests.Hp(bandit) == 0 || manager.CurrentMission.state == TutorialMission.MissionState.IN_PROGRESS));
+            for (int i = 0; i < 600 && !manager.IsTutorialOver; i++) EngineLoop.RunFrame();
             Assert.True(manager.IsTutorialOver);
-            Assert.Equal(new List<string> { "Fireball" }, battleUI.disableSkillCards);
+            Assert.False(marker.gameObject.activeSelf);
             Assert.Empty(EngineLoop.Exceptions);
         }
-    
+
+        // A card of the hand, dragged from the HUD onto the ground 3 m from the character towards the bandit.
+        static void Play(FriendlyCharacter hero, string card)
+        {
+            var node = Object.FindObjectOfType<IconQueue>().Nodes.First(n => n.transform.GetChild(0).name == card);
+            TestHost.Drag(node.gameObject, node.transform.position, FightTests.Screen(hero, new Vector3(3f, 0f, 0f)));
+            FightTests.Settle();
+        }
+
+        // The tutorial's deck in hand, Fireball disabled by its mission: a drag of it from the HUD plays nothing, one of Ice Shard does.
+        [Fact]
+        public void TheCardASkillMissionDisablesCannotBePlayedFromTheTutorialHud()
+        {
+            Tutorial((tutorial, tracker) => Mission<SkillButtonEnablerTutorialMission>(tutorial).disableSkillCardList.Add("Fireball"), "InfurnusFireball", "FrostcrawlerIceShard");
+            var state = FightTests.State;
+            var hero = Selected;
+            Play(hero, "Fireball");
+            Assert.Equal(1, state.FriendlyState.CurrentMana);
+            Assert.Equal(2, state.FriendlyState.Deck.CardsInHand.Count);
+            Play(hero, "Ice Shard");
+            Assert.Equal(0, state.FriendlyState.CurrentMana);
+            Assert.Equal("Fireball", state.FriendlyState.Deck.CardsInHand.Single().Name);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
         [Fact]
         public void FingerTapAndPointingAnimsPlayOverTime()
         {

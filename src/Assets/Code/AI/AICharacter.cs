@@ -56,6 +56,10 @@ public class AICharacter : SwitchBladeInitializableBehaviour, IGameRoundParticip
 	private void OnGameplayDestroy() {
 		if (IsDestroyed.IsPending()) {
 			IsDestroyed.Resolve();
+			// A tutorial's mission counts the enemies removed from the fight.
+			if (!Info.IsFriendly && TutorialMissionTracker.EnemyRemoved != null) {
+				TutorialMissionTracker.EnemyRemoved();
+			}
 		}
 	}
 

@@ -179,9 +179,11 @@ public class CombatSelectionController : SwitchBladeInitializableBehaviour, IGam
         return generator;
     }
 
+    // A tutorial's battle UI names the cards its missions disable.
     public bool CanHighlightSpecialMove(SlugPower power) {
         return IsPlayerTurn && SelectedPlayer != null && State.CurrentState != null
-            && State.CurrentState.CurrentMana >= power.BaseManaCost;
+            && State.CurrentState.CurrentMana >= power.BaseManaCost
+            && (TutorialBattleUI.Instance == null || !TutorialBattleUI.Instance.disableSkillCards.Contains(power.Name));
     }
 
     public IPendingPointerDragSelection TryHighlightSpecialMove(SlugPower power) {
