@@ -28,14 +28,14 @@ namespace Game.Tests
 
         // On the map, the player walks to the fight's node and taps its button, then the bandit's line; the arena loads, and the host
         // creates its root objects as loading it gives them.
-        static void Ambush(float enemyX, float far)
+        internal static void Ambush(float enemyX, float far, System.Action<CombatEncounter> scene = null)
         {
             WorldMapTests.OpenMap(WorldMapTests.StoryWaypoints);
             TestHost.Tap(WorldMapTests.WalkTo<GraphCombatEncounter>("Ambush"));
             EngineLoop.RunFrame();
             WorldMapTests.TapDialog();
             ScreenTests.RunUntilLoaded("Arena");
-            Arena(enemyX, far);
+            Arena(enemyX, far, scene);
         }
 
         // An arena's root objects: a targetable ground walled in from x=-3 to `far`, two friendly spawn points at x=0 and the enemy's

@@ -20,15 +20,13 @@ namespace Game.Tests
             return go.AddComponent<T>();
         }
 
-        // The tutorial's arena as its scene holds it: the arena's ground and spawn points, and the tutorial encounter whose tutorialHud
+        // The map's fight leads to the tutorial's arena, as its scene holds it: the arena's ground and spawn points, and the tutorial encounter whose tutorialHud
         // holds the HUD's prefab instance, the mission tracker, the battle UI and the TutorialManager; `missions` gives the manager its
         // missions and the areas and buttons they name. A `deck` is the tutorial's own deck.
         static TutorialManager Tutorial(System.Action<GameObject, TutorialMissionTracker> missions, params string[] deck)
         {
-            TestHost.Boot();
-            TestHost.Resolve<PendingCombatEncounter>().SetPendingEncounter(Resources.Load<SlugThreeCombatEncounter>("Data/CombatEncounter/FirstSkirmish").GenerateRandomizedCombatEncounter());
             TutorialManager manager = null;
-            FightTests.Arena(6f, 10f, encounter =>
+            FightTests.Ambush(6f, 10f, encounter =>
             {
                 var hud = Scene<TutorialBattleUI>("TutorialHud", encounter.transform, false).gameObject;
                 Object.Instantiate(Resources.Load<GameObject>("ProgrammerPrefabs/HUD"), hud.transform);
