@@ -140,6 +140,8 @@ namespace Game.Tests
             Assert.True(Stories.ObservableStory.GetStoryElementIsComplete("MainStory", "MainStoryFight"));
             Assert.Equal(coins + 50, TestHost.Resolve<PlayerInventory>().CoinBalance);
             Assert.Null(TestHost.Resolve<PendingCombatEncounter>().PeekPendingEncounter());
+            EngineLoop.RunFrames(60); // the map shows the story as it is now: the way past the fight is open
+            WorldMapTests.WalkTo<GraphTransport>("Ferry");
             Assert.Empty(EngineLoop.Exceptions);
         }
 

@@ -65,10 +65,14 @@ namespace Game.Tests
             return MapScene(content, onGraph);
         }
 
-        // The map scene's root objects as loading it gives them: its camera, the splines' manager, its content and the WorldGraph.
+        // The map scene's root objects as loading it gives them: its camera looking down on the map, the splines' manager, its content
+        // and the WorldGraph.
         internal static WorldGraph MapScene(Action content, Action<GameObject> onGraph = null)
         {
-            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            var camera = new GameObject("Main Camera", typeof(Camera));
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(7.5f, 40, 15);
+            camera.transform.rotation = Quaternion.Euler(90, 0, 0);
             new GameObject("Curvy").AddComponent<CurvyGlobalManager>();
             content();
             var go = new GameObject("WorldGraph");
@@ -86,6 +90,14 @@ namespace Game.Tests
             var ids = new[] { "CaveMouth", Start, "Campsite", "Ambush", "Ferry", "Exit" };
             for (int i = 0; i < ids.Length; i++) Waypoint(path[i], ids[i]);
             Waypoint(Spline(new Vector3(0, 0, 30), new Vector3(5, 0, 30))[0], "FarShore");
+        }
+
+        // The story's map after a start in which the fight at the ambush was won.
+        static void StoryWaypointsPastTheFight()
+        {
+            StoryWaypoints();
+            Stories.RecreateStory("MainStory");
+            using (var e = Stories.GetCompletableStoryElement("MainStory", "MainStoryFight")) e.CompleteStoryElement();
         }
 
         // Start -- Gate -- Far -- an anonymous waypoint, along x.
@@ -250,7 +262,8 @@ namespace Game.Tests
         }
 
         // Job 3
-        static void Click(WorldGraphNode node) => TestHost.Tap(node.gameObject);
+        // A tap at a node's place on screen.
+        internal static void Click(WorldGraphNode node) => TestHost.Tap((Vector2)Camera.main.WorldToScreenPoint(node.transform.position));
 
         [Fact]
         public void ClickingANodeWalksThePlayerThereAlongThePath()
@@ -513,7 +526,7 @@ namespace Game.Tests
             var state = Object.FindObjectOfType<WorldGraphState>();
             var button = Node<T>(waypoint).GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == "Button").gameObject;
             Assert.Equal(state.IsWaypointSelected(waypoint), button.GetComponent<Animator>().GetBool("PlayerIsPresent"));
-            TestHost.Tap(state.GetWaypoint(waypoint).gameObject);
+            Click(state.GetWaypoint(waypoint));
             for (int i = 0; i < 900 && !state.IsWaypointSelected(waypoint); i++) EngineLoop.RunFrame();
             EngineLoop.RunFrame();
             Assert.True(button.GetComponent<Animator>().GetBool("PlayerIsPresent"));
@@ -550,9 +563,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheFightsButtonStartsTheEncounterItNamesAfterTheBanditsLine()
+        public void TheFightsButtonStartsTheEncounterItNamesAfterTheBanditsLineAndTheFightBarsTheWayPastIt()
         {
             OpenMap(StoryWaypoints);
+            Click(Object.FindObjectOfType<WorldGraphState>().GetWaypoint("Ferry"));
+            EngineLoop.RunFrames(60);
+            Assert.True(Near(Vector3.zero, Player.transform.position));
             TestHost.Tap(WalkTo<GraphCombatEncounter>("Ambush"));
             Shows("Bandit", "Your slugs or your coins, slinger!");
             Assert.Equal(0, TestHost.Resolve<SlugThreeSceneManager>().TotalTransitionsDuringSession);
@@ -567,7 +583,7 @@ namespace Game.Tests
         [Fact]
         public void TheFerrysButtonCarriesThePlayerToTheFarShoreWhereTheChaptersButtonStartsIt()
         {
-            OpenMap(StoryWaypoints);
+            OpenMap(StoryWaypointsPastTheFight);
             TestHost.Tap(WalkTo<GraphTransport>("Ferry"));
             EngineLoop.RunFrame();
             ScreenTests.RunUntilLoaded("WorldGraph");
@@ -614,7 +630,7 @@ namespace Game.Tests
         [Fact]
         public void TheExitsButtonCompletesTheStoryAndTheMapOpensItAfreshAtTheGlobalWaypoint()
         {
-            OpenMap(StoryWaypoints);
+            OpenMap(StoryWaypointsPastTheFight);
             TestHost.Tap(WalkTo<GraphTransport>("Exit"));
             Assert.Equal(WGStoryState.Completed, Stories.ObservableStory.GetStoryState("MainStory"));
             Assert.Equal(WGStoryState.InProgress, TestHost.Resolve<PendingWorldGraph>().PeekPendingSnapshot().GetStoryState("MainStory"));

@@ -50,7 +50,7 @@ namespace UnityEngine
     {
         // The app's folder, named by company and product as the engine names it: the company of the project's
         // package name (com.cyvetro.slugthree) and the product name its analytics report.
-        static string persistent = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "cyvetro", "Slugterra: Guardian Force");
+        static string persistent = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "cyvetro", "Slugterra: Guardian Force");
 
         public static event LogCallback logMessageReceived;
         internal static void RaiseLog(object message, LogType type, string stackTrace = "") => logMessageReceived?.Invoke(message?.ToString(), stackTrace, type);

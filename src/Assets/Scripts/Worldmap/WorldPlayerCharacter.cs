@@ -602,7 +602,7 @@ public class WorldPlayerCharacter : SwitchBladeInitializableBehaviour
 		if(other == null)
 		{
 			// pick the node with the direction closest to our own
-			float candiDirection = float.MinValue;
+			float candiDirection = 0f;
 			for(int i = pTerminus.connections.Length - 1; i >= 0; i--)
 			{
 				if(!pTerminus.connections[i].Walkable) continue;
@@ -616,6 +616,7 @@ public class WorldPlayerCharacter : SwitchBladeInitializableBehaviour
 					candiDirection = candiIntention;
 				}
 			}
+			if(pPrevious == pTerminus) return true; // a dead end: nothing ahead
 		}
 		else
 		{
