@@ -320,7 +320,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ADoubleClickCruisesAndExtendsThePathBeyondTheNode()
+        public void ADoubleClickCruisesAndExtendsThePathBeyondTheNodeUnlessItIsADeadEnd()
         {
             var state = Get<WorldGraphState>(OpenLine());
             var player = Player;
@@ -335,6 +335,10 @@ namespace Game.Tests
             EngineLoop.RunFrames(300);
             Assert.Empty(EngineLoop.Exceptions);
             Assert.True(Near(new Vector3(15, 0, 0), player.transform.position));
+            Click(state.GetWaypoint(Start));
+            Click(state.GetWaypoint(Start));
+            EngineLoop.RunFrames(300);
+            Assert.True(Near(Vector3.zero, player.transform.position));
         }
 
         [Fact]
