@@ -175,7 +175,7 @@ namespace Game.Tests
             var inventory = TestHost.Resolve<PlayerInventory>();
             var collection = CollectionTests.Camp(inventory, 0, 0);
             var element = collection.GetComponentsInChildren<SlugSelectionElement>()[0];
-            element.GetComponent<BeginPopInfoProcedure>().ShowInfo();
+            TestHost.Tap(element.InfoBadge);
             var display = Object.FindObjectOfType<SlugInfoDisplay>();
             var labels = display.GetComponentsInChildren<SlugPowerInfoIcon>();
             Assert.Equal(element.SlugInstance.Powers.Count, labels.Length);

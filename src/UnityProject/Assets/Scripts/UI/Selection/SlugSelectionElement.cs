@@ -208,7 +208,7 @@ public class SlugSelectionElement : SwitchBladeInitializableBehaviour, ISlugUIEl
             Destroy(gameObject);
         };
 
-        var info = new ConfirmationPopupInfo(confirmationMsg, doSomething);
+        var info = new ConfirmationPopupInfo(confirmationMsg, doSomething, true);
         GetComponent<BeginConfirmationProcedure>().ShowConfirmationWindow(info);
     }
 
