@@ -54,13 +54,13 @@ namespace Game.Tests
             PriceAll(true);
             var node = OpenStore().GetComponentsInChildren<PurchaseNode>().First(n => n.Sku == Sku3000);
             OpenIAB.Pays = false;
-            node.Buy();
+            TestHost.Tap(node.gameObject);
             EngineLoop.RunFrames(10);
             Assert.Equal(0, inventory.CoinBalance);
             Assert.Contains("SLUG3: Failed to purchase: " + Sku3000, logs);
 
             OpenIAB.Pays = true;
-            node.Buy();
+            TestHost.Tap(node.gameObject);
             EngineLoop.RunFrames(10);
             Assert.Equal(3000, inventory.CoinBalance);
             Assert.Contains(logs, l => l.Contains("economy.source.in_app_purchase") && l.Contains("\"value\":3000") && l.Contains("\"coin_balance\":3000"));
