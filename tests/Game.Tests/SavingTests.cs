@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -10,29 +12,47 @@ namespace Game.Tests
     {
         const string Locale = "Data.txt?tag=CurrentPlayerLocale";
 
+        // On a device whose local data folder is not made yet, each start run from another folder.
         [Fact]
-        public void TheInventoryIsSavedAndLoadedBackOnTheNextStart()
+        public void TheInventoryAndSettingsAreSavedAndLoadedBackOnTheNextStart()
         {
-            TestHost.Boot();
-            var inventory = TestHost.Resolve<PlayerInventory>();
-            var slug = inventory.AddRandomSlugToInventory(4, Rarity.Uncommon);
-            inventory.IdentifySlug(slug);
-            inventory.RemoveEquipSlug(inventory.OwnedSlugInstances[0]);
-            inventory.AddEquipSlug(slug);
-            inventory.ModifyCoinBalance(300);
+            var device = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            var (folder, dataHome) = (Environment.CurrentDirectory, Environment.GetEnvironmentVariable("XDG_DATA_HOME"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(device, "data"));
+            try
+            {
+                Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(device, "first")).FullName;
+                TestHost.Boot(onDevice: true);
+                var inventory = TestHost.Resolve<PlayerInventory>();
+                var slug = inventory.AddRandomSlugToInventory(4, Rarity.Uncommon);
+                inventory.IdentifySlug(slug);
+                inventory.RemoveEquipSlug(inventory.OwnedSlugInstances[0]);
+                inventory.AddEquipSlug(slug);
+                inventory.ModifyCoinBalance(300);
+                TestHost.Resolve<AudioMuteHandler>().ToggleMuteSFX();
 
-            TestHost.Restart();
-            var loaded = TestHost.Resolve<PlayerInventory>();
+                Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(device, "next")).FullName;
+                TestHost.Restart(onDevice: true);
+                var loaded = TestHost.Resolve<PlayerInventory>();
 
-            Assert.NotSame(inventory, loaded);
-            Assert.Equal(300, loaded.CoinBalance);
-            Assert.Equal(new[] { "Infurnus", "Frostcrawler", slug.Slug.name }, loaded.OwnedSlugInstances.Select(s => s.Slug.name));
-            var copy = loaded.OwnedSlugInstances[2];
-            Assert.Equal(slug.Powers.Select(p => p.name), copy.Powers.Select(p => p.name));
-            Assert.Contains(copy.Powers[0], TestHost.Resolve<SlugInfoDatabase>().PowersForSlug(copy.Slug));
-            Assert.Equal(new object[] { "Skilled", Rarity.Uncommon, true, 1000 }, new object[] { copy.TierName, copy.Rarity, copy.Identified, copy.Value });
-            Assert.Equal(new[] { loaded.OwnedSlugInstances[1], copy }, loaded.EquippedSlugInstances);
-            Assert.Empty(EngineLoop.Exceptions);
+                Assert.NotSame(inventory, loaded);
+                Assert.Equal(300, loaded.CoinBalance);
+                Assert.Equal(new[] { "Infurnus", "Frostcrawler", slug.Slug.name }, loaded.OwnedSlugInstances.Select(s => s.Slug.name));
+                var copy = loaded.OwnedSlugInstances[2];
+                Assert.Equal(slug.Powers.Select(p => p.name), copy.Powers.Select(p => p.name));
+                Assert.Contains(copy.Powers[0], TestHost.Resolve<SlugInfoDatabase>().PowersForSlug(copy.Slug));
+                Assert.Equal(new object[] { "Skilled", Rarity.Uncommon, true, 1000 }, new object[] { copy.TierName, copy.Rarity, copy.Identified, copy.Value });
+                Assert.Equal(new[] { loaded.OwnedSlugInstances[1], copy }, loaded.EquippedSlugInstances);
+                Assert.True(TestHost.Resolve<AudioMuteHandler>().PlayerMutedSFX);
+                Assert.Empty(EngineLoop.Exceptions);
+            }
+            finally
+            {
+                TestHost.Start();
+                Environment.CurrentDirectory = folder;
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome);
+                Directory.Delete(device, true);
+            }
         }
 
         [Fact]

@@ -13,11 +13,12 @@ namespace Game.Tests
         const BindingFlags Static = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
         static readonly string AppFolder = Path.Combine(AppContext.BaseDirectory, "AppFolder");
 
-        // A fresh install, unless the app's folder (saves and settings) is kept, as a new start of the game keeps it.
-        public static void Start(string sceneName = "Boot", bool keepAppFolder = false)
+        // A fresh install, unless the app's folder (saves and settings) is kept, as a new start of the game keeps it. The app's folder is
+        // the tests' own, or on a device the one the engine names at each start.
+        public static void Start(string sceneName = "Boot", bool keepAppFolder = false, bool onDevice = false)
         {
-            Application.persistentDataPath = AppFolder;
-            EngineLoop.Reset();
+            EngineLoop.Reset(); // the last start quits
+            Application.persistentDataPath = onDevice ? null : AppFolder;
             if (!keepAppFolder && Directory.Exists(AppFolder)) Directory.Delete(AppFolder, true);
             Input.Held = null;
             typeof(DALRARA.SwitchBlade.SwitchBladeBehaviourExtensions).GetField("serviceInstance", Static).SetValue(null, null);
@@ -30,15 +31,15 @@ namespace Game.Tests
         }
 
         // The game's first scene: GameInitializer builds the DI root and the global services.
-        public static void Boot(bool keepAppFolder = false)
+        public static void Boot(bool keepAppFolder = false, bool onDevice = false)
         {
-            Start("Boot", keepAppFolder);
+            Start("Boot", keepAppFolder, onDevice);
             new GameObject("GameInitializer").AddComponent<GameInitializer>();
             EngineLoop.RunFrame();
         }
 
         // The game quits and starts again on the same device.
-        public static void Restart() => Boot(true);
+        public static void Restart(bool onDevice = false) => Boot(true, onDevice);
 
         public static T Resolve<T>(bool optional = false, string identifier = null)
         {

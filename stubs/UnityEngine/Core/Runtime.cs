@@ -50,7 +50,8 @@ namespace UnityEngine
     {
         // The app's folder, named by company and product as the engine names it: the company of the project's
         // package name (com.cyvetro.slugthree) and the product name its analytics report.
-        static string persistent = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "cyvetro", "Slugterra: Guardian Force");
+        static string AppFolder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "cyvetro", "Slugterra: Guardian Force");
+        static string persistent = AppFolder;
 
         public static event LogCallback logMessageReceived;
         internal static void RaiseLog(object message, LogType type, string stackTrace = "") => logMessageReceived?.Invoke(message?.ToString(), stackTrace, type);
@@ -64,11 +65,11 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
         public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
 
-        // Lasts from one start to the next; the host may point it at a folder of its own (tests do).
+        // Lasts from one start to the next; the host may point it at a folder of its own (tests do), or back at the app's (null).
         public static string persistentDataPath
         {
             get { Directory.CreateDirectory(persistent); return persistent; }
-            set => persistent = value;
+            set => persistent = value ?? AppFolder;
         }
 
         public static bool isLoadingLevel => SceneManagement.SceneManager.IsLoading;
