@@ -263,7 +263,7 @@ namespace Game.Tests
 
         // Job 3
         // A tap at a node's place on screen.
-        internal static void Click(WorldGraphNode node) => TestHost.Tap((Vector2)Camera.main.WorldToScreenPoint(node.transform.position));
+        static void Click(WorldGraphNode node) => TestHost.Tap((Vector2)Camera.main.WorldToScreenPoint(node.transform.position));
 
         [Fact]
         public void ClickingANodeWalksThePlayerThereAlongThePath()
