@@ -109,10 +109,10 @@ namespace UnityEngine
             string key = concrete != null ? path : typedKey;
             if (strict && concrete == null && root.EnumerateObject().Any(p => !p.Name.StartsWith("$") && JsonReader.Member(type, p.Name) == null)) return null;
             concrete ??= type;
-            bool controller = concrete == typeof(RuntimeAnimatorController);
-            if (!controller && (!typeof(ScriptableObject).IsAssignableFrom(concrete) || concrete.IsAbstract))
+            bool controller = concrete == typeof(RuntimeAnimatorController), material = concrete == typeof(PhysicMaterial);
+            if (!controller && !material && (!typeof(ScriptableObject).IsAssignableFrom(concrete) || concrete.IsAbstract))
                 return assets[key] = new TextAsset(text) { name = Name(path) };
-            var so = controller ? new RuntimeAnimatorController() : (Object)ScriptableObject.Create(concrete);
+            var so = controller ? new RuntimeAnimatorController() : material ? new PhysicMaterial() : (Object)ScriptableObject.Create(concrete);
             so.name = Name(path);
             assets[key] = so;
             new JsonReader(path).Populate(so, root, false);
@@ -152,7 +152,7 @@ namespace UnityEngine
         }
 
         // Reads serialized fields from JSON: Object references are resource paths ("./a/b" = an object inside the prefab being read),
-        // enums by name or number, nested classes and structs (Vector3, Color...) as objects, "$type" picks a subclass.
+        // enums by name or number, a LayerMask by the names of its layers, nested classes and structs (Vector3, Color...) as objects, "$type" picks a subclass.
         class JsonReader
         {
             readonly string path;
@@ -226,6 +226,7 @@ namespace UnityEngine
                 if (t.IsPrimitive || t == typeof(decimal))
                     return Convert.ChangeType(e.ValueKind == JsonValueKind.String ? e.GetString() : (object)e.GetDouble(), t, CultureInfo.InvariantCulture);
                 if (typeof(Object).IsAssignableFrom(t) || t.IsInterface && e.ValueKind == JsonValueKind.String) return Reference(e.GetString(), t);
+                if (t == typeof(LayerMask) && e.ValueKind == JsonValueKind.Array) return (LayerMask)LayerMask.GetMask(e.EnumerateArray().Select(x => x.GetString()).ToArray());
                 if (t.IsArray)
                 {
                     var items = e.EnumerateArray().Select(x => Read(x, t.GetElementType())).ToArray();

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: 3D physics. In each fixed step bodies gain gravity, move by their velocity and stop
-// against the colliders they meet; contacts send the collision and trigger messages; queries answer from the enabled
+// against the colliders they meet, or bounce off them as their physic materials say; contacts send the collision and trigger messages; queries answer from the enabled
 // colliders of active objects. No rotation, joints or friction.
 using System;
 using System.Collections.Generic;
@@ -14,7 +14,27 @@ namespace UnityEngine
 	[Flags]
 	public enum RigidbodyConstraints { None = 0, FreezePositionY = 4, FreezeRotationX = 16, FreezeRotationZ = 64, FreezeRotation = 112 }
 
-	public class PhysicMaterial : Object { }
+	public enum PhysicMaterialCombine { Average, Minimum, Multiply, Maximum }
+
+	// How colliders bounce off each other: their bounciness combined by the higher of their two combine modes, as in Unity.
+	public class PhysicMaterial : Object
+	{
+		public float bounciness;
+		public PhysicMaterialCombine bounceCombine;
+
+		internal static float Bounce(Collider a, Collider b)
+		{
+			PhysicMaterial x = a.sharedMaterial, y = b.sharedMaterial;
+			float p = x != null ? x.bounciness : 0f, q = y != null ? y.bounciness : 0f;
+			switch ((PhysicMaterialCombine)Math.Max((int)(x != null ? x.bounceCombine : 0), (int)(y != null ? y.bounceCombine : 0)))
+			{
+				case PhysicMaterialCombine.Minimum: return Mathf.Min(p, q);
+				case PhysicMaterialCombine.Multiply: return p * q;
+				case PhysicMaterialCombine.Maximum: return Mathf.Max(p, q);
+				default: return (p + q) * 0.5f;
+			}
+		}
+	}
 
 	public class Rigidbody : Component
 	{
@@ -59,6 +79,7 @@ namespace UnityEngine
 		public bool enabled = true;
 		public bool isTrigger;
 		public float contactOffset = 0.01f;
+		public PhysicMaterial sharedMaterial;
 		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 		public Bounds bounds { get { return Shape().Bounds(); } }
 
@@ -267,7 +288,7 @@ namespace UnityEngine
 							if (freezeY) normal.y = 0f;
 							if (contact.separation < 0f) body.position -= normal * contact.separation;
 							float into = Vector3.Dot(body.velocity, normal);
-							if (into < 0f) body.velocity -= normal * into;
+							if (into < 0f) body.velocity -= normal * into * (1f + PhysicMaterial.Bounce(a, b));
 							resting = true;
 						}
 						Record(now, a, b, contact);
