@@ -28,10 +28,11 @@ namespace Game.Tests
 
         // On the map, the player walks to the fight's node and taps its button, then the bandit's line; the arena loads, and the host
         // creates its root objects as loading it gives them: a targetable ground walled in from x=-3 to `far`, two friendly spawn points
-        // at x=0 and the enemy's at `enemyX`.
-        static void Ambush(float enemyX, float far)
+        // at x=0 and the enemy's at `enemyX`, and a low wall at x=3 covering the bandit if asked; the player's save holds `deck`, if given.
+        static void Ambush(float enemyX, float far, string[] deck = null, bool cover = false)
         {
-            WorldMapTests.OpenMap(WorldMapTests.StoryWaypoints);
+            if (deck == null) WorldMapTests.OpenMap(WorldMapTests.StoryWaypoints);
+            else SavedDeck(deck);
             TestHost.Tap(WorldMapTests.WalkTo<GraphCombatEncounter>("Ambush"));
             EngineLoop.RunFrame();
             WorldMapTests.TapDialog();
@@ -40,6 +41,7 @@ namespace Game.Tests
             Box(root, new Vector3(0f, -0.5f, 0f), new Vector3(60f, 1f, 60f)).gameObject.AddComponent<TargetableTerrain>();
             foreach (var x in new[] { -3f, far }) Box(root, new Vector3(x, 1f, 0f), new Vector3(1f, 2f, 13f));
             foreach (var z in new[] { -6f, 6f }) Box(root, new Vector3((far - 3f) / 2f, 1f, z), new Vector3(far + 4f, 2f, 1f));
+            if (cover) Box(root, new Vector3(3f, 1f, 0f), new Vector3(0.5f, 2f, 5f));
             foreach (var (x, z) in new[] { (0f, -1.5f), (0f, 1.5f), (enemyX, 0f) })
             {
                 var point = new GameObject("Spawn").AddComponent<PlayerSpawnPoint>();
@@ -49,6 +51,21 @@ namespace Game.Tests
             }
             root.gameObject.AddComponent<CombatEncounter>();
             EngineLoop.RunFrames(30);
+        }
+
+        // The player's save before the game starts: one equipped slug of each power's slug, holding the given powers, which deal the fight's hand;
+        // then the game starts and the map opens.
+        static void SavedDeck(string[] powers)
+        {
+            TestHost.Boot();
+            var slugs = powers.GroupBy(p => p.StartsWith("Infurnus") ? "Infurnus" : "Frostcrawler").Select(g => new SlugInstanceSaveData
+                { SlugId = g.Key, TeirName = "Novice", Value = 1000, Identified = true, PowerIds = g.ToList() }).ToList();
+            ES2.Save(slugs, PersistentDataManager.FileName + PersistentDataManager.SaveTagOwnedSlugs);
+            ES2.Save(Enumerable.Range(0, slugs.Count).ToList(), PersistentDataManager.FileName + PersistentDataManager.SaveTagEquippedSlugs);
+            TestHost.Restart();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("WorldGraph");
+            EngineLoop.RunFrame();
+            WorldMapTests.MapScene(WorldMapTests.StoryWaypoints);
         }
 
         static Vector2 Screen(Component c, Vector3 offset = default) => Camera.main.WorldToScreenPoint(c.transform.position + offset);
@@ -140,6 +157,139 @@ namespace Game.Tests
             Assert.True(Stories.ObservableStory.GetStoryElementIsComplete("MainStory", "MainStoryFight"));
             Assert.Equal(coins + 50, TestHost.Resolve<PlayerInventory>().CoinBalance);
             Assert.Null(TestHost.Resolve<PendingCombatEncounter>().PeekPendingEncounter());
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        static string[] Three(string power) => new[] { power, power, power };
+        static TeamState Team => State.FriendlyState;
+        static PlayerTurnUINode Card(string name) => Object.FindObjectOfType<IconQueue>().Nodes.First(n => n.transform.GetChild(0).name == name);
+
+        // A card dragged from the hand and dropped where it aims at a screen point (the hand aims a little above the touch); frames until
+        // what it set going is over.
+        static void Play(string card, Vector2 at)
+        {
+            TestHost.Drag(Card(card).gameObject, Card(card).transform.position, Aim(at));
+            Settle();
+        }
+
+        static Vector2 Aim(Vector2 at) => at - new Vector2(0f, Resources.Load<CombatConstants>("Constants/CombatConstants").TouchYOffsetInches * UnityEngine.Screen.dpi);
+
+        // A fireball dragged from the hand onto the bandit: it costs its mana and card, hurts the bandit and knocks it away.
+        [Fact]
+        public void AFireballPlayedOntoTheBanditHurtsItAndKnocksItBack()
+        {
+            Ambush(6f, 10f, Three("InfurnusFireball"));
+            var bandit = Bandit;
+            var (start, hero) = (bandit.transform.position, Friends.Single(f => On(f, "Hud/Expanded")));
+            Assert.Equal((1, 3, 3), (Team.CurrentMana, Team.Deck.CardsInHand.Count, Hp(bandit)));
+            Play("Fireball", Screen(bandit));
+
+            Assert.Equal((0, 2, 2), (Team.CurrentMana, Team.Deck.CardsInHand.Count, Hp(bandit)));
+            Assert.True(Vector3.Dot(bandit.transform.position - start, start - hero.transform.position) > 0.5f, bandit.transform.position.ToString());
+            Assert.Equal(4, Friends.Sum(Hp));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // Cards whose shots meet the bandit, each in a fight of its own: the ice shard hurts it in passing, the zigzag knocks it into the
+        // nearest slinger, the freeze holds it in place through its round, and the ricochet glances off the walls round a cover to reach it.
+        [Fact]
+        public void ShotsThatMeetTheBanditActOnItAsTheirPowersSay()
+        {
+            Ambush(6f, 10f, Three("FrostcrawlerIceShard"));
+            var bandit = Bandit;
+            Play("Ice Shard", Screen(bandit));
+            Assert.Equal((2, 0), (Hp(bandit), Team.CurrentMana));
+
+            Ambush(6f, 10f, Three("InfurnusZigzag"));
+            var (start, next) = (Bandit.transform.position, Friends.Single(f => !On(f, "Hud/Expanded")).transform.position);
+            Play("Zigzag", Screen(Bandit));
+            EngineLoop.RunFrames(60); // the knock's slide
+            Assert.Equal(1, Hp(Bandit));
+            Assert.True(Vector3.Angle(Bandit.transform.position - start, next - start) < 30f, Bandit.transform.position.ToString());
+
+            Ambush(6f, 10f, Three("FrostcrawlerFreeze"));
+            bandit = Bandit;
+            Play("Freeze", Screen(bandit));
+            start = bandit.transform.position;
+            TestHost.Tap(bandit.gameObject); // the selected slinger's shot hurts it, but does not push it
+            Settle();
+            Assert.Equal(1, Hp(bandit));
+            Assert.True(Vector3.Distance(start, bandit.transform.position) < 0.01f);
+            TestHost.Tap(Object.FindObjectOfType<EndTurn>().gameObject);
+            for (int i = 0; i < 60 && State.RoundInfo.IsFriendlyRound; i++) EngineLoop.RunFrame();
+            Assert.True(bandit.ResourceState.MovementIsDisabled);
+            Settle();
+            Assert.False(bandit.ResourceState.MovementIsDisabled || bandit.GetComponent<Rigidbody>().isKinematic); // thawed for the next round
+
+            Ambush(6f, 10f, Three("FrostcrawlerRicochet"), cover: true);
+            Play("Ricochet", Screen(Bandit));
+            Assert.Equal((2, 0), (Hp(Bandit), Team.CurrentMana));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // Cards that land beside the bandit leave their effect there: a storm in which it can neither move nor shoot in its round, a blast
+        // that hurts it and throws it away, and a wall of fire that burns it and stays. The mana comes as the rounds pass, and the
+        // replenish card played first brings more of it.
+        [Fact]
+        public void CardsLandingBesideTheBanditLeaveTheirEffectThere()
+        {
+            Ambush(6f, 10f, new[] { "InfurnusReplenish", "FrostcrawlerBlizzard", "InfurnusInferno" });
+            var bandit = Bandit;
+            Vector2 Beside(float dx) => Screen(bandit, new Vector3(dx, -0.5f, 0f));
+            Play("Replenish", Screen(Friends.Single(f => !On(f, "Hud/Expanded")), new Vector3(0f, -0.5f, 0f)));
+            EndTurn();
+            Play("Blizzard", Beside(1.5f));
+            var (at, friendsHp) = (bandit.transform.position, Friends.Sum(Hp));
+            EndTurn();
+            Assert.Equal((at, friendsHp, 3), (bandit.transform.position, Friends.Sum(Hp), Hp(bandit)));
+
+            Play("Inferno", Beside(1.5f));
+            EngineLoop.RunFrames(60); // the throw
+            Assert.Equal(2, Hp(bandit));
+            Assert.True(bandit.transform.position.x < at.x - 1f, bandit.transform.position.ToString());
+
+            Ambush(6f, 10f, Three("InfurnusFlameWall"));
+            EndTurn();
+            Play("Flame Wall", Screen(Bandit, new Vector3(-0.7f, -0.5f, 0f)));
+            EngineLoop.RunFrames(30);
+            Assert.Equal((2, 0), (Hp(Bandit), Team.CurrentMana));
+            Assert.NotNull(GameObject.Find("FlameWall(Clone)"));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // A friendly slinger that has shot and moved is replenished by the other's card: its shot and a move come back; the team's mana is
+        // paid back, now and from the next round on, and a card is drawn in place of the one played.
+        [Fact]
+        public void ReplenishGivesAFriendBackItsShotAndMoveAndTheTeamManaAndACard()
+        {
+            Ambush(6f, 10f, Three("InfurnusReplenish"));
+            var (hero, friend) = (Friends.Single(f => On(f, "Hud/Expanded")), Friends.Single(f => !On(f, "Hud/Expanded")));
+            TestHost.Tap(friend.InteractionCollider.gameObject);
+            TestHost.Tap(Bandit.gameObject);
+            Settle();
+            TestHost.Drag(Screen(friend), Screen(friend, new Vector3(1f, 0f, friend.transform.position.z > 0f ? -1f : 1f))); // a dash away from the other
+            Settle();
+            Assert.Equal(("0", "0"), (Shown(friend, "Hud/Moves"), Shown(friend, "Hud/Shots")));
+            TestHost.Tap(hero.InteractionCollider.gameObject);
+            Play("Replenish", Screen(friend, new Vector3(0f, -0.5f, 0f)));
+
+            Assert.Equal(("1", "1"), (Shown(friend, "Hud/Moves"), Shown(friend, "Hud/Shots")));
+            Assert.Equal((1, 3), (Team.CurrentMana, Team.Deck.CardsInHand.Count));
+            EndTurn();
+            Assert.Equal(3, Team.CurrentMana);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // A card the mana cannot pay for is not played, and neither is a fireball dropped on its own slinger: nothing is spent.
+        [Fact]
+        public void ACardTheManaCannotPayOrDroppedOnNoTargetIsRefused()
+        {
+            Ambush(6f, 10f, new[] { "InfurnusInferno", "InfurnusFireball", "InfurnusFireball" });
+            var (bandit, hero) = (Bandit, Friends.Single(f => On(f, "Hud/Expanded")));
+            Play("Inferno", Screen(bandit));
+            Play("Fireball", Screen(hero));
+            Assert.Equal((1, 3, 3, 4), (Team.CurrentMana, Team.Deck.CardsInHand.Count, Hp(bandit), Friends.Sum(Hp)));
+            Assert.Null(Object.FindObjectOfType<KinematicSpawnableShot>());
             Assert.Empty(EngineLoop.Exceptions);
         }
 

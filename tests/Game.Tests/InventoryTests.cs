@@ -27,7 +27,7 @@ namespace Game.Tests
             var slugs = Resources.Load<SlugSet>("Data/Slugs/SlugSet/StartingSlugs").Slugs;
 
             Assert.Equal("Infurnus", database.DefaultFallback.name);
-            Assert.Equal(new[] { "Fireball", "Flame Wall", "Inferno" }, database.PowersForSlug(slugs[0]).Select(p => p.Name).OrderBy(n => n));
+            Assert.Equal(new[] { "Fireball", "Flame Wall", "Inferno", "Replenish", "Zigzag" }, database.PowersForSlug(slugs[0]).Select(p => p.Name).OrderBy(n => n));
             Assert.All(database.PowersForSlug(slugs[1]), p => Assert.Same(slugs[1], p.Slug));
             Assert.Equal("WorldGraph", TestHost.Resolve<WorldGraphSceneDatabase>().SceneInfoForSceneId("WorldGraph").RuntimePath);
             Assert.Equal("WorldGraph", TestHost.Resolve<WorldGraphSceneDatabase>().SceneIdForRuntimePath("WorldGraph"));

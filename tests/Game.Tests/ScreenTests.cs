@@ -459,10 +459,10 @@ namespace Game.Tests
             Assert.True(hud.IsUsingSpecial);
             Assert.False(controller.CanEndPlayerTurn);
             Assert.True(queue.Nodes[0].GetComponentInChildren<PlayerTurnUINodeRenderer>().Animator.GetBool("IsAvailable"));
-            queue.Nodes[0].OnEndDrag(drag); // Fireball maps the pointer by raycasts, which the plain physics never hits: nothing fires
-            Assert.Equal(mana, state.CurrentState.CurrentMana);
-            Assert.Equal(2, hand.Count);
-            Assert.True(controller.CanEndPlayerTurn);
+            queue.Nodes[0].OnEndDrag(drag); // dropped on the enemy: the Fireball fires at it
+            Assert.Equal(--mana, state.CurrentState.CurrentMana);
+            Assert.Equal(1, hand.Count);
+            Assert.False(controller.CanEndPlayerTurn); // until its shot is over
 
             var heroes = new System.Collections.Generic.List<FriendlyCharacter>();
             state.ListFriendlyCharacters(heroes);
@@ -477,10 +477,10 @@ namespace Game.Tests
             Assert.Equal(0.5f, fill.image.fillAmount, 3);
 
             // Ice Shard maps the pointer onto the ground plane: it fires, and the queue reloads without the card.
-            var shard = hand[1];
-            queue.Nodes[1].OnBeginDrag(drag);
+            var shard = hand[0];
+            queue.Nodes[0].OnBeginDrag(drag);
             EngineLoop.RunFrames(3);
-            queue.Nodes[1].OnEndDrag(drag);
+            queue.Nodes[0].OnEndDrag(drag);
             Assert.Equal(mana - shard.BaseManaCost, state.CurrentState.CurrentMana);
             Assert.DoesNotContain(shard, hand);
             Assert.NotNull(Object.FindObjectOfType<KinematicSpawnableShot>());

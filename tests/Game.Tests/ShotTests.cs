@@ -208,7 +208,7 @@ namespace Game.Tests
                 .Create(new SpecifiedShotHeuristicRequest(sling, far));
             Assert.Equal(8f, heuristic.EstimateDistance(Vector3.zero), 3);
 
-            var power = Resources.Load<SlugPower>("Data/Slugs/SlugPower/InfurnusFlameWall");
+            var power = Resources.Load<SlugPower>("Data/Slugs/SlugPower/InfurnusReplenish");
             var generator = (SlugPowerPrefabGenerator)encounter.InjectResolveType<ISwitchBladeObjectFactory<SlugPower, ISlugPowerGenerator>>().Create(power);
             var lob = Assert.IsType<KinematicLobFiringSolution>(generator.VisGenerator);
             Assert.Equal(10f, lob.EffectiveRadius);
@@ -397,10 +397,10 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             Assert.False(touch.line.enabled);
 
-            var flameWall = encounter.InjectResolveType<ISwitchBladeObjectFactory<SlugPower, ISlugPowerGenerator>>().Create(Resources.Load<SlugPower>("Data/Slugs/SlugPower/InfurnusFlameWall"));
+            var replenish = encounter.InjectResolveType<ISwitchBladeObjectFactory<SlugPower, ISlugPowerGenerator>>().Create(Resources.Load<SlugPower>("Data/Slugs/SlugPower/InfurnusReplenish"));
             var line = Power<KinematicLinearFiringSolution>(encounter);
             line.Shot = ShotPrefab(false);
-            foreach (var generator in new[] { flameWall.VisGenerator, line })
+            foreach (var generator in new[] { replenish.VisGenerator, line })
             {
                 var aim = generator.SpawnVisualizer(new VisGeneratorInfo());
                 EngineLoop.RunFrame();

@@ -9,7 +9,7 @@ public class AnglePowerFiringSolution
     public float Power;
 }
 
-public class AnglePowerShotGenerator : BaseBehavior, IEffectiveRadiusSource, IPointerFiringSolutionVisGenerator, IPointerFiringSolutionCalculator, ISpecifiedFiringSolutionCalculator, ISpecifiedFiringSolutionVisGenerator
+public class AnglePowerShotGenerator : BaseBehavior, IEffectiveRadiusSource, IPointerFiringSolutionVisGenerator, IPointerFiringSolutionCalculator, IPointerFlightPathCalculator, ISpecifiedFiringSolutionCalculator, ISpecifiedFiringSolutionVisGenerator
 {
     public SpawnableShot Shot;
 
@@ -98,6 +98,12 @@ public class AnglePowerShotGenerator : BaseBehavior, IEffectiveRadiusSource, IPo
     public IFiringSolution Calculate(IShotTarget target, IShooter shooter)
     {
         return GenerateBaseSolution(target, shooter);
+    }
+
+    public IPointerFiringSolution Calculate(PointerFiringSolutionRequest request, out CalculatedFlightPath? flightPath)
+    {
+        flightPath = null;
+        return Calculate(request);
     }
 
     public IPointerFiringSolution Calculate(PointerFiringSolutionRequest request)

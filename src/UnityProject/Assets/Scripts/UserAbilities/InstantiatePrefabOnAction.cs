@@ -36,7 +36,7 @@ public class InstantiatePrefabOnAction : MonoBehaviour, IActionResponder
                 var originPosition = transform.position + PositionOffset;
                 if (c != null)
                 {
-                    var rig = c.Resolve<PhysicsRig>();
+                    var rig = c.Resolve<PhysicsRig>(true);
                     if (PositionAtContactPoint && rig != null)
                     {
                         originPosition = rig.transform.position;
