@@ -26,7 +26,7 @@ namespace Game.Tests
         static TutorialManager Tutorial(System.Action<GameObject, TutorialMissionTracker> missions, params string[] deck)
         {
             TutorialManager manager = null;
-            FightTests.Ambush(6f, 10f, encounter =>
+            FightTests.Ambush(6f, 10f, scene: encounter =>
             {
                 var hud = Scene<TutorialBattleUI>("TutorialHud", encounter.transform, false).gameObject;
                 Object.Instantiate(Resources.Load<GameObject>("ProgrammerPrefabs/HUD"), hud.transform);
