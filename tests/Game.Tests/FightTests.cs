@@ -177,11 +177,11 @@ namespace Game.Tests
 
         static string[] Three(string power) => new[] { power, power, power };
         static TeamState Team => State.FriendlyState;
-        static PlayerTurnUINode Card(string name) => Object.FindObjectOfType<IconQueue>().Nodes.First(n => n.transform.GetChild(0).name == name);
+        internal static PlayerTurnUINode Card(string name) => Object.FindObjectOfType<IconQueue>().Nodes.First(n => n.transform.GetChild(0).name == name);
 
         // A card dragged from the hand and dropped where it aims at a screen point (the hand aims a little above the touch); frames until
         // what it set going is over.
-        static void Play(string card, Vector2 at)
+        internal static void Play(string card, Vector2 at)
         {
             TestHost.Drag(Card(card).gameObject, Card(card).transform.position, Aim(at));
             Settle();

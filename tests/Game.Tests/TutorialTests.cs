@@ -123,14 +123,6 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
-        // A card of the hand, dragged from the HUD onto the ground 3 m from the character towards the bandit.
-        static void Play(FriendlyCharacter hero, string card)
-        {
-            var node = Object.FindObjectOfType<IconQueue>().Nodes.First(n => n.transform.GetChild(0).name == card);
-            TestHost.Drag(node.gameObject, node.transform.position, FightTests.Screen(hero, new Vector3(3f, 0f, 0f)));
-            FightTests.Settle();
-        }
-
         // The tutorial's deck in hand, Fireball disabled by its mission: a drag of it from the HUD plays nothing, one of Ice Shard does.
         [Fact]
         public void TheCardASkillMissionDisablesCannotBePlayedFromTheTutorialHud()
@@ -138,10 +130,10 @@ namespace Game.Tests
             Tutorial((tutorial, tracker) => Mission<SkillButtonEnablerTutorialMission>(tutorial).disableSkillCardList.Add("Fireball"), "InfurnusFireball", "FrostcrawlerIceShard");
             var state = FightTests.State;
             var hero = Selected;
-            Play(hero, "Fireball");
+            FightTests.Play("Fireball", FightTests.Screen(hero, new Vector3(3f, 0f, 0f))); // onto the ground towards the bandit
             Assert.Equal(1, state.FriendlyState.CurrentMana);
             Assert.Equal(2, state.FriendlyState.Deck.CardsInHand.Count);
-            Play(hero, "Ice Shard");
+            FightTests.Play("Ice Shard", FightTests.Screen(hero, new Vector3(3f, 0f, 0f)));
             Assert.Equal(0, state.FriendlyState.CurrentMana);
             Assert.Equal("Fireball", state.FriendlyState.Deck.CardsInHand.Single().Name);
             Assert.Empty(EngineLoop.Exceptions);

@@ -14,25 +14,14 @@ namespace UnityEngine
 	[Flags]
 	public enum RigidbodyConstraints { None = 0, FreezePositionY = 4, FreezeRotationX = 16, FreezeRotationZ = 64, FreezeRotation = 112 }
 
-	public enum PhysicMaterialCombine { Average, Minimum, Multiply, Maximum }
-
-	// How colliders bounce off each other: their bounciness combined by the higher of their two combine modes, as in Unity.
+	// How colliders bounce off each other: as far as the bouncier of their two materials says.
 	public class PhysicMaterial : Object
 	{
 		public float bounciness;
-		public PhysicMaterialCombine bounceCombine;
 
 		internal static float Bounce(Collider a, Collider b)
 		{
-			PhysicMaterial x = a.sharedMaterial, y = b.sharedMaterial;
-			float p = x != null ? x.bounciness : 0f, q = y != null ? y.bounciness : 0f;
-			switch ((PhysicMaterialCombine)Math.Max((int)(x != null ? x.bounceCombine : 0), (int)(y != null ? y.bounceCombine : 0)))
-			{
-				case PhysicMaterialCombine.Minimum: return Mathf.Min(p, q);
-				case PhysicMaterialCombine.Multiply: return p * q;
-				case PhysicMaterialCombine.Maximum: return Mathf.Max(p, q);
-				default: return (p + q) * 0.5f;
-			}
+			return Mathf.Max(a.sharedMaterial != null ? a.sharedMaterial.bounciness : 0f, b.sharedMaterial != null ? b.sharedMaterial.bounciness : 0f);
 		}
 	}
 
