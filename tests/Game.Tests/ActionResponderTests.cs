@@ -132,9 +132,9 @@ namespace Game.Tests
             shot.SetActive(false);
             shot.SetActive(true);
 
-            EngineLoop.RunFrames(28);
+            EngineLoop.RunFrames(34);
             Assert.Equal(2, dispatched);
-            EngineLoop.RunFrames(10);
+            EngineLoop.RunFrames(12);
             Assert.Equal(3, dispatched);
             Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n", EngineLoop.Exceptions));
         }

@@ -413,14 +413,14 @@ namespace Game.Tests
             spawn.DispatchEvent(wrapper);
             var at = rig.transform.position;
             float rise = 0;
-            for (int i = 0; i < 30; i++, EngineLoop.RunFrame()) rise = Mathf.Max(rise, rig.CurrentVelocity.y);
+            for (int i = 0; i < 36; i++, EngineLoop.RunFrame()) rise = Mathf.Max(rise, rig.CurrentVelocity.y);
 
             Assert.True(rise > 0.5f);
             var ward = Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "Ward(Clone)");
             Assert.Equal(at, ward.position);
             Assert.NotNull(ward.GetComponent<SlugEffectTracker>());
             contact.Resolve();
-            EngineLoop.RunFrames(30);
+            EngineLoop.RunFrames(36);
             Assert.Equal(0.5f, rig.transform.position.y, 3);
             Assert.Equal(Vector3.zero, rig.CurrentVelocity);
 
@@ -528,13 +528,13 @@ namespace Game.Tests
 
             Assert.Equal(3f, sled.CurrentVelocity.x, 1);
             Assert.Equal(0f, sled.CurrentVelocity.z, 2);
-            EngineLoop.RunFrames(140);
+            EngineLoop.RunFrames(168);
             var brick = GameObject.Find("Ice(Clone)").transform;
             Assert.Equal(2.5f, brick.position.x, 1);
             Assert.Equal(0f, brick.position.y, 3);
             Assert.InRange(brick.localScale.y, 5f, 5.1f);
             Assert.True(Vector3.Distance(brick.up, Vector3.right) < 1e-3f);
-            EngineLoop.RunFrames(60);
+            EngineLoop.RunFrames(72);
             Assert.True(sled == null);
             Assert.Empty(EngineLoop.Exceptions);
         }

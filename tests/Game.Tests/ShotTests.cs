@@ -102,13 +102,13 @@ namespace Game.Tests
         }
 
         // The contacts a shot reports until it is gone, and where it was at the last one.
-        static List<Collider> Flight(KinematicSpawnableShot shot, out Vector3 end)
+        static List<Collider> Flight(KinematicSpawnableShot shot, out Vector3 end, float frame = 1f / 60f)
         {
             var hits = new List<Collider>();
             var at = Vector3.zero;
             shot.GetComponent<ExplodeOnContact>().OnShotHitTarget.AddListener(c => { hits.Add(c); at = shot.transform.position; });
             for (int i = 0; i < 300 && shot != null; i++)
-                EngineLoop.RunFrame();
+                EngineLoop.RunFrame(frame);
             end = at;
             return hits;
         }
@@ -368,6 +368,24 @@ namespace Game.Tests
             Assert.True(aimed.z > 2.5f);
             Assert.True(Vector3.Distance(aimed, landed) < 0.2f, landed.ToString());
             Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // A fireball played along open ground flies straight on to its full reach and bursts there on its timer, as far at 30 frames a second as at 60.
+        [Fact]
+        public void AShotReachesAsFarAtAnyFrameRate()
+        {
+            float Reach(float frame)
+            {
+                var shooter = Arena(out _, out _);
+                TestHost.Drag(Card.gameObject, Card.transform.position, Camera.main.WorldToScreenPoint(shooter.transform.position + new Vector3(0, 0, -8)));
+                var shot = GameObject.Find("CustomKinematicSpawableShot").GetComponent<KinematicSpawnableShot>();
+                var from = shot.transform.position;
+                Assert.Equal(new Collider[] { null }, Flight(shot, out var end, frame));
+                return Vector3.Distance(from, end);
+            }
+            var at60 = Reach(1f / 60f);
+            var step = 8 * Time.fixedDeltaTime; // the straight path's speed
+            Assert.InRange(Reach(1f / 30f), at60 - step - 1e-3f, at60 + step + 1e-3f);
         }
 
         // A ground point under the pointer: the fireball in hand puts its reticule and the camera's aim indicator there; the

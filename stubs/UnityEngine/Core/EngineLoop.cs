@@ -45,12 +45,15 @@ namespace UnityEngine
                 Time.Advance(deltaTime);
                 SceneManager.ProcessAsync();
                 RunStarts();
-                phase = Phase.Fixed; stamp++;
-                Time.inFixedStep = true;
-                Broadcast("FixedUpdate");
-                Physics.Step(Time.fixedDeltaTime);
-                Time.inFixedStep = false;
-                ResumeCoroutines();
+                for (; Time.FixedStepDue(); Time.FixedStepDone()) // as many fixed steps as the frame's time holds
+                {
+                    phase = Phase.Fixed; stamp++;
+                    Time.inFixedStep = true;
+                    Broadcast("FixedUpdate");
+                    Physics.Step(Time.fixedDeltaTime);
+                    Time.inFixedStep = false;
+                    ResumeCoroutines();
+                }
                 phase = Phase.Update; stamp++;
                 Broadcast("Update");
                 Animator.Step(Time.deltaTime);

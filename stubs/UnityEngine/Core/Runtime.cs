@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static double time_, unscaledTime_, realtime_;
+        static double time_, unscaledTime_, realtime_, fixedTime_;
         static float deltaTime_, unscaledDeltaTime_, smoothDeltaTime_;
         internal static bool inFixedStep;
 
@@ -29,16 +29,20 @@ namespace UnityEngine
         {
             frameCount++;
             unscaledDeltaTime_ = dt;
-            deltaTime_ = dt * timeScale;
+            deltaTime_ = Math.Min(dt * timeScale, 1f / 3f); // the engine caps a long frame's time
             smoothDeltaTime_ = frameCount == 1 ? deltaTime_ : smoothDeltaTime_ + (deltaTime_ - smoothDeltaTime_) * 0.2f;
             time_ += deltaTime_;
             unscaledTime_ += dt;
             realtime_ += dt;
         }
 
+        // A fixed step is due while the fixed steps run so far lag the game's time.
+        internal static bool FixedStepDue() => fixedTime_ + fixedDeltaTime <= time_ + 1e-6;
+        internal static void FixedStepDone() => fixedTime_ += fixedDeltaTime;
+
         internal static void Reset()
         {
-            time_ = unscaledTime_ = realtime_ = 0;
+            time_ = unscaledTime_ = realtime_ = fixedTime_ = 0;
             deltaTime_ = unscaledDeltaTime_ = smoothDeltaTime_ = 0f;
             frameCount = 0;
             timeScale = 1f;
