@@ -519,7 +519,7 @@ namespace Game.Tests
             var hp = enemy.InjectResolveType<IPhysicalHPModule>();
             hp.DoDamage(5, Vector3.zero);
             Assert.True(spine.GetBool("Die"));
-            Assert.Contains(Object.FindObjectsOfType<AudioSource>(), a => a.clip.name == "MaleFatallyWounded");
+            Assert.Contains(Object.FindObjectsOfType<AudioSource>(), a => a.clip != null && a.clip.name == "MaleFatallyWounded");
             EngineLoop.RunFrames(200); // the body rests, the death finishes, the renderer's explosion plays and ends in its Destroyed state
             Assert.False(renderer);
             NoExceptions();

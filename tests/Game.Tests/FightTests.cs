@@ -187,6 +187,9 @@ namespace Game.Tests
             Settle();
         }
 
+        // Whether the hand's card shows that it can be played: its node's animator, as the HUD's renderer sets it each frame.
+        internal static bool Available(string card) => Card(card).GetComponent<Animator>().GetBool("IsAvailable");
+
         static Vector2 Aim(Vector2 at) => at - new Vector2(0f, Resources.Load<CombatConstants>("Constants/CombatConstants").TouchYOffsetInches * UnityEngine.Screen.dpi);
 
         // A fireball dragged from the hand onto the bandit: it costs its mana and card, hurts the bandit and knocks it away.
@@ -197,7 +200,9 @@ namespace Game.Tests
             var bandit = Bandit;
             var (start, hero) = (bandit.transform.position, Friends.Single(f => On(f, "Hud/Expanded")));
             Assert.Equal((1, 3, 3), (Team.CurrentMana, Team.Deck.CardsInHand.Count, Hp(bandit)));
+            Assert.True(Available("Fireball"));
             Play("Fireball", Screen(bandit));
+            Assert.False(Available("Fireball")); // the mana is spent
 
             Assert.Equal((0, 2, 2), (Team.CurrentMana, Team.Deck.CardsInHand.Count, Hp(bandit)));
             Assert.True(Vector3.Dot(bandit.transform.position - start, start - hero.transform.position) > 0.5f, bandit.transform.position.ToString());
@@ -301,6 +306,7 @@ namespace Game.Tests
         {
             Ambush(6f, 10f, new[] { "InfurnusInferno", "InfurnusFireball", "InfurnusFireball" });
             var (bandit, hero) = (Bandit, Friends.Single(f => On(f, "Hud/Expanded")));
+            Assert.Equal((false, true), (Available("Inferno"), Available("Fireball")));
             Play("Inferno", Screen(bandit));
             Play("Fireball", Screen(hero));
             Assert.Equal((1, 3, 3, 4), (Team.CurrentMana, Team.Deck.CardsInHand.Count, Hp(bandit), Friends.Sum(Hp)));

@@ -130,6 +130,7 @@ namespace Game.Tests
             Tutorial((tutorial, tracker) => Mission<SkillButtonEnablerTutorialMission>(tutorial).disableSkillCardList.Add("Fireball"), "InfurnusFireball", "FrostcrawlerIceShard");
             var state = FightTests.State;
             var hero = Selected;
+            Assert.Equal((false, true), (FightTests.Available("Fireball"), FightTests.Available("Ice Shard")));
             FightTests.Play("Fireball", FightTests.Screen(hero, new Vector3(3f, 0f, 0f))); // onto the ground towards the bandit
             Assert.Equal(1, state.FriendlyState.CurrentMana);
             Assert.Equal(2, state.FriendlyState.Deck.CardsInHand.Count);
