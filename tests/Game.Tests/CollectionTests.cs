@@ -27,6 +27,11 @@ namespace Game.Tests
             for (int i = 0; i < extraIdentified + unidentified; i++)
                 inventory.AddSlugToInventory(new SlugObject(slug, inventory.OwnedSlugInstances[0].Powers, "Novice", 1000, i < extraIdentified, (Rarity)(i % 3)));
             SceneManager.LoadScene("Camp");
+            return CampScene();
+        }
+
+        static SelectionToggleManager CampScene()
+        {
             var camp = new GameObject("Camp").AddComponent<Camp>();
             UI<NavigationBar>("NavigationBar", camp.transform);
             var manager = UI<SelectionToggleManager>("Collection", camp.transform);
@@ -114,26 +119,38 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
+        // The slug a won fight dropped shows as new at the camp; on the Unbox screen a tap identifies it and shows its name and powers,
+        // and the next start holds it identified; its release asks for a confirmation, which may be cancelled.
         [Fact]
         public void IdentifyRevealsAndReleaseNeedsConfirmation()
         {
-            TestHost.Boot();
+            FightTests.Ambush(6f, 10f);
+            FightTests.ShootUntilDefeated(FightTests.Bandit);
+            var slug = FightTests.Victory().slug;
+            FightTests.BackToTheMap();
+            TestHost.Tap(ScreenTests.Tapped(Object.FindObjectOfType<NavigationBar>(), "Campfire"));
+            ScreenTests.RunUntilLoaded("Camp");
             var inventory = TestHost.Resolve<PlayerInventory>();
-            var m = Camp(inventory, 0, 1);
+            var m = CampScene();
+            var anyNew = Shown<ActiveIfNewSlugs>(m, "ShowGameObject");
             var unbox = UI<BeginSlugUnboxingProcedure>("Unbox", m.transform); // the screen's unbox and release-mode buttons
             unbox.gameObject.AddComponent<Button>().onClick.AddListener(unbox.ShowBoxedSlugs);
             var releaseMode = UI<BeginReleaseMode>("ReleaseMode", m.transform);
             releaseMode.gameObject.AddComponent<Button>().onClick.AddListener(releaseMode.EnterReleaseSlugsMode);
             EngineLoop.RunFrame();
+            Assert.True(anyNew.activeSelf);
             TestHost.Tap(unbox.gameObject);
             EngineLoop.RunFrame();
             var box = Elements(m).Single();
+            Assert.Same(slug, box.SlugInstance);
             Assert.True(box.OverlayUnidentified.activeSelf);
             TestHost.Tap(box.OverlayUnidentified);
             Assert.True(box.SlugInstance.Identified);
             Assert.Equal("BoxUnlock", box.SlugImage.GetComponentInChildren<SkeletonAnimation>().AnimationName);
             EngineLoop.RunFrames(70);
             Assert.True(box.NewBadge.activeSelf && box.InfoBadge.activeSelf && !box.OverlayUnidentified.activeSelf);
+            Assert.EndsWith("\n" + slug.Slug.name.ToUpper(), box.TextName.text);
+            Assert.Equal(slug.Powers.Count, box.SkillSlots.Count(s => s.gameObject.activeSelf));
             Assert.Equal(0, inventory.NumberOfUnidentifiedSlugs());
             TestHost.Tap(unbox.gameObject);
             Assert.False(unbox.GetComponent<Button>().interactable);
@@ -141,6 +158,17 @@ namespace Game.Tests
             var shown = Elements(m).Single(e => e.SlugInstance == box.SlugInstance);
             Assert.True(shown.NewBadge.activeSelf);
 
+            TestHost.Restart();
+            var kept = TestHost.Resolve<PlayerInventory>().OwnedSlugInstances.Last();
+            Assert.True(kept.Identified);
+            Assert.Equal((slug.Slug.name, slug.TierName), (kept.Slug.name, kept.TierName));
+            Assert.Equal(slug.Powers.Select(p => p.name), kept.Powers.Select(p => p.name));
+            inventory = TestHost.Resolve<PlayerInventory>();
+            m = Camp(inventory, 0, 0);
+            releaseMode = UI<BeginReleaseMode>("ReleaseMode", m.transform);
+            releaseMode.gameObject.AddComponent<Button>().onClick.AddListener(releaseMode.EnterReleaseSlugsMode);
+            EngineLoop.RunFrame();
+            shown = Elements(m).Single(e => e.SlugInstance == kept);
             int owned = inventory.OwnedSlugInstances.Count;
             TestHost.Tap(releaseMode.gameObject);
             TestHost.Tap(shown.OverlayRelease);
@@ -152,7 +180,7 @@ namespace Game.Tests
             TestHost.Tap(shown.OverlayRelease);
             TestHost.Tap(Object.FindObjectOfType<ConfirmationPopup>().ButtonOk.gameObject);
             EngineLoop.RunFrame();
-            Assert.DoesNotContain(box.SlugInstance, inventory.OwnedSlugInstances);
+            Assert.DoesNotContain(kept, inventory.OwnedSlugInstances);
             Assert.Equal(owned - 1, Elements(m).Length);
             Assert.Empty(EngineLoop.Exceptions);
         }

@@ -160,19 +160,47 @@ namespace Game.Tests
             Assert.Equal(2, Object.FindObjectOfType<IconQueue>().Nodes.Count);
 
             ShootUntilDefeated(bandit);
-            for (int i = 0; i < 600 && !Resolved; i++) EngineLoop.RunFrame();
-            Assert.True(Hud.VictoryScreen.activeSelf);
-            Assert.Equal("+ 50", Object.FindObjectOfType<PopulateLootReport>().CoinText.text);
+            var (slug, shown) = Victory();
+            var gained = TestHost.Resolve<PlayerInventory>().CoinBalance - coins;
+            Assert.Equal(slug.TierName == "Novice" ? 350 : 50, gained); // the slug, a Novice worth 100 or an Apprentice worth 400, leaves the rest of the loot's 400 in coins beside its fixed 50
+            Assert.Equal("+ " + gained, shown);
+            Assert.False(ES2.LoadList<SlugInstanceSaveData>(PersistentDataManager.FileName + PersistentDataManager.SaveTagOwnedSlugs).Last().Identified);
 
-            TestHost.Tap(Hud.VictoryScreen);
-            ScreenTests.RunUntilLoaded("WorldGraph");
-            WorldMapTests.MapScene(WorldMapTests.StoryWaypoints);
+            BackToTheMap();
             Assert.True(Stories.ObservableStory.GetStoryElementIsComplete("MainStory", "MainStoryFight"));
-            Assert.Equal(coins + 50, TestHost.Resolve<PlayerInventory>().CoinBalance);
+            Assert.Equal(coins + gained, TestHost.Resolve<PlayerInventory>().CoinBalance);
             Assert.Null(TestHost.Resolve<PendingCombatEncounter>().PeekPendingEncounter());
             EngineLoop.RunFrames(60); // the map shows the story as it is now: the way past the fight is open
             WorldMapTests.WalkTo<GraphTransport>("Ferry");
             Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // The fight is won: the victory screen shows, and the loot report shows its coins, then after a tap its slug, and a tap dismisses it;
+        // the slug the loot dropped is the inventory's last, still boxed.
+        internal static (SlugObject slug, string coinsShown) Victory()
+        {
+            for (int i = 0; i < 600 && !Resolved; i++) EngineLoop.RunFrame();
+            Assert.True(Hud.VictoryScreen.activeSelf);
+            var report = Object.FindObjectOfType<PopulateLootReport>();
+            var (coins, slugs) = (report.CoinLootDisplayElements[0], report.SlugLootDisplayElements[0]);
+            Assert.True(coins.activeSelf && !slugs.activeSelf);
+            TestHost.Tap(report.gameObject);
+            EngineLoop.RunFrame();
+            Assert.True(!coins.activeSelf && slugs.activeSelf);
+            Assert.Single(report.SlugRoot.GetComponentsInChildren<LootUIItem>());
+            TestHost.Tap(report.gameObject);
+            EngineLoop.RunFrame();
+            Assert.True(!slugs.activeSelf && report.IsDismissed.IsResolved());
+            var slug = TestHost.Resolve<PlayerInventory>().OwnedSlugInstances.Last();
+            Assert.False(slug.Identified);
+            return (slug, report.CoinText.text);
+        }
+
+        internal static void BackToTheMap()
+        {
+            TestHost.Tap(Hud.VictoryScreen);
+            ScreenTests.RunUntilLoaded("WorldGraph");
+            WorldMapTests.MapScene(WorldMapTests.StoryWaypoints);
         }
 
         static string[] Three(string power) => new[] { power, power, power };

@@ -96,7 +96,7 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
-        static GameObject Tapped(Component within, string name) => within.GetComponentsInChildren<Button>().First(b => b.name == name).gameObject;
+        internal static GameObject Tapped(Component within, string name) => within.GetComponentsInChildren<Button>().First(b => b.name == name).gameObject;
 
         // The chest's coins buy the catalogue's Infurnus; Frostcrawler costs more, so the store offers coins, which billing does not sell.
         [Fact]
