@@ -133,10 +133,8 @@ namespace Game.Tests
             var inventory = TestHost.Resolve<PlayerInventory>();
             var m = CampScene();
             var anyNew = Shown<ActiveIfNewSlugs>(m, "ShowGameObject");
-            var unbox = UI<BeginSlugUnboxingProcedure>("Unbox", m.transform); // the screen's unbox and release-mode buttons
+            var unbox = UI<BeginSlugUnboxingProcedure>("Unbox", m.transform); // the screen's unbox button
             unbox.gameObject.AddComponent<Button>().onClick.AddListener(unbox.ShowBoxedSlugs);
-            var releaseMode = UI<BeginReleaseMode>("ReleaseMode", m.transform);
-            releaseMode.gameObject.AddComponent<Button>().onClick.AddListener(releaseMode.EnterReleaseSlugsMode);
             EngineLoop.RunFrame();
             Assert.True(anyNew.activeSelf);
             TestHost.Tap(unbox.gameObject);
@@ -165,7 +163,7 @@ namespace Game.Tests
             Assert.Equal(slug.Powers.Select(p => p.name), kept.Powers.Select(p => p.name));
             inventory = TestHost.Resolve<PlayerInventory>();
             m = Camp(inventory, 0, 0);
-            releaseMode = UI<BeginReleaseMode>("ReleaseMode", m.transform);
+            var releaseMode = UI<BeginReleaseMode>("ReleaseMode", m.transform); // the screen's release-mode button
             releaseMode.gameObject.AddComponent<Button>().onClick.AddListener(releaseMode.EnterReleaseSlugsMode);
             EngineLoop.RunFrame();
             shown = Elements(m).Single(e => e.SlugInstance == kept);

@@ -196,9 +196,10 @@ namespace Game.Tests
             return (slug, report.CoinText.text);
         }
 
-        internal static void BackToTheMap()
+        // The victory or defeat screen is tapped: the map loads.
+        internal static void BackToTheMap(bool won = true)
         {
-            TestHost.Tap(Hud.VictoryScreen);
+            TestHost.Tap(won ? Hud.VictoryScreen : Hud.DefeatScreen);
             ScreenTests.RunUntilLoaded("WorldGraph");
             WorldMapTests.MapScene(WorldMapTests.StoryWaypoints);
         }
@@ -355,9 +356,7 @@ namespace Game.Tests
             Assert.True(Hud.DefeatScreen.activeSelf);
             Assert.Empty(Friends);
 
-            TestHost.Tap(Hud.DefeatScreen);
-            ScreenTests.RunUntilLoaded("WorldGraph");
-            WorldMapTests.MapScene(WorldMapTests.StoryWaypoints);
+            BackToTheMap(won: false);
             Assert.False(Stories.ObservableStory.GetStoryElementIsComplete("MainStory", "MainStoryFight"));
             Assert.Null(TestHost.Resolve<PendingCombatEncounter>().PeekPendingEncounter());
             Assert.Empty(EngineLoop.Exceptions);
