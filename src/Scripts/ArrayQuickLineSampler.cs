@@ -76,7 +76,7 @@ public class ArrayQuickLineSampler : IQuickLineSampler
 
 		if (index < 0)
 		{
-			index = ~index;
+			index = Mathf.Max(~index, 1);
 
 			if (index == PointsCache.Count)
 			{

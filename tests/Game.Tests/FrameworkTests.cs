@@ -134,6 +134,9 @@ namespace Game.Tests
             Assert.Equal("cannot", t.Resolve<string>());
             t.Bind<SlugThreeDebugService>().ToSingle();
             Assert.Equal("can", t.Resolve<string>());
+            var asked = new InjectContext(t, typeof(string));
+            Assert.False(ZenjectSwitchBladeExtensions.WhenContainerCanResolve(asked, null, typeof(SlugThreeDebugService), typeof(IFlightPathSource)));
+            Assert.True(ZenjectSwitchBladeExtensions.WhenContainerCantResolve(asked, null, typeof(SlugThreeDebugService), typeof(IFlightPathSource)));
 
             var root = new GameObject("root");
             var fader = root.AddComponent<ArtFader>();
@@ -311,6 +314,7 @@ namespace Game.Tests
             Assert.Equal(new Vector3(2f, 0f, 0f), middle.Position);
             Assert.Equal(2f, middle.Width, 4);
             Assert.Equal(new Vector3(1f, 0f, 0f), points.InterpolateInWorldSpace(0.25f).Position);
+            Assert.Equal(Vector3.zero, points.InterpolateInWorldSpace(-0.01f).Position);
             Assert.Equal(new Vector3(4f, 0f, 0f), points.InterpolateInWorldSpace(1.5f).Position);
             points.Clear();
             points.SetPoint(1, new Vector3(0f, 3f, 0f));
