@@ -51,7 +51,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ListenForAnimatorStateFiresEachFrameWhileInTheStateLongEnough()
+        public void ListenForAnimatorStateFiresOnceEachTimeItIsInTheStateLongEnough()
         {
             var animator = MakeAnimator();
             var host = new GameObject("watcher");
@@ -64,6 +64,11 @@ namespace Game.Tests
             animator.Play("Dying", 0, 0.2f);
             EngineLoop.RunFrame();
             Assert.Equal(0, dispatched);
+            animator.Play("Dying", 0, 0.7f);
+            EngineLoop.RunFrames(2);
+            Assert.Equal(1, dispatched);
+            animator.Play("Idle", 0, 0f);
+            EngineLoop.RunFrame();
             animator.Play("Dying", 0, 0.7f);
             EngineLoop.RunFrames(2);
             Assert.Equal(2, dispatched);

@@ -8,6 +8,7 @@ public class ListenForAnimatorState : SwitchBladeInitializableBehaviour
 {
 	public AnimStateHandle State;
 	public float MinimumTimeInState;
+	private bool Dispatched;
 	
 	[SwitchBladeInject]
 	private List<IActionResponder> Responders;
@@ -31,10 +32,13 @@ public class ListenForAnimatorState : SwitchBladeInitializableBehaviour
 	{
 		if (State.IsInSelectedState && State.NormalizedTimeInState >= MinimumTimeInState)
 		{
+			if (Dispatched) return;
+			Dispatched = true;
 			foreach (var responder in Responders)
 			{
 				responder.DispatchEvent();
 			}
 		}
+		else Dispatched = false;
 	}
 }
