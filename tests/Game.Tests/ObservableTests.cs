@@ -42,6 +42,7 @@ namespace Game.Tests
             first.UpdateValue(3);
             Assert.True(wrapper.TryGetCurrentValue(out value) && value == 7);
             Assert.Equal(2, changes);
+            Assert.Equal(4, new ObservableWrapperWithDefault<int>(4).Current);
         }
 
         [Fact]
@@ -51,6 +52,7 @@ namespace Game.Tests
             var text = new ObservableConverterWithDefault<string, int>("none", n => "x" + n, source);
             source.UpdateValue(3);
             Assert.Equal("x3", text.Current);
+            Assert.Equal("none", new ObservableConverterWithDefault<string, int>("none", n => "x" + n).Current);
 
             var a = new ObservableStruct<float>(1f);
             var b = new ObservableStruct<float>(2f);
@@ -92,6 +94,12 @@ namespace Game.Tests
             var ratio = new ValueDescription<int, int>(1, 4, (a, b) => a + "/" + b);
             ratio.Update(2, 4);
             Assert.Equal("2/4", ratio.Description);
+            var name = new ValueDescription<string>(null, s => s ?? "-");
+            Assert.True(name.Update("Zap"));
+            Assert.Equal("Zap", name.Description);
+            var names = new ValueDescription<string, string>(null, null, (a, b) => a + b);
+            Assert.True(names.Update("Zap", "!"));
+            Assert.Equal("Zap!", names.Description);
         }
     }
 }
