@@ -68,6 +68,10 @@ namespace Game.Tests
             Assert.Same(reach, payloads.Single().collider);
             landing.enabled = false;
             Assert.False(landed[0].ContactPromise.IsPending());
+            landing.enabled = true; // the body still lies there: one new touch, held while it lies
+            EngineLoop.RunFrames(10);
+            Assert.Equal(2, landed.Count);
+            Assert.True(landed[1].ContactPromise.IsPending());
             Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n", EngineLoop.Exceptions));
         }
 
@@ -161,6 +165,14 @@ namespace Game.Tests
 
             Assert.Equal(1, dispatched);
             Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n", EngineLoop.Exceptions));
+        }
+
+        [Fact]
+        public void LayerMaskIncludesObjectsOnItsLayers()
+        {
+            var top = new GameObject("top") { layer = 31 };
+            Assert.True(((LayerMask)(1 << 31)).Includes(top));
+            Assert.False(((LayerMask)(1 << 30)).Includes(top));
         }
 
         [Fact]
