@@ -84,6 +84,7 @@ namespace Game.Tests
             Assert.True(all.IsPending());
             b.Reject(new Exception("b failed"));
             Assert.Equal("b failed", all.Error.Message);
+            Assert.True(Deferred.When().IsResolved());
         }
 
         [Fact]
