@@ -48,6 +48,14 @@ namespace Game.Tests
             Assert.NotNull(character.GetComponent<MeshRendererToCanvasRenderer>());
             Assert.False(character.GetComponent<MeshRenderer>().enabled);
             Assert.Equal(2f, character.localScale.x);
+            var skin = character.GetComponent<MeshRenderer>(); // the skeleton's atlas pages, as its renderer sets them
+            skin.sharedMaterials = new[] { new Material() };
+            EngineLoop.RunFrame();
+            var copies = character.GetComponent<MeshRendererToCanvasRenderer>().Materials;
+            skin.sharedMaterials = new[] { new Material(), new Material() };
+            EngineLoop.RunFrame();
+            Assert.False(copies.Single());
+            Assert.True(character.GetComponent<MeshRendererToCanvasRenderer>().Materials.All(m => m));
 
             queue.ConsumeCurrent();
             EngineLoop.RunFrame();

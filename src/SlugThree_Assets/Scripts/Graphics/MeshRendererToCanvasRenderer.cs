@@ -24,6 +24,7 @@ public class MeshRendererToCanvasRenderer : MonoBehaviour {
 		if (Materials == null || materials.Length != Materials.Length || canvasRenderer.materialCount != Materials.Length)
 		{
 			var shader = this.InjectResolveType<WorldConstants>().SpineCanvasShader;
+			for (int i = 0; Materials != null && i < Materials.Length; i++) DestroyImmediate(Materials[i]);
 			Materials = new Material[materials.Length];
 			for (int i = 0; i < Materials.Length; i++)
 			{
