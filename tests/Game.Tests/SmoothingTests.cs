@@ -34,6 +34,9 @@ namespace Game.Tests
             var v = Vector3.one;
             Assert.Equal(new Vector3(4f, 0f, 0f), SpringDamping.SmoothVector3(Vector3.zero, new Vector3(4f, 0f, 0f), ref v, 0f, 0f, 0f));
             Assert.Equal(Vector3.zero, v);
+            // An angle steps the short way across 0/360.
+            Assert.Equal(355f, SpringDamping.SmoothAngle(350f, 10f, ref velocity, 0f, 10f, 0.5f));
+            Assert.Equal(10f, velocity);
         }
     }
 }
