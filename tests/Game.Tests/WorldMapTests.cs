@@ -768,6 +768,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheCurvyCompareHelpersTakeANullOnEitherSide()
+        {
+            bool modified = false;
+            string name = null;
+            CurvyExtensionUtility.Compare(null, ref name, "Path", ref modified);
+            Assert.Equal("Path", name);
+            Assert.True(modified);
+            modified = false;
+            var curve = new AnimationCurve(new Keyframe(0f, 1f));
+            CurvyExtensionUtility.CompareAnimationCurve(null, ref curve, null, ref modified);
+            Assert.Equal(0, curve.length);
+            Assert.True(modified);
+        }
+
+        [Fact]
         public void ARegeneratorIsRemadeOnlyForANewParent()
         {
             TestHost.Start();
