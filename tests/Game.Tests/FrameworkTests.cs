@@ -369,7 +369,7 @@ namespace Game.Tests
         [Fact]
         public void CameraHelpersPlaceObjectsRelativeToTheMainCamera()
         {
-            MainCamera(new Vector3(0f, 0f, -10f));
+            var camera = MainCamera(new Vector3(0f, 0f, -10f));
             var parent = new GameObject("parent");
             var offset = Child(parent, "offset").AddComponent<OffsetTowardsCamera>();
             offset.OffsetDistance = 1f;
@@ -397,6 +397,15 @@ namespace Game.Tests
             EngineLoop.RunFrames(70);
             Assert.Equal(-3f, pan.transform.position.x, 1);
             Assert.True(Quaternion.Angle(Quaternion.identity, face.transform.rotation) < 0.01f);
+
+            // Under an orthographic camera the offset points back along its view, in world space, whatever the parent's turn.
+            camera.orthographic = true;
+            parent.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+            once = Child(parent, "once ortho").AddComponent<OffsetTowardsCameraOnce>();
+            once.OffsetDistance = 2f;
+            EngineLoop.RunFrame();
+            Assert.True(Vector3.Distance(new Vector3(0f, 0f, -1f), offset.transform.position) < 0.001f, offset.transform.position.ToString());
+            Assert.True(Vector3.Distance(new Vector3(0f, 0f, -2f), once.transform.position) < 0.001f, once.transform.position.ToString());
             Assert.Empty(EngineLoop.Exceptions);
         }
 

@@ -27,7 +27,7 @@ public class OffsetTowardsCameraOnce : MonoBehaviour
             }
             else
             {
-                transform.localPosition = InitialLocalPosition + (camera.transform.forward * -1f).normalized * OffsetDistance;
+                transform.localPosition = InitialLocalPosition + transform.parent.worldToLocalMatrix.MultiplyVector(camera.transform.forward * -1f).normalized * OffsetDistance;
             }
         }
     }
