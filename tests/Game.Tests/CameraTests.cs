@@ -149,6 +149,20 @@ namespace Game.Tests
             EngineLoop.RunFrames(60, 0.05f);
             Near(CameraHeading.FromTargetInfo(camera, handle.Target.TargetInfo).CameraPosition, camera.transform.position, 0.05f);
             Time.timeScale = 1f;
+
+            // A layer that adjusts to the ones beneath takes up a base turn, then eases the camera after it.
+            handle.Config = null;
+            var layer = handler.RequestOffsetOverride(1);
+            layer.Target = Target(Vector3.zero, Vector3.zero, 0f, true);
+            layer.Config = Smooth(0.3f);
+            ((SlugThreeCameraConfig)layer.Config).AdjustToLowerLayers = true;
+            EngineLoop.RunFrames(60, 0.05f);
+            var turned = camera.transform.rotation;
+            handle.Target = Target(new Vector3(0, 0, 10), new Vector3(60, 0, 0));
+            EngineLoop.RunFrame(0.05f);
+            Assert.True(Quaternion.Angle(turned, camera.transform.rotation) < 3f, camera.transform.eulerAngles.ToString());
+            EngineLoop.RunFrames(60, 0.05f);
+            Assert.Equal(60f, camera.transform.eulerAngles.x, 0);
             NoExceptions();
         }
 
