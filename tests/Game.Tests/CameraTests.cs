@@ -252,6 +252,11 @@ namespace Game.Tests
             Near(info.CapturePosition, fromRect.CapturePosition);
             Assert.Equal(info.CaptureDiagonal, fromRect.CaptureDiagonal, 3);
             Assert.Equal(info.CaptureAspect, fromRect.CaptureAspect, 3);
+            // A target with no RectTransform frames its own position as a point.
+            var spot = new GameObject("spot").AddComponent<RectTransformCameraTarget>();
+            spot.transform.position = t.position;
+            Near(t.position, new CameraHeading(spot.TargetInfo, 60f, 16f / 9f).CameraPosition);
+            Assert.Equal(0f, CameraUtility.CalculateOrthographicSize(spot.TargetInfo, 16f / 9f));
 
             var damper = new DALRARA.SwitchBlade.Util.NumberSpringDamper();
             DALRARA.SwitchBlade.Util.CameraUtilityExtensions.SetFromCameraDimension(damper, new CameraConfigDimension(0.4f, 7f));
