@@ -29,6 +29,7 @@ namespace Game.Tests
                 data.WriteInt("Visits", 2);
                 data.WriteString("Leader", "Eli");
             }
+            using (var data = stories.GetWritableStoryElement("MainStory", "Camp")) data.WriteInt("Wins", 1);
             var snapshot = stories.CreateSnapshot();
             using (var story = stories.GetCompletableStory("MainStory"))
             {
@@ -50,6 +51,7 @@ namespace Game.Tests
             {
                 Assert.True(data.TryReadInt("Visits", out int visits) && visits == 2);
                 Assert.True(data.TryReadString("Leader", out string leader) && leader == "Eli");
+                Assert.True(data.TryReadInt("Wins", out int wins) && wins == 1);
                 Assert.False(data.TryReadInt("Leader", out _));
             }
 

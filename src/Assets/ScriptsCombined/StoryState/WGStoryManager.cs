@@ -338,7 +338,13 @@ public class WGStoryManager : IWGReadableStoryProvider
 
         public IWGStoryWritableData WriteStoryElement(string storyElementId)
         {
-            return new NonserializedStoryData(storyElementId, this);
+            var writer = new NonserializedStoryData(storyElementId, this);
+            NonserializedStoryData data;
+            if (ElementData.TryGetValue(storyElementId, out data))
+            {
+                writer.CopyFrom(data);
+            }
+            return writer;
         }
         public IWGCompletableStory GetCompletableStory()
         {
