@@ -25,7 +25,7 @@ public class WorldGraphUpdatableData : IBlockingGraphInfoSource
 		else
 		{
 			WaypointList.Add(waypointId, isBlocking);
-			if(isBlocking)
+			if(!isBlocking)
 			{
 				IsDirty = true;
 			}
