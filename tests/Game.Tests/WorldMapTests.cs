@@ -261,6 +261,14 @@ namespace Game.Tests
             Assert.True(generator.IsWaypointWalkable("Far"));
         }
 
+        [Fact]
+        public void AnUnknownWaypointThatOpensMarksTheBlockingInfoDirty()
+        {
+            var data = new WorldGraphUpdatableData(Start);
+            data.SetWaypointBlocking("Far", false);
+            Assert.True(data.IsDirty && !data.IsBlockingNode("Far"));
+        }
+
         // Job 3
         // A tap at a node's place on screen.
         static void Click(WorldGraphNode node) => TestHost.Tap((Vector2)Camera.main.WorldToScreenPoint(node.transform.position));
