@@ -305,6 +305,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AReticulesSeparateTargetFloatsToTheDestination()
+        {
+            var graph = OpenLine();
+            var state = Get<WorldGraphState>(graph);
+            var reticule = new GameObject("Reticule").AddComponent<MoveReticuleRenderer>();
+            reticule.transform.SetParent(graph.transform);
+            reticule.PositionWithCharacter = new GameObject("Art").transform;
+            EngineLoop.RunFrame();
+            Click(state.GetWaypoint("Gate"));
+            EngineLoop.RunFrames(30);
+            Assert.True(Near(new Vector3(5, 0, 0), reticule.PositionWithCharacter.position));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
         public void ATapOrADragOnTheGroundWalksThePlayerThere()
         {
             var graph = OpenMap(() =>

@@ -116,7 +116,7 @@ public class MoveReticuleRenderer : SwitchBladeInitializableBehaviour
         // Float towards
         if (PositionWithCharacter != null)
         {
-            PositionWithCharacter.position = Vector3.SmoothDamp(transform.position, Position, ref Velocity, 0.05f);
+            PositionWithCharacter.position = Vector3.SmoothDamp(PositionWithCharacter.position, Position, ref Velocity, 0.05f);
         }
 
         // Rotate to face arrow
