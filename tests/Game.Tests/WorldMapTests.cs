@@ -394,10 +394,12 @@ namespace Game.Tests
             TestHost.Tap(input.gameObject);
             EngineLoop.RunFrame();
             TestHost.Tap(input.gameObject);
+            EngineLoop.RunFrame();
+            TestHost.Tap(input.gameObject);
             EngineLoop.RunFrame(0.5f);
             TestHost.Tap(input.gameObject, new Vector2(7, 8));
             var taps = clicks.Where(c => c.ResultType == WorldInputController.ClickResultType.PointerClick);
-            Assert.Equal(new[] { false, true, false }, taps.Select(c => c.IsDoubleClick));
+            Assert.Equal(new[] { false, true, false, false }, taps.Select(c => c.IsDoubleClick));
             Assert.Equal((new Vector2(3, 4), new Vector2(7, 8)), (clicks[0].ScreenCoordinates, taps.Last().ScreenCoordinates));
             Assert.Equal(WorldInputController.ClickResultType.PointerDown, clicks[0].ResultType);
         }

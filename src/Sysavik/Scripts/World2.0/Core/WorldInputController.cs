@@ -52,7 +52,7 @@ public class WorldInputController : MonoBehaviour,
         }
 
         OnClick.Invoke(new ClickResult(eventData.position, ClickResultType.PointerClick, isDoubleClick));
-        LastClickTime = Time.unscaledTime;
+        LastClickTime = isDoubleClick ? (float?)null : Time.unscaledTime;
     }
 
     #region Dragging details
