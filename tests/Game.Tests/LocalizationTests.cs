@@ -68,6 +68,7 @@ namespace Game.Tests
                 "<Messages><Error ID=\"default\"><generic><message>Something went wrong.</message><title>Oops</title><cancel>OK</cancel></generic>" +
                 "<system.timeoutexception><message>The server took too long.</message></system.timeoutexception></Error></Messages>");
             File.WriteAllText(Path.Combine(folder, "NoGeneric.xml"), "<Messages><Error ID=\"default\"></Error></Messages>");
+            File.WriteAllText(Path.Combine(folder, "NoCancel.xml"), "<Messages><Error ID=\"default\"><generic><message>Lost.</message><title>Oops</title></generic></Error></Messages>");
 
             var parser = new LocalizationErrorXMLParser(new LocalizationXMLDocProvider("TestLocalization/Errors"));
             var timeout = parser.GetErrorAlertData(new TimeoutException());
@@ -77,6 +78,8 @@ namespace Game.Tests
 
             var undefined = new LocalizationErrorXMLParser(new LocalizationXMLDocProvider("TestLocalization/NoGeneric")).GetErrorAlertData(new TimeoutException());
             Assert.Equal(("~titleUndefined", "~messageUndefined", "~cancelUndefined"), (undefined.title, undefined.message, undefined.cancelMessage));
+            var noCancel = new LocalizationErrorXMLParser(new LocalizationXMLDocProvider("TestLocalization/NoCancel")).GetErrorAlertData(new TimeoutException());
+            Assert.Equal(("Oops", "Lost.", "~cancelUndefined"), (noCancel.title, noCancel.message, noCancel.cancelMessage));
         }
     }
 }
