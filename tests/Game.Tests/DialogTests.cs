@@ -65,6 +65,9 @@ namespace Game.Tests
             EngineLoop.RunFrames(2);
             Assert.False(queue.Canvas.gameObject.activeSelf);
             Assert.Empty(queue.Content.GetComponentsInChildren<DialogEntry>());
+            bool none = false;
+            Conversation().Activate().Done(() => none = true);
+            Assert.True(none);
             Assert.Empty(EngineLoop.Exceptions);
         }
     }

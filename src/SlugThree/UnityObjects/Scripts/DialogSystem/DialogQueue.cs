@@ -81,6 +81,10 @@ public class DialogQueue : SwitchBladeInitializableBehaviour
 				Factory = factories[i]
 			});
 		}
+		if (factories.Count == 0)
+		{
+			deferred.Resolve();
+		}
 		this.UpdateQueue();
 		return deferred;
 	}
