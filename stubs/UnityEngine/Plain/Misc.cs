@@ -47,7 +47,7 @@ namespace UnityEngine
 		public Vector3[] corners = new Vector3[0];
 	}
 
-	public class WWW : CustomYieldInstruction
+	public class WWW : CustomYieldInstruction, IDisposable
 	{
 		public string text = "";
 		public string error = "no network in the stand-in";
@@ -57,6 +57,8 @@ namespace UnityEngine
 		public WWW(string url) { Requested.Add(url); }
 
 		public override bool keepWaiting { get { return false; } }
+
+		public void Dispose() { }
 
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
 	}
