@@ -56,6 +56,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASavedSlugWithoutAnIdIsDroppedAndTheEquippedOnesStayTheSame()
+        {
+            const string owned = PersistentDataManager.FileName + PersistentDataManager.SaveTagOwnedSlugs;
+            TestHost.Boot();
+            TestHost.Resolve<PlayerInventory>();
+            var saved = ES2.LoadList<SlugInstanceSaveData>(owned);
+            saved.Insert(0, new SlugInstanceSaveData { SlugId = "", PowerIds = new List<string>() });
+            ES2.Save(saved, owned);
+            ES2.Save(new List<int> { 1, 2 }, PersistentDataManager.FileName + PersistentDataManager.SaveTagEquippedSlugs);
+            TestHost.Restart();
+            var inventory = TestHost.Resolve<PlayerInventory>();
+            Assert.Equal(new[] { "Infurnus", "Frostcrawler" }, inventory.OwnedSlugInstances.Select(s => s.Slug.name));
+            Assert.Equal(inventory.OwnedSlugInstances, inventory.EquippedSlugInstances);
+        }
+
+        [Fact]
         public void ThePlayersPlaceStartsAtTheWorldDefaultsAndIsSavedWhenItChanges()
         {
             TestHost.Boot();

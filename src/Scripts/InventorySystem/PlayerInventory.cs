@@ -114,6 +114,10 @@ public class PlayerInventory : IPersistent
 
                     OwnedSlugInstances.Add(slugInstance);
                 }
+                else
+                {
+                    OwnedSlugInstances.Add(null); // holds the entry's place for the saved equipped indices
+                }
             }
         }
 
@@ -123,9 +127,13 @@ public class PlayerInventory : IPersistent
             
             foreach(int index in equipped)
             {
-                EquippedSlugInstances.Add(OwnedSlugInstances[index]);
+                if (OwnedSlugInstances[index] != null)
+                {
+                    EquippedSlugInstances.Add(OwnedSlugInstances[index]);
+                }
             }
         }
+        OwnedSlugInstances.RemoveAll(slug => slug == null);
     }
 
 
