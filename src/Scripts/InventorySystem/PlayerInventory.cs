@@ -216,8 +216,8 @@ public class PlayerInventory : IPersistent
 
     public SlugObject AddRandomSlugToInventory(int powerRating, Rarity rarity)
     {
-        //we want to filter out any slugs that do not have powers to choose from
-        IEnumerable<Slug> allActivePowerSlugs = slugSet.Slugs.Where(s => Database.PowersForSlug(s).Count() > 0);
+        //we want to filter out any slugs that do not have powers to choose from at this rating
+        IEnumerable<Slug> allActivePowerSlugs = slugSet.Slugs.Where(s => Database.PowersForSlug(s).Count(p => p.BaseManaCost <= powerRating) > 0);
 
         SlugObject slugInstance = GenerateSlugInstance(allActivePowerSlugs.ElementAt(Random.Range(0, allActivePowerSlugs.Count())), powerRating, rarity);
 
