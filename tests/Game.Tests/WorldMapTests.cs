@@ -261,6 +261,14 @@ namespace Game.Tests
             Assert.True(generator.IsWaypointWalkable("Far"));
         }
 
+        [Fact]
+        public void AnUnknownWaypointThatOpensMarksTheBlockingInfoDirty()
+        {
+            var data = new WorldGraphUpdatableData(Start);
+            data.SetWaypointBlocking("Far", false);
+            Assert.True(data.IsDirty && !data.IsBlockingNode("Far"));
+        }
+
         // Job 3
         // A tap at a node's place on screen.
         static void Click(WorldGraphNode node) => TestHost.Tap((Vector2)Camera.main.WorldToScreenPoint(node.transform.position));
@@ -294,6 +302,21 @@ namespace Game.Tests
             Assert.Equal(player.transform.position, Get<IWorldPlayerCharacterDelegate>(graph).RespawnPosition);
             Assert.True(Near(player.transform.position, Object.FindObjectOfType<MoveReticuleRenderer>().transform.position));
             Assert.True(zone.PlayerIsTouching(player));
+        }
+
+        [Fact]
+        public void AReticulesSeparateTargetFloatsToTheDestination()
+        {
+            var graph = OpenLine();
+            var state = Get<WorldGraphState>(graph);
+            var reticule = new GameObject("Reticule").AddComponent<MoveReticuleRenderer>();
+            reticule.transform.SetParent(graph.transform);
+            reticule.PositionWithCharacter = new GameObject("Art").transform;
+            EngineLoop.RunFrame();
+            Click(state.GetWaypoint("Gate"));
+            EngineLoop.RunFrames(30);
+            Assert.True(Near(new Vector3(5, 0, 0), reticule.PositionWithCharacter.position));
+            Assert.Empty(EngineLoop.Exceptions);
         }
 
         [Fact]
@@ -371,10 +394,12 @@ namespace Game.Tests
             TestHost.Tap(input.gameObject);
             EngineLoop.RunFrame();
             TestHost.Tap(input.gameObject);
+            EngineLoop.RunFrame();
+            TestHost.Tap(input.gameObject);
             EngineLoop.RunFrame(0.5f);
             TestHost.Tap(input.gameObject, new Vector2(7, 8));
             var taps = clicks.Where(c => c.ResultType == WorldInputController.ClickResultType.PointerClick);
-            Assert.Equal(new[] { false, true, false }, taps.Select(c => c.IsDoubleClick));
+            Assert.Equal(new[] { false, true, false, false }, taps.Select(c => c.IsDoubleClick));
             Assert.Equal((new Vector2(3, 4), new Vector2(7, 8)), (clicks[0].ScreenCoordinates, taps.Last().ScreenCoordinates));
             Assert.Equal(WorldInputController.ClickResultType.PointerDown, clicks[0].ResultType);
         }
