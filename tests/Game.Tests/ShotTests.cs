@@ -77,6 +77,9 @@ namespace Game.Tests
             var arc = (KinematicFiringSolution)solver.Calculate(target, shooter);
             Assert.Equal(10f, arc.InitialVelocity.magnitude, 3);
             Assert.Equal(6 - arc.Origin.x, arc.InitialVelocity.x * 2 * arc.InitialVelocity.y / -Physics.gravity.y, 2);
+            var down = (KinematicFiringSolution)solver.Calculate(target, new Shooter(new Vector3(0, 2, 0), 0.5f, null)); // from 2 above the target
+            var t = (6 - down.Origin.x) / down.InitialVelocity.x;
+            Assert.Equal(-2f, down.InitialVelocity.y * t + Physics.gravity.y * t * t / 2, 2);
             solver.Velocity = 5;
             Assert.Null(solver.Calculate(target, shooter));
             Assert.Empty(EngineLoop.Exceptions);

@@ -151,7 +151,7 @@ public class KinematicLinearFiringSolution : SwitchBladeInitializableBehaviour, 
         {
             gravity = Physics.gravity;
             var horizontalDistance = Mathf.Sqrt(deltaLocal.x * deltaLocal.x + deltaLocal.z * deltaLocal.z);
-            var height = Mathf.Abs(deltaLocal.y);
+            var height = deltaLocal.y;
             var gravityY = Physics.gravity.y;
             var root = Mathf.Sqrt(-Mathf.Pow(horizontalDistance, 4) * (Mathf.Pow(horizontalDistance, 2) * Mathf.Pow(gravityY, 2) - 2 * height * gravityY * Mathf.Pow(Velocity, 2) - Mathf.Pow(Velocity, 4)));
             var tangent = (Mathf.Pow(horizontalDistance, 4) * -gravityY + Mathf.Pow(horizontalDistance, 2) * height * Mathf.Pow(Velocity, 2) - height * root) / (horizontalDistance * (Mathf.Pow(horizontalDistance, 2) * height * gravityY + Mathf.Pow(horizontalDistance, 2) * Mathf.Pow(Velocity, 2) - root));
