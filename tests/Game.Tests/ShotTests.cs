@@ -173,6 +173,21 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
+        // A kick wider than the one a dash gives reaches the enemy 9 away from the slinger at the end of the line, pushing it on.
+        [Fact]
+        public void AKickReachesAsFarAsItsRadius()
+        {
+            var encounter = AITests.Skirmish();
+            EngineLoop.RunFrames(30);
+            var caster = Object.FindObjectsOfType<FriendlyCharacter>().OrderBy(f => f.transform.position.x).First().Rig;
+            var enemy = Object.FindObjectOfType<AICharacter>().GetComponent<PhysicsRig>();
+            encounter.InjectResolveType<ISwitchBladeObjectFactory<SpawnableKick.SpawnableKickConfig, SpawnableKick>>().Create(new SpawnableKick.SpawnableKickConfig(caster, 9.5f, 4));
+            EngineLoop.RunFrame();
+
+            Assert.True(enemy.CurrentVelocity.x > 0);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
         [Fact]
         public void KnockbackRules()
         {

@@ -48,7 +48,7 @@ public class SpawnableKick : SwitchBladeInitializableBehaviour
         {
             Vector3 pos = Caster.KinematicsModule.transform.position;
             Vector3 totalDir = Vector3.zero;
-            foreach (var col in Physics.OverlapSphere(pos, 2.5f))
+            foreach (var col in Physics.OverlapSphere(pos, Radius))
             {
                 var physics = col.InjectResolveType<PhysicsRig>(true);
                 if (physics != null && physics != Caster)
@@ -89,7 +89,7 @@ public class SpawnableKick : SwitchBladeInitializableBehaviour
 
         public SpawnableKick Create(SpawnableKickConfig param)
         {
-            var kick = PrefabFactory.Instantiate(Prefab, param.Caster.transform.position, new Quaternion());
+            var kick = PrefabFactory.Instantiate(Prefab, param.Caster.transform.position, Quaternion.identity);
             kick.Caster = param.Caster;
             kick.Impulse = param.Impulse;
             kick.Radius = param.Radius;
