@@ -599,6 +599,22 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
+        // A fireball at a target beyond the lob's reach, just in front of a wall: its straight path, clear for all but its last hundredth, will do.
+        [Fact]
+        public void FireballTakesAStraightPathClearForAllButItsLastHundredth()
+        {
+            var encounter = ShotTests.Fight();
+            var power = (BRSlugPower)encounter.InjectResolveType<ISwitchBladeObjectFactory<SlugPower, ISlugPowerGenerator>>().Create(Resources.Load<SlugPower>("Data/Slugs/SlugPower/InfurnusFireball"));
+            var target = ShotTests.Target(encounter, new Vector3(0, 0, 11));
+            target.gameObject.layer = LayerMask.NameToLayer("Interaction"); // unmet by the path sweep
+            var wall = ShotTests.Under<BoxCollider>(encounter, "Wall");
+            wall.size = new Vector3(4, 2, 0.5f);
+            wall.transform.position = new Vector3(0, 0, 11.37f); // the sweep meets it 10.22 along its 10.3
+
+            Assert.NotNull(power.Calculate(target, new Shooter(Vector3.zero, 0.5f, null)));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
         [Fact]
         public void ParticleEffectGoesOnlyWhenItsParticlesFinish()
         {

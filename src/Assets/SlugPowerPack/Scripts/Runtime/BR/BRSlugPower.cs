@@ -522,7 +522,7 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 		float num = 0f;
 		for (int num2 = points.Count - 2; num2 >= 0; num2--)
 		{
-			num += (points[num2] - points[num2 + 1]).sqrMagnitude;
+			num += (points[num2] - points[num2 + 1]).magnitude;
 		}
 		if (Physics.CheckSphere(points[0], radius, mask))
 		{
@@ -549,7 +549,7 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 			if (Physics.SphereCast(ray, radius, (points[num4] - points[num4 - 1]).magnitude, mask))
 			{
 				RaycastHit[] array2 = Physics.SphereCastAll(ray, radius, (points[num4] - points[num4 - 1]).magnitude, mask);
-				foreach (RaycastHit raycastHit in array2)
+				foreach (RaycastHit raycastHit in array2.OrderBy(h => h.distance))
 				{
 					if (flightDelegate(raycastHit.collider))
 					{
@@ -565,7 +565,7 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 				}
 			}
 			Debug.DrawLine(vector, vector2, Color.red, 0.1f, false);
-			num3 += (vector - vector2).sqrMagnitude;
+			num3 += (vector - vector2).magnitude;
 			vector2 = vector;
 		}
 		return num3 / num;
