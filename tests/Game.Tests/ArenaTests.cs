@@ -309,6 +309,11 @@ namespace Game.Tests
             EngineLoop.RunFrames(60);
             Assert.True(ball == null);
             Assert.Null(GameObject.Find("BallBoom(Clone)"));
+            var spent = Bomb(encounter, "Spent", new Vector3(-2.5f, 0.3f, 3)); // set on the ground with no rounds left: it blasts once
+            spent.explodeOnGrounded = true;
+            spent.RemainingRounds = 0;
+            EngineLoop.RunFrame(0.05f); // a slow frame: it touches the ground before it updates
+            Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "SpentBoom(Clone)");
             Assert.Empty(EngineLoop.Exceptions);
         }
 

@@ -63,8 +63,7 @@ public class SoccerBomb : MonoBehaviour, IGameRoundParticipant
 			ExecuteExplosion();
 			gameObject.GameplayDestroy();
 		}
-
-		if (isGrounded && explodeOnGrounded)
+		else if (isGrounded && explodeOnGrounded)
 		{
 			ExecuteExplosion();
 			gameObject.GameplayDestroy();
