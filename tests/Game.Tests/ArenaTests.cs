@@ -166,12 +166,15 @@ namespace Game.Tests
             var rig = friendlies[0].Rig;
             var zone = Zone<SlingZone>(encounter, rig.transform.position, 1.5f);
             var kill = zone.gameObject.AddComponent<KillArea>();
+            var tuned = Zone<SlingZone>(encounter, rig.transform.position, 1.5f);
+            tuned.minSpeed = 50; // too fast for the knock to set it off
             Zone<Explosion>(encounter, rig.transform.position + Vector3.left, 1);
             EngineLoop.RunFrames(2);
 
             Assert.Equal(new[] { rig.gameObject }, kill.Touching);
             Assert.True(rig.CurrentVelocity.y > 5);
             Assert.True(zone == null);
+            Assert.True(tuned != null);
             Assert.Empty(EngineLoop.Exceptions);
         }
 

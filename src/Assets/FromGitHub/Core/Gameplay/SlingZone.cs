@@ -79,7 +79,7 @@ public class SlingZone : SwitchBladeInitializableBehaviour
 
 			var raw = km.RawVelocity;
 			raw.y = 0f;
-			float sqrMin = Mathf.Pow(Physics.sleepThreshold,2f);
+			float sqrMin = Mathf.Pow(minSpeed,2f);
 			if (raw.sqrMagnitude >= sqrMin)
 			{	
 				km.ApplyRawVelocityChange(km.RawVelocity*-1f);
