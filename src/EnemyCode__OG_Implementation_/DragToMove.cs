@@ -24,7 +24,7 @@ public class DragToMove : MonoBehaviour, IDragHandler {
     // Update is called once per frame
     void Update() {
         if (lr.enabled) {
-            if (Vector3.Distance(dragEndPos, transform.position) > 5) {
+            if (Vector3.Distance(dragEndPos, transform.position) > maxFling) {
                 Vector3 dragDir = (dragEndPos - transform.position).normalized;
                 Vector3 linePoint = dragDir * maxFling;
                 dragEndPos = transform.position + linePoint;

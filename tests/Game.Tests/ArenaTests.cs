@@ -527,7 +527,7 @@ namespace Game.Tests
             var trail = sled.gameObject.AddComponent<IceTrailGenerator>();
             trail.IcePrefab = new GameObject("Ice");
             EngineLoop.RunFrame();
-            TestHost.Drag(sled.gameObject, Camera.main.WorldToScreenPoint(sled.transform.position), Camera.main.WorldToScreenPoint(new Vector3(-10, 0.5f, 0)));
+            TestHost.Drag(sled.gameObject, Camera.main.WorldToScreenPoint(sled.transform.position), Camera.main.WorldToScreenPoint(new Vector3(-4, 0.5f, 0)));
             EngineLoop.RunFrame();
             Assert.True(sled.GetComponent<LineRenderer>().enabled);
             drag.Fling();
