@@ -34,7 +34,7 @@ public class PropelToTargetOnAction : SwitchBladeInitializableBehaviour,IActionR
 			}
 		}
 
-		if(target != null) {
+		if(target != null && Module != null) {
 			Module.ApplyAdjustedForce((target.transform.position - transform.position).normalized * PropulsionForce);
 		}
 	}

@@ -397,6 +397,15 @@ namespace Game.Tests
             EngineLoop.RunFrame();
 
             Assert.True(minion.velocity.x > 0 && minion.velocity.z == 0);
+            var post = ShotTests.Under<BoxCollider>(encounter, "Post"); // no body to propel
+            post.transform.position = rig.transform.position + new Vector3(3, 0, 0);
+            post.gameObject.AddComponent<TargetDesignator>().SphereRadius = 3;
+            typeof(TargetDesignator).GetField("UseOverlapSphere", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(post.GetComponent<TargetDesignator>(), true);
+            var stuck = post.gameObject.AddComponent<PropelToTargetOnAction>();
+            EngineLoop.RunFrames(2);
+            ((IValidContactList<PhysicsRig>)post.GetComponent<TargetDesignator>()).ListValidContacts(targets);
+            Assert.Equal(new[] { rig }, targets);
+            stuck.DispatchEvent(new ZenjectSwitchBladeComponentWrapper(rig));
             Assert.Empty(EngineLoop.Exceptions);
         }
 
