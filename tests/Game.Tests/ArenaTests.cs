@@ -157,7 +157,7 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
-        // An explosion beside a slinger standing in a sling zone knocks it sideways: the zone relaunches it upwards and goes.
+        // An explosion beside a slinger standing in a sling zone knocks it sideways: the zone relaunches it upwards and goes; one set to fire at a higher speed stays.
         [Fact]
         public void SlingZoneRelaunchesAMovingCharacterThenGoes()
         {
@@ -287,7 +287,7 @@ namespace Game.Tests
         }
 
         // A bomb dropped beside a slinger blasts as it lands, sending the slinger into a bomb on the ground, which the
-        // slinger kicks away, stopping; the kicked bomb goes against a wall without blasting.
+        // slinger kicks away, stopping; the kicked bomb goes against a wall without blasting. A spent bomb set on the ground blasts once.
         [Fact]
         public void SoccerBombBlastsOnLandingAndIsKickedIntoAWall()
         {
@@ -372,7 +372,7 @@ namespace Game.Tests
         }
 
         // A minion set beside a slinger finds it by its designator's overlap sphere, counting its two colliders as one
-        // and leaving out the slinger farther off, and is propelled towards it.
+        // and leaving out the slinger farther off, and is propelled towards it; a post with no body to propel stays put.
         [Fact]
         public void DesignatorOverlapFindsTheNearRigAndPropelsTheMinionThere()
         {
