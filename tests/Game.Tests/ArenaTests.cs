@@ -157,7 +157,7 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
-        // An explosion beside a slinger standing in a sling zone knocks it sideways: the zone relaunches it upwards and goes.
+        // An explosion beside a slinger standing in a sling zone knocks it sideways: the zone relaunches it upwards and goes; one set to fire at a higher speed stays.
         [Fact]
         public void SlingZoneRelaunchesAMovingCharacterThenGoes()
         {
@@ -166,12 +166,15 @@ namespace Game.Tests
             var rig = friendlies[0].Rig;
             var zone = Zone<SlingZone>(encounter, rig.transform.position, 1.5f);
             var kill = zone.gameObject.AddComponent<KillArea>();
+            var tuned = Zone<SlingZone>(encounter, rig.transform.position, 1.5f);
+            tuned.minSpeed = 50; // too fast for the knock to set it off
             Zone<Explosion>(encounter, rig.transform.position + Vector3.left, 1);
             EngineLoop.RunFrames(2);
 
             Assert.Equal(new[] { rig.gameObject }, kill.Touching);
             Assert.True(rig.CurrentVelocity.y > 5);
             Assert.True(zone == null);
+            Assert.True(tuned != null);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -284,7 +287,7 @@ namespace Game.Tests
         }
 
         // A bomb dropped beside a slinger blasts as it lands, sending the slinger into a bomb on the ground, which the
-        // slinger kicks away, stopping; the kicked bomb goes against a wall without blasting.
+        // slinger kicks away, stopping; the kicked bomb goes against a wall without blasting. A spent bomb set on the ground blasts once.
         [Fact]
         public void SoccerBombBlastsOnLandingAndIsKickedIntoAWall()
         {
@@ -309,6 +312,11 @@ namespace Game.Tests
             EngineLoop.RunFrames(60);
             Assert.True(ball == null);
             Assert.Null(GameObject.Find("BallBoom(Clone)"));
+            var spent = Bomb(encounter, "Spent", new Vector3(-2.5f, 0.3f, 3)); // set on the ground with no rounds left: it blasts once
+            spent.explodeOnGrounded = true;
+            spent.RemainingRounds = 0;
+            EngineLoop.RunFrame(0.05f); // a slow frame: it touches the ground before it updates
+            Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "SpentBoom(Clone)");
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -364,7 +372,7 @@ namespace Game.Tests
         }
 
         // A minion set beside a slinger finds it by its designator's overlap sphere, counting its two colliders as one
-        // and leaving out the slinger farther off, and is propelled towards it.
+        // and leaving out the slinger farther off, and is propelled towards it; a post with no body to propel stays put.
         [Fact]
         public void DesignatorOverlapFindsTheNearRigAndPropelsTheMinionThere()
         {
@@ -389,6 +397,15 @@ namespace Game.Tests
             EngineLoop.RunFrame();
 
             Assert.True(minion.velocity.x > 0 && minion.velocity.z == 0);
+            var post = ShotTests.Under<BoxCollider>(encounter, "Post"); // no body to propel
+            post.transform.position = rig.transform.position + new Vector3(3, 0, 0);
+            post.gameObject.AddComponent<TargetDesignator>().SphereRadius = 3;
+            typeof(TargetDesignator).GetField("UseOverlapSphere", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(post.GetComponent<TargetDesignator>(), true);
+            var stuck = post.gameObject.AddComponent<PropelToTargetOnAction>();
+            EngineLoop.RunFrames(2);
+            ((IValidContactList<PhysicsRig>)post.GetComponent<TargetDesignator>()).ListValidContacts(targets);
+            Assert.Equal(new[] { rig }, targets);
+            stuck.DispatchEvent(new ZenjectSwitchBladeComponentWrapper(rig));
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -519,7 +536,7 @@ namespace Game.Tests
             var trail = sled.gameObject.AddComponent<IceTrailGenerator>();
             trail.IcePrefab = new GameObject("Ice");
             EngineLoop.RunFrame();
-            TestHost.Drag(sled.gameObject, Camera.main.WorldToScreenPoint(sled.transform.position), Camera.main.WorldToScreenPoint(new Vector3(-10, 0.5f, 0)));
+            TestHost.Drag(sled.gameObject, Camera.main.WorldToScreenPoint(sled.transform.position), Camera.main.WorldToScreenPoint(new Vector3(-4, 0.5f, 0)));
             EngineLoop.RunFrame();
             Assert.True(sled.GetComponent<LineRenderer>().enabled);
             drag.Fling();
@@ -596,6 +613,22 @@ namespace Game.Tests
 
             Assert.Null(power.Calculate(crowded, new Shooter(Vector3.zero, 0.5f, null)));
             Assert.NotNull(power.Calculate(alone, new Shooter(Vector3.zero, 0.5f, null)));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // A fireball at a target beyond the lob's reach, just in front of a wall: its straight path, clear for all but its last hundredth, will do.
+        [Fact]
+        public void FireballTakesAStraightPathClearForAllButItsLastHundredth()
+        {
+            var encounter = ShotTests.Fight();
+            var power = (BRSlugPower)encounter.InjectResolveType<ISwitchBladeObjectFactory<SlugPower, ISlugPowerGenerator>>().Create(Resources.Load<SlugPower>("Data/Slugs/SlugPower/InfurnusFireball"));
+            var target = ShotTests.Target(encounter, new Vector3(0, 0, 11));
+            target.gameObject.layer = LayerMask.NameToLayer("Interaction"); // unmet by the path sweep
+            var wall = ShotTests.Under<BoxCollider>(encounter, "Wall");
+            wall.size = new Vector3(4, 2, 0.5f);
+            wall.transform.position = new Vector3(0, 0, 11.37f); // the sweep meets it 10.22 along its 10.3
+
+            Assert.NotNull(power.Calculate(target, new Shooter(Vector3.zero, 0.5f, null)));
             Assert.Empty(EngineLoop.Exceptions);
         }
 

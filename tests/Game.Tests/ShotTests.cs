@@ -77,6 +77,9 @@ namespace Game.Tests
             var arc = (KinematicFiringSolution)solver.Calculate(target, shooter);
             Assert.Equal(10f, arc.InitialVelocity.magnitude, 3);
             Assert.Equal(6 - arc.Origin.x, arc.InitialVelocity.x * 2 * arc.InitialVelocity.y / -Physics.gravity.y, 2);
+            var down = (KinematicFiringSolution)solver.Calculate(target, new Shooter(new Vector3(0, 2, 0), 0.5f, null)); // from 2 above the target
+            var t = (6 - down.Origin.x) / down.InitialVelocity.x;
+            Assert.Equal(-2f, down.InitialVelocity.y * t + Physics.gravity.y * t * t / 2, 2);
             solver.Velocity = 5;
             Assert.Null(solver.Calculate(target, shooter));
             Assert.Empty(EngineLoop.Exceptions);
@@ -167,6 +170,21 @@ namespace Game.Tests
             EngineLoop.RunFrames(2);
             Assert.Equal("Canceled", cut.Finished.Error.Message);
             Assert.True(cut == null);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        // A kick wider than the one a dash gives reaches the enemy 9 away from the slinger at the end of the line, pushing it on.
+        [Fact]
+        public void AKickReachesAsFarAsItsRadius()
+        {
+            var encounter = AITests.Skirmish();
+            EngineLoop.RunFrames(30);
+            var caster = Object.FindObjectsOfType<FriendlyCharacter>().OrderBy(f => f.transform.position.x).First().Rig;
+            var enemy = Object.FindObjectOfType<AICharacter>().GetComponent<PhysicsRig>();
+            encounter.InjectResolveType<ISwitchBladeObjectFactory<SpawnableKick.SpawnableKickConfig, SpawnableKick>>().Create(new SpawnableKick.SpawnableKickConfig(caster, 9.5f, 4));
+            EngineLoop.RunFrame();
+
+            Assert.True(enemy.CurrentVelocity.x > 0);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
