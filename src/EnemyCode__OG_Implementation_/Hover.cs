@@ -83,7 +83,7 @@ public class Hover : MonoBehaviour {
         //Accelerate up until we hit our rise altitude. NO other force should be applied here, only internal logic.
         rb.useGravity = false;
         while (t.position.y < targetAltitude) {
-            t.position = Vector3.Lerp(t.position, new Vector3(t.position.x, targetAltitude, t.position.z), Time.fixedDeltaTime);
+            t.position = Vector3.MoveTowards(t.position, new Vector3(t.position.x, targetAltitude, t.position.z), Time.fixedDeltaTime);
             yield return new WaitForFixedUpdate();
         }
         rb.constraints = RigidbodyConstraints.FreezeRotation | RigidbodyConstraints.FreezePositionY;

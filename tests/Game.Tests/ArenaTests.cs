@@ -338,8 +338,8 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
-        // A hover zone set over a slinger standing on the arena's ground lifts it towards its altitude above the ground and
-        // holds it there without gravity; ForceTowardsY lifts a body towards its height.
+        // A hover zone set over a slinger standing on the arena's ground lifts it to its altitude above the ground and
+        // holds it there without gravity until the zone goes; ForceTowardsY lifts a body towards its height.
         [Fact]
         public void HoverLiftsTheCharacterInItsZoneAboveTheGround()
         {
@@ -350,7 +350,8 @@ namespace Game.Tests
             zone.isTrigger = true;
             zone.size = new Vector3(1, 6, 1);
             zone.transform.position = rig.transform.position;
-            zone.gameObject.AddComponent<Hover>().hoverAltitude = 2;
+            var hover = zone.gameObject.AddComponent<Hover>();
+            hover.hoverAltitude = 2;
             var lift = ShotTests.Under<Rigidbody>(encounter, "Lift");
             lift.useGravity = false;
             lift.gameObject.AddComponent<ForceTowardsY>().TowardsY = 5;
@@ -358,8 +359,14 @@ namespace Game.Tests
             Assert.Equal(Time.fixedDeltaTime, lift.velocity.y, 4);
             EngineLoop.RunFrames(200);
 
-            Assert.False(rig.GetComponent<Rigidbody>().useGravity);
+            var body = rig.GetComponent<Rigidbody>();
+            Assert.False(body.useGravity);
             Assert.InRange(rig.transform.position.y, 1.9f, 2f);
+            Assert.Equal(RigidbodyConstraints.FreezeRotation | RigidbodyConstraints.FreezePositionY, body.constraints);
+            Object.Destroy(hover);
+            EngineLoop.RunFrames(60);
+            Assert.True(body.useGravity);
+            Assert.Equal(0.5f, rig.transform.position.y, 2);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
