@@ -42,6 +42,7 @@ public class Hover : MonoBehaviour {
                 //Raise the minion up 
                 targetAltitude = hit.point.y + hoverAltitude;
                 StartCoroutine(RiseRoutine(contact.transform, rb));
+                targets.Add(contact.InjectResolveType<Collider>(false));
 
                 //We check collision relative to angle, and occupancy.
                 occupied = true;
