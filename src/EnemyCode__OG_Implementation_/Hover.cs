@@ -29,7 +29,7 @@ public class Hover : MonoBehaviour {
             //Just checking the rigidbody on the object.
             Rigidbody rb = (contact).InjectResolveType<Rigidbody>(true);
             if (rb == null)
-                break;
+                continue;
             //FIrstly we want to detect a location below us to stick to. We will just raycast it in the direction the deployed object is facing.
             RaycastHit hit;
             Physics.Raycast(new Ray(contact.transform.position, Vector3.down), out hit);
