@@ -313,7 +313,8 @@ namespace Game.Tests
         }
 
         // A tractor shot of the slinger standing at the origin flies through it and on into the enemy: the enemy alone is
-        // towed the way the shot flies until the beam runs out.
+        // towed the way the shot flies until the beam runs out. One that ignores nobody, dropped onto the other slinger,
+        // tows it and keeps facing down.
         [Fact]
         public void TractorShotTowsTheCharacterItTouchesUntilTheBeamRunsOut()
         {
@@ -335,6 +336,15 @@ namespace Game.Tests
             Assert.True(beam.GetComponent<LineRenderer>().enabled);
             EngineLoop.RunFrames(100);
             Assert.False(beam.enabled || beam.GetComponent<LineRenderer>().enabled);
+
+            var other = friendlies.Single(f => f != shooter).Rig;
+            var drop = factory.Create(new CustomizableKinematicShotInfo(other.transform.position + Vector3.up * 2, 0.3f, Vector3.down * 5, null, false, true, 5, new FireInstructions(shooter, null)));
+            tractor = drop.gameObject.AddComponent<TractorManager>();
+            tractor.fixedRotation = true;
+            tractor.ignoreShooter = false;
+            for (int i = 0; i < 30 && drop.GetComponentInChildren<TractorBeam>() == null; i++) EngineLoop.RunFrame();
+            Assert.NotNull(drop.GetComponentInChildren<TractorBeam>());
+            Assert.True(tractor.transform.forward == Vector3.down);
             Assert.Empty(EngineLoop.Exceptions);
         }
 

@@ -48,7 +48,7 @@ public class TractorManager : MonoBehaviour
 		IShotTarget target = col.InjectResolveType<IShotTarget>(true);
 		if (target != null)
 		{
-			if (ignoreShooter && (Shooter == null || !ReferenceEquals(target, Shooter.Origin)))
+			if (Shooter == null || !ReferenceEquals(target, Shooter.Origin))
 			{
 				PhysicsRig psr = col.InjectResolveType<PhysicsRig>(true);
 				if (psr != null)
