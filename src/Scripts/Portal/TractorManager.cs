@@ -38,8 +38,11 @@ public class TractorManager : MonoBehaviour
 		if (fixedRotation)
 		{
 			Vector3 velocity = this.InjectResolveType<Rigidbody>(false).velocity;
-			// Up stays the same and forward points the way were going.
-			transform.forward = new Vector3(velocity.x, 0, velocity.z);
+			// Up stays the same and forward points the way were going; at rest or going straight up or down it stays.
+			if (velocity.x != 0 || velocity.z != 0)
+			{
+				transform.forward = new Vector3(velocity.x, 0, velocity.z);
+			}
 		}
 	}
 
