@@ -132,6 +132,50 @@ namespace Game.Tests
             Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n", EngineLoop.Exceptions));
         }
 
+        // A designator of one target that ignores its shot's origin, over a slinger that is the origin and then over the
+        // other too: it takes the other; once the shot has no origin it takes the slinger it had ignored, finishing the
+        // other's contact, and tells of each change, its going too.
+        [Fact]
+        public void TargetDesignatorFinishesTheTargetItDropsAndTellsOfChanges()
+        {
+            var friendlies = new List<FriendlyCharacter>();
+            var encounter = CombatScene(friendlies);
+            var origin = friendlies[0].Rig;
+            var other = friendlies[1].Rig;
+            var zone = new GameObject("zone");
+            zone.transform.SetParent(encounter.transform);
+            zone.transform.position = Vector3.up * 9;
+            var box = zone.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(2, 2, 2);
+            var shot = zone.AddComponent<ShotOriginComponent>();
+            shot.Origin = origin.InjectResolveType<IShotTarget>();
+            var designator = zone.AddComponent<TargetDesignator>();
+            typeof(TargetDesignator).GetField("IgnoreShooter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(designator, true);
+            var contacts = new Dictionary<PhysicsRig, IPromise>();
+            ((IValidContactList<PhysicsRig>)designator).OnNewContact += (r, p) => contacts[r] = p;
+            int changes = 0;
+            designator.OnTargetsChanged += () => changes++;
+            EngineLoop.RunFrames(2);
+            zone.transform.position = origin.transform.position;
+            EngineLoop.RunFrames(2);
+            Assert.Empty(contacts);
+            box.size = new Vector3(2, 2, 8);
+            EngineLoop.RunFrames(2);
+            Assert.Equal(new[] { other }, contacts.Keys);
+            Assert.Equal(1, changes);
+
+            shot.Origin = null;
+            EngineLoop.RunFrames(2);
+            Assert.True(contacts[origin].IsPending());
+            Assert.False(contacts[other].IsPending());
+            Assert.Equal(2, changes);
+            designator.enabled = false;
+            Assert.False(contacts[origin].IsPending());
+            Assert.Equal(3, changes);
+            Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n", EngineLoop.Exceptions));
+        }
+
         // The world player standing in a door of the map: the door's listeners hear it.
         [Fact]
         public void WorldPlayerContactsReachTheMapsListeners()

@@ -147,11 +147,16 @@ public class TargetDesignator : SwitchBladeInitializableBehaviour, IValidContact
 		}
 
 		PotentialTargets.Clear();
+		bool changed = CurrentTargets.Count > 0;
 		for (int i = CurrentTargets.Count - 1; i >= 0; --i)
 		{
 			MakeUncurrent(CurrentTargets[i]);
 		}
 		CurrentTargets.Clear();
+		if (changed)
+		{
+			NotifyChange();
+		}
 	}
 
 	private void ContactListener_OnPlayerEnteredZone(PhysicsZoneHandlerEventInfo<PhysicsRig> info)
@@ -303,11 +308,16 @@ public class TargetDesignator : SwitchBladeInitializableBehaviour, IValidContact
 			}
 		}
 
-		// Execute queued events
+		// Execute queued events, then tell of the change they make
+		bool changed = EventQueue.Count > 0;
 		while (EventQueue.Count > 0)
 		{
 			IQueueItem iqi = EventQueue.Dequeue();
 			iqi.Execute();
+		}
+		if (changed)
+		{
+			NotifyChange();
 		}
 	}
 	
