@@ -308,6 +308,15 @@ public class TargetDesignator : SwitchBladeInitializableBehaviour, IValidContact
 			}
 		}
 
+		// Finish the targets that were current but gave way to valid targets earlier in the pool
+		for (int i = 0, count = PotentialTargets.Count; i < count; ++i)
+		{
+			if (PotentialTargets[i].WasCurrentTarget && !CurrentTargets.Contains(PotentialTargets[i]))
+			{
+				EventQueue.Enqueue(new FinishedQueueItem() {Deferred = PotentialTargets[i].Finished});
+			}
+		}
+
 		// Execute queued events, then tell of the change they make
 		bool changed = EventQueue.Count > 0;
 		while (EventQueue.Count > 0)
