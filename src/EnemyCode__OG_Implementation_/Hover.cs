@@ -29,7 +29,7 @@ public class Hover : MonoBehaviour {
             //Just checking the rigidbody on the object.
             Rigidbody rb = (contact).InjectResolveType<Rigidbody>(true);
             if (rb == null)
-                break;
+                continue;
             //FIrstly we want to detect a location below us to stick to. We will just raycast it in the direction the deployed object is facing.
             RaycastHit hit;
             Physics.Raycast(new Ray(contact.transform.position, Vector3.down), out hit);
@@ -42,6 +42,7 @@ public class Hover : MonoBehaviour {
                 //Raise the minion up 
                 targetAltitude = hit.point.y + hoverAltitude;
                 StartCoroutine(RiseRoutine(contact.transform, rb));
+                targets.Add(contact.InjectResolveType<Collider>(false));
 
                 //We check collision relative to angle, and occupancy.
                 occupied = true;
@@ -83,7 +84,7 @@ public class Hover : MonoBehaviour {
         //Accelerate up until we hit our rise altitude. NO other force should be applied here, only internal logic.
         rb.useGravity = false;
         while (t.position.y < targetAltitude) {
-            t.position = Vector3.Lerp(t.position, new Vector3(t.position.x, targetAltitude, t.position.z), Time.fixedDeltaTime);
+            t.position = Vector3.MoveTowards(t.position, new Vector3(t.position.x, targetAltitude, t.position.z), Time.fixedDeltaTime);
             yield return new WaitForFixedUpdate();
         }
         rb.constraints = RigidbodyConstraints.FreezeRotation | RigidbodyConstraints.FreezePositionY;

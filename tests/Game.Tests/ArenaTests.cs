@@ -321,7 +321,8 @@ namespace Game.Tests
         }
 
         // A tractor shot of the slinger standing at the origin flies through it and on into the enemy: the enemy alone is
-        // towed the way the shot flies until the beam runs out.
+        // towed the way the shot flies until the beam runs out. One that ignores nobody, dropped onto the other slinger,
+        // tows it and keeps facing down.
         [Fact]
         public void TractorShotTowsTheCharacterItTouchesUntilTheBeamRunsOut()
         {
@@ -343,11 +344,20 @@ namespace Game.Tests
             Assert.True(beam.GetComponent<LineRenderer>().enabled);
             EngineLoop.RunFrames(100);
             Assert.False(beam.enabled || beam.GetComponent<LineRenderer>().enabled);
+
+            var other = friendlies.Single(f => f != shooter).Rig;
+            var drop = factory.Create(new CustomizableKinematicShotInfo(other.transform.position + Vector3.up * 2, 0.3f, Vector3.down * 5, null, false, true, 5, new FireInstructions(shooter, null)));
+            tractor = drop.gameObject.AddComponent<TractorManager>();
+            tractor.fixedRotation = true;
+            tractor.ignoreShooter = false;
+            for (int i = 0; i < 30 && drop.GetComponentInChildren<TractorBeam>() == null; i++) EngineLoop.RunFrame();
+            Assert.NotNull(drop.GetComponentInChildren<TractorBeam>());
+            Assert.True(tractor.transform.forward == Vector3.down);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
-        // A hover zone set over a slinger standing on the arena's ground lifts it towards its altitude above the ground and
-        // holds it there without gravity; ForceTowardsY lifts a body towards its height.
+        // A hover zone set over a slinger standing on the arena's ground lifts it to its altitude above the ground and
+        // holds it there without gravity until the zone goes; ForceTowardsY lifts a body towards its height.
         [Fact]
         public void HoverLiftsTheCharacterInItsZoneAboveTheGround()
         {
@@ -358,7 +368,8 @@ namespace Game.Tests
             zone.isTrigger = true;
             zone.size = new Vector3(1, 6, 1);
             zone.transform.position = rig.transform.position;
-            zone.gameObject.AddComponent<Hover>().hoverAltitude = 2;
+            var hover = zone.gameObject.AddComponent<Hover>();
+            hover.hoverAltitude = 2;
             var lift = ShotTests.Under<Rigidbody>(encounter, "Lift");
             lift.useGravity = false;
             lift.gameObject.AddComponent<ForceTowardsY>().TowardsY = 5;
@@ -366,8 +377,14 @@ namespace Game.Tests
             Assert.Equal(Time.fixedDeltaTime, lift.velocity.y, 4);
             EngineLoop.RunFrames(200);
 
-            Assert.False(rig.GetComponent<Rigidbody>().useGravity);
+            var body = rig.GetComponent<Rigidbody>();
+            Assert.False(body.useGravity);
             Assert.InRange(rig.transform.position.y, 1.9f, 2f);
+            Assert.Equal(RigidbodyConstraints.FreezeRotation | RigidbodyConstraints.FreezePositionY, body.constraints);
+            Object.Destroy(hover);
+            EngineLoop.RunFrames(60);
+            Assert.True(body.useGravity);
+            Assert.Equal(0.5f, rig.transform.position.y, 2);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
