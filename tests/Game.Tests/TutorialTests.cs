@@ -156,6 +156,12 @@ namespace Game.Tests
             Assert.True(finger.fingerAnim.GetBool("DragDown"));
             EngineLoop.RunFrames(15);
             Assert.True(finger.fingerAnim.GetBool("DragUp") && !finger.fingerAnim.GetBool("DragDown"));
+            var hud = new GameObject("Hud").transform; // a start within the HUD: the finger goes to its place on the screen
+            hud.position = new Vector3(1, 1, 0);
+            start.SetParent(hud, false);
+            finger.ResetAction();
+            finger.SetUpAndStartTapAction(start, false, 0.2f, 0.2f);
+            Assert.Equal(new Vector3(4, 5, 0), finger.fingerUI.transform.position);
 
             var pointer = new GameObject("Pointer");
             pointer.SetActive(false);
@@ -210,6 +216,35 @@ namespace Game.Tests
             EngineLoop.RunFrames(30);
             Assert.True(finger.fingerUI.activeSelf);
             Assert.True(finger.fingerUI.transform.position.x > hero.x);
+
+            // A fresh finger moves by the amount from a start of its own, and one to the skill card runs its tweens one at a time.
+            finger.StopAction();
+            TutorialFingerUI Finger()
+            {
+                var f = new GameObject("FingerUI").AddComponent<TutorialFingerUI>();
+                f.fingerUI = new GameObject("Finger");
+                f.fingerUI.SetActive(false);
+                f.fingerAnim = f.fingerUI.AddComponent<Animator>();
+                return f;
+            }
+            var mover = Finger();
+            from.position = new Vector3(-20, 0, 0);
+            mover.SetUpStartMoveByAction(from, false, 0.3f, 2f, 0f, 0f, 0.1f, 0.1f, state);
+            var card = Finger();
+            var hud = new GameObject("SpecialMoveHUD");
+            hud.SetActive(false);
+            card.specialMoveHud = hud.AddComponent<SpecialMoveHUD>();
+            card.SetUpAndStartMoveToAction(0.5f, true, from, to, 0.1f, 0.3f, state);
+            float farthest = float.MinValue;
+            int tweens = 0;
+            for (int i = 0; i < 60; i++)
+            {
+                EngineLoop.RunFrame();
+                if (mover.fingerUI.activeSelf) farthest = Mathf.Max(farthest, mover.fingerUI.transform.position.x);
+                tweens = Mathf.Max(tweens, Mathf.Max(mover.fingerUI.GetComponents<iTween>().Length, card.fingerUI.GetComponents<iTween>().Length));
+            }
+            Assert.Equal(-18f, farthest, 2);
+            Assert.Equal(1, tweens);
             Assert.Empty(EngineLoop.Exceptions);
         }
     }

@@ -43,7 +43,7 @@ public class TutorialFingerUI : MonoBehaviour
 	public void SetUpAndStartTapAction (Transform startPos, bool useSkillCardPos, float delayBefore, float delayAfter)
 	{
 		if (startPos) {
-			_startPos = startPos.localPosition;
+			_startPos = startPos.position;
 		} else {
 			if (useSkillCardPos) {
 				_startPos = fingerUI.transform.position;
@@ -101,6 +101,7 @@ public class TutorialFingerUI : MonoBehaviour
 		
 		_fingerActionType = FingerUIAction.MOVE_TO;
 		StartMoveToAction();
+		_isFingerActionStarted = true;
 	}
 	
 	void StartMoveToAction ()
@@ -160,6 +161,7 @@ public class TutorialFingerUI : MonoBehaviour
 		
 		_fingerActionType = FingerUIAction.MOVE_BY;
 		StartMoveByAction();
+		_isFingerActionStarted = true;
 	}
 	
 	void StartMoveByAction ()
@@ -178,7 +180,7 @@ public class TutorialFingerUI : MonoBehaviour
 	{
 		yield return new WaitForSeconds (waitTime);
 
-		fingerUI.transform.position = _mainCharacter.transform.position;
+		fingerUI.transform.position = _startPos;
 		fingerUI.SetActive (true);
 
 		yield return new WaitForSeconds (waitTime);
