@@ -123,6 +123,39 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
+        // Two button missions in turn, the first hiding its button once tapped, the next keeping its own: a tap ends the current one alone,
+        // each as its own mission says.
+        [Fact]
+        public void AButtonTapEndsOnlyTheCurrentButtonMission()
+        {
+            var buttons = new List<GameObject>();
+            GameObject arrow = null;
+            var manager = Tutorial((tutorial, tracker) =>
+            {
+                foreach (var hide in new[] { true, false })
+                {
+                    var tap = Mission<ButtonTutorialMission>(tutorial);
+                    var click = Scene<Button>("Go", tracker.transform, false);
+                    var button = tap.button = click.gameObject;
+                    click.onClick.AddListener(() => tracker.FinishButton(button));
+                    tap.disableButtonAfter = hide;
+                    buttons.Add(button);
+                    arrow = tap.arrowPointer = Scene<Image>("Arrow", tracker.transform, false).gameObject;
+                }
+            });
+            TestHost.Tap(buttons[0]);
+            EngineLoop.RunFrame();
+            Assert.Equal(1, manager.MissionIndex);
+            Assert.False(buttons[0].activeSelf);
+            Assert.True(buttons[1].activeSelf && arrow.activeSelf);
+            TestHost.Tap(buttons[1]);
+            EngineLoop.RunFrame();
+            Assert.True(manager.IsTutorialOver);
+            Assert.True(buttons[1].activeSelf);
+            Assert.False(arrow.activeSelf);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
         // The tutorial's deck in hand, Fireball disabled by its mission: a drag of it from the HUD plays nothing, one of Ice Shard does.
         [Fact]
         public void TheCardASkillMissionDisablesCannotBePlayedFromTheTutorialHud()

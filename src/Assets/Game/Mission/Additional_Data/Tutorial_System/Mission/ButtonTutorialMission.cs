@@ -29,6 +29,9 @@ public class ButtonTutorialMission : TutorialMission {
 	}
 	
 	private void MissionComplete (GameObject buttonObj) {
+		if (TutorialManager.Instance.CurrentMission != this) {
+			return;
+		}
 		buttonObj.SetActive(!disableButtonAfter);
 		// Hide arrow pointer
 		if (arrowPointer) {
