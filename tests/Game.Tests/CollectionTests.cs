@@ -71,6 +71,12 @@ namespace Game.Tests
             m.ChangeSort();
             EngineLoop.RunFrame();
             Assert.Equal(Rarity.Rare, Elements(m)[0].SlugInstance.Rarity);
+            m.ChangeViewNumber(); // 4 a page: on the last of 3 pages, 6 a page leaves 2
+            m.NextPage();
+            m.NextPage();
+            m.ChangeViewNumber();
+            EngineLoop.RunFrame();
+            Assert.Equal(("2/2", 6), (Text(m, "PageNumberText"), Elements(m).Length));
 
             m.ShowEquippedOnlyToggle();
             EngineLoop.RunFrame();
@@ -83,6 +89,17 @@ namespace Game.Tests
             m.ReleaseModeToggle();
             EngineLoop.RunFrame();
             Assert.True(Elements(m).All(e => e.OverlayRelease.activeSelf));
+            m.ChangeViewNumber(); // 10 a page: the last page's 2 slugs released, the first page shows
+            m.ChangeViewNumber();
+            m.NextPage();
+            for (int i = 0; i < 2; i++)
+            {
+                EngineLoop.RunFrame();
+                TestHost.Tap(Elements(m)[0].OverlayRelease);
+                TestHost.Tap(Object.FindObjectOfType<ConfirmationPopup>().ButtonOk.gameObject);
+            }
+            EngineLoop.RunFrame();
+            Assert.Equal(("1/1", 10), (Text(m, "PageNumberText"), Elements(m).Length));
             Assert.Empty(EngineLoop.Exceptions);
         }
     

@@ -232,6 +232,8 @@ public class SelectionToggleManager : SwitchBladeInitializableBehaviour
             // set up the different slugs to be displayed, depending on the filter.
             SetupViewableSlugSelectionElements();
         }
+        // stay on a page that still holds slugs
+        CurrentGroupIndex = Mathf.Max(0, Mathf.Min(CurrentGroupIndex, GetMaxNumberOfPages() - 1));
         // create the individual elements for each slug in the displayed group
         int startingElementIndex = ConvertGroupIndexToStartingElementIndex(CurrentGroupIndex);
         SetupSlugSelectionElements(startingElementIndex);
