@@ -120,7 +120,9 @@ namespace Game.Tests
             Assert.Equal("4/4", Text(m, "SlugEquippedNumberText"));
             Assert.Equal("SlugSelectIdle", free[0].SlugImage.GetComponentInChildren<SkeletonAnimation>().AnimationName);
 
+            free[2].OnEquippedChanged.AddListener(v => changes++); // refused, it reports no change
             Tap(free[2]);
+            Assert.Equal(1, changes);
             Assert.False(inventory.IsEquippedSlug(free[2].SlugInstance));
             Assert.False(free[2].GetComponentInChildren<Toggle>().isOn);
             var popup = Object.FindObjectOfType<ConfirmationPopup>();

@@ -245,7 +245,7 @@ public class SlugSelectionElement : SwitchBladeInitializableBehaviour, ISlugUIEl
                 }
                 else
                 {
-                    GetComponentInChildren<Toggle>().isOn = false;
+                    SetToggle(false);
 
                     var confirmationMsg = LocalizationService.GetLocalizedString("message_loadoutMaxed",
                         LocalizedTextCategory.ui.ToString());
