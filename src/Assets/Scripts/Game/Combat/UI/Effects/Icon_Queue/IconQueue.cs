@@ -211,7 +211,7 @@ public class IconQueue : SwitchBladeInitializableBehaviour {
 				var slot = Slots[i];
 				var rt = slot.GetComponent<RectTransform>();
                 var relativePoint = rt.worldToLocalMatrix.MultiplyPoint3x4(CurrentDataPosition);
-                if (rt.rect.Contains(relativePoint)) {
+                if (slot.gameObject.activeSelf && rt.rect.Contains(relativePoint)) {
                     HighlightedSlot = i;
                 }
             }
