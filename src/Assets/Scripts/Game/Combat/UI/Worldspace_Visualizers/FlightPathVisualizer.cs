@@ -66,7 +66,7 @@ public class FlightPathVisualizer : SwitchBladeInitializableBehaviour {
                 {
                     var segment = points[i] - points[i - 1];
                     hitPoint = points[i];
-                    trueLinePointCount = i;
+                    trueLinePointCount = i + 1;
                     if (segment.magnitude + distanceSoFar >= MinSphereRadius)
                     {
                         hitPoint = Vector3.Lerp(points[i], points[i - 1], Mathf.InverseLerp(distanceSoFar, distanceSoFar + segment.magnitude, MinSphereRadius));
