@@ -414,6 +414,9 @@ namespace Game.Tests
             Assert.True(touch.line.enabled);
             EngineLoop.RunFrame();
             Assert.False(touch.line.enabled);
+            var along = TestHost.Hold(wall.gameObject, Camera.main.WorldToScreenPoint(new Vector3(1.5f, 0.6f, 1.75f)), Camera.main.WorldToScreenPoint(new Vector3(7.5f, 0.6f, 1.75f)));
+            Assert.False(touch.line.enabled); // moved along the wall to its far end, beyond its middle from the slinger: the bounce no longer shows
+            TestHost.Lift(wall.gameObject, along);
 
             var replenish = encounter.InjectResolveType<ISwitchBladeObjectFactory<SlugPower, ISlugPowerGenerator>>().Create(Resources.Load<SlugPower>("Data/Slugs/SlugPower/InfurnusReplenish"));
             var line = Power<KinematicLinearFiringSolution>(encounter);

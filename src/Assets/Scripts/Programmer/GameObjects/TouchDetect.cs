@@ -41,6 +41,10 @@ public class TouchDetect : MonoBehaviour {
 	                    line.SetPosition (1, hit.point + refl.normalized * 2);
 	                }
 	            }
+				else if (line != null)
+				{
+					line.enabled = false;
+				}
 			}
 			else if (line != null)
             {
