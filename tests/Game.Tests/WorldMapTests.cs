@@ -294,6 +294,11 @@ namespace Game.Tests
             Assert.Equal(player.transform.position, Get<IWorldPlayerCharacterDelegate>(graph).RespawnPosition);
             Assert.True(Near(player.transform.position, Object.FindObjectOfType<MoveReticuleRenderer>().transform.position));
             Assert.True(zone.PlayerIsTouching(player));
+            var unused = new GameObject("Eli").AddComponent<CharacterRenderer>(); // disabled from the start, it goes without ever starting
+            unused.enabled = false;
+            Object.Destroy(unused.gameObject);
+            EngineLoop.RunFrame();
+            Assert.Empty(EngineLoop.Exceptions);
         }
 
         [Fact]

@@ -60,6 +60,9 @@ public class CharacterRenderer : MonoBehaviour
     }
     
     void OnDestroy() {
+        if (Character == null) {
+            return;
+        }
         Character.OnCruise -= Character_OnCruise;
         Character.OnUpdateDestination -= Character_OnUpdateDestination;
     }
