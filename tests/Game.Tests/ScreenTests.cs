@@ -219,6 +219,10 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             Assert.Equal("+ 50", report.CoinText.text);
             Assert.Equal(2, report.SlugRoot.GetComponentsInChildren<LootUIItem>(true).Length);
+            var root = new GameObject("Slugs").transform; // a slug's icon sits at its root, wherever that is
+            root.position = new Vector3(100, 50, 0);
+            var item = TestHost.Resolve<ISwitchBladeObjectFactory<LootUIItem.LootInfo, LootUIItem>>().Create(new LootUIItem.LootInfo(root, report.SlugLootPrefab));
+            Assert.Equal(root.position, item.transform.position);
             Assert.True(report.CoinLootDisplayElements[0].activeSelf);
             Assert.False(report.SlugLootDisplayElements[0].activeSelf);
             TestHost.Tap(report.gameObject);
