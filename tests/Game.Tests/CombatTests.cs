@@ -242,10 +242,17 @@ namespace Game.Tests
             Assert.Equal(5, team.MaxMana);
             team.AugmentManaCurve(-9);
             Assert.Equal(1, team.MaxMana);
+            team.AugmentManaCurve(6);
+            team.Refresh(new RoundInfo(false, 1));
+            team.AugmentManaCurve(-1); // a small cut of a stretched curve
+            Assert.Equal(2, team.MaxMana);
 
             var looping = ScriptableObject.CreateInstance<ManaConfig>();
             ((AnimationCurve)typeof(ManaConfig).GetField("ManaCurve", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(looping)).postWrapMode = WrapMode.Loop;
             Assert.Equal(looping.ManaForRound(looping.MaxRound), looping.ManaCeiling);
+            var low = ScriptableObject.CreateInstance<ManaConfig>();
+            typeof(ManaConfig).GetField("ManaCurve", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(low, AnimationCurve.Linear(0f, 0f, 1f, 0.5f));
+            Assert.Equal(low.ManaForRound(low.MaxRound), low.ManaCeiling);
         }
 
         [Fact]

@@ -46,7 +46,7 @@ public class ManaConfig : ScriptableObject {
     /// <value>The mana ceiling.</value>
     public int ManaCeiling {
         get {
-            return Mathf.RoundToInt(MaxMana * ManaCurve.Evaluate(1f));
+            return ManaForRound(MaxRound);
         }
     }
 }

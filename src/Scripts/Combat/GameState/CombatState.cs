@@ -635,6 +635,8 @@ public class TeamState {
                 if (LastInfo.HasValue) {
                     RoundOffset -= LastInfo.Value.RoundNumber;
                 }
+            } else {
+                RoundOffset += rounds;
             }
         }
     }
