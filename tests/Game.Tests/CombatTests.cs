@@ -332,6 +332,8 @@ namespace Game.Tests
             void Set(string field, object value) => typeof(SlugThreeCombatEncounter).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(encounter, value);
             Set("ScenePool", new[] { Resources.Load<SlugThreeCombatScene>("Data/CombatScenes/Arena") });
             Assert.Null(encounter.GenerateRandomizedCombatEncounter());
+            Set("Options", new List<SlugThreeCombatEncounter.CombatEncounterOption> { null }); // an option whose asset is gone
+            Assert.Null(encounter.GenerateRandomizedCombatEncounter());
             var teams = new[] { ScriptableObject.CreateInstance<EnemyTeam>(), Resources.Load<EnemyTeam>("Data/Teams/Bandits") };
             List<EnemyTeam> Picks(float first, float second)
             {

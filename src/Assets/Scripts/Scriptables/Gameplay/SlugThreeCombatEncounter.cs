@@ -78,7 +78,7 @@ public class SlugThreeCombatEncounter : BaseScriptableObject
 
     public int SelectEncounterOption()
     {
-        if (Options.Count == 0)
+        if (Options.Count(o => o != null) == 0)
         {
             return -1;
         }
