@@ -95,7 +95,8 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
-        // In range, the AI shoots, then flings itself to the edge of its hostiles' sling reach (12) with the moves it has left.
+        // In range, the AI shoots, then flings itself to the edge of its hostiles' sling reach (12) with the moves it has left, at the
+        // spot out of reach that is nearest to them all.
         [Fact]
         public void AIThatHasShotMovesOutOfReach()
         {
@@ -106,6 +107,7 @@ namespace Game.Tests
             Assert.Equal(0, ai.ResourceState.RemainingShots);
             Assert.Equal(0, ai.ResourceState.RemainingMoves);
             Assert.True(Nearest(ai.transform.position) > 11.5f); // its slide, stepped, ends a little short of the projected one
+            Assert.True(Object.FindObjectsOfType<FriendlyCharacter>().Sum(f => Vector3.Distance(f.transform.position, ai.transform.position)) < 25.75f); // 24 at best, out to their side
             Assert.Empty(EngineLoop.Exceptions);
         }
 

@@ -134,7 +134,7 @@ public class AIModule : SwitchBladeInitializableBehaviour {
 						if (target.TargetCollider) {
 							position = target.TargetCollider.transform.position;
 						}
-						currentDist += Vector3.Distance(position, Character.transform.position);
+						currentDist += Vector3.Distance(position, cell.Cell.Position);
 						
 						if (numHits >= lowestNumHits 
 						    && currentDist >= lowestDist) {
