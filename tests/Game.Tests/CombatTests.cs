@@ -684,8 +684,10 @@ namespace Game.Tests
 
             var bounce = enemy.InjectResolveType<ILensFactory<BounceLens>>().CreateLens();
             bounce.SetData(0.5f);
-            EngineLoop.RunFrames(10);
+            float into = 0f, back = 0f;
+            for (int i = 0; i < 10; i++, EngineLoop.RunFrame()) (into, back) = (Mathf.Min(into, rig.CurrentVelocity.x), Mathf.Max(back, rig.CurrentVelocity.x));
             Assert.True(rig.CurrentVelocity.x > 0f); // sent back off the wall
+            Assert.InRange(back, 0.1f, -0.5f * into); // at half its speed into it at most
 
             rig.JumpToGround(new Vector3(7f, 1f, 2f));
             Assert.Equal(Vector3.zero, rig.CurrentVelocity);

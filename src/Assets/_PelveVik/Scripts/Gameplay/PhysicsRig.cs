@@ -182,7 +182,7 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
         var into = Vector3.Dot(VelocityBeforeContacts, normal);
         if (into < 0f)
         {
-            Kinematics.ApplyRawVelocityChange(-normal * into * (1f + Multiplier(BounceLenses)));
+            Kinematics.ApplyRawVelocityChange(-normal * into * Multiplier(BounceLenses));
         }
     }
 
