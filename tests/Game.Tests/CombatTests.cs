@@ -705,6 +705,9 @@ namespace Game.Tests
             var entries = list.GetComponentsInChildren<GenerateCombatEncounter>(true);
             Assert.Equal(Resources.LoadAll<SlugThreeCombatEncounter>("Data/CombatEncounter").Length, entries.Length);
             Assert.Equal("FirstSkirmish", entries[0].GetComponentInChildren<UnityEngine.UI.Text>(true).text);
+            var saved = new GameObject("SavedButton", typeof(BeginCombatProcedure)).AddComponent<GenerateCombatEncounter>(); // as the editor saved it in a scene
+            saved.Encounter = entries[0].Encounter;
+            Assert.Single(saved.GetComponents<BeginCombatProcedure>());
             entries[0].Begin();
             for (int i = 0; i < 200 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Arena"; i++) EngineLoop.RunFrame(0.1f);
             Assert.Equal("FirstSkirmish", TestHost.Resolve<PendingCombatEncounter>().PeekPendingEncounter().EncounterId);

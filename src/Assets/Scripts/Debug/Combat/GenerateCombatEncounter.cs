@@ -11,7 +11,9 @@ public class GenerateCombatEncounter : SwitchBladeInitializableBehaviour
 
     void Awake()
     {
-        Procedure = this.gameObject.AddComponent<BeginCombatProcedure>();
+        Procedure = this.gameObject.GetComponent<BeginCombatProcedure>();
+        if (Procedure == null)
+            Procedure = this.gameObject.AddComponent<BeginCombatProcedure>();
     }
 
     protected override void Initialized()
