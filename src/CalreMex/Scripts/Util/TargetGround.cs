@@ -27,7 +27,7 @@ public class TargetGround : MonoBehaviour
     public void CreateRequest(Vector3 groundPoint, Action<IShotTarget> checkPhysics)
     {
         var pos = groundPoint + new Vector3(0, AreaAttackCapsuleHeight * 0.5f, 0);
-        AreaTestBody.MovePosition(pos);
+        AreaTestBody.transform.position = pos;
         AreaTestCollider.enabled = true;
         checkPhysics(AreaTestTarget);
         AreaTestCollider.enabled = false;
