@@ -24,6 +24,7 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
     private Deferred DeathBegun = new Deferred();
     private Deferred<PlayerDeathOutcome> DeathFinished = new Deferred<PlayerDeathOutcome>();
     private RoundLens DashLens;
+    private bool ImpulsePending;
     private Vector3 VelocityBeforeContacts;
 
     public event Action<ShotResult> OnFire;
@@ -75,6 +76,7 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
     private void PhysicalHP_OnDamaged(decimal hits, Vector3 impulse)
     {
         Kinematics.ApplyAdjustedImpulse(impulse);
+        ImpulsePending = true;
         if (OnDamaged != null)
         {
             OnDamaged(new DamageResult(impulse));
@@ -91,10 +93,12 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
     }
 
     // A dash holds the round's interstitial sequence until the body comes to rest, so that actions queued behind it (the dash's kick) wait for it.
+    // Its impulse, as a blow's, moves the body only at the next physics step, so the body's rest is not looked at before then.
     public void Dash(Vector3 impulse)
     {
         KinematicsModule.ApplyAdjustedImpulse(impulse);
         DashLens = DashLens ?? this.InjectResolveType<CombatState>().RequestInterstitialLensForCurrentRound();
+        ImpulsePending = true;
         if (OnDash != null)
         {
             OnDash(new DashConfiguration(new AimResult(impulse)));
@@ -149,17 +153,18 @@ public class PhysicsRig : SwitchBladeInitializableBehaviour, IShotResultDelegate
             Kinematics.ApplyRawVelocityChange(-Vector3.ClampMagnitude(sliding, slowdown));
         }
 
-        if (DashLens != null && !Kinematics.IsPhysicallyActive)
+        if (DashLens != null && !ImpulsePending && !Kinematics.IsPhysicallyActive)
         {
             DashLens.Finish();
             DashLens = null;
         }
 
-        if (!DeathBegun.IsPending() && DeathFinished.IsPending() && !Kinematics.IsPhysicallyActive)
+        if (!DeathBegun.IsPending() && DeathFinished.IsPending() && !ImpulsePending && !Kinematics.IsPhysicallyActive)
         {
             DeathFinished.Resolve(default(PlayerDeathOutcome));
             gameObject.GameplayDestroy();
         }
+        ImpulsePending = false;
         VelocityBeforeContacts = Body.velocity;
     }
 
