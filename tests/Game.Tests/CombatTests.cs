@@ -242,10 +242,17 @@ namespace Game.Tests
             Assert.Equal(5, team.MaxMana);
             team.AugmentManaCurve(-9);
             Assert.Equal(1, team.MaxMana);
+            team.AugmentManaCurve(6);
+            team.Refresh(new RoundInfo(false, 1));
+            team.AugmentManaCurve(-1); // a small cut of a stretched curve
+            Assert.Equal(2, team.MaxMana);
 
             var looping = ScriptableObject.CreateInstance<ManaConfig>();
             ((AnimationCurve)typeof(ManaConfig).GetField("ManaCurve", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(looping)).postWrapMode = WrapMode.Loop;
             Assert.Equal(looping.ManaForRound(looping.MaxRound), looping.ManaCeiling);
+            var low = ScriptableObject.CreateInstance<ManaConfig>();
+            typeof(ManaConfig).GetField("ManaCurve", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(low, AnimationCurve.Linear(0f, 0f, 1f, 0.5f));
+            Assert.Equal(low.ManaForRound(low.MaxRound), low.ManaCeiling);
         }
 
         [Fact]
@@ -324,6 +331,8 @@ namespace Game.Tests
             Assert.Null(encounter.GenerateRandomizedCombatEncounter());
             void Set(string field, object value) => typeof(SlugThreeCombatEncounter).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(encounter, value);
             Set("ScenePool", new[] { Resources.Load<SlugThreeCombatScene>("Data/CombatScenes/Arena") });
+            Assert.Null(encounter.GenerateRandomizedCombatEncounter());
+            Set("Options", new List<SlugThreeCombatEncounter.CombatEncounterOption> { null }); // an option whose asset is gone
             Assert.Null(encounter.GenerateRandomizedCombatEncounter());
             var teams = new[] { ScriptableObject.CreateInstance<EnemyTeam>(), Resources.Load<EnemyTeam>("Data/Teams/Bandits") };
             List<EnemyTeam> Picks(float first, float second)
@@ -675,8 +684,10 @@ namespace Game.Tests
 
             var bounce = enemy.InjectResolveType<ILensFactory<BounceLens>>().CreateLens();
             bounce.SetData(0.5f);
-            EngineLoop.RunFrames(10);
+            float into = 0f, back = 0f;
+            for (int i = 0; i < 10; i++, EngineLoop.RunFrame()) (into, back) = (Mathf.Min(into, rig.CurrentVelocity.x), Mathf.Max(back, rig.CurrentVelocity.x));
             Assert.True(rig.CurrentVelocity.x > 0f); // sent back off the wall
+            Assert.InRange(back, 0.1f, -0.5f * into); // at half its speed into it at most
 
             rig.JumpToGround(new Vector3(7f, 1f, 2f));
             Assert.Equal(Vector3.zero, rig.CurrentVelocity);
@@ -694,6 +705,9 @@ namespace Game.Tests
             var entries = list.GetComponentsInChildren<GenerateCombatEncounter>(true);
             Assert.Equal(Resources.LoadAll<SlugThreeCombatEncounter>("Data/CombatEncounter").Length, entries.Length);
             Assert.Equal("FirstSkirmish", entries[0].GetComponentInChildren<UnityEngine.UI.Text>(true).text);
+            var saved = new GameObject("SavedButton", typeof(BeginCombatProcedure)).AddComponent<GenerateCombatEncounter>(); // as the editor saved it in a scene
+            saved.Encounter = entries[0].Encounter;
+            Assert.Single(saved.GetComponents<BeginCombatProcedure>());
             entries[0].Begin();
             for (int i = 0; i < 200 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Arena"; i++) EngineLoop.RunFrame(0.1f);
             Assert.Equal("FirstSkirmish", TestHost.Resolve<PendingCombatEncounter>().PeekPendingEncounter().EncounterId);
