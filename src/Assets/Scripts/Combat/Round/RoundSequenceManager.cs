@@ -45,13 +45,13 @@ public class RoundSequenceManager : IGameRoundParticipant, IRoundSequenceControl
     private int? CurrentSequenceParticipantPhase;
 
     private RoundLens CurrentRoundLens;
-    private IDestroying Destorying;
+    private IDestroying Destroying;
 
     public bool LogSequences;
 
     public RoundSequenceManager(CombatState state, IDestroying destroying)
     {
-        Destorying = destroying;
+        Destroying = destroying;
         var sequences = Resources.LoadAll<RoundSequencePhase>("Data/RoundSequencePhases");
         foreach (var p in sequences)
         {
@@ -81,7 +81,7 @@ public class RoundSequenceManager : IGameRoundParticipant, IRoundSequenceControl
 
     private void UpdateSequence(bool forceResequence = true)
     {
-        if (Destorying.Destroying)
+        if (Destroying.Destroying)
         {
             return;
         }
@@ -109,7 +109,7 @@ public class RoundSequenceManager : IGameRoundParticipant, IRoundSequenceControl
 
     private void HandleNext()
     {
-        if (Destorying.Destroying)
+        if (Destroying.Destroying)
         {
             return;
         }
@@ -132,7 +132,7 @@ public class RoundSequenceManager : IGameRoundParticipant, IRoundSequenceControl
 
     private bool HandleNext(bool advancePhase)
     {
-        if (Destorying.Destroying)
+        if (Destroying.Destroying)
         {
             return false;
         }
@@ -206,7 +206,7 @@ public class RoundSequenceManager : IGameRoundParticipant, IRoundSequenceControl
 
     private void EnqueueParticipant(ISequencedGameRoundParticipant participant, IPromise promise)
     {
-        if (Destorying.Destroying)
+        if (Destroying.Destroying)
         {
             return;
         }
@@ -221,7 +221,7 @@ public class RoundSequenceManager : IGameRoundParticipant, IRoundSequenceControl
 
     public void RegisterInterstitialGameRoundParticipant(ISequencedGameRoundParticipant p, IPromise finished)
     {
-        if (Destorying.Destroying)
+        if (Destroying.Destroying)
         {
             return;
         }
@@ -231,7 +231,7 @@ public class RoundSequenceManager : IGameRoundParticipant, IRoundSequenceControl
 
     public void RegisterSequencedGameRoundParticipant(ISequencedGameRoundParticipant p, RoundSequencePhase phase, IPromise finished)
     {
-        if (Destorying.Destroying)
+        if (Destroying.Destroying)
         {
             return;
         }
