@@ -104,9 +104,9 @@ public class CombatState : SwitchBladeInitializableBehaviour, ICurrentTeamStateS
             var allSpawnCombos = AllSpawnSets[ UnityEngine.Random.Range( 0, AllSpawnSets.Count ) ];
             var clusters = allSpawnCombos.SpawnClusters.ToList();
 
-            var firendlySpawnCluster = clusters.Where( c => c.isFriendly ).ToArray();
-            var randomFriendlyClusterIndex = UnityEngine.Random.Range( 0, firendlySpawnCluster.Length );
-            var friendlyCluster = firendlySpawnCluster[ randomFriendlyClusterIndex ];
+            var friendlySpawnCluster = clusters.Where( c => c.isFriendly ).ToArray();
+            var randomFriendlyClusterIndex = UnityEngine.Random.Range( 0, friendlySpawnCluster.Length );
+            var friendlyCluster = friendlySpawnCluster[ randomFriendlyClusterIndex ];
 
             FriendlySpawnPoints = friendlyCluster.SpawnPoints.ToList();
 
