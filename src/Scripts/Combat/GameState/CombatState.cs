@@ -139,8 +139,8 @@ public class CombatState : SwitchBladeInitializableBehaviour, ICurrentTeamStateS
 
     private void SpawnFriendlyTeam(FriendlyTeam t, IEnumerable<PlayerSpawnPoint> spawns) {
         PlayerSpawnPoint[] pointsRand = spawns.Shuffle().ToArray();
-        var spawnFriendlies = t.HumanCharacters.Take(spawns.Count()).Select((o,index) => new it<PlayerSpawnPoint,CombatCharacter>(pointsRand[index], o));
-        var spawnEnemies = t.AICharacters.Take(Mathf.Max(0, spawns.Count() - spawnFriendlies.Count())).Select((o, index) => new it<PlayerSpawnPoint, EnemyCharacter>(pointsRand[index + spawnFriendlies.Count()], o));
+        var spawnFriendlies = t.HumanCharacters.Take(spawns.Count()).Select((o,index) => new SpawnAssignment<PlayerSpawnPoint,CombatCharacter>(pointsRand[index], o));
+        var spawnEnemies = t.AICharacters.Take(Mathf.Max(0, spawns.Count() - spawnFriendlies.Count())).Select((o, index) => new SpawnAssignment<PlayerSpawnPoint, EnemyCharacter>(pointsRand[index + spawnFriendlies.Count()], o));
 
         foreach (var ai in spawnEnemies) {
             AIFactory.Create(new AICharacter.AICharacterInfo(ai.character.Class,ai.character.Character,ai.spawnPoint.SpawnPoint, true, Encounter.Tier));
@@ -155,7 +155,7 @@ public class CombatState : SwitchBladeInitializableBehaviour, ICurrentTeamStateS
 	{
         if(t != null) {
             var pointsRand = spawns.Shuffle().ToArray();
-            var spawnEnemies = t.AICharacters.Take( spawns.Count() ).Select( ( o, index ) => new it<PlayerSpawnPoint, EnemyCharacter>( pointsRand[ index ], o ) );
+            var spawnEnemies = t.AICharacters.Take( spawns.Count() ).Select( ( o, index ) => new SpawnAssignment<PlayerSpawnPoint, EnemyCharacter>( pointsRand[ index ], o ) );
 
             foreach( var ai in spawnEnemies ) {
                 AIFactory.Create( new AICharacter.AICharacterInfo(ai.character.Class,ai.character.Character,ai.spawnPoint.SpawnPoint, false, Encounter.Tier) );

@@ -1,8 +1,8 @@
-public class it<TSpawn, TCharacter> {
+public class SpawnAssignment<TSpawn, TCharacter> {
     public TSpawn spawnPoint;
     public TCharacter character;
 
-    public it(TSpawn spawnPoint, TCharacter character) {
+    public SpawnAssignment(TSpawn spawnPoint, TCharacter character) {
         this.spawnPoint = spawnPoint;
         this.character = character;
     }
