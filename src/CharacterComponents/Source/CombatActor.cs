@@ -11,10 +11,10 @@ public class CombatActor : SwitchBladeInitializableBehaviour, IPropertySource<Sw
     {
         this.InjectFields();
 
-        var params1 = Factory.ParentContainer.CreateSubContainer();
-        params1.Install<CombatActorZenjectInstaller>();
+        var subContainer = Factory.ParentContainer.CreateSubContainer();
+        subContainer.Install<CombatActorZenjectInstaller>();
 
-        Container = Factory.Create(params1);
+        Container = Factory.Create(subContainer);
     }
 
     public bool TryGetProperty(out SwitchBladeNestedContainer result)
