@@ -43,18 +43,18 @@ public class ObjectEmitter : MonoBehaviour
 		
 	void SpawnObject()
 	{
-		var asd = simplePrefab.InstantiateGameObject (prefabToEmit, transform.TransformPoint(localOffset), Quaternion.identity);
+		var emitted = simplePrefab.InstantiateGameObject (prefabToEmit, transform.TransformPoint(localOffset), Quaternion.identity);
 		
 
 		SlugEffectTracker slugEffectTracker = GetComponent<SlugEffectTracker>();	
 		if(slugEffectTracker != null)
 		{
-			asd.AddComponent<SlugEffectTracker>();
+			emitted.AddComponent<SlugEffectTracker>();
 		}
 
 		
-		asd.transform.forward = transform.forward;
-		IKnockbackTarget targ = asd.transform.InjectResolveType<IKnockbackTarget>(true, null);
+		emitted.transform.forward = transform.forward;
+		IKnockbackTarget targ = emitted.transform.InjectResolveType<IKnockbackTarget>(true, null);
 		if (targ != null)
 		{
 			
@@ -64,7 +64,7 @@ public class ObjectEmitter : MonoBehaviour
 
 					
 			Vector3 forceVector = new Vector3(AxZ.x, yEmitForce, AxZ.y);
-			Vector3 correctedForce = asd.transform.localToWorldMatrix.MultiplyVector(forceVector).normalized * forceVector.magnitude;
+			Vector3 correctedForce = emitted.transform.localToWorldMatrix.MultiplyVector(forceVector).normalized * forceVector.magnitude;
 
 			targ.ApplyRawVelocityChange(correctedForce);
 		}
