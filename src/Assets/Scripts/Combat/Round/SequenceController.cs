@@ -57,17 +57,17 @@ public class SequenceController : ISequenceController
         }
         var participant = new Participant(p, finishedParticipating, phase, parallel);
         //enqueue into proper spot
-        bool added = true;
+        bool notAdded = true;
         for (int i = 0, n = PendingTurns.Count; i < n; ++i)
         {
             if (PendingTurns[i].Phase > phase)
             {
                 PendingTurns.Insert(i, participant);
-                added = false;
+                notAdded = false;
                 break;
             }
         }
-        if (added)
+        if (notAdded)
         {
             PendingTurns.Add(participant);
         }
