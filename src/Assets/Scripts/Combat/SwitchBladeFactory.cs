@@ -28,8 +28,7 @@ public static class SwitchBladeFactory
                 }
             });
         Service = new ZenjectSwitchBladeService(container);
-        var wrapper = new SwitchBladeServiceWrapper(ServiceForComponent);
-        return wrapper;
+        return new SwitchBladeServiceWrapper(ServiceForComponent);
     }
 
     private static ISwitchBladeService ServiceForComponent(Component mono)

@@ -144,7 +144,6 @@ public class SpecialMoveHUD : SwitchBladeInitializableBehaviour, IIconQueueDataS
     {
         Initialize();
 
-        var powerPortrait = CurrentInfos[idx].Info.Portrait;
         var icon = IconFactory.Create(new SpecialMoveHUDIcon.SpecialMoveHUDIconInfo()
         {
             Prefab = IconPrefab,

@@ -212,8 +212,7 @@ public class SlugThreeAnalyticsService
 		string storyType = DetermineStoryType();
 		Dictionary<string, object> toAppend = new Dictionary<string, object>();
 
-		var info = encounterInfo;
-		ReportWithContext($"progression.{storyType}.encounter_start", toAppend,null, info);
+		ReportWithContext($"progression.{storyType}.encounter_start", toAppend,null, encounterInfo);
 
 		foreach (var slug in Inventory.EquippedSlugInstances)
 		{
@@ -240,8 +239,7 @@ public class SlugThreeAnalyticsService
 		toAppend.Add("duration_in_seconds", Mathf.RoundToInt(result.DurationInSeconds));
 		toAppend.Add("duration_in_turns", result.DurationInTurns);
 		
-		var info = encounterInfo;
-		ReportWithContext(customEventName, toAppend,null, info);
+		ReportWithContext(customEventName, toAppend,null, encounterInfo);
 		if (GoogleService != null)
 		{
 			GoogleService.LogEvent(storyType, encounterResult, encounterInfo.EncounterId);

@@ -101,13 +101,11 @@ public class SlugStore : SwitchBladeInitializableBehaviour
     }
 
     private int ConvertGroupIndexToStartingElementIndex(int groupIndex) {
-        int startingElementIndex = (groupIndex) * FilteredNumberOfSlugsOnScreenChoice;
-        return startingElementIndex;
+        return (groupIndex) * FilteredNumberOfSlugsOnScreenChoice;
     }
 
     private int GetMaxNumberOfPages() {
-        int maxIndex = Mathf.CeilToInt(1.0f * SlugInfos.Length / FilteredNumberOfSlugsOnScreenChoice);
-        return maxIndex;
+        return Mathf.CeilToInt(1.0f * SlugInfos.Length / FilteredNumberOfSlugsOnScreenChoice);
     }
 
     private void UpdateCurrentGroupText() {
