@@ -129,8 +129,8 @@ public class SlugStore : SwitchBladeInitializableBehaviour
 
     private SlugStoreItem Create(SlugStoreInfo info)
     {
-        SlugStoreItem itemPrefab = Instantiate<SlugStoreItem>(Resources.Load<SlugStoreItem>("ProgrammerPrefabs/Store/SlugStoreItem"));
-        itemPrefab.SlugStoreInfo = info;
-        return itemPrefab;
+        SlugStoreItem item = Instantiate<SlugStoreItem>(Resources.Load<SlugStoreItem>("ProgrammerPrefabs/Store/SlugStoreItem"));
+        item.SlugStoreInfo = info;
+        return item;
     }
 }
