@@ -37,7 +37,7 @@ public class CombatEncounter : SwitchBladeInitializableBehaviour, IDestroying, I
     SlugThreeAnalyticsService AnalyticsService;
 
 
-    ManaConfig FriendlyTeam;
+    ManaConfig FriendlyManaConfig;
     FriendlyTeam FriendlySlingerTeam;
     EnemyTeam EnemySlingerTeam;
     ISlugPowerSet FriendlyDeck;
@@ -52,7 +52,7 @@ public class CombatEncounter : SwitchBladeInitializableBehaviour, IDestroying, I
         get
         {
             Initialize();
-            return FriendlyTeam;
+            return FriendlyManaConfig;
         }
     }
     ISlugPowerSet ITeamInfoSource.FriendlyPowers
@@ -127,7 +127,7 @@ public class CombatEncounter : SwitchBladeInitializableBehaviour, IDestroying, I
         }
 
         FriendlyDeck = debugOverride != null && debugOverride.FriendlyDeckOverride != null ? debugOverride.FriendlyDeckOverride : Inventory.GetSlugPowers();
-        FriendlyTeam = debugOverride != null && debugOverride.TeamInfoOverride != null ? debugOverride.TeamInfoOverride : constants.FriendlyManaConfig;
+        FriendlyManaConfig = debugOverride != null && debugOverride.TeamInfoOverride != null ? debugOverride.TeamInfoOverride : constants.FriendlyManaConfig;
         FriendlySlingerTeam = debugOverride != null && debugOverride.FriendlyTeamOverride != null ? debugOverride.FriendlyTeamOverride : friendlySlingerOverride;
         EnemySlingerTeam = debugOverride != null && debugOverride.EnemyTeamOverride != null ? debugOverride.EnemyTeamOverride : targetEnemyTeam;
 
