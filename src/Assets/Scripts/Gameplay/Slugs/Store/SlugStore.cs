@@ -101,13 +101,11 @@ public class SlugStore : SwitchBladeInitializableBehaviour
     }
 
     private int ConvertGroupIndexToStartingElementIndex(int groupIndex) {
-        int startingElementIndex = (groupIndex) * FilteredNumberOfSlugsOnScreenChoice;
-        return startingElementIndex;
+        return (groupIndex) * FilteredNumberOfSlugsOnScreenChoice;
     }
 
     private int GetMaxNumberOfPages() {
-        int maxIndex = Mathf.CeilToInt(1.0f * SlugInfos.Length / FilteredNumberOfSlugsOnScreenChoice);
-        return maxIndex;
+        return Mathf.CeilToInt(1.0f * SlugInfos.Length / FilteredNumberOfSlugsOnScreenChoice);
     }
 
     private void UpdateCurrentGroupText() {
@@ -131,8 +129,8 @@ public class SlugStore : SwitchBladeInitializableBehaviour
 
     private SlugStoreItem Create(SlugStoreInfo info)
     {
-        SlugStoreItem itemPrefab = Instantiate<SlugStoreItem>(Resources.Load<SlugStoreItem>("ProgrammerPrefabs/Store/SlugStoreItem"));
-        itemPrefab.SlugStoreInfo = info;
-        return itemPrefab;
+        SlugStoreItem item = Instantiate<SlugStoreItem>(Resources.Load<SlugStoreItem>("ProgrammerPrefabs/Store/SlugStoreItem"));
+        item.SlugStoreInfo = info;
+        return item;
     }
 }
