@@ -238,8 +238,8 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 	protected override void Initialized()
 	{
 		this.InjectFields();
-		List<Transform> list = new List<Transform>();
-		List<IBasicRecipeShotMapper> list2 = new List<IBasicRecipeShotMapper>();
+		List<Transform> spawnedObjects = new List<Transform>();
+		List<IBasicRecipeShotMapper> shotMappers = new List<IBasicRecipeShotMapper>();
 		List<IBasicRecipePathGenerator> pathGenerators = new List<IBasicRecipePathGenerator>();
 		using (List<GameObject>.Enumerator enumerator = ShotMapperPrefabs.GetEnumerator())
 		{
@@ -248,8 +248,8 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 				GameObject current = enumerator.Current;
 				GameObject obj = Factory.InstantiateGameObject(current, base.transform.position, base.transform.rotation);
 				obj.transform.SetParent(base.transform);
-				list2.AddRange(obj.transform.InjectResolveType<List<IBasicRecipeShotMapper>>());
-				list.Add(obj.transform);
+				shotMappers.AddRange(obj.transform.InjectResolveType<List<IBasicRecipeShotMapper>>());
+				spawnedObjects.Add(obj.transform);
 			}
 		}
 		using (List<GameObject>.Enumerator enumerator = PathGeneratorPrefabs.GetEnumerator())
@@ -260,7 +260,7 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 				GameObject obj2 = Factory.InstantiateGameObject(current2, base.transform.position, base.transform.rotation);
 				obj2.transform.SetParent(base.transform);
 				pathGenerators.AddRange(obj2.transform.InjectResolveType<List<IBasicRecipePathGenerator>>());
-				list.Add(obj2.transform);
+				spawnedObjects.Add(obj2.transform);
 			}
 		}
 		using (List<GameObject>.Enumerator enumerator = PowerComponentPrefabs.GetEnumerator())
@@ -270,10 +270,10 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 				GameObject current3 = enumerator.Current;
 				GameObject obj3 = Factory.InstantiateGameObject(current3, base.transform.position, base.transform.rotation);
 				obj3.transform.SetParent(base.transform);
-				list.Add(obj3.transform);
+				spawnedObjects.Add(obj3.transform);
 			}
 		}
-		if (list2.Count == 0)
+		if (shotMappers.Count == 0)
 		{
 			Debug.LogWarning(string.Format("BRSlugPower '{0}' does not contain any IBasicRecipeShotMappers!", base.name));
 		}
@@ -281,7 +281,7 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 		{
 			Debug.LogWarning(string.Format("BRSlugPower '{0}' does not contain any IBasicRecipePathGenerators!", base.name));
 		}
-		AllGuidanceSystems = list2.Select((IBasicRecipeShotMapper o) => new KeyValuePair<IBasicRecipeShotMapper, IList<IBasicRecipePathGenerator>>(o, pathGenerators)).ToList();
+		AllGuidanceSystems = shotMappers.Select((IBasicRecipeShotMapper o) => new KeyValuePair<IBasicRecipeShotMapper, IList<IBasicRecipePathGenerator>>(o, pathGenerators)).ToList();
 		using (List<GameObject>.Enumerator enumerator = SpawnWithShotPrefabs.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
@@ -295,7 +295,7 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 		BRAttachPrefabPostProcessor bRAttachPrefabPostProcessor2 = base.gameObject.AddComponent<BRAttachPrefabPostProcessor>();
 		bRAttachPrefabPostProcessor2.Prefab = Resources.Load<GameObject>("ProgrammerPrefabs/BaseKinematicSpawnableShot");
 		AllShotPostProcessors.Add(bRAttachPrefabPostProcessor2);
-		using (List<Transform>.Enumerator enumerator2 = list.GetEnumerator())
+		using (List<Transform>.Enumerator enumerator2 = spawnedObjects.GetEnumerator())
 		{
 			while (enumerator2.MoveNext())
 			{
@@ -388,14 +388,14 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 
 	private ShotComputationResult ComputeSolution(IShooter shooter, IShotTarget target = null, PointerFiringSolutionRequest? request = null)
 	{
-		bool flag = false;
+		bool foundSolution = false;
 		BasicRecipeMappedShot? bestMappedShot = null;
 		float bestPointingValue = float.NaN;
 		BasicRecipePath? bestPath = null;
-		for (int num = AllGuidanceSystems.Count - 1; num >= 0; num--)
+		for (int i = AllGuidanceSystems.Count - 1; i >= 0; i--)
 		{
-			KeyValuePair<IBasicRecipeShotMapper, IList<IBasicRecipePathGenerator>> keyValuePair = AllGuidanceSystems[num];
-			if (flag)
+			KeyValuePair<IBasicRecipeShotMapper, IList<IBasicRecipePathGenerator>> keyValuePair = AllGuidanceSystems[i];
+			if (foundSolution)
 			{
 				break;
 			}
@@ -422,7 +422,7 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 				if (value.MappedTarget.HasValue)
 				{
 					BasicRecipeMappedShotLocation value3 = basicRecipeMappedShot.MappedLocation.Value;
-					BasicRecipeMappedShotTarget value4 = value3.MappedTarget.Value;
+					BasicRecipeMappedShotTarget mappedTarget = value3.MappedTarget.Value;
 					BasicRecipeMappedShot value5 = bestMappedShot.Value;
 					BasicRecipeMappedShotLocation value6 = value5.MappedLocation.Value;
 					if (!value6.MappedTarget.HasValue)
@@ -432,7 +432,7 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 						bestPath = null;
 						CachedBestApproximatedPath.Clear();
 					}
-					bool flag2 = true;
+					bool targetIsValid = true;
 					using (IEnumerator<IBasicRecipeTargetCondition> enumerator = AllConditions.GetEnumerator())
 					{
 						while (enumerator.MoveNext())
@@ -440,40 +440,40 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 							IBasicRecipeTargetCondition current2 = enumerator.Current;
 							if (!current2.TargetIsValid(basicRecipeMappedShot.ToConfirmedTarget(shooter)))
 							{
-								flag2 = false;
+								targetIsValid = false;
 								break;
 							}
 						}
 					}
-					if (flag2)
+					if (targetIsValid)
 					{
-						float num2 = 0f;
+						float pointingValue = 0f;
 						foreach (IBasicRecipePathGenerator pathGenerator in keyValuePair.Value)
 						{
-							if (flag)
+							if (foundSolution)
 							{
 								break;
 							}
-							List<Vector3> list = SwitchBladeListPool<Vector3>.Claim();
+							List<Vector3> pathPoints = SwitchBladeListPool<Vector3>.Claim();
 							float radius = ShotRadius * ShotRadiusFuzzScale;
 							BasicRecipePath path;
-							if (pathGenerator.TryGetPath(shooter, radius, value4.TargetPoint, value4.NormalTowardsTargetPoint, list, out path))
+							if (pathGenerator.TryGetPath(shooter, radius, mappedTarget.TargetPoint, mappedTarget.NormalTowardsTargetPoint, pathPoints, out path))
 							{
-								num2 = ApproximatePath(list, radius, value4.FlightDelegate, value4.FlightDelegateMask);
-								if (float.IsNaN(bestPointingValue) || num2 > bestPointingValue)
+								pointingValue = ApproximatePath(pathPoints, radius, mappedTarget.FlightDelegate, mappedTarget.FlightDelegateMask);
+								if (float.IsNaN(bestPointingValue) || pointingValue > bestPointingValue)
 								{
 									bestMappedShot = basicRecipeMappedShot;
-									bestPointingValue = num2;
+									bestPointingValue = pointingValue;
 									bestPath = path;
 									CachedBestApproximatedPath.Clear();
-									CachedBestApproximatedPath.AddRange(list);
-									if (num2 > path.MinimumUnobstructedPathPercent)
+									CachedBestApproximatedPath.AddRange(pathPoints);
+									if (pointingValue > path.MinimumUnobstructedPathPercent)
 									{
-										flag = true;
+										foundSolution = true;
 									}
 								}
 							}
-							SwitchBladeListPool<Vector3>.Release(list);
+							SwitchBladeListPool<Vector3>.Release(pathPoints);
 						}
 					}
 				}
@@ -484,7 +484,7 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 			BestMappedShot = bestMappedShot,
 			BestPath = bestPath,
 			BestApproximation = CachedBestApproximatedPath,
-			IsValidSolution = flag
+			IsValidSolution = foundSolution
 		};
 	}
 
@@ -492,17 +492,17 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 	{
 		if (result.IsValidSolution)
 		{
-			BasicRecipePath value = result.BestPath.Value;
+			BasicRecipePath path = result.BestPath.Value;
 			Vector3? adjustVelocity = null;
-			if (CachedBestApproximatedPath.Count == 0 || (CachedBestApproximatedPath[CachedBestApproximatedPath.Count - 1] - value.Origin).magnitude <= shooter.HorizontalOffsetRadius + ShotRadius * ShotRadiusFuzzScale)
+			if (CachedBestApproximatedPath.Count == 0 || (CachedBestApproximatedPath[CachedBestApproximatedPath.Count - 1] - path.Origin).magnitude <= shooter.HorizontalOffsetRadius + ShotRadius * ShotRadiusFuzzScale)
 			{
-				adjustVelocity = value.InitialVelocity;
+				adjustVelocity = path.InitialVelocity;
 			}
 			BasicRecipeMappedShot value2 = result.BestMappedShot.Value;
 			BasicRecipeMappedShotLocation value3 = value2.MappedLocation.Value;
-			BasicRecipeMappedShotTarget value4 = value3.MappedTarget.Value;
-			bool ignorePlayers = value4.ShotShouldIgnorePlayers;
-			CustomizableKinematicShotInfo info = new CustomizableKinematicShotInfo(value.Origin, ShotRadius, value.InitialVelocity, adjustVelocity, value.UseGravity, ignorePlayers, value.MaxShotDuration, default(FireInstructions));
+			BasicRecipeMappedShotTarget mappedTarget = value3.MappedTarget.Value;
+			bool ignorePlayers = mappedTarget.ShotShouldIgnorePlayers;
+			CustomizableKinematicShotInfo info = new CustomizableKinematicShotInfo(path.Origin, ShotRadius, path.InitialVelocity, adjustVelocity, path.UseGravity, ignorePlayers, path.MaxShotDuration, default(FireInstructions));
 			return new FiringSolution
 			{
 				CachedInfo = info,
@@ -519,17 +519,17 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 		{
 			return 1f;
 		}
-		float num = 0f;
-		for (int num2 = points.Count - 2; num2 >= 0; num2--)
+		float totalLength = 0f;
+		for (int i = points.Count - 2; i >= 0; i--)
 		{
-			num += (points[num2] - points[num2 + 1]).magnitude;
+			totalLength += (points[i] - points[i + 1]).magnitude;
 		}
 		if (Physics.CheckSphere(points[0], radius, mask))
 		{
-			Collider[] array = Physics.OverlapSphere(points[0], radius, mask);
-			foreach (Collider arg in array)
+			Collider[] overlaps = Physics.OverlapSphere(points[0], radius, mask);
+			foreach (Collider overlap in overlaps)
 			{
-				if (flightDelegate(arg))
+				if (flightDelegate(overlap))
 				{
 					if (points.Count > 1)
 					{
@@ -539,35 +539,35 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 				}
 			}
 		}
-		bool flag = false;
-		float num3 = 0f;
-		for (int num4 = 1; !flag && num4 < points.Count; num4++)
+		bool blocked = false;
+		float travelledLength = 0f;
+		for (int i = 1; !blocked && i < points.Count; i++)
 		{
-			Vector3 vector = points[num4];
-			Vector3 vector2 = points[num4 - 1];
-			Ray ray = new Ray(vector2, (vector - vector2).normalized);
-			if (Physics.SphereCast(ray, radius, (points[num4] - points[num4 - 1]).magnitude, mask))
+			Vector3 point = points[i];
+			Vector3 previousPoint = points[i - 1];
+			Ray ray = new Ray(previousPoint, (point - previousPoint).normalized);
+			if (Physics.SphereCast(ray, radius, (points[i] - points[i - 1]).magnitude, mask))
 			{
-				RaycastHit[] array2 = Physics.SphereCastAll(ray, radius, (points[num4] - points[num4 - 1]).magnitude, mask);
-				foreach (RaycastHit raycastHit in array2.OrderBy(h => h.distance))
+				RaycastHit[] hits = Physics.SphereCastAll(ray, radius, (points[i] - points[i - 1]).magnitude, mask);
+				foreach (RaycastHit raycastHit in hits.OrderBy(h => h.distance))
 				{
 					if (flightDelegate(raycastHit.collider))
 					{
-						vector = ray.GetPoint(raycastHit.distance);
-						points[num4] = vector;
-						if (num4 < points.Count - 1)
+						point = ray.GetPoint(raycastHit.distance);
+						points[i] = point;
+						if (i < points.Count - 1)
 						{
-							points.RemoveRange(num4 + 1, points.Count - 1 - num4);
+							points.RemoveRange(i + 1, points.Count - 1 - i);
 						}
-						flag = true;
+						blocked = true;
 						break;
 					}
 				}
 			}
-			Debug.DrawLine(vector, vector2, Color.red, 0.1f, false);
-			num3 += (vector - vector2).magnitude;
-			vector2 = vector;
+			Debug.DrawLine(point, previousPoint, Color.red, 0.1f, false);
+			travelledLength += (point - previousPoint).magnitude;
+			previousPoint = point;
 		}
-		return num3 / num;
+		return travelledLength / totalLength;
 	}
 }
