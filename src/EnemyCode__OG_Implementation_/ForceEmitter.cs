@@ -57,9 +57,9 @@ public class ForceEmitter : SwitchBladeInitializableBehaviour,IGameRoundParticip
 			if(contact != null) {
 				Vector3 localpoint = transform.worldToLocalMatrix.MultiplyPoint3x4(contact.transform.position);
 				localpoint.y *= verticalEffectiveRadiusScale;
-				float distZSq = localpoint.magnitude;
+				float distance = localpoint.magnitude;
 
-				if(distZSq < effectiveRadius ) {
+				if(distance < effectiveRadius ) {
 					//if target is within range, we check to see if the target is behind the host. If this is the case, and we ignore targets behind, skip all of this.
 					//Otherwise, we calculate the normalized point of force for the target, scaling it corresponding to proximity to the target. We then apply the force via physics module.
 					//We also target a section where we apply gravity neutralization if the contact is within range. 
@@ -88,7 +88,7 @@ public class ForceEmitter : SwitchBladeInitializableBehaviour,IGameRoundParticip
 					}
 
 
-					float baseForceScale = Mathf.InverseLerp(effectiveRadius,0,distZSq);
+					float baseForceScale = Mathf.InverseLerp(effectiveRadius,0,distance);
 					if(invertDistanceScaling)
 						baseForceScale = 1 - baseForceScale;
 
