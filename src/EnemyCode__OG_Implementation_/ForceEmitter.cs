@@ -102,10 +102,10 @@ public class ForceEmitter : SwitchBladeInitializableBehaviour,IGameRoundParticip
 	}
 	void TryApplyForce(PhysicsRig rig,Vector3 force) {
 		float remainingSpendable = Mathf.Max(0,maximumApplicableQuantity - ImpulseSpentThisTurn);
-		float impulseExtentional = force.magnitude * Time.fixedDeltaTime;
-		if(impulseExtentional > 0f) {
-			Vector3 reclampedMagnitude = Vector3.ClampMagnitude(force,Mathf.Lerp(0,force.magnitude,Mathf.Clamp01(remainingSpendable / impulseExtentional)));
-			ImpulseSpentThisTurn = Mathf.Min(maximumApplicableQuantity,ImpulseSpentThisTurn + impulseExtentional);
+		float impulseThisStep = force.magnitude * Time.fixedDeltaTime;
+		if(impulseThisStep > 0f) {
+			Vector3 reclampedMagnitude = Vector3.ClampMagnitude(force,Mathf.Lerp(0,force.magnitude,Mathf.Clamp01(remainingSpendable / impulseThisStep)));
+			ImpulseSpentThisTurn = Mathf.Min(maximumApplicableQuantity,ImpulseSpentThisTurn + impulseThisStep);
 			if(emissionType == ForceEmissionType.Acceleration) {
 				rig.KinematicsModule.ApplyAdjustedAcceleration(reclampedMagnitude);
 			}
