@@ -17,7 +17,7 @@ public class DirectionalEffectInstantiator : MonoBehaviour {
 
         foreach(Collider col in AffectedTargetsCache) {
             if (!targetTracker.ContainsKey(col)) {
-                Transform effect = (Transform)Instantiate(effectPrefab, transform.position, Quaternion.identity);
+                Transform effect = Instantiate(effectPrefab, transform.position, Quaternion.identity);
                 effect.parent = transform;
                 effect.forward = col.transform.position - effect.position;
                 targetTracker.Add(col, effect);

@@ -22,7 +22,7 @@ public class TargetGround : MonoBehaviour
         AreaTestCollider.enabled = false;
         AreaTestBody = obj.AddComponent<Rigidbody>();
         AreaTestBody.isKinematic = true;
-        AreaTestTarget = (IShotTarget)obj.AddComponent<ShotTarget>();
+        AreaTestTarget = obj.AddComponent<ShotTarget>();
     }
     public void CreateRequest(Vector3 groundPoint, Action<IShotTarget> checkPhysics)
     {

@@ -46,7 +46,7 @@ public class DrawNav : MonoBehaviour
             Gizmos.color = Color.green;
             Gizmos.DrawSphere(
                 CurrentMovePath[i] + new Vector3(0f, AgentRadius * 2f, 0f),
-                Mathf.Lerp(0.25f, 0.5f, CurrentMovePath.Count > 1 ? i / ((float) CurrentMovePath.Count - 1f) : 1f));
+                Mathf.Lerp(0.25f, 0.5f, CurrentMovePath.Count > 1 ? i / (CurrentMovePath.Count - 1f) : 1f));
         }
     }
 }

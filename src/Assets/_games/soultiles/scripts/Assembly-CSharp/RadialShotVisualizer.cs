@@ -50,7 +50,7 @@ internal class RadialShotVisualizer : MonoBehaviour, IVisualizedPointerFiringSol
 				TargetUIInfo value = default(TargetUIInfo);
 				value.Origin = this.LastPosition;
 				value.Radius = this.RadiusSource.EffectiveRadius.Value;
-				result = new TargetUIInfo?(value);
+				result = value;
 			}
 			else
 			{
@@ -70,7 +70,7 @@ internal class RadialShotVisualizer : MonoBehaviour, IVisualizedPointerFiringSol
 				TargetUIInfo value = default(TargetUIInfo);
 				value.Origin = this.CurrentVisualization.WorldTransform.Value.Position;
 				value.Radius = this.SplashDamageSource.EffectiveSplashRadius.Value;
-				result = new TargetUIInfo?(value);
+				result = value;
 			}
 			else
 			{
@@ -91,7 +91,7 @@ internal class RadialShotVisualizer : MonoBehaviour, IVisualizedPointerFiringSol
 			}
 			else
 			{
-				result = new SplashThickness?(new SplashThickness(this.ThicknessSource.EffectiveSplashThickness.Value));
+				result = new SplashThickness(this.ThicknessSource.EffectiveSplashThickness.Value);
 			}
 			return result;
 		}
@@ -112,7 +112,7 @@ internal class RadialShotVisualizer : MonoBehaviour, IVisualizedPointerFiringSol
 				value.IsValidTarget = (this.CurrentVisualization.Solution != null);
 				value.Position = this.CurrentVisualization.WorldTransform.Value.Position;
 				value.NormalTowardsSurface = this.CurrentVisualization.WorldTransform.Value.NormalTowardsSurface;
-				result = new TargetReticuleInfo?(value);
+				result = value;
 			}
 			return result;
 		}
