@@ -27,7 +27,7 @@ public class Hover : MonoBehaviour {
         Contacts.ListValidContacts(ContactList);
         foreach (var contact in ContactList) {
             //Just checking the rigidbody on the object.
-            Rigidbody rb = (contact).InjectResolveType<Rigidbody>(true);
+            Rigidbody rb = contact.InjectResolveType<Rigidbody>(true);
             if (rb == null)
                 continue;
             //FIrstly we want to detect a location below us to stick to. We will just raycast it in the direction the deployed object is facing.

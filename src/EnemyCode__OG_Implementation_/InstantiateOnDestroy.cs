@@ -23,7 +23,7 @@ public class InstantiateOnDestroy : MonoBehaviour {
     void InstantiateAfterEffect() {
         if (Prefab != null) {
             var obj = Factory.InstantiateGameObject(Prefab, transform.position, Quaternion.Euler(0, transform.rotation.eulerAngles.y, 0));
-            (obj).InitializeChildren();
+            obj.InitializeChildren();
         }
     }
 
