@@ -39,10 +39,8 @@ public class BRDirectionalShotMapper : MonoBehaviour, IBasicRecipeShotMapper
 
         var location = new BasicRecipeMappedShotLocation(null, mappedShot: target);
 
-        var result = new BasicRecipeMappedShot(
+        return new BasicRecipeMappedShot(
             mappedLocation: location
         );
-
-        return result;
     }
 }
