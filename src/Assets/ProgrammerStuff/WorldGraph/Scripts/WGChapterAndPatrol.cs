@@ -48,9 +48,9 @@ public class WGChapterAndPatrol : SwitchBladeInitializableBehaviour, IWGStoryPop
         }
 
         // Generate a node.
-        var scaddleInitializeChapter = Resources.Load<GraphChapterAndPatrol>("ProgrammerPrefabs/WorldGraph/SpecialGraphNodes/ChapterAndPatrolGraphNode");
+        var chapterNodePrefab = Resources.Load<GraphChapterAndPatrol>("ProgrammerPrefabs/WorldGraph/SpecialGraphNodes/ChapterAndPatrolGraphNode");
         var node = PrefabFactory.Instantiate(
-            scaddleInitializeChapter,
+            chapterNodePrefab,
             position);
 
         // Initialize parameters.
