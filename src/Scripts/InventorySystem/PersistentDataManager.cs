@@ -19,13 +19,13 @@ public class PersistentDataManager
     public const string SaveTagCoins = "?tag=Coins";
 
     private static PersistentDataManager instance;
-    private List<IPersistent> Peristents;
-    private List<IPersistent> PassivePeristents;
+    private List<IPersistent> Persistents;
+    private List<IPersistent> PassivePersistents;
 
     private PersistentDataManager()
     {
-        Peristents = new List<IPersistent>();
-        PassivePeristents = new List<IPersistent>();
+        Persistents = new List<IPersistent>();
+        PassivePersistents = new List<IPersistent>();
     }
 
     public static PersistentDataManager Instance
@@ -43,18 +43,18 @@ public class PersistentDataManager
 
     public void Add(IPersistent persistent, bool isPassive = false)
     {
-        Peristents.Add(persistent);
+        Persistents.Add(persistent);
 
         if (isPassive)
         {
-            PassivePeristents.Add(persistent);
+            PassivePersistents.Add(persistent);
         }
     }
 
-    public void Remove(IPersistent peristent)
+    public void Remove(IPersistent persistent)
     {
-        Peristents.Remove(peristent);
-        PassivePeristents.Remove(peristent);
+        Persistents.Remove(persistent);
+        PassivePersistents.Remove(persistent);
     }
 
     public void Reset()
@@ -64,7 +64,7 @@ public class PersistentDataManager
 
     public void SaveAll(List<IPersistent> excludes = null)
     {
-        foreach (IPersistent persistent in Peristents)
+        foreach (IPersistent persistent in Persistents)
         {
             if (excludes == null || !excludes.Contains(persistent))
             {
@@ -75,7 +75,7 @@ public class PersistentDataManager
 
     public void SavePassives()
     {
-        foreach (IPersistent persistent in PassivePeristents)
+        foreach (IPersistent persistent in PassivePersistents)
         {
             persistent.PersistentSave();
         }
