@@ -46,13 +46,13 @@ public class DialogFactory : SwitchBladeInitializableBehaviour, IDialogFactory, 
 		{
 			worldSpineCharacterInfo = this.DefaultCharacter.DefaultConversationCharacterInfo;
 		}
-		string localizedString = this.LocalizationService.GetLocalizedString(worldSpineCharacterInfo.Character.name, LocalizedTextCategory.character_names.ToString());
-		string localizedString2 = this.LocalizationService.GetLocalizedString(this.LocalizedStringId, LocalizedTextCategory.dialogue.ToString());
+		string localizedName = this.LocalizationService.GetLocalizedString(worldSpineCharacterInfo.Character.name, LocalizedTextCategory.character_names.ToString());
+		string localizedDialog = this.LocalizationService.GetLocalizedString(this.LocalizedStringId, LocalizedTextCategory.dialogue.ToString());
 		return this.EntryFactory.Create(param, new DialogEntry.DialogEntryInfo
 		{
 			CharacterInfo = worldSpineCharacterInfo,
-			Dialog = localizedString2,
-			Name = localizedString
+			Dialog = localizedDialog,
+			Name = localizedName
 		}).gameObject;
 	}
 }
