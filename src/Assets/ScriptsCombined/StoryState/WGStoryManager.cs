@@ -70,11 +70,11 @@ public class WGStoryManager : IWGReadableStoryProvider
                             var elementData = (IEnumerable<KeyValuePair<string, System.Object>>)obj;
                             foreach (var entryElementData in elementData)
                             {
-                                var elementData2 = entryElementData.Value as IEnumerable<KeyValuePair<string, System.Object>>;
-                                if( elementData2 != null )
+                                var elementEntries = entryElementData.Value as IEnumerable<KeyValuePair<string, System.Object>>;
+                                if( elementEntries != null )
                                 {
                                     var data = new WGStory.NonserializedStoryData();
-                                    foreach( var entryData in elementData2) {
+                                    foreach( var entryData in elementEntries) {
                                         if( entryData.Value is Int64 ) {
                                             var value = (Int64)entryData.Value;
                                             data.WriteInt( entryData.Key, (int)value );
