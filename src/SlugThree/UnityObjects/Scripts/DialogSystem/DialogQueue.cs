@@ -50,10 +50,10 @@ public class DialogQueue : SwitchBladeInitializableBehaviour
 		}
 		if (this.Canvas != null)
 		{
-			bool flag = this.Current != null;
-			if (this.Canvas.gameObject.activeSelf != flag)
+			bool hasCurrent = this.Current != null;
+			if (this.Canvas.gameObject.activeSelf != hasCurrent)
 			{
-				this.Canvas.gameObject.SetActive(flag);
+				this.Canvas.gameObject.SetActive(hasCurrent);
 			}
 		}
 	}
