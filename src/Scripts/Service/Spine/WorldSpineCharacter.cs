@@ -43,23 +43,23 @@ public class WorldSpineCharacter : SwitchBladeInitializableBehaviour
 			var offset = instance.gameObject.AddComponent<OffsetTowardsCamera>();
 			offset.OffsetDistance = 0.5f;
 
-			var renderer = instance.gameObject.AddComponent<DisableWhenOffCamera>();
+			var offCameraDisabler = instance.gameObject.AddComponent<DisableWhenOffCamera>();
 
 			var s = instance.GetComponent<SkeletonAnimator>();
 			var c = instance.GetComponent<Animator>();
 
 			if(s != null) {
-				renderer.EnabledWhenVisible.Add(s);
+				offCameraDisabler.EnabledWhenVisible.Add(s);
 
 				s.zSpacing = -0.03f;
 		
 				var overrider = instance.gameObject.AddComponent<OverrideSpineShaders>();
 				overrider.Shader = WorldShader;
-				renderer.EnabledWhenVisible.Add(overrider);
+				offCameraDisabler.EnabledWhenVisible.Add(overrider);
 			}
 
 			if (c != null) {
-				renderer.EnabledWhenVisible.Add(c);
+				offCameraDisabler.EnabledWhenVisible.Add(c);
 			}
 	
 			return instance.gameObject;
