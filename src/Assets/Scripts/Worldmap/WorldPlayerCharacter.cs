@@ -643,7 +643,7 @@ public class WorldPlayerCharacter : SwitchBladeInitializableBehaviour
 		Vector3 direction = startDirection;
 		while(true)
 		{
-			pathLength += Vector3.Distance((safety == 0) ? (Vector3)clampedPosition : toAppend[toAppend.Count - 1], 
+			pathLength += Vector3.Distance((safety == 0) ? clampedPosition : toAppend[toAppend.Count - 1], 
 				(Vector3)pPrevious.position);
 
 			toAppend.Add((Vector3)pPrevious.position);

@@ -114,7 +114,7 @@ public class WGCombatEncounter : SwitchBladeInitializableBehaviour, IWGStoryPopu
 
                 // Create a smoke emitter.
                 var smokeReference = Resources.Load<GameObject>("ProgrammerPrefabs/WorldGraph/SmokeEmitter");
-                var smoke = (GameObject)Instantiate(smokeReference, instance.transform.position, Quaternion.identity);
+                var smoke = Instantiate(smokeReference, instance.transform.position, Quaternion.identity);
                 smoke.transform.SetParent(node.transform);
 
                 // Make sure the instance is activated when incomplete.
