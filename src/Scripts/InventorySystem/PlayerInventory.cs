@@ -298,7 +298,7 @@ public class PlayerInventory : IPersistent
         string tierName = SlugDrops.SlugTiers.Where(tier => tier.PowerRating == rating)
             .FirstOrDefault().TierDescription;
 
-        SlugObject slugInstance = new SlugObject(
+        return new SlugObject(
             slug,
             powerList,
             tierName,
@@ -306,8 +306,6 @@ public class PlayerInventory : IPersistent
             false,
             rarity
         );
-
-        return slugInstance;
     }
 
     //Note: This function actually does kill itself

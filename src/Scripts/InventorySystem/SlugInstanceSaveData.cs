@@ -24,8 +24,7 @@ public class SlugInstanceSaveData
         {
             if (power != null)
             {
-                string p = power.name;
-                PowerIds.Add(p);
+                PowerIds.Add(power.name);
             }
         }
     }

@@ -60,8 +60,7 @@ public class FriendlyCharacter : SwitchBladeInitializableBehaviour, ICurrentTeam
     {
         get
         {
-            var aim = Hud.PlayerAim;
-            return aim;
+            return Hud.PlayerAim;
         }
     }
 
@@ -156,10 +155,9 @@ public class FriendlyCharacter : SwitchBladeInitializableBehaviour, ICurrentTeam
 
     private void Update()
     {
-        var dragHandler = DragHandler;
         var eligible = Hud.CanSelectPlayer || Hud.PlayerCanMove;
         InteractionCollider.enabled = eligible;
-        dragHandler.enabled = eligible;
+        DragHandler.enabled = eligible;
     }
 
     public void Dash(Vector3 direction, float power)

@@ -444,9 +444,7 @@ public class WorldPlayerCharacter : SwitchBladeInitializableBehaviour
 		
 		var vVector3 = vVector2 * t;
 		
-		var vClosestPoint = vA + vVector3;
-		
-		return vClosestPoint;
+		return vA + vVector3;
 	}
 
 	private void UpdateSeek()

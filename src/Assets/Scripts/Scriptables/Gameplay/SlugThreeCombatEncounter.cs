@@ -94,9 +94,7 @@ public class SlugThreeCombatEncounter : BaseScriptableObject
 
         if (totalWeight <= 0f)
         {
-	        var result = Random.Range(0, workingList.Count);
-
-	        return result;
+	        return Random.Range(0, workingList.Count);
         }
 
         var weightLeft = totalWeight;

@@ -95,9 +95,7 @@ public class GraphLootNode : SwitchBladeInitializableBehaviour, IWGStoryProvider
             // Determine if the loot exists at all.
             var storyCompletions = ReadableStory.Observer.GetTotalStoryCompletions(StoryId);
             var loot = storyCompletions == 0 ? Loot : SubsequentLoot;
-            var lootExists = loot != null;
-
-            return lootExists;
+            return loot != null;
         }
     }
 }
