@@ -734,7 +734,7 @@ public class WorldPlayerCharacter : SwitchBladeInitializableBehaviour
 		bool hitNavigation = false;
 		var hitPoint = Vector3.zero;
 		var clampedPoint = Vector3.zero;
-		float closestPointH = float.MaxValue;
+		float closestDistance = float.MaxValue;
 
 		RaycastHit[] hits = Physics.RaycastAll(ray, float.MaxValue, NavMask);
 		foreach(RaycastHit hit in hits)
@@ -744,11 +744,11 @@ public class WorldPlayerCharacter : SwitchBladeInitializableBehaviour
 			Vector3 clamped;
 			if(!GetNearestSegmentFromWorldPosition(hit.point, out clamped)) continue;
 			
-			float closestPointHi = Vector3.Distance(new Vector3(hit.point.x, 0f, hit.point.z), new Vector3(clamped.x, 0f, clamped.z));
-			if(closestPointHi < closestPointH)
+			float hitDistance = Vector3.Distance(new Vector3(hit.point.x, 0f, hit.point.z), new Vector3(clamped.x, 0f, clamped.z));
+			if(hitDistance < closestDistance)
 			{
 				hitNavigation = true;
-				closestPointH = closestPointHi;
+				closestDistance = hitDistance;
 				hitPoint = hit.point;
 				clampedPoint = clamped;
 			}
@@ -758,7 +758,7 @@ public class WorldPlayerCharacter : SwitchBladeInitializableBehaviour
 		{
 			worldPoint = hitPoint;
 			clampedWorldPoint = clampedPoint;
-			distanceToNavMesh = closestPointH;
+			distanceToNavMesh = closestDistance;
 			return true;
 		}
 
