@@ -444,9 +444,7 @@ public class WorldPlayerCharacter : SwitchBladeInitializableBehaviour
 		
 		var vVector3 = vVector2 * t;
 		
-		var vClosestPoint = vA + vVector3;
-		
-		return vClosestPoint;
+		return vA + vVector3;
 	}
 
 	private void UpdateSeek()
@@ -643,7 +641,7 @@ public class WorldPlayerCharacter : SwitchBladeInitializableBehaviour
 		Vector3 direction = startDirection;
 		while(true)
 		{
-			pathLength += Vector3.Distance((safety == 0) ? (Vector3)clampedPosition : toAppend[toAppend.Count - 1], 
+			pathLength += Vector3.Distance((safety == 0) ? clampedPosition : toAppend[toAppend.Count - 1], 
 				(Vector3)pPrevious.position);
 
 			toAppend.Add((Vector3)pPrevious.position);
@@ -736,7 +734,7 @@ public class WorldPlayerCharacter : SwitchBladeInitializableBehaviour
 		bool hitNavigation = false;
 		var hitPoint = Vector3.zero;
 		var clampedPoint = Vector3.zero;
-		float closestPointH = float.MaxValue;
+		float closestDistance = float.MaxValue;
 
 		RaycastHit[] hits = Physics.RaycastAll(ray, float.MaxValue, NavMask);
 		foreach(RaycastHit hit in hits)
@@ -746,11 +744,11 @@ public class WorldPlayerCharacter : SwitchBladeInitializableBehaviour
 			Vector3 clamped;
 			if(!GetNearestSegmentFromWorldPosition(hit.point, out clamped)) continue;
 			
-			float closestPointHi = Vector3.Distance(new Vector3(hit.point.x, 0f, hit.point.z), new Vector3(clamped.x, 0f, clamped.z));
-			if(closestPointHi < closestPointH)
+			float hitDistance = Vector3.Distance(new Vector3(hit.point.x, 0f, hit.point.z), new Vector3(clamped.x, 0f, clamped.z));
+			if(hitDistance < closestDistance)
 			{
 				hitNavigation = true;
-				closestPointH = closestPointHi;
+				closestDistance = hitDistance;
 				hitPoint = hit.point;
 				clampedPoint = clamped;
 			}
@@ -760,7 +758,7 @@ public class WorldPlayerCharacter : SwitchBladeInitializableBehaviour
 		{
 			worldPoint = hitPoint;
 			clampedWorldPoint = clampedPoint;
-			distanceToNavMesh = closestPointH;
+			distanceToNavMesh = closestDistance;
 			return true;
 		}
 
