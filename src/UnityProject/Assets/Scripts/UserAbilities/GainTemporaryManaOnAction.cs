@@ -9,10 +9,10 @@ public class GainTemporaryManaOnAction : MonoBehaviour, IActionResponder
     {
         if (provider != null)
         {
-            var stateSrouce = provider.Resolve<ICurrentTeamStateSource>();
-            if (stateSrouce != null && stateSrouce.CurrentState != null)
+            var stateSource = provider.Resolve<ICurrentTeamStateSource>();
+            if (stateSource != null && stateSource.CurrentState != null)
             {
-                stateSrouce.CurrentState.GainMana(Mana);
+                stateSource.CurrentState.GainMana(Mana);
             }
         }
     }
