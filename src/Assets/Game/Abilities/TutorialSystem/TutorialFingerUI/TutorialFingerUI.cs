@@ -109,7 +109,7 @@ public class TutorialFingerUI : MonoBehaviour
 		fingerUI.transform.position = _startPos;
 		fingerUI.SetActive(true);
 		PlayAnimation ("DragDown");
-		WaitAndStarMoveTo (_delayBefore);
+		WaitAndStartMoveTo (_delayBefore);
 	}	
 	
 	void MoveToActionFinished ()
@@ -118,7 +118,7 @@ public class TutorialFingerUI : MonoBehaviour
 		StartCoroutine(_coroutineFinishAction);
 	} 	
 	
-	void WaitAndStarMoveTo (float waitTime)
+	void WaitAndStartMoveTo (float waitTime)
 	{
 		iTween.MoveTo(fingerUI, iTween.Hash("position", _finishPos, "delay", waitTime, "time", _actionTimeLength,
 				"oncomplete", "MoveToActionFinished", "oncompletetarget", this.gameObject));
@@ -166,7 +166,7 @@ public class TutorialFingerUI : MonoBehaviour
 	
 	void StartMoveByAction ()
 	{		
-		_coroutineStartAction = WaitAndStarMoveBy (_delayBefore);
+		_coroutineStartAction = WaitAndStartMoveBy (_delayBefore);
 		StartCoroutine(_coroutineStartAction);
 	}	
 	
@@ -176,7 +176,7 @@ public class TutorialFingerUI : MonoBehaviour
 		StartCoroutine(_coroutineFinishAction);
 	} 	
 	
-	IEnumerator WaitAndStarMoveBy (float waitTime)
+	IEnumerator WaitAndStartMoveBy (float waitTime)
 	{
 		yield return new WaitForSeconds (waitTime);
 
