@@ -127,13 +127,13 @@ public static class LinearMoveAgent
 						fScore.Add(adjacent, LinearDistance.Default);
 					}
 					var pIndex = FurthestLinearItem(sampler, cameFrom, adjacent, current);
-					var tentative_gSCore = gScore[pIndex] + new LinearDistance(maxMoveDistance, (pIndex.Position - adjacent.Position).magnitude);
-					if(tentative_gSCore < gScore[adjacent])
+					var tentative_gScore = gScore[pIndex] + new LinearDistance(maxMoveDistance, (pIndex.Position - adjacent.Position).magnitude);
+					if(tentative_gScore < gScore[adjacent])
 					{
 						cameFrom[adjacent] = pIndex;
-						gScore[adjacent] = tentative_gSCore;
+						gScore[adjacent] = tentative_gScore;
 						var estimatedDist = fScore[adjacent];
-						fScore[adjacent] = tentative_gSCore + new LinearDistance(maxMoveDistance, heuristicCalculator.EstimateDistance(adjacent.Position));
+						fScore[adjacent] = tentative_gScore + new LinearDistance(maxMoveDistance, heuristicCalculator.EstimateDistance(adjacent.Position));
 						if (!openSet.Contains(adjacent) && fScore[adjacent] < estimatedDist)
 						{
 							openSet.Add(adjacent);
