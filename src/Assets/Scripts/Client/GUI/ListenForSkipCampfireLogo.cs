@@ -11,8 +11,8 @@ public class ListenForSkipCampfireLogo : SwitchBladeInitializableBehaviour {
     protected override void Initialized() {
         this.InjectFields ();
 		PendingCampfireInfo data;
-		var showLogo = PendingFire != null && PendingFire.TryPeekPendingSceneData(out data) && !data.ShowLogoOnStartup;
-		if(ShouldSkipLogo == showLogo) {
+		var skipLogo = PendingFire != null && PendingFire.TryPeekPendingSceneData(out data) && !data.ShowLogoOnStartup;
+		if(ShouldSkipLogo == skipLogo) {
 			foreach(var resp in Responders) {
 				resp.DispatchEvent (null);
 			}
