@@ -18,8 +18,8 @@ public class ActivateWhenRequireMinDistanceFromTarget : SwitchBladeInitializable
 				return;
 			} else {
 				ActivateAndScale.SetActive (true);
-				float magic = distance.Value * 2.0f;
-				ActivateAndScale.transform.localScale = new Vector3 (magic, ActivateAndScale.transform.localScale.y, magic);
+				float diameter = distance.Value * 2.0f;
+				ActivateAndScale.transform.localScale = new Vector3 (diameter, ActivateAndScale.transform.localScale.y, diameter);
 			}
 		}
 	}
