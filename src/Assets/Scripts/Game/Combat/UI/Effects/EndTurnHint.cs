@@ -74,7 +74,7 @@ public class EndTurnHint : SwitchBladeInitializableBehaviour
 
     void CheckIfThereIsNothingLeftToDo()
     {
-        var temp = true;
+        var nothingToDo = true;
         if (!NothingToDo && State.CurrentState != null)
         {
             var list = SwitchBladeListPool<FriendlyCharacter>.Claim();
@@ -83,12 +83,12 @@ public class EndTurnHint : SwitchBladeInitializableBehaviour
             {
                 if (CheckIfAnythingToDo(character))
                 {
-                    temp = false;
+                    nothingToDo = false;
                     break;
                 }
             }
             SwitchBladeListPool<FriendlyCharacter>.Release(list);
-            NothingToDo = temp;
+            NothingToDo = nothingToDo;
         }
         //check cards
         if (CheckIfHandHasAnythingToDo()) NothingToDo = false;
