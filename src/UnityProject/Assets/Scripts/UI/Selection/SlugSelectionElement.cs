@@ -201,14 +201,14 @@ public class SlugSelectionElement : SwitchBladeInitializableBehaviour, ISlugUIEl
         var confirmationMsg = LocalizationService.GetLocalizedString("message_release",
             LocalizedTextCategory.ui.ToString());
 
-        System.Action doSomething = () =>
+        System.Action releaseSlug = () =>
         {
             SelectionToggleManager = GetComponentInParent<SelectionToggleManager>();
             SelectionToggleManager.ReleaseSlug(this);
             Destroy(gameObject);
         };
 
-        var info = new ConfirmationPopupInfo(confirmationMsg, doSomething, true);
+        var info = new ConfirmationPopupInfo(confirmationMsg, releaseSlug, true);
         GetComponent<BeginConfirmationProcedure>().ShowConfirmationWindow(info);
     }
 
