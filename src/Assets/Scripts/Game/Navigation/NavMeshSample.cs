@@ -117,30 +117,30 @@ public class NavMeshSample : IAstarPooledObject
 	{
 		AstarPath.active.AddWorkItem(new AstarPath.AstarWorkItem(force =>
 		{
-			NavMeshSample sample2 = ObjectPool<NavMeshSample>.Claim();
+			NavMeshSample sampler = ObjectPool<NavMeshSample>.Claim();
 			float nearestSqrMagnitude = float.MaxValue;
 			var recast = AstarPath.active.astarData.recastGraph;
 			recast.GetNodes(node =>
 			{
 				var cell = new GridCellInfo(node.NodeIndex, (Vector3)node.position, node);
-				if(!sample2.CellCache.ContainsKey(cell.Index))
+				if(!sampler.CellCache.ContainsKey(cell.Index))
 				{
-					sample2.CellCache.Add(cell.Index, cell);
+					sampler.CellCache.Add(cell.Index, cell);
 				}
 				node.GetConnections(n =>
 				{
-					sample2.Connect(node.NodeIndex, n.NodeIndex);
+					sampler.Connect(node.NodeIndex, n.NodeIndex);
 				});
 				var nsm = ((Vector3)node.position - nearestPoint).sqrMagnitude;
 				if(nsm < nearestSqrMagnitude)
 				{
 					nearestSqrMagnitude = nsm;
-					sample2.StartCell = cell.Index;
+					sampler.StartCell = cell.Index;
 				}
 				return true;
 			} );
-			sample.Invoke(sample2);
-			ObjectPool<NavMeshSample>.Release(sample2);
+			sample.Invoke(sampler);
+			ObjectPool<NavMeshSample>.Release(sampler);
 			return true;
 		}));
 	}
