@@ -31,7 +31,7 @@ public class TutorialManager : SwitchBladeInitializableBehaviour {
 
 		// Set up Tutorial Level
 		foreach (Transform child in transform) {
-			TutorialMission mission = child.GetComponent<TutorialMission>() as TutorialMission;
+			TutorialMission mission = child.GetComponent<TutorialMission>();
 			_missions.Add(mission);
 		}
 		_currentMission = _missions.First();

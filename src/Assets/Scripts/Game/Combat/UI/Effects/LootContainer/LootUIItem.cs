@@ -7,7 +7,7 @@ public class LootUIItem : MonoBehaviour {
     {
         public LootUIItem Create(LootInfo lootInfo)
         {
-            var lootUIScene = (GameObject)GameObject.Instantiate(lootInfo.LootUIPrefab);
+            var lootUIScene = GameObject.Instantiate(lootInfo.LootUIPrefab);
             LootUIItem lootUIItem = lootUIScene.AddComponent<LootUIItem>();
             lootUIItem.transform.SetParent(lootInfo.Parent, false);
             return lootUIItem;
