@@ -288,8 +288,7 @@ public class SelectionToggleManager : SwitchBladeInitializableBehaviour
 
     int GetMaxNumberOfPages()
     {
-        int maxPages = Mathf.CeilToInt(ViewableSlugInstances.Count * 1.0f / FilteredNumberOfSlugsOnScreenChoices[FilteredNumberOfSlugsOnScreenIndex]);
-        return maxPages;
+        return Mathf.CeilToInt(ViewableSlugInstances.Count * 1.0f / FilteredNumberOfSlugsOnScreenChoices[FilteredNumberOfSlugsOnScreenIndex]);
     }
 
     #region Scene Updating
@@ -327,8 +326,7 @@ public class SelectionToggleManager : SwitchBladeInitializableBehaviour
 
     int ConvertGroupIndexToStartingElementIndex(int groupIndex)
     {
-        int elementIndex = groupIndex * FilteredNumberOfSlugsOnScreenChoices[FilteredNumberOfSlugsOnScreenIndex];
-        return elementIndex;
+        return groupIndex * FilteredNumberOfSlugsOnScreenChoices[FilteredNumberOfSlugsOnScreenIndex];
     }
 
     /// <summary>

@@ -54,7 +54,7 @@ public class SlugInfoDisplay : SwitchBladeInitializableBehaviour
         SlugObject = instance;
         if (instance != null)
         {
-            Slug slug = SetupSlugDisplay(instance);
+            SetupSlugDisplay(instance);
         }
         StoreInfoList.SetActive(true);
         PowerInfoList.SetActive(false);
@@ -83,7 +83,7 @@ public class SlugInfoDisplay : SwitchBladeInitializableBehaviour
         SlugObject = instance;
         if (instance != null)
         {
-            Slug slug = SetupSlugDisplay(instance);
+            SetupSlugDisplay(instance);
         }
         StoreInfoList.SetActive(true);
         PowerInfoList.SetActive(false);
@@ -106,7 +106,7 @@ public class SlugInfoDisplay : SwitchBladeInitializableBehaviour
         SlugObject = instance;
         if (instance != null)
         {
-            Slug slug = SetupSlugDisplay(instance);
+            SetupSlugDisplay(instance);
         }
         PowerInfoList.SetActive(true);
         StoreInfoList.SetActive(false);
