@@ -256,21 +256,21 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 		{
 			while (enumerator.MoveNext())
 			{
-				GameObject current2 = enumerator.Current;
-				GameObject obj2 = Factory.InstantiateGameObject(current2, base.transform.position, base.transform.rotation);
-				obj2.transform.SetParent(base.transform);
-				pathGenerators.AddRange(obj2.transform.InjectResolveType<List<IBasicRecipePathGenerator>>());
-				spawnedObjects.Add(obj2.transform);
+				GameObject current = enumerator.Current;
+				GameObject obj = Factory.InstantiateGameObject(current, base.transform.position, base.transform.rotation);
+				obj.transform.SetParent(base.transform);
+				pathGenerators.AddRange(obj.transform.InjectResolveType<List<IBasicRecipePathGenerator>>());
+				spawnedObjects.Add(obj.transform);
 			}
 		}
 		using (List<GameObject>.Enumerator enumerator = PowerComponentPrefabs.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
-				GameObject current3 = enumerator.Current;
-				GameObject obj3 = Factory.InstantiateGameObject(current3, base.transform.position, base.transform.rotation);
-				obj3.transform.SetParent(base.transform);
-				spawnedObjects.Add(obj3.transform);
+				GameObject current = enumerator.Current;
+				GameObject obj = Factory.InstantiateGameObject(current, base.transform.position, base.transform.rotation);
+				obj.transform.SetParent(base.transform);
+				spawnedObjects.Add(obj.transform);
 			}
 		}
 		if (shotMappers.Count == 0)
@@ -286,33 +286,33 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 		{
 			while (enumerator.MoveNext())
 			{
-				GameObject current4 = enumerator.Current;
+				GameObject current = enumerator.Current;
 				BRAttachPrefabPostProcessor bRAttachPrefabPostProcessor = base.gameObject.AddComponent<BRAttachPrefabPostProcessor>();
-				bRAttachPrefabPostProcessor.Prefab = current4;
+				bRAttachPrefabPostProcessor.Prefab = current;
 				AllShotPostProcessors.Add(bRAttachPrefabPostProcessor);
 			}
 		}
-		BRAttachPrefabPostProcessor bRAttachPrefabPostProcessor2 = base.gameObject.AddComponent<BRAttachPrefabPostProcessor>();
-		bRAttachPrefabPostProcessor2.Prefab = Resources.Load<GameObject>("ProgrammerPrefabs/BaseKinematicSpawnableShot");
-		AllShotPostProcessors.Add(bRAttachPrefabPostProcessor2);
+		BRAttachPrefabPostProcessor baseShotPostProcessor = base.gameObject.AddComponent<BRAttachPrefabPostProcessor>();
+		baseShotPostProcessor.Prefab = Resources.Load<GameObject>("ProgrammerPrefabs/BaseKinematicSpawnableShot");
+		AllShotPostProcessors.Add(baseShotPostProcessor);
 		using (List<Transform>.Enumerator enumerator2 = spawnedObjects.GetEnumerator())
 		{
 			while (enumerator2.MoveNext())
 			{
-				Transform current5 = enumerator2.Current;
-				AllRadiusSources.AddRange(from o in current5.InjectResolveType<List<IEffectiveRadiusSource>>()
+				Transform spawned = enumerator2.Current;
+				AllRadiusSources.AddRange(from o in spawned.InjectResolveType<List<IEffectiveRadiusSource>>()
 					where o != this
 					select o);
-				AllSplashDamageSources.AddRange(from o in current5.InjectResolveType<List<ISplashDamageRadiusSource>>()
+				AllSplashDamageSources.AddRange(from o in spawned.InjectResolveType<List<ISplashDamageRadiusSource>>()
 					where o != this
 					select o);
-				AllThicknessSources.AddRange(from o in current5.InjectResolveType<List<ISplashDamageThicknessSource>>()
+				AllThicknessSources.AddRange(from o in spawned.InjectResolveType<List<ISplashDamageThicknessSource>>()
 					where o != this
 					select o);
-				AllConditions.AddRange(current5.InjectResolveType<List<IBasicRecipeTargetCondition>>());
-				AllShotPostProcessors.AddRange(current5.InjectResolveType<List<IBasicRecipeShotPostProcessor>>());
-				AllShotResultGenerators.AddRange(current5.InjectResolveType<List<IBasicRecipeKnockbackGenerator>>());
-				AllVisPostProcessors.AddRange(current5.InjectResolveType<List<IBasicRecipeVisPostProcessor>>());
+				AllConditions.AddRange(spawned.InjectResolveType<List<IBasicRecipeTargetCondition>>());
+				AllShotPostProcessors.AddRange(spawned.InjectResolveType<List<IBasicRecipeShotPostProcessor>>());
+				AllShotResultGenerators.AddRange(spawned.InjectResolveType<List<IBasicRecipeKnockbackGenerator>>());
+				AllVisPostProcessors.AddRange(spawned.InjectResolveType<List<IBasicRecipeVisPostProcessor>>());
 			}
 		}
 		base.gameObject.InitializeChildren();
@@ -359,26 +359,25 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 				BasicRecipeMappedShot value = result.BestMappedShot.Value;
 				if (value.MappedLocation.HasValue)
 				{
-					BasicRecipeMappedShotLocation value2 = value.MappedLocation.Value;
-					PointerFiringSolution pointerFiringSolution = new PointerFiringSolution
+					BasicRecipeMappedShotLocation location = value.MappedLocation.Value;
+					PointerFiringSolution solution = new PointerFiringSolution
 					{
-						WorldTransform = value2.CrosshairLocation
+						WorldTransform = location.CrosshairLocation
 					};
-					PointerFiringSolution result2 = pointerFiringSolution;
-					if (value2.MappedTarget.HasValue && result.BestPath.HasValue)
+					if (location.MappedTarget.HasValue && result.BestPath.HasValue)
 					{
 						flightPath = new CalculatedFlightPath
 						{
 							Path = CachedBestApproximatedPath.ToArray(),
 							Radius = ShotRadius
 						};
-						result2.Solution = TryConstructFiringSolution(request.Shooter, result);
+						solution.Solution = TryConstructFiringSolution(request.Shooter, result);
 					}
 					else
 					{
 						flightPath = null;
 					}
-					return result2;
+					return solution;
 				}
 			}
 		}
@@ -410,22 +409,22 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 			}
 			if (basicRecipeMappedShot.MappedLocation.HasValue)
 			{
-				BasicRecipeMappedShotLocation value = basicRecipeMappedShot.MappedLocation.Value;
-				BasicRecipeMappedShot value2 = bestMappedShot.Value;
-				if (!value2.MappedLocation.HasValue)
+				BasicRecipeMappedShotLocation location = basicRecipeMappedShot.MappedLocation.Value;
+				BasicRecipeMappedShot bestShot = bestMappedShot.Value;
+				if (!bestShot.MappedLocation.HasValue)
 				{
 					bestMappedShot = basicRecipeMappedShot;
 					bestPointingValue = float.NaN;
 					bestPath = null;
 					CachedBestApproximatedPath.Clear();
 				}
-				if (value.MappedTarget.HasValue)
+				if (location.MappedTarget.HasValue)
 				{
-					BasicRecipeMappedShotLocation value3 = basicRecipeMappedShot.MappedLocation.Value;
-					BasicRecipeMappedShotTarget mappedTarget = value3.MappedTarget.Value;
-					BasicRecipeMappedShot value5 = bestMappedShot.Value;
-					BasicRecipeMappedShotLocation value6 = value5.MappedLocation.Value;
-					if (!value6.MappedTarget.HasValue)
+					BasicRecipeMappedShotLocation targetLocation = basicRecipeMappedShot.MappedLocation.Value;
+					BasicRecipeMappedShotTarget mappedTarget = targetLocation.MappedTarget.Value;
+					BasicRecipeMappedShot newBestShot = bestMappedShot.Value;
+					BasicRecipeMappedShotLocation bestLocation = newBestShot.MappedLocation.Value;
+					if (!bestLocation.MappedTarget.HasValue)
 					{
 						bestMappedShot = basicRecipeMappedShot;
 						bestPointingValue = float.NaN;
@@ -437,8 +436,8 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 					{
 						while (enumerator.MoveNext())
 						{
-							IBasicRecipeTargetCondition current2 = enumerator.Current;
-							if (!current2.TargetIsValid(basicRecipeMappedShot.ToConfirmedTarget(shooter)))
+							IBasicRecipeTargetCondition condition = enumerator.Current;
+							if (!condition.TargetIsValid(basicRecipeMappedShot.ToConfirmedTarget(shooter)))
 							{
 								targetIsValid = false;
 								break;
@@ -498,9 +497,9 @@ public class BRSlugPower : SwitchBladeInitializableBehaviour, ISlugPowerGenerato
 			{
 				adjustVelocity = path.InitialVelocity;
 			}
-			BasicRecipeMappedShot value2 = result.BestMappedShot.Value;
-			BasicRecipeMappedShotLocation value3 = value2.MappedLocation.Value;
-			BasicRecipeMappedShotTarget mappedTarget = value3.MappedTarget.Value;
+			BasicRecipeMappedShot bestShot = result.BestMappedShot.Value;
+			BasicRecipeMappedShotLocation bestLocation = bestShot.MappedLocation.Value;
+			BasicRecipeMappedShotTarget mappedTarget = bestLocation.MappedTarget.Value;
 			bool ignorePlayers = mappedTarget.ShotShouldIgnorePlayers;
 			CustomizableKinematicShotInfo info = new CustomizableKinematicShotInfo(path.Origin, ShotRadius, path.InitialVelocity, adjustVelocity, path.UseGravity, ignorePlayers, path.MaxShotDuration, default(FireInstructions));
 			return new FiringSolution
