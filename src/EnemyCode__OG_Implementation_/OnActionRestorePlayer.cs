@@ -1,6 +1,8 @@
 using UnityEngine;
 
-using DALRARA.SwitchBlade;public class OnActionRestorePlayer : MonoBehaviour,IActionResponder {
+using DALRARA.SwitchBlade;
+
+public class OnActionRestorePlayer : MonoBehaviour,IActionResponder {
 
 
 	public RestorationMode restorationMode;
