@@ -513,15 +513,15 @@ public class PlayerInventory : IPersistent
 
     public int NumberOfUnidentifiedSlugs()
     {
-        int num = 0;
+        int count = 0;
         foreach (SlugObject obj in OwnedSlugInstances)
         {
             if (!obj.Identified)
             {
-                num++;
+                count++;
             }
         }
-        return num;
+        return count;
     }
 
     public ISlugPowerSet GetSlugPowers()
