@@ -110,14 +110,14 @@ public class RicochetFiringSolution : SwitchBladeInitializableBehaviour, IAngleP
             if (hits.Count > 0)
             {
                 hits.Sort((Hit o1, Hit o2) => {
-                    int num = o2.Bounces.CompareTo(o1.Bounces);
+                    int byBounces = o2.Bounces.CompareTo(o1.Bounces);
 
-                    if (num == 0)
+                    if (byBounces == 0)
                     {
                         return o1.Distance.CompareTo(o2.Distance);
                     }
 
-                    return num;
+                    return byBounces;
                 });
                 for (int j = 0; j <= hits[0].Bounces; j++)
                 {
